@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+[System.Serializable]
+public class PhSoundFXList
+{
+    public AudioClip _CongAdopt;
+    public AudioClip _NewPet;
+
+}

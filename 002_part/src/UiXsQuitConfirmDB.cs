@@ -1,0 +1,7 @@
+/// <summary>
+/// This is a plain screen with no behavior of its own beyond the base class.
+/// </summary>
+public class UiXsQuitConfirmDB : UiXsDB
+{
+	public UiXsQuitConfirmDB() {}
+}
