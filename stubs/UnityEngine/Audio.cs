@@ -1,0 +1,98 @@
+// Stand-in for the engine: sound clips, sources and the listener. Nothing sounds: a source is not playing once
+// started, and each keeps what is set on it.
+namespace UnityEngine
+{
+    public class AudioClip : Object
+    {
+        private float mLength;
+
+        // made by Resources and WWW for a sound file of data/
+        public AudioClip()
+        {
+        }
+
+        // a clip of the given length, as the level's art would hold
+        public AudioClip(string name, float length)
+        {
+            this.name = name;
+            mLength = length;
+        }
+
+        // seconds
+        public float length
+        {
+            get { return mLength; }
+        }
+    }
+
+    public class AudioSource : Behaviour
+    {
+        private AudioClip mClip;
+        private bool mPlayOnAwake = true;
+        private float mVolume = 1f;
+        private bool mLoop;
+        private float mPitch = 1f;
+
+        public AudioClip clip
+        {
+            get { return mClip; }
+            set { mClip = value; }
+        }
+
+        public bool playOnAwake
+        {
+            get { return mPlayOnAwake; }
+            set { mPlayOnAwake = value; }
+        }
+
+        public float volume
+        {
+            get { return mVolume; }
+            set { mVolume = value; }
+        }
+
+        public bool loop
+        {
+            get { return mLoop; }
+            set { mLoop = value; }
+        }
+
+        public float pitch
+        {
+            get { return mPitch; }
+            set { mPitch = value; }
+        }
+
+        // a sound is done as soon as it starts
+        public bool isPlaying
+        {
+            get { return false; }
+        }
+
+        public void Play()
+        {
+        }
+
+        public void Stop()
+        {
+        }
+    }
+
+    public sealed class AudioListener : Behaviour
+    {
+        private static bool sPause;
+        private static float sVolume = 1f;
+
+        public static bool pause
+        {
+            get { return sPause; }
+            set { sPause = value; }
+        }
+
+        public static float volume
+        {
+            get { return sVolume; }
+            set { sVolume = value; }
+        }
+    }
+}
