@@ -20,10 +20,10 @@ public class UiConsole : MonoBehaviour
 	/// These lists and mMaxHistorySize are never initialised in this class, so they must be set
 	/// before any Add or WriteLine call.
 	/// </summary>
-	public static List<string> mCommandHistory;
-	public static List<string> mDisplayHistory;
-	public static List<Command> mCommandList;
-	public static int mMaxHistorySize;
+	public static List<string> mCommandHistory = new List<string>();
+	public static List<string> mDisplayHistory = new List<string>();
+	public static List<Command> mCommandList = new List<Command>();
+	public static int mMaxHistorySize = 100;
 	public static GameObject mObject;
 	
 	// User command entered from keyboard
