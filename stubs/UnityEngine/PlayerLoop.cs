@@ -95,6 +95,7 @@ namespace UnityEngine
                         mb.CallMessage("Start", null, false);
                     }
                 });
+                ForEachLive(mb => { if (mb.mStarted) mb.CallMessage("FixedUpdate", null, false); });
                 ForEachLive(mb =>
                 {
                     if (!mb.mStarted)
@@ -107,6 +108,12 @@ namespace UnityEngine
                 StepCoroutines(false);
                 RunInvokes();
                 ForEachLive(mb => { if (mb.mStarted) mb.CallMessage("LateUpdate", null, false); });
+                // each camera renders: the scripts on its object hear of it first (rendering itself draws nothing)
+                ForEachLive(mb =>
+                {
+                    Camera cam = mb.GetComponent(typeof(Camera)) as Camera;
+                    if (mb.mStarted && cam != null && cam.enabled) mb.CallMessage("OnPreRender", null, false);
+                });
                 GUI.BeginFrame();
                 ForEachLive(mb => { if (mb.mStarted) mb.CallMessage("OnGUI", null, false); });
                 StepCoroutines(true);
