@@ -7,8 +7,8 @@ using System.Collections.Generic;
 public class CmSeqItem
 {
     /// <summary>
-    /// DISPLAYED: shown in its slot from the start. PICKUP: left out of its slot, for the player to
-    /// place. LABELED: a slot whose answer has been written in for the player.
+    /// DISPLAYED: shown in its slot from the start, fixed. PICKUP: left out of its slot, for the
+    /// player to place. LABELED: a slot to fill that shows its item's text as a hint.
     /// </summary>
     public enum slotType
     {
