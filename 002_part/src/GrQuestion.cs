@@ -53,7 +53,7 @@ public class GrQuestion
 
         // ANY asks for a specific item half the time; otherwise mIndex stays -1, meaning any item
         // of the type.
-        if (_Type == GrQuestionType.TYPE || (_Type == GrQuestionType.ANY && UnityEngine.Random.value >= 0.5f))
+        if (_Type == GrQuestionType.ITEM || (_Type == GrQuestionType.ANY && UnityEngine.Random.value >= 0.5f))
         {
             // Picks among 0 to db.mNumItems - 1.
             mIndex = UnityEngine.Random.Range(0, db.mNumItems);

@@ -321,7 +321,7 @@ public class GridGamePattern : SubGrid
 			}
 		}
 
-        // After the walk, every non-normal cell is walkable except the finish. Leftover clear
+        // After the walk, every cell that is not off is walkable except the finish. Leftover clear
         // cells get any texture (useall), since they touch no path step.
         for (int y = 0; y < _gridHeight; y++)
         {
@@ -329,7 +329,7 @@ public class GridGamePattern : SubGrid
             {
 				if (_gridArray[x, y] != null)
 				{
-					if (_gridArray[x, y]._gameState != GGNODESTATE.eNormal)
+					if (_gridArray[x, y]._gameState != GGNODESTATE.eOff)
 					{
 						_gridArray[x, y]._walkType = 1; // walkable
 					}

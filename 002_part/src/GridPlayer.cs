@@ -18,6 +18,15 @@ public class GridPlayer
     public int _moveState;
     public float _fallTimer;
     public AVATARSTATES _state;
+
+    /// <summary>
+    /// Values of _moveState: eIdle when no move is under way.
+    /// </summary>
+    public static class MOVESTATE
+    {
+        public const int eIdle = 0;
+    }
+
     /// <summary>
     /// A new player starts with no move under way and in the NORMAL condition.
     /// </summary>

@@ -36,7 +36,7 @@ public class ObAvatarSlide : MonoBehaviour {
 				Vector3 pos = new Vector3();
 				Quaternion quat = new Quaternion();
 				// Distance 0 is the start of the spline, where the avatar is placed and turned.
-				splineControl.mSpline.GetPosQuatByDist(0, ref pos, ref quat);
+				splineControl.mSpline.GetPosQuatByDist(0, out pos, out quat);
 				
 				// Move Avatar to starting position on the spline
 				AvAvatar.SetPosition(pos);

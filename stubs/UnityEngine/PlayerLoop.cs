@@ -1,4 +1,4 @@
-// Stand-in for the engine: the frame loop that runs the scripts (Start, Update, coroutines, Invoke, LateUpdate,
+// Stand-in for the engine: the frame loop that runs the scripts (Start, FixedUpdate, Update, coroutines, Invoke, LateUpdate,
 // OnGUI, destruction at frame end, level loads), with a fixed time step and input from the input script.
 using System;
 using System.Collections;
@@ -95,6 +95,8 @@ namespace UnityEngine
                         mb.CallMessage("Start", null, false);
                     }
                 });
+                // one physics step a frame: the fixed step is the frame step
+                ForEachLive(mb => { if (mb.mStarted) mb.CallMessage("FixedUpdate", null, false); });
                 ForEachLive(mb =>
                 {
                     if (!mb.mStarted)
