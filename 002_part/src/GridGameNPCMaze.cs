@@ -188,6 +188,13 @@ public class GridGameNPCMaze :  GridGamePattern
 		Look(_finalx, _gameTop);
 	}
 
+	//cave = once the board's path is laid, the items to collect go on it
+	public override void SetupGameBoard(int startx, int starty, int endx, int endy, int left, int top, int right, int bottom)
+	{
+		base.SetupGameBoard(startx, starty, endx, endy, left, top, right, bottom);
+		PlaceCorrect();
+	}
+
 	//cave = add radom correct items to any correct square that doesn't already have one
 	void PlaceCorrect()
 	{

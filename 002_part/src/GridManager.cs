@@ -478,13 +478,11 @@ public class GridManager : MonoBehaviour
 
                 if (gametype != 0) // zero is plainwalk, so no game setup
                 {
-                    // All game subtypes have this
+                    // All game subtypes have this: every game's board is a path of the texture
+                    // set's colours, and the first game parameter is the length of its pattern
                     int patternSequence = subgridtable.GetArrayElementValue<int>(fieldIndex4, i, 0);
-                    if (gametype == 3)
-                    {
-                        gamegpattern.LoadTextureSet();
-                        gamegpattern.AddPatternEntry(patternSequence, false);
-                    }
+                    gamegpattern.LoadTextureSet();
+                    gamegpattern.AddPatternEntry(patternSequence, false);
                     // Setup the randomness of the enemies and how many of each, stuff related to maze and defend games
                     if(gametype == 8 || gametype == 9)
                     {

@@ -249,7 +249,8 @@ public class GridNode
     }
 
     /// <summary>
-    /// True when the object (one of this cell's) is shown: when any of its renderers is on.
+    /// True when the object (one of this cell's) is shown: unless SetVisibility turned all its
+    /// renderers off.
     /// </summary>
     public bool GetVisibility(ref GameObject obj)
     {
@@ -265,7 +266,7 @@ public class GridNode
                 return true;
             }
         }
-        return false;
+        return renderers.Length == 0;
     }
 
     /// <summary>

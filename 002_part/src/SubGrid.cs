@@ -422,6 +422,8 @@ public partial class SubGrid {
 		_gameTop = _top;
 		_gameRight = _right;
 		_gameBottom = _bottom;
+		_gameEndGridX = endx;
+		_gameEndGridY = endy;
 		
 		for ( int y=0; y < _gridHeight; y++) {
 			for (int x = 0; x < _gridWidth; x++ ) {
