@@ -96,7 +96,7 @@ public class AvAvatarCreator : MonoBehaviour
             if (!mLocalAvatarInUse)
             {
                 AvAvatar.SetActive(true);
-                AvAvatar.pState = AvAvatarState.Idle;
+                AvAvatar.pState = AvAvatarState.IDLE;
             }
             PlayAnim("Idle");
         }

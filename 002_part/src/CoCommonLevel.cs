@@ -89,7 +89,7 @@ public class CoCommonLevel : MonoBehaviour
 		}
 
 		// This runs once. mInitialized latches after every system reports ready and the task
-		// manager has left NONE.
+		// manager has left UNINITIALIZED.
 		if (mInitialized == false 
 			&& CoGlobalListing.pIsReady 
 			&& CoLevelData.pIsReady 
@@ -98,7 +98,7 @@ public class CoCommonLevel : MonoBehaviour
 			&& AvAvatarStatus.pIsReady 
 			&& InventoryData.pIsReady
 			&& SceneData.pIsReady
-			&& TaskManager.pState != TaskManager.State.NONE)
+			&& TaskManager.pState != TaskManager.State.UNINITIALIZED)
 		{
 			// Action mode also waits for task data. Other modes go ahead without it.
 			if (WiiFrameUpdate.pGameMode != GameMode.ACTION || TaskData.pIsReady)

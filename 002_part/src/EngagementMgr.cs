@@ -515,13 +515,13 @@ public class EngagementMgr: MonoBehaviour
 	}
 
 	/// <summary>
-	/// Per-frame watcher, active only past PLAY_INTRO. When the tracked NPC animation has finished,
+	/// Per-frame watcher, active only past STARTING. When the tracked NPC animation has finished,
 	/// it keeps the mouth moving if a thank-you, refuse or conclusion line is still playing.
 	/// Otherwise it ends the VO and, if a delivery was completed, hands out the reward.
 	/// </summary>
 	void Update()
 	{
-		if (mMode > EngagementMode.PLAY_INTRO)
+		if (mMode > EngagementMode.STARTING)
 		{
 			string currAnim = mNPC_Obj.GetCurrentAnimation();
 

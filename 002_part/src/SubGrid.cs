@@ -105,7 +105,7 @@ public partial class SubGrid {
 	public bool _showingFloor;
 	
 	public virtual void Tick() {
-		if (_gridAvatar._state == AVATARSTATES.COMMONSTATE) {
+		if (_gridAvatar._state == AVATARSTATES.NORMAL) {
 			MoveToSlice(ref _gridAvatar,true);
 		}
 		else if (_gridAvatar._state == AVATARSTATES.FALLING) {

@@ -37,7 +37,7 @@ public class UiAVMenu : UiMenu
 
                 switch (aviAsset.pState)
                 {
-                    case AvPart.State.Ready:
+                    case AvPart.State.READY:
                     {
                         item.SetTexture(aviAsset.pIcon);
                         item.SetInteractive(true);
@@ -47,17 +47,17 @@ public class UiAVMenu : UiMenu
                         break;
                     }
 
-                    case AvPart.State.WaitingForAssets:
+                    case AvPart.State.LOADING:
                     {
                         mAssetsPending = true;
                         break;
                     }
 
-                    case AvPart.State.Unloaded:
+                    case AvPart.State.NOT_LOADED:
                     {
                         mAssetsPending = true;
 
-                        // Starts the load; the item is picked up as Ready on a later pass.
+                        // Starts the load; the item is picked up as READY on a later pass.
                         aviAsset.Load();
                         break;
                     }

@@ -91,11 +91,11 @@ public class UiAVPartMenu : UiAVMenu
 	{
         switch (inType)
         {
-            case AvPart.EventType.VARIATION_UPDATE:
+            case AvPart.EventType.VARIATION_ADDED:
                 // Variations that finish loading later arrive here and are appended as new items.
                 AddVariationMenuItem((AvPart.Variation)inData);
                 break;
-            case AvPart.EventType.STYLE_UPDATE:
+            case AvPart.EventType.STYLE_ADDED:
                 Debug.Log("MENU PART STYLE UPDATE EVENT: " + inName);
                 break;
         }

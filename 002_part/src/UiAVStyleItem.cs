@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Menu user data wrapping one style. It is flagged pending until the style's assets are LOADED.
+/// Menu user data wrapping one style. It is flagged pending until the style's assets are READY.
 /// </summary>
 public class UiAVStyleItem : UiItemUserData, UiIAVItem
 {
@@ -11,7 +11,7 @@ public class UiAVStyleItem : UiItemUserData, UiIAVItem
 	public UiAVStyleItem(AvPart.Style inStyle)
 	{
 		mStyle = inStyle;
-        if (inStyle.pState != AvPart.State.LOADED)
+        if (inStyle.pState != AvPart.State.READY)
         {
             mAssetsPending = true;
         }

@@ -156,16 +156,16 @@ public class UiAVStyleMenu: UiAVMenu
         }
 	}
 	/// <summary>
-	/// Styles that finish loading arrive as STYLE_UPDATE events and are added to the list.
+	/// Styles that finish loading arrive as STYLE_ADDED events and are added to the list.
 	/// </summary>
 	public void OnPartEvent(AvPart.EventType inType, string inName, System.Object inData)
 	{
         switch (inType)
         {
-            case AvPart.EventType.VARIATION_UPDATE:
+            case AvPart.EventType.VARIATION_ADDED:
                 Debug.Log("STYLE MENU VARIATION UPDATE EVENT: " + inName);
                 break;
-            case AvPart.EventType.STYLE_UPDATE:
+            case AvPart.EventType.STYLE_ADDED:
                 AddStyleMenuItem((AvPart.Style)inData);
                 break;
         }

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Menu user data wrapping one part variation. It is flagged pending until the variation's assets
-/// report LOADED.
+/// report READY.
 /// </summary>
 public class UiAVVariationItem : UiItemUserData, UiIAVItem
 {
@@ -13,7 +13,7 @@ public class UiAVVariationItem : UiItemUserData, UiIAVItem
 	{
 		mVariation = inVariation;		
 		// The pending flag is set only at construction; the state is not re-read here.
-		if (inVariation.pState != AvPart.State.LOADED)
+		if (inVariation.pState != AvPart.State.READY)
 		{
 			mAssetsPending = true;
 		}

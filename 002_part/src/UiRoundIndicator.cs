@@ -49,7 +49,7 @@ public class UiRoundIndicator : UiInterface {
             u.SetPosition(xpos, ypos);
             u.SetVisibility(true);
 			
-			if(_Orientation == Orientation.HORZ) 
+			if(_Orientation == Orientation.Horizontal) 
 				xpos += width + _Padding ;
 			else
 				ypos += height + _Padding ;
@@ -60,7 +60,7 @@ public class UiRoundIndicator : UiInterface {
 				xpos =  (int)_FirstRoundPosition.x;
 				ypos =  (int)_FirstRoundPosition.y;
 
-                if (_Orientation == Orientation.HORZ)
+                if (_Orientation == Orientation.Horizontal)
                 {
                     // With 3 per row, after round 6 the next row starts 2 row heights down from
                     // the first.
