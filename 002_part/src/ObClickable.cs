@@ -28,7 +28,7 @@ public class ObClickable : MonoBehaviour
     private Color[]    mColors;
     private bool       mLit;
 
-    public virtual void OnMouseEnter()
+    public void OnMouseEnter()
     {
         mMouseOver = true;
 
