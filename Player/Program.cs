@@ -89,6 +89,7 @@ public static class Program
         {
             case "WiiFrameUpdate":
                 Set(c, "_Icons", new Texture2D[] { blank });
+                Set(c, "_ButtonImages", ButtonImages(c.GetType().Assembly, "A", "B", "1", "2"));
                 Set(c, "_BufferSize", 64);
                 Set(c, "_WiiErrorSkin", new GUISkin());
                 Set(c, "_WindowID", 1);
@@ -99,6 +100,22 @@ public static class Program
                 Set(c, "_SplashTime", 2f);
                 break;
         }
+    }
+
+    // the message window's button icons (ButtonImage: _ButtonName, _ButtonTexture), one per button its texts name
+    private static Array ButtonImages(Assembly game, params string[] buttons)
+    {
+        Type type = game.GetType("ButtonImage", false);
+        if (type == null) return null;
+        Array images = Array.CreateInstance(type, buttons.Length);
+        for (int i = 0; i < buttons.Length; i++)
+        {
+            object image = Activator.CreateInstance(type);
+            type.GetField("_ButtonName").SetValue(image, buttons[i]);
+            type.GetField("_ButtonTexture").SetValue(image, new Texture2D(25, 25));
+            images.SetValue(image, i);
+        }
+        return images;
     }
 
     private static void Set(Component c, string field, object value)

@@ -71,7 +71,18 @@ public enum WiiState
     DVDERROR,
     FATALERROR,
     WIIMOTEERROR,
-    NANDERROR
+    NANDERROR,
+
+    /// <summary>
+    /// The names the menus read the states under: a restart is the RESET state, a NAND error waits
+    /// for the player to reset the data or go back to the Wii Menu (ResetToMenu) and holds the
+    /// menus back meanwhile (Downloading), and the HOME menu states stop a game movie.
+    /// </summary>
+    Restart = RESET,
+    ResetToMenu = NANDERROR,
+    Downloading = NANDERROR,
+    GAME_MOVIE_PLAYING = HOME,
+    GAME_MOVIE_LOAD_PLAY = ENDHOME
 }
 
 public enum WiiSystemFlags
@@ -80,8 +91,17 @@ public enum WiiSystemFlags
     /// Each flag is its own bit, so several can be set at once and must be combined and tested with
     /// bitwise operators.
     /// </summary>
+    NONE = 0,
     RESET_BUTTON = (1 << 0),
     POWER_BUTTON = (1 << 1),
     HOME_BUTTON = (1 << 2),
     PAUSED = (1 << 3),
+
+    /// <summary>
+    /// The pause menu sets PAUSED as Paused; the lessons read it as UPDATE_TIMEOUT (their frame
+    /// work stops) and HELP_ACTIVE (their clicks are ignored).
+    /// </summary>
+    Paused = PAUSED,
+    UPDATE_TIMEOUT = PAUSED,
+    HELP_ACTIVE = PAUSED,
 }

@@ -1,0 +1,116 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+/// <summary>A test that starts the game as the Player does: the startup object with its scripts, run until
+/// WiiFrameUpdate has finished its start.</summary>
+public abstract class StartupTest : EngineTest
+{
+    protected StartupTest()
+    {
+        // the console's buttons latch their flags until the game restarts; a test starts with none
+        WiiFrameUpdate.pWiiSystemFlags = WiiSystemFlags.NONE;
+    }
+
+    protected static void StartGame()
+    {
+        Program.CreateStartupObject();
+        PlayerLoop.RunFrames(3);
+        Assert.True(PlayerLoop.RunUntil(() => WiiFrameUpdate.pStartComplete, 100));
+        Assert.Equal(WiiState.READY, WiiFrameUpdate.pWiiState);
+    }
+
+    protected string Slot(int inSlot)
+    {
+        return Path.Combine(mSaveFolder, "S" + inSlot + "data.bin");
+    }
+
+    // as the game menu does: the slot is loaded and the menu waits until it is
+    protected static void LoadSlot(int inSlot, bool inForce)
+    {
+        WiiFrameUpdate.LoadUserDataBySlot(inSlot, inForce);
+        Assert.True(PlayerLoop.RunUntil(() => WiiFrameUpdate.pIsLoaded, 60));
+    }
+
+    protected static void ForceSave()
+    {
+        WiiFrameUpdate.ForcedSaveRecord3();
+        Assert.True(PlayerLoop.RunUntil(() => WiiFrameUpdate.pLastSaveComplete, 60));
+    }
+}
+
+// Job 2: the save slots (WiiFrameUpdate, WiiNVFileAccess, WsWebService, NewGameSaveData).
+public class SaveSlotsTests : StartupTest
+{
+    [Fact]
+    public void FirstStartCreatesTheSlotsAndAChosenSlotIsSavedAndLoadedBack()
+    {
+        StartGame();
+        for (int i = 1; i <= 3; i++)
+        {
+            Assert.True(File.Exists(Slot(i)));
+        }
+        Assert.True(File.Exists(Path.Combine(mSaveFolder, "banner.bin")));
+
+        LoadSlot(2, false);
+        Assert.Equal(2, WiiFrameUpdate.pSlotIndex);
+        WsWebService.mWiiSaveGame.pProductData.LastScene = "Town";
+        SceneData.Init("Town");
+        Assert.Equal(1, SceneData.AddGoldStar("GroceryStore"));
+        ForceSave();
+
+        // other data in memory, then the slot read back from its file
+        WsWebService.InitGameSaveData();
+        LoadSlot(2, true);
+        Assert.Equal(WiiMessage.NO_ERROR, WiiFrameUpdate.pWiiMessage);
+        Assert.Equal("Town", WsWebService.mWiiSaveGame.pProductData.LastScene);
+        SceneData.Init("Town");
+        Assert.Equal(1, SceneData.GetGoldStars("GroceryStore"));
+
+        LoadSlot(1, false);
+        Assert.Null(WsWebService.mWiiSaveGame.pProductData.LastScene);
+    }
+
+    [Fact]
+    public void ADamagedSlotGivesNand07AndFreshDataWhichHomeSavesOverIt()
+    {
+        StartGame();
+        LoadSlot(3, false);
+        WsWebService.mWiiSaveGame.pProductData.LastScene = "Beach";
+        ForceSave();
+        byte[] file = File.ReadAllBytes(Slot(3));
+        file[file.Length / 2] ^= 0x5A;
+        File.WriteAllBytes(Slot(3), file);
+
+        LoadSlot(3, true);
+        Assert.Equal(WiiMessage.NAND_07, WiiFrameUpdate.pWiiMessage);
+        Assert.Equal(WiiState.NANDERROR, WiiFrameUpdate.pWiiState);
+        Assert.Null(WsWebService.mWiiSaveGame.pProductData.LastScene);
+
+        // the message asks for HOME: the HOME menu comes and goes, then the fresh data is saved over the slot
+        Play("press HOME\nwait 4\nrelease HOME\nwait 10");
+        Assert.Equal(WiiMessage.NO_ERROR, WiiFrameUpdate.pWiiMessage);
+        Assert.Equal(WiiState.READY, WiiFrameUpdate.pWiiState);
+        LoadSlot(3, true);
+        Assert.Equal(WiiMessage.NO_ERROR, WiiFrameUpdate.pWiiMessage);
+        Assert.Empty(PlayerLoop.Exceptions);
+    }
+
+    [Fact]
+    public void LoadGameSaveDataRefusesBytesThatAreNotSaveData()
+    {
+        WsWebService.InitGameSaveData();
+        WsWebService.mWiiSaveGame.pProductData.LastScene = "Jungle";
+        byte[] saved = WsWebService.SaveGameSaveData();
+
+        Assert.False(WsWebService.LoadGameSaveData(new byte[] { 0, 1, 2, 3, 4, 5, 6, 7 }));
+        Assert.Null(WsWebService.mWiiSaveGame.pProductData.LastScene);
+
+        // the slot buffer passes the data with the buffer's unused bytes after it
+        byte[] buffer = new byte[saved.Length + 4096];
+        saved.CopyTo(buffer, 0);
+        Assert.True(WsWebService.LoadGameSaveData(buffer));
+        Assert.Equal("Jungle", WsWebService.mWiiSaveGame.pProductData.LastScene);
+    }
+}
