@@ -88,13 +88,28 @@ public class SaveSlotsTests : StartupTest
         Assert.Equal(WiiState.NANDERROR, WiiFrameUpdate.pWiiState);
         Assert.Null(WsWebService.mWiiSaveGame.pProductData.LastScene);
 
-        // the message asks for HOME: the HOME menu comes and goes, then the fresh data is saved over the slot
-        Play("press HOME\nwait 4\nrelease HOME\nwait 10");
+        // "Press A to Delete File": the fresh data is saved over the slot and the message goes
+        Play("click\nwait 10");
         Assert.Equal(WiiMessage.NO_ERROR, WiiFrameUpdate.pWiiMessage);
         Assert.Equal(WiiState.READY, WiiFrameUpdate.pWiiState);
         LoadSlot(3, true);
         Assert.Equal(WiiMessage.NO_ERROR, WiiFrameUpdate.pWiiMessage);
         Assert.Empty(PlayerLoop.Exceptions);
+    }
+
+    [Fact]
+    public void AFullStorageGivesNand03AndNoSlots()
+    {
+        for (int i = 0; i < 30; i++)
+        {
+            File.WriteAllBytes(Path.Combine(mSaveFolder, "other" + i + ".bin"), new byte[1]);
+        }
+        Program.CreateStartupObject();
+        PlayerLoop.RunFrames(20);
+        Assert.Equal(WiiMessage.NAND_03, WiiFrameUpdate.pWiiMessage);
+        Assert.Equal(WiiState.NANDERROR, WiiFrameUpdate.pWiiState);
+        Assert.False(WiiFrameUpdate.pStartComplete);
+        Assert.False(File.Exists(Slot(1)));
     }
 
     [Fact]

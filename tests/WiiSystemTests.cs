@@ -84,5 +84,18 @@ public class WiiSystemTests : StartupTest
         Play("error None\nwait 2");
         Assert.Equal(WiiMessage.NAND_07, WiiFrameUpdate.pWiiMessage);
         Assert.Equal(WiiState.NANDERROR, WiiFrameUpdate.pWiiState);
+
+        // "Press B to return to Wii Menu"
+        List<string> calls = new List<string>();
+        WiiOS.OnSystemCall = calls.Add;
+        try
+        {
+            Play("click B");
+            Assert.Equal(new[] { "ReturnToMenu" }, calls.ToArray());
+        }
+        finally
+        {
+            WiiOS.OnSystemCall = null;
+        }
     }
 }

@@ -515,22 +515,24 @@ public class WiiFrameUpdate : MonoBehaviour
                 }
                 else 
                 {
-                    // For NAND_07 HOME (or the 'd' key in the editor) forces a save of the current
-                    // data over the bad slot, and A returns to the system menu.
+                    // The buttons are those the messages name (HOME opens the HOME menu above): for
+                    // NAND_02/03 A goes to the Data Management screen; for NAND_07 A (or the 'd' key
+                    // in the editor) deletes the bad data by forcing a save of the current data over
+                    // the slot, and B returns to the system menu.
                     if (mWiiMessage == WiiMessage.NAND_02 || mWiiMessage == WiiMessage.NAND_03)
                     {
-                        if (wiiControler1.GetButtonUp(WiiButton.HOME))
+                        if (wiiControler1.GetButtonUp(WiiButton.A))
                         {
                             WiiOS.ReturnToDataManager();
                         }
                     }
                     else if (mWiiMessage == WiiMessage.NAND_07)
                     {
-                        if ((wiiControler1.GetButtonUp(WiiButton.HOME) || (Application.isEditor && Input.GetKey("d"))))
+                        if ((wiiControler1.GetButtonUp(WiiButton.A) || (Application.isEditor && Input.GetKey("d"))))
                         {
                             ForcedSaveRecord3();
                         }
-                        else if (wiiControler1.GetButtonUp(WiiButton.A))
+                        else if (wiiControler1.GetButtonUp(WiiButton.B))
                         {
                             WiiOS.ReturnToMenu();
                         }
