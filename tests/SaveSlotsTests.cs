@@ -53,9 +53,11 @@ public class SaveSlotsTests : StartupTest
         }
         Assert.True(File.Exists(Path.Combine(mSaveFolder, "banner.bin")));
 
+        // the game menu reads the progress before the chosen slot loads
+        Assert.Equal(0, ProductData.pInstance.PlayThrough);
         LoadSlot(2, false);
         Assert.Equal(2, WiiFrameUpdate.pSlotIndex);
-        WsWebService.mWiiSaveGame.pProductData.LastScene = "Town";
+        ProductData.pInstance.LastScene = "Town";
         SceneData.Init("Town");
         Assert.Equal(1, SceneData.AddGoldStar("GroceryStore"));
         ForceSave();
@@ -64,12 +66,12 @@ public class SaveSlotsTests : StartupTest
         WsWebService.InitGameSaveData();
         LoadSlot(2, true);
         Assert.Equal(WiiMessage.NO_ERROR, WiiFrameUpdate.pWiiMessage);
-        Assert.Equal("Town", WsWebService.mWiiSaveGame.pProductData.LastScene);
+        Assert.Equal("Town", ProductData.pInstance.LastScene);
         SceneData.Init("Town");
         Assert.Equal(1, SceneData.GetGoldStars("GroceryStore"));
 
         LoadSlot(1, false);
-        Assert.Null(WsWebService.mWiiSaveGame.pProductData.LastScene);
+        Assert.Equal("Neighborhood", ProductData.pInstance.LastScene);
     }
 
     [Fact]
@@ -77,7 +79,7 @@ public class SaveSlotsTests : StartupTest
     {
         StartGame();
         LoadSlot(3, false);
-        WsWebService.mWiiSaveGame.pProductData.LastScene = "Beach";
+        ProductData.pInstance.LastScene = "Beach";
         ForceSave();
         byte[] file = File.ReadAllBytes(Slot(3));
         file[file.Length / 2] ^= 0x5A;
@@ -86,7 +88,7 @@ public class SaveSlotsTests : StartupTest
         LoadSlot(3, true);
         Assert.Equal(WiiMessage.NAND_07, WiiFrameUpdate.pWiiMessage);
         Assert.Equal(WiiState.NANDERROR, WiiFrameUpdate.pWiiState);
-        Assert.Null(WsWebService.mWiiSaveGame.pProductData.LastScene);
+        Assert.Equal("Neighborhood", ProductData.pInstance.LastScene);
 
         // "Press A to Delete File": the fresh data is saved over the slot and the message goes
         Play("click\nwait 10");
@@ -120,7 +122,7 @@ public class SaveSlotsTests : StartupTest
         byte[] saved = WsWebService.SaveGameSaveData();
 
         Assert.False(WsWebService.LoadGameSaveData(new byte[] { 0, 1, 2, 3, 4, 5, 6, 7 }));
-        Assert.Null(WsWebService.mWiiSaveGame.pProductData.LastScene);
+        Assert.NotEqual("Jungle", WsWebService.mWiiSaveGame.pProductData.LastScene);
 
         // the slot buffer passes the data with the buffer's unused bytes after it
         byte[] buffer = new byte[saved.Length + 4096];

@@ -1,12 +1,15 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
 /// The game's data service. On the Wii there is no server: the player's data is one
 /// NewGameSaveData in memory, written to and read from the slot files by WiiFrameUpdate through
 /// SaveGameSaveData and LoadGameSaveData. The Get and Set calls keep the web service's form: each
-/// answers its handler with the service type, COMPLETE and the data (ERROR when a Set has nothing
-/// to store), at once.
+/// answers its handler with the service type, COMPLETE and the data (ERROR when there is none),
+/// at once. The data classes keep what their Get asked without user data gave them (ProductData,
+/// InventoryData, PresentData, AvatarData, MasteryData); when other save data takes the place of
+/// the old (a slot loaded or reset), that Get is answered again with the new data.
 /// </summary>
 public class WsWebService
 {
@@ -15,6 +18,9 @@ public class WsWebService
     /// makes it.
     /// </summary>
     public static NewGameSaveData mWiiSaveGame = null;
+
+    // the static Get handlers (the data classes' own) that asked without user data, by service type
+    private static Dictionary<WsServiceType, WsServiceEventHandler> mKeepers = new Dictionary<WsServiceType, WsServiceEventHandler>();
 
     private static NewGameSaveData pSaveGame
     {
@@ -33,8 +39,9 @@ public class WsWebService
     /// </summary>
     public static void InitGameSaveData()
     {
-        mWiiSaveGame = new NewGameSaveData();
-        mWiiSaveGame.InitGameSaveData();
+        NewGameSaveData data = new NewGameSaveData();
+        data.InitGameSaveData();
+        Replace(data);
     }
 
     /// <summary>
@@ -67,8 +74,47 @@ public class WsWebService
             return false;
         }
 
-        mWiiSaveGame = data;
+        Replace(data);
         return true;
+    }
+
+    // Makes inData the save data and gives it to the data classes that kept the old.
+    private static void Replace(NewGameSaveData inData)
+    {
+        mWiiSaveGame = inData;
+        foreach (KeyValuePair<WsServiceType, WsServiceEventHandler> keeper in new List<KeyValuePair<WsServiceType, WsServiceEventHandler>>(mKeepers))
+        {
+            Reply(keeper.Value, keeper.Key, DataOf(keeper.Key), null);
+        }
+    }
+
+    // The part of the save data a Get answers with.
+    private static object DataOf(WsServiceType inType)
+    {
+        NewGameSaveData data = pSaveGame;
+        switch (inType)
+        {
+            case WsServiceType.GET_AVATAR: return data.pAvatarData;
+            case WsServiceType.GET_INVENTORY: return data.pInventoryData;
+            case WsServiceType.GET_PRODUCT: return data.pProductData;
+            case WsServiceType.GET_SCENE: return data.pSceneData;
+            case WsServiceType.GET_HOUSE: return data.pHouseData;
+            case WsServiceType.GET_REVEAL_INDEX: return data.pRevealData;
+            case WsServiceType.GET_PRESENT_INDEX: return data.pPresentData;
+            case WsServiceType.GET_LESSON_MASTERY: return data.pMasteryData;
+            case WsServiceType.GET_CURRENT_PET: return data.pCurrentPetData;
+            case WsServiceType.GET_ADOPTED_PET: return data.pPetData;
+        }
+        return null;
+    }
+
+    private static void Get(WsServiceType inType, WsServiceEventHandler inHandler, object inUserData)
+    {
+        if (inUserData == null && inHandler != null && inHandler.Target == null)
+        {
+            mKeepers[inType] = inHandler;
+        }
+        Reply(inHandler, inType, DataOf(inType), inUserData);
     }
 
     // Answers a request with the data, or ERROR when there is none.
@@ -89,7 +135,7 @@ public class WsWebService
 
     public static void GetProductData(WsServiceEventHandler inHandler, object inUserData)
     {
-        Reply(inHandler, WsServiceType.GET_PRODUCT, pSaveGame.pProductData, inUserData);
+        Get(WsServiceType.GET_PRODUCT, inHandler, inUserData);
     }
 
     public static void SetProductData(ProductData inData, WsServiceEventHandler inHandler, object inUserData)
@@ -100,7 +146,7 @@ public class WsWebService
 
     public static void GetInventoryData(WsServiceEventHandler inHandler, object inUserData)
     {
-        Reply(inHandler, WsServiceType.GET_INVENTORY, pSaveGame.pInventoryData, inUserData);
+        Get(WsServiceType.GET_INVENTORY, inHandler, inUserData);
     }
 
     public static void SetInventoryData(InventoryData inData, WsServiceEventHandler inHandler, object inUserData)
@@ -111,7 +157,7 @@ public class WsWebService
 
     public static void GetPresentData(WsServiceEventHandler inHandler, object inUserData)
     {
-        Reply(inHandler, WsServiceType.GET_PRESENT_INDEX, pSaveGame.pPresentData, inUserData);
+        Get(WsServiceType.GET_PRESENT_INDEX, inHandler, inUserData);
     }
 
     public static void SetPresentData(PresentData inData, WsServiceEventHandler inHandler, object inUserData)
@@ -122,7 +168,7 @@ public class WsWebService
 
     public static void GetRevealData(WsServiceEventHandler inHandler, object inUserData)
     {
-        Reply(inHandler, WsServiceType.GET_REVEAL_INDEX, pSaveGame.pRevealData, inUserData);
+        Get(WsServiceType.GET_REVEAL_INDEX, inHandler, inUserData);
     }
 
     public static void SetRevealData(RevealData inData, WsServiceEventHandler inHandler, object inUserData)
@@ -133,7 +179,7 @@ public class WsWebService
 
     public static void GetAvatarData(WsServiceEventHandler inHandler, object inUserData)
     {
-        Reply(inHandler, WsServiceType.GET_AVATAR, pSaveGame.pAvatarData, inUserData);
+        Get(WsServiceType.GET_AVATAR, inHandler, inUserData);
     }
 
     public static void SetAvatarData(AvatarData inData, WsServiceEventHandler inHandler, object inUserData)
@@ -147,7 +193,7 @@ public class WsWebService
     /// </summary>
     public static void GetSceneData(WsServiceEventHandler inHandler, object inUserData)
     {
-        Reply(inHandler, WsServiceType.GET_SCENE, pSaveGame.pSceneData, inUserData);
+        Get(WsServiceType.GET_SCENE, inHandler, inUserData);
     }
 
     public static void SetSceneData(SceneData[] inData, WsServiceEventHandler inHandler, object inUserData)
@@ -158,7 +204,7 @@ public class WsWebService
 
     public static void GetHouseData(WsServiceEventHandler inHandler, object inUserData)
     {
-        Reply(inHandler, WsServiceType.GET_HOUSE, pSaveGame.pHouseData, inUserData);
+        Get(WsServiceType.GET_HOUSE, inHandler, inUserData);
     }
 
     public static void SetHouseData(HouseData inData, WsServiceEventHandler inHandler, object inUserData)
@@ -169,7 +215,7 @@ public class WsWebService
 
     public static void GetMasteryData(WsServiceEventHandler inHandler, object inUserData)
     {
-        Reply(inHandler, WsServiceType.GET_LESSON_MASTERY, pSaveGame.pMasteryData, inUserData);
+        Get(WsServiceType.GET_LESSON_MASTERY, inHandler, inUserData);
     }
 
     public static void SetMasteryData(MasteryData inData, WsServiceEventHandler inHandler, object inUserData)
@@ -183,7 +229,7 @@ public class WsWebService
     /// </summary>
     public static void GetCurrentPetData(WsServiceEventHandler inHandler, object inUserData)
     {
-        Reply(inHandler, WsServiceType.GET_CURRENT_PET, pSaveGame.pCurrentPetData, inUserData);
+        Get(WsServiceType.GET_CURRENT_PET, inHandler, inUserData);
     }
 
     /// <summary>
@@ -191,7 +237,7 @@ public class WsWebService
     /// </summary>
     public static void GetPetData(WsServiceEventHandler inHandler, object inUserData)
     {
-        Reply(inHandler, WsServiceType.GET_ADOPTED_PET, pSaveGame.pPetData, inUserData);
+        Get(WsServiceType.GET_ADOPTED_PET, inHandler, inUserData);
     }
 
     public static void SetPetData(PetData inData, WsServiceEventHandler inHandler, object inUserData)
