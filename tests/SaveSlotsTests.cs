@@ -75,7 +75,38 @@ public class SaveSlotsTests : StartupTest
     }
 
     [Fact]
-    public void ADamagedSlotGivesNand07AndFreshDataWhichHomeSavesOverIt()
+    public void AChangeIsAutosavedOncePerPeriod()
+    {
+        float period = WiiFrameUpdate._AutoSaveSeconds;
+        WiiFrameUpdate._AutoSaveSeconds = 2f;
+        try
+        {
+            StartGame();
+            LoadSlot(1, false);
+            byte[] before = File.ReadAllBytes(Slot(1));
+            MasteryData.Init();
+            MasteryData.AddLesson(4, 7);
+            MasteryData.Save();
+
+            PlayerLoop.RunFrames(30);
+            Assert.Equal(before, File.ReadAllBytes(Slot(1)));
+            Assert.False(WiiFrameUpdate.pLastSaveComplete);
+            Assert.True(PlayerLoop.RunUntil(() => WiiFrameUpdate.pLastSaveComplete, 60));
+            Assert.NotEqual(before, File.ReadAllBytes(Slot(1)));
+
+            WsWebService.InitGameSaveData();
+            Assert.False(MasteryData.IsMastered(4, 7));
+            LoadSlot(1, true);
+            Assert.True(MasteryData.IsMastered(4, 7));
+        }
+        finally
+        {
+            WiiFrameUpdate._AutoSaveSeconds = period;
+        }
+    }
+
+    [Fact]
+    public void ADamagedSlotGivesNand07AndFreshDataThatASavesOverIt()
     {
         StartGame();
         LoadSlot(3, false);
