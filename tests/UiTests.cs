@@ -192,4 +192,20 @@ public class UiTests : EngineTest
         Assert.Equal(new Rect(350, 250, 40, 40), badge.GetRenderRect());
         Assert.Contains("click Badge", ui.mEvents);
     }
+
+    [Fact]
+    public void CursorFollowsThePointerAndTakesNoClicks()
+    {
+        RecordingUi ui = Screen<RecordingUi>("PfUiTest", Item("Go", UiItemType.BUTTON, 300, 200, 100, 100));
+        Screen<UiCursorManager>("PfUiCursorManager", Item("Arrow", UiItemType.ITEM, 0, 0, 32, 32));
+        UiItem arrow = UiCursorManager.FindCursorItem("Arrow");
+
+        Play("pointer 320 220\nwait");
+        Assert.True(arrow.IsVisible());
+        Assert.Equal(new Vector2(320, 220), arrow.GetScreenPosition());
+
+        Play("click 350 250");
+        Assert.Equal(new Vector2(350, 250), arrow.GetScreenPosition());
+        Assert.Contains("click Go", ui.mEvents);
+    }
 }

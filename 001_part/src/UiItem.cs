@@ -19,7 +19,7 @@ public class UiItem
 
     public UiInterface mInterface;
     public UiItemInfoC mItemInfo;
-    /// <summary>The item's own texture is drawn even while a movie gives it another.</summary>
+    /// <summary>Set by items whose texture comes at run time (a movie's frames) rather than from their item info.</summary>
     public bool mForceTexture;
     /// <summary>The item keeps updating while hidden or disabled.</summary>
     public bool mForceUpdate;
