@@ -6,14 +6,14 @@ using UnityEngine;
 /// </summary>
 public class SnEvent
 {
-	public SnEventType mType;
-	public AudioClip mClip;
-	public string mPool;
+    public SnEventType mType;
+    public AudioClip mClip;
+    public string mPool;
 
-	public SnEvent(SnEventType inType, AudioClip inClip, string inPool)
-	{
-		mType = inType;
-		mClip = inClip;
-		mPool = inPool;
-	}
+    public SnEvent(SnEventType inType, AudioClip inClip, string inPool)
+    {
+        mType = inType;
+        mClip = inClip;
+        mPool = inPool;
+    }
 }

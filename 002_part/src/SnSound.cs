@@ -6,18 +6,18 @@ using UnityEngine;
 [System.Serializable]
 public class SnSound
 {
-	public AudioClip _AudioClip;
-	public SnSettings _Settings = new SnSettings();
+    public AudioClip _AudioClip;
+    public SnSettings _Settings = new SnSettings();
 
-	/// <summary>
-	/// Plays the clip with its settings, taking the channel; null when there is no clip.
-	/// </summary>
-	public SnIChannel Play()
-	{
-		if (_AudioClip == null)
-		{
-			return null;
-		}
-		return SnChannel.Play(_AudioClip, _Settings, true);
-	}
+    /// <summary>
+    /// Plays the clip with its settings, taking the channel; null when there is no clip.
+    /// </summary>
+    public SnIChannel Play()
+    {
+        if (_AudioClip == null)
+        {
+            return null;
+        }
+        return SnChannel.Play(_AudioClip, _Settings, true);
+    }
 }
