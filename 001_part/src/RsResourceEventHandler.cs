@@ -33,6 +33,18 @@ public class RsResourceEventHandler
 		mDelegate = (RsDelegate)Delegate.CreateDelegate(typeof(RsDelegate), inTarget, inMethod);
 	}
 
+	/// <summary>
+	/// A handler for a method given as it is (a method group or a delegate); it equals a handler
+	/// made from the same target, or static type, and method name.
+	/// </summary>
+	public RsResourceEventHandler(RsDelegate inDelegate)
+	{
+		mTarget = inDelegate.Target;
+		mStaticType = (mTarget == null) ? inDelegate.Method.DeclaringType : null;
+		mMethodName = inDelegate.Method.Name;
+		mDelegate = inDelegate;
+	}
+
 	public static RsResourceEventHandler CombineInstances(
 		RsResourceEventHandler inFirst,
 		RsResourceEventHandler inSecond)

@@ -244,7 +244,7 @@ public class RsResourceManager
 					switch (inEvent)
 					{
 						case RsResourceLoadEvent.PROGRESS: 
-							mEventDelegate(path, RsResourceLoadEvent.PROGRESS, inProgress, null);
+							mEventDelegate.DynamicInvoke(path, RsResourceLoadEvent.PROGRESS, inProgress, null);
 							break;
 						
 						case RsResourceLoadEvent.COMPLETE: 
@@ -253,7 +253,7 @@ public class RsResourceManager
 							if (!inBundle.GetType().Equals(typeof(RsBundle)))
 							{
 								Debug.LogError("ERROR: Object not an RsBundle: " + inBundleURL);
-								mEventDelegate(path, RsResourceLoadEvent.ERROR, 0.0f, null);
+								mEventDelegate.DynamicInvoke(path, RsResourceLoadEvent.ERROR, 0.0f, null);
 							}
 							else
 							{
@@ -270,18 +270,18 @@ public class RsResourceManager
 								
 								if (asset != null)
 								{
-									mEventDelegate(path, RsResourceLoadEvent.COMPLETE, inProgress, asset);
+									mEventDelegate.DynamicInvoke(path, RsResourceLoadEvent.COMPLETE, inProgress, asset);
 								}
 								else
 								{
 									Debug.LogError("ERROR: Asset not found: " + mName + ", AssetBundle: " + inBundleURL);
-									mEventDelegate(path, RsResourceLoadEvent.ERROR, 0.0f, null);
+									mEventDelegate.DynamicInvoke(path, RsResourceLoadEvent.ERROR, 0.0f, null);
 								}
 							}
 							break;
 						
 						case RsResourceLoadEvent.ERROR: 
-							mEventDelegate(path, RsResourceLoadEvent.ERROR, 0.0f, null);
+							mEventDelegate.DynamicInvoke(path, RsResourceLoadEvent.ERROR, 0.0f, null);
 							break;
 						
 						default: break;
@@ -324,7 +324,7 @@ public class RsResourceManager
 			Debug.Log("================================= NEW RESOURCE EVENT DELEGATE: " + inURL);
 			
 			// add the callback
-			mEventDelegate  = (RsResourceEventHandler)Delegate.Combine(mEventDelegate, inCallback);
+			mEventDelegate  = RsResourceEventHandler.CombineInstances(mEventDelegate, inCallback);
 			
 			mURL  			= inURL;
 			mType			= inType;
@@ -354,7 +354,7 @@ public class RsResourceManager
 			Debug.Log("================================= ADDING EVENT DELEGATE TO RESOURCE: " + mURL);
 			
 			// add the callback
-			mEventDelegate = (RsResourceEventHandler)Delegate.Combine(mEventDelegate, inCallback);
+			mEventDelegate = RsResourceEventHandler.CombineInstances(mEventDelegate, inCallback);
 		}
 		
 		/// <summary>
@@ -381,7 +381,7 @@ public class RsResourceManager
 				// call status updates
 				if (mEventDelegate != null)
 				{
-					mEventDelegate(mURL, RsResourceLoadEvent.COMPLETE, 1.0f, asset);
+					mEventDelegate.DynamicInvoke(mURL, RsResourceLoadEvent.COMPLETE, 1.0f, asset);
 				}
 				
 				// process asset event handlers
@@ -398,7 +398,7 @@ public class RsResourceManager
 				// call status updates
 				if (mEventDelegate != null)
 				{
-					mEventDelegate(mURL, RsResourceLoadEvent.ERROR, 1.0f, null);
+					mEventDelegate.DynamicInvoke(mURL, RsResourceLoadEvent.ERROR, 1.0f, null);
 				}
 				
 				// process asset event handlers
@@ -446,8 +446,13 @@ public class RsResourceManager
 				}
 				else
 				{
-					// Other types come from Resources, found by the path without its extension.
-					resource = new WiiResource(Resources.Load(assetPath[0]), mType);
+					// Other types come from Resources, found by the path without its extension; a
+					// path Resources doesn't hold is a failed load.
+					Object loaded = Resources.Load(assetPath[0]);
+					if (loaded != null)
+					{
+						resource = new WiiResource(loaded, mType);
+					}
 				}
 			}
 			
@@ -488,6 +493,14 @@ public class RsResourceManager
 		return RsResourceLoadEvent.NONE;
 	}
 	
+    /// <summary>
+    /// Without a callback: the value once loaded, null while pending (the load is started once).
+    /// </summary>
+    public static object Load(string inURL)
+    {
+		return Load(inURL, (RsResourceEventHandler)null);
+    }
+
     /// <summary>
     /// The type is picked from the text after the last '.', in lower case; an unknown extension
     /// gives NONE.
@@ -554,7 +567,7 @@ public class RsResourceManager
 			
 		    if (inCallback != null)
 		    {
-		        inCallback(inURL, RsResourceLoadEvent.COMPLETE, 1.0f, value);
+		        inCallback.DynamicInvoke(inURL, RsResourceLoadEvent.COMPLETE, 1.0f, value);
 		    }
 			Debug.Log("RsResourceManager already loaded " + inURL);
 		    return value;
@@ -700,12 +713,12 @@ public class RsResourceManager
 					
 					if (asset != null)
 					{
-						inCallback(fullPath, RsResourceLoadEvent.COMPLETE, 1.0f, asset);
+						inCallback.DynamicInvoke(fullPath, RsResourceLoadEvent.COMPLETE, 1.0f, asset);
 					}
 					else
 					{
 						Debug.LogError("ERROR: Asset not found: " + inAssetName + ", AssetBundle: " + inBundleURL);
-						inCallback(fullPath, RsResourceLoadEvent.ERROR, 0.0f, null);
+						inCallback.DynamicInvoke(fullPath, RsResourceLoadEvent.ERROR, 0.0f, null);
 					}
 				}
 				

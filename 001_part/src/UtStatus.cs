@@ -16,4 +16,19 @@ public enum UtStatus
     ERROR_OUT_OF_RANGE = -6,
     ERROR_INVALID_OPERATION = -7,
     ERROR_TYPE_MISMATCH = -8,
+    /// <summary>
+    /// Data asked for before it was set up (TaskData.Init without a level).
+    /// </summary>
+    ERROR_NOT_INITIALIZED = -9,
+
+    // Names the callers use for the codes above.
+    NONE = NO_ERROR,
+    SUCCESS = NO_ERROR,
+    SUCCEEDED = NO_ERROR,
+    NOT_FOUND = ERROR_NOT_FOUND,
+    NOT_INITIALIZED = ERROR_NOT_INITIALIZED,
+    /// <summary>
+    /// The data asked for is not there (a task ID with no record): the same code as NOT_FOUND.
+    /// </summary>
+    INVALID_DATA = ERROR_NOT_FOUND,
 }

@@ -150,7 +150,7 @@ public class CatchGame : MonoBehaviour
                 }
                 mBundleName = "RS_DATA/" + mUtCaLevelInfo.pBundleName;
                 Debug.Log("************************mBundleName = " + mBundleName + " -> UPDATE FUNCTION in CatchGame.cs************************");
-                RsResourceManager.Load(mBundleName, EventHandlerBundle);
+                RsResourceManager.Load(mBundleName, new RsResourceEventHandler(EventHandlerBundle));
             }
     }
 

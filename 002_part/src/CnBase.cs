@@ -138,7 +138,7 @@ public class CnBase : MonoBehaviour
                     revealImage.SetRevealImage(mRD.Index);
 
                     String assetURL = "RS_CONTENT/Assets/" + CmLessonData.pAssetBundleName;
-                    RsResourceManager.Load(assetURL, AssetBundleReady);
+                    RsResourceManager.Load(assetURL, new RsResourceEventHandler(AssetBundleReady));
                     break;
 
                 case WsServiceType.SET_REVEAL_INDEX:

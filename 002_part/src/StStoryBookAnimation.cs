@@ -108,7 +108,7 @@ public class StStoryBookAnimation : MonoBehaviour {
 		// StoryBook01; a story number of 9 or more yields a three-digit suffix.
 		string assetURL = "RS_CONTENT/ContentStoryBooks/StStoryBook/StoryBook0" + (mStoryNum+1) + ".unity3d";
 		ProductData.Init();
-        RsResourceManager.Load(assetURL, AssetBundleReady);
+        RsResourceManager.Load(assetURL, new RsResourceEventHandler(AssetBundleReady));
     }
 
     public void AssetBundleReady( string inURL, RsResourceLoadEvent inEvent, float inProgress, System.Object inFile )

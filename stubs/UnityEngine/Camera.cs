@@ -11,6 +11,7 @@ namespace UnityEngine
         private CameraClearFlags mClearFlags = CameraClearFlags.Skybox;
         private int mCullingMask = -1;
         private float mFieldOfView = 60f;
+        private RenderTexture mTargetTexture;
 
         // The enabled cameras on active objects, in the order their objects were made.
         public static Camera[] allCameras
@@ -74,6 +75,18 @@ namespace UnityEngine
         {
             get { return mFieldOfView; }
             set { mFieldOfView = value; }
+        }
+
+        // The texture the camera renders into instead of the screen; null for the screen.
+        public RenderTexture targetTexture
+        {
+            get { return mTargetTexture; }
+            set { mTargetTexture = value; }
+        }
+
+        // Renders the camera now: nothing is drawn.
+        public void Render()
+        {
         }
 
         // A screen point (pixels from the bottom left) with z the distance in front of the camera, for a world point.
