@@ -109,6 +109,17 @@ public class DataTests : EngineTest
         Assert.Empty(tables);
     }
 
+    [Fact]
+    public void BundleDataListsTheLevelBundlesByName()
+    {
+        // read as RsResourceManager.pBundleData reads it
+        WiiBundleData bundles = WiiBundleData.Load(ResourceBytes("BundleData"));
+        Assert.Equal(101, bundles.FindEntryFromPath("RS_DATA/GameMenu").Index);
+        Assert.NotNull(bundles.FindEntryFromPath("RS_DATA/Town_Ext2"));
+        Assert.Null(bundles.FindEntryFromPath("RS_DATA/NoLevel"));
+        Assert.Equal(bundles.EntryList.Length + 100, bundles.LastIndex);
+    }
+
     private readonly List<string> mCalls = new List<string>();
 
     private void First(string inURL, RsResourceLoadEvent inEvent, float inProgress, object inObject)

@@ -1,22 +1,20 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// A named block of records in a UtData: its fields, each a name and a UtType, and per record one
-/// value for each field. Callers get one from UtData.GetContainer and hand it back to the UtData
+/// A named block of records in a UtData: its field names and, per record, one value for each field
+/// (of the field's UtType, as the file gives it). Callers get one from UtData.GetContainer and hand it back to the UtData
 /// lookups; a null container there means the data's first one.
 /// </summary>
 public class UtContainer
 {
     private string mName;
     private string[] mFieldNames;
-    private UtType[] mFieldTypes;
     private object[][] mRecords;
 
-    internal UtContainer(string inName, string[] inFieldNames, UtType[] inFieldTypes, object[][] inRecords)
+    internal UtContainer(string inName, string[] inFieldNames, object[][] inRecords)
     {
         mName = inName;
         mFieldNames = inFieldNames;
-        mFieldTypes = inFieldTypes;
         mRecords = inRecords;
     }
 

@@ -225,7 +225,7 @@ public class UtData
                         records[r][f] = ReadValue(reader, fieldTypes[f], inData, inOffset);
                     }
                 }
-                mContainers.Add(new UtContainer(name, fieldNames, fieldTypes, records));
+                mContainers.Add(new UtContainer(name, fieldNames, records));
             }
         }
         catch (EndOfStreamException)
