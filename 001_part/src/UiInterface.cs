@@ -99,13 +99,7 @@ public class UiInterface : MonoBehaviour
                 break;
             case UiItemType.MOVIE:
                 // UiMovie builds itself from the description (and plays at start when asked).
-                Type movie = Type.GetType("UiMovie");
-                if (movie != null)
-                {
-                    return (UiItem)Activator.CreateInstance(movie, new object[] { info });
-                }
-                item = new UiItem();
-                break;
+                return new UiMovie(info);
             default:
                 item = new UiItem();
                 break;
@@ -336,6 +330,13 @@ public class UiInterface : MonoBehaviour
     public UiItem3D AddItem3D(Transform obj, int priority)
     {
         return AddItem(obj, 0, 0, priority);
+    }
+
+    public UiMovie AddMovie(string movieName, Texture bitmap, float px, float py, int priority)
+    {
+        UiMovie movie = new UiMovie(movieName, bitmap, px, py, priority);
+        AddItem(movie);
+        return movie;
     }
 
     public UiButton AddButton(Texture bitmap, int px, int py, int priority)
