@@ -120,6 +120,31 @@ public class DataTests : EngineTest
         Assert.Equal(bundles.EntryList.Length + 100, bundles.LastIndex);
     }
 
+    private readonly List<string> mWWWEvents = new List<string>();
+
+    private void OnDownload(UtAsyncEvent inEvent, UtIWWWAsync inWWWInterface)
+    {
+        mWWWEvents.Add(inEvent + " " + inWWWInterface.pWWW.bytes.Length);
+    }
+
+    [Fact]
+    public void DownloadCompletesOrFailsAfterItsRetries()
+    {
+        UtWWWAsync.Load("file://Resources/RS_DATA/TbGroceryQuestions.xml", OnDownload, true);
+        UtWWWAsync.Load("file://Resources/RS_DATA/TbMissing.xml", OnDownload, true);
+        PlayerLoop.RunFrames(1);
+        int size = ResourceBytes("RS_DATA/TbGroceryQuestions").Length;
+        Assert.Equal(new[] { "COMPLETE " + size }, mWWWEvents.ToArray());
+
+        // a failed request is tried three more times, a frame each, before its error is reported
+        PlayerLoop.RunFrames(2);
+        Assert.Equal(1, mWWWEvents.Count);
+        PlayerLoop.RunFrames(2);
+        Assert.Equal(new[] { "COMPLETE " + size, "ERROR 0" }, mWWWEvents.ToArray());
+        PlayerLoop.RunFrames(1);
+        Assert.Null(GameObject.Find("WWWAsyncDownload"));
+    }
+
     private readonly List<string> mCalls = new List<string>();
 
     private void First(string inURL, RsResourceLoadEvent inEvent, float inProgress, object inObject)
