@@ -527,7 +527,16 @@ public class WiiSimpleGestureRecognition : MonoBehaviour
 		SwingLeft,
 		SwingRight,
 		InputtingGesture,
-		NoGestureRecognized
+		NoGestureRecognized,
+		// The pet stage's names for the gestures above, one each, so each trick has its gesture.
+		FigureEight = HorizontalUpCircle,
+		LowRSJCustom = VerticalCircle,
+		RaiseFromDeadCustom = SlideBack,
+		Shake = SlideForward,
+		UpSwipe = SwingUp,
+		VerticalSwipe = SwingDown,
+		HorizontalSwipe = SwingLeft,
+		RT = SwingRight
 	}
 	
 	void Update()
