@@ -207,9 +207,9 @@ public class CoBundleLoader
 
 	public void OnBundleLoadingEvent(string inURL, RsResourceLoadEvent inEvent, float inProgress, object inObject)
 	{
-		if (inEvent == RsResourceLoadEvent.COMPLETE)
+		RsBundle bundle = inObject as RsBundle;
+		if (inEvent == RsResourceLoadEvent.COMPLETE && bundle != null)
 		{
-			RsBundle bundle = inObject as RsBundle;
 			AddBundle(inURL, bundle);
 			int idx = _BundleNames.IndexOf(inURL);
 			if (idx >= 0 && idx < _Bundles.Count)
@@ -217,8 +217,9 @@ public class CoBundleLoader
 				_Bundles[idx] = bundle;
 			}
 		}
-		else if (inEvent == RsResourceLoadEvent.ERROR)
+		else if (inEvent == RsResourceLoadEvent.COMPLETE || inEvent == RsResourceLoadEvent.ERROR)
 		{
+			// A bundle that failed before is answered as complete with nothing.
 			Debug.LogError("ERROR: Bundle " + inURL + " failed to load.");
 		}
 		else

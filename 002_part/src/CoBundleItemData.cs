@@ -122,13 +122,13 @@ public class CoBundleItemData : UiItemUserData
 
 	public void OnBundleLoadingEvent(string inURL, RsResourceLoadEvent inEvent, float inProgress, object inObject)
 	{
-		if (inEvent == RsResourceLoadEvent.COMPLETE)
+		RsBundle bundle = inObject as RsBundle;
+		if (inEvent == RsResourceLoadEvent.COMPLETE && bundle != null)
 		{
-			RsBundle bundle = inObject as RsBundle;
 			CoBundleLoader.AddBundle(inURL, bundle);
 			OnBundleReady(inURL, bundle);
 		}
-		else if (inEvent == RsResourceLoadEvent.ERROR)
+		else if (inEvent == RsResourceLoadEvent.COMPLETE || inEvent == RsResourceLoadEvent.ERROR)
 		{
 			Debug.LogError("ERROR: Bundle " + inURL + " of menu item " + _IconResName + " failed to load.");
 		}
