@@ -403,11 +403,6 @@ public class PsPet : MonoBehaviour
 		}
 	}
 
-	public float GetCleaness()
-	{
-		return mCleanness;
-	}
-
 	/// <summary>
 	/// This pet becomes the player's pet: its names, type and hat are written to the save data's
 	/// current pet.
