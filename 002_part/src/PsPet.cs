@@ -254,12 +254,16 @@ public class PsPet : MonoBehaviour
 		}
 		mCurAnim = inName;
 		Animation anim = GetComponent<Animation>();
-		if (anim != null && anim[inName] != null)
+		if (anim != null)
 		{
-			bool loop = inLoop != 0 || inName == _IdleAnimName;
-			anim[inName].wrapMode = loop ? WrapMode.Loop : WrapMode.Once;
-			anim[inName].speed = inSpeed;
 			anim.CrossFade(inName);
+			AnimationState state = anim[inName];
+			if (state != null)
+			{
+				bool loop = inLoop != 0 || inName == _IdleAnimName;
+				state.wrapMode = loop ? WrapMode.Loop : WrapMode.Once;
+				state.speed = inSpeed;
+			}
 		}
 		if (inName != _IdleAnimName && mState == Character_State.idle)
 		{
@@ -598,7 +602,8 @@ public class PsPet : MonoBehaviour
 			PsPet p = pet.GetComponent<PsPet>();
 			if (p == null)
 			{
-				p = pet.AddComponent<PsPet>();
+				Debug.LogError("ERROR: Pet prefab " + mPrefabName + " has no PsPet.");
+				return;
 			}
 			p._PfName = mPetData.Geometry;
 			p._TexName = mPetData.Texture;

@@ -1,5 +1,6 @@
 // Stand-in for the engine: Resources, loading from data/Resources/ (text and binary files as TextAsset, images as a
-// blank Texture2D, sounds as AudioClip, a .prefab file as an empty inactive GameObject template).
+// blank Texture2D, sounds as AudioClip, a .prefab file as an inactive GameObject template
+// carrying the components its lines name).
 using System;
 using System.IO;
 
@@ -42,7 +43,7 @@ namespace UnityEngine
             Object asset;
             if (ext == ".prefab")
             {
-                asset = Prefab(name);
+                asset = Prefab(file, name);
             }
             else if (Array.IndexOf(sImageExt, ext) >= 0)
             {
@@ -64,12 +65,18 @@ namespace UnityEngine
             return type.IsInstanceOfType(asset) ? asset : null;
         }
 
-        // a prefab stands as an inactive object, kept across levels like an asset
-        private static GameObject Prefab(string name)
+        // a prefab stands as an inactive object, kept across levels like an asset; each line of its file names a
+        // script (or engine component) the object carries, as the prefab held it
+        private static GameObject Prefab(string file, string name)
         {
             GameObject go = new GameObject(name);
             go.active = false;
             go.mKeepOnLoad = true;
+            foreach (string line in File.ReadAllLines(file))
+            {
+                string component = line.Trim();
+                if (component.Length > 0 && !component.StartsWith("#", StringComparison.Ordinal)) go.AddComponent(component);
+            }
             return go;
         }
 
