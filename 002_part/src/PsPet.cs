@@ -435,6 +435,22 @@ public class PsPet : MonoBehaviour
 
 	#endregion
 
+	/// <summary>
+	/// The pet wears its skin and starts in its state's animation.
+	/// </summary>
+	private void Start()
+	{
+		Renderer r = GetComponentInChildren<Renderer>();
+		if (r != null && _SkinTexture != null)
+		{
+			r.material.mainTexture = _SkinTexture;
+		}
+		if (mState == Character_State.idle)
+		{
+			PlayAnim(_IdleAnimName);
+		}
+	}
+
 	private void Update()
 	{
 		if (!_DirtyTimerPaused && mCleanness > 0.0f)
