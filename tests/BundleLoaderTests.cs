@@ -79,6 +79,30 @@ public class BundleLoaderTests : EngineTest
     }
 
     [Fact]
+    public void MenuGetsTheOpenRowsAndLoadsTheVisibleItemsIcons()
+    {
+        GameObject go = new GameObject("PetGroom");
+        go.AddComponent<UiInterface>();
+        UiMenu menu = go.AddComponent<UiMenu>();
+        menu._ParentInterfaceName = "UiInterface";
+        menu._NumRowOrCol = 1;
+        menu._MenuRect = new Rect(0, 0, 100, 300);
+        menu._ItemRect = new Rect(0, 0, 100, 100);
+        PlayerLoop.RunFrame();
+
+        string log;
+        HatLoader loader = Load(true, out log);
+        Texture blank = new Texture2D(4, 4);
+        loader.InitializeMenuItems(menu, blank);
+        Assert.Equal(1, menu.GetNumItems());
+        Assert.Same(blank, menu.FindItemAt(0).GetTexture());
+
+        loader.SetVisibleRange(menu, 0, 3);
+        Assert.True(PlayerLoop.RunUntil(() => !loader.IsLoading(), 20));
+        Assert.Equal("IcoHatCap", menu.FindItemAt(0).GetTexture().name);
+    }
+
+    [Fact]
     public void UnlockedLoaderOrConsoleUnlockTakesTheLockedRows()
     {
         string log;
