@@ -5,8 +5,7 @@ using Xunit;
 // doing a trick as the pet stage has it do one.
 public class PetTests : EngineTest
 {
-    [Fact]
-    public void SavedPetComesIntoTheLevelWithItsHatAndDoesATrick()
+    private static PetDataPet SavedDog()
     {
         PetDataPet saved = new PetDataPet();
         saved.Geometry = "RS_DATA/PetDog.unity3d/PfPetDog";
@@ -15,9 +14,14 @@ public class PetTests : EngineTest
         saved.Type = "Dog";
         saved.AccessoryGeometry = "RS_DATA/PetHats.unity3d/PfHatCap";
         saved.AccessoryTexture = "";
+        return saved;
+    }
 
+    [Fact]
+    public void SavedPetComesIntoTheLevelWithItsHatAndDoesATrick()
+    {
         PsPet.SetGlobalBundleType(Pet_Bundle_Type.Navigation);
-        PsPet.Init(null, saved);
+        PsPet.Init(null, SavedDog());
         Assert.True(PlayerLoop.RunUntil(() => PsPet.mIsReady, 30));
 
         PsPet pet = PsPet.GetCurrentPet();
@@ -35,5 +39,29 @@ public class PetTests : EngineTest
         pet.SaveAsCurrent();
         Assert.Equal("Max", PsPet.mData.Name);
         Assert.Equal("RS_DATA/PetHats.unity3d/PfHatCap", PsPet.mData.AccessoryGeometry);
+    }
+
+    [Fact]
+    public void DirtTimerDirtiesThePetUnlessPaused()
+    {
+        PsPet.LoadDirtyTextures();
+        PsPet.Init(null, SavedDog());
+        Assert.True(PlayerLoop.RunUntil(() => PsPet.mIsReady, 30));
+        PsPet pet = PsPet.GetCurrentPet();
+        PlayerLoop.RunFrame();
+        Material skin = pet.GetComponent<Renderer>().material;
+        Assert.Same(pet._SkinTexture, skin.mainTexture);
+
+        pet._DirtyTime = 1f;
+        PsPet._DirtyTimerPaused = true;
+        PlayerLoop.RunFrames(60);
+        Assert.Null(skin.GetTexture("_DirtTex"));
+
+        PsPet._DirtyTimerPaused = false;
+        PlayerLoop.RunFrames(40);
+        Assert.NotNull(skin.GetTexture("_DirtTex"));
+
+        pet.SetCleaness(1f, true);
+        Assert.Null(skin.GetTexture("_DirtTex"));
     }
 }
