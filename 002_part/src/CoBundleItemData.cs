@@ -83,8 +83,8 @@ public class CoBundleItemData : UiItemUserData
 
 	/// <summary>
 	/// Starts the downloads of the icon and sound bundles. Overrides add their bundles with
-	/// LoadBundle after calling this; the answers come back after the current frame, so every
-	/// bundle is counted before the first one is done.
+	/// LoadBundle after calling this. A bundle loaded already answers at once, so the item is
+	/// done only on a later frame, once every bundle asked for has answered.
 	/// </summary>
 	public virtual void LoadResource()
 	{
@@ -101,6 +101,14 @@ public class CoBundleItemData : UiItemUserData
 		}
 		// An item without any bundle has nothing to wait for.
 		if (mPendingBundles == 0)
+		{
+			RsWiiLoader.Load(OnBundlesAnswered);
+		}
+	}
+
+	private void OnBundlesAnswered(RsResourceLoadEvent inEvent)
+	{
+		if (mPendingBundles == 0 && mState == LoadState.LOADING)
 		{
 			OnAllDownloaded();
 		}
@@ -138,9 +146,9 @@ public class CoBundleItemData : UiItemUserData
 		}
 
 		mPendingBundles--;
-		if (mPendingBundles == 0 && mState == LoadState.LOADING)
+		if (mPendingBundles == 0)
 		{
-			OnAllDownloaded();
+			RsWiiLoader.Load(OnBundlesAnswered);
 		}
 	}
 
