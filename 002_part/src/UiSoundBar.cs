@@ -16,6 +16,9 @@ public class UiSoundBar : UiInterface
     public override void Start()
     {
         base.Start();
+        // The slider and its back button below it, placed at the interface's position.
+        mSliderRect = new Rect(_Pos.x + 170, _Pos.y + 220, 300, 30);
+        mButtonRect = new Rect(_Pos.x + 270, _Pos.y + 300, 100, 50);
         // Starts hidden; a menu enables it and sets mPrevScript before that.
         enabled = false;
     }
