@@ -44,7 +44,7 @@ public class UiABCBook : UiInterface
 
     private Rect mPageRect;
 
-    private List<UiItem> mDroppedDecalsList;
+    private List<UiItem> mDroppedDecalsList = new List<UiItem>();
 
     private bool mbPlayPronunciationSound;
 
@@ -58,6 +58,8 @@ public class UiABCBook : UiInterface
     public override void Initialize()
     {
         base.Initialize();
+        // The page is the book's background: stickers dropped on it stay.
+        mPageRect = mBkRect;
 
         SetVisibility(false);
 
