@@ -558,7 +558,8 @@ public class UiInterface : MonoBehaviour
     /// <summary>
     /// Updates the items and sub menus (they report the item under the pointer and a click), then
     /// sends hover exit and enter when the item under the pointer changed, mouse down, the tool-tip,
-    /// and the click with its sound unless another interface took this frame's click.
+    /// and the click with its sound (a sub menu's tab selecting its menu) unless another interface
+    /// took this frame's click.
     /// </summary>
     public virtual void Update()
     {
@@ -619,6 +620,14 @@ public class UiInterface : MonoBehaviour
             else if (_ClickSnSound != null && _ClickSnSound._AudioClip != null)
             {
                 SnChannel.Play(_ClickSnSound._AudioClip, _ClickSnSound._Settings, true);
+            }
+            // a sub menu's tab button selects that menu
+            foreach (UiMenu menu in mMenus.ToArray())
+            {
+                if (menu.mTabBtn != null && menu.mTabBtn == clicked)
+                {
+                    SelectMenu(menu);
+                }
             }
             ProcessClicked(clicked);
         }

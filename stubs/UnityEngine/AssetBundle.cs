@@ -85,7 +85,8 @@ namespace UnityEngine
             return Load(name, typeof(Object));
         }
 
-        /// <summary>The first asset of that name that is of the type; null if none (or once unloaded).</summary>
+        /// <summary>The first asset of that name that is of the type (a prefab asked for as a component type gives
+        /// that component of it); null if none (or once unloaded).</summary>
         public Object Load(string name, Type type)
         {
             if (mUnloaded || name == null) return null;
@@ -95,6 +96,8 @@ namespace UnityEngine
                 if (!Matches(file, name)) continue;
                 Object a = Asset(file);
                 if (a != null && type.IsInstanceOfType(a)) return a;
+                GameObject prefab = a as GameObject;
+                if (prefab != null && typeof(Component).IsAssignableFrom(type) && prefab.GetComponent(type) != null) return prefab.GetComponent(type);
             }
             return null;
         }
