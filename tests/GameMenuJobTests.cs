@@ -167,7 +167,7 @@ public class GameMenuJobTests : StartupTest
     }
 
     [Fact]
-    public void RoundMeterAndDoneDialogOfAnActivity()
+    public void RoundMeterAndDialogsOfAnActivity()
     {
         Texture2D empty = new Texture2D(40, 20), progress = new Texture2D(40, 20), done = new Texture2D(40, 20);
         UiRoundIndicator meter = JobUi.Add<UiRoundIndicator>("PfRoundIndicator");
@@ -205,6 +205,18 @@ public class GameMenuJobTests : StartupTest
         Play("wait 20\nclick 320 320\nwait");
         Assert.Contains("click BtnDone", activity.mEvents);
         Assert.NotEqual(40f, doneDB.FindItem("AniPresent").GetPosition().y);
+
+        // a text dialog sends its OK and close messages
+        DialogReceiver receiver = (DialogReceiver)new GameObject("Receiver").AddComponent(typeof(DialogReceiver));
+        UiTextDB textDB = JobUi.Add<UiTextDB>("PfUiTextDB", JobUi.Item("TxtArea", UiItemType.TEXT, 200, 100, 240, 80),
+            JobUi.Button("OKBtn", 270, 400), JobUi.Button("CloseBtn", 560, 20));
+        textDB._MessageObject = receiver.gameObject;
+        textDB._OKMessage = "OnYesButton";
+        textDB._CloseMessage = "OnNoButton";
+        JobUi.Wake(textDB, true);
+        textDB.SetText("Well done!", false);
+        Play("click 320 420\nwait\nclick 600 40\nwait");
+        Assert.Equal(new[] { "yes", "no" }, receiver.mMessages);
         Assert.Empty(PlayerLoop.Exceptions);
     }
 }
