@@ -159,7 +159,7 @@ public class WorldObjectJobTests : EngineTest
     }
 
     [Fact]
-    public void ClickedAndPushedObjectsAnswer()
+    public void ClickedAndPushedObjectsAnswerAndTheAvatarWalksOver()
     {
         AvatarTests.MessageRecorder recorder = new GameObject("PfPetHouse").AddComponent<AvatarTests.MessageRecorder>();
         PlClickable door = new GameObject("PfPetHouseDoor").AddComponent<PlClickable>();
@@ -175,6 +175,23 @@ public class WorldObjectJobTests : EngineTest
         new GameObject("Pet");
         door.OnMouseUp();
         Assert.Equal(new[] { "OnClick PfPetHouseDoor" }, recorder.mMessages);
+
+        // with no object to tell, the avatar walks over in its sub state's walk and opens the door
+        GameObject avatar = Avatar(new Vector3(-6f, 0f, 0f));
+        AvAvatarStateAnims happy = new AvAvatarStateAnims();
+        happy._State = AvAvatarSubState.NORMAL;
+        happy._Walk = "WalkHappy";
+        happy._Idle = "IdleHappy";
+        avatar.GetComponent<AvAvatarController>()._StateAnims = new AvAvatarStateAnims[] { happy };
+        AvAvatar.pSubState = AvAvatarSubState.NORMAL;
+        AvatarTests.MessageRecorder opened = door.gameObject.AddComponent<AvatarTests.MessageRecorder>();
+        door._MessageObject = null;
+        door.OnMouseUp();
+        PlayerLoop.RunFrame();
+        Assert.NotNull(avatar.animation["WalkHappy"]);
+        Assert.True(PlayerLoop.RunUntil(() => opened.mMessages.Count > 0, 100));
+        Assert.Equal(new[] { "OnActivate" }, opened.mMessages);
+        Assert.NotNull(avatar.animation["IdleHappy"]);
 
         // a pushed barrel raises its dust where it stands and sounds
         GameObject barrel = new GameObject("PfBarrel");

@@ -12,6 +12,7 @@ public class AvAvatarController : MonoBehaviour
 {
     public float     _MaxForwardSpeed = 4.0f;   // WALKING SPEED, UNITS PER SECOND
     public Transform _MainRoot;                 // ROOT OF THE AVATAR'S MODEL, THIS OBJECT IF NOT SET
+    public AvAvatarStateAnims[] _StateAnims;    // IDLE AND WALK ANIMATIONS OF EACH SUB STATE
 
     public float Speed;                         // CURRENT SPEED ALONG THE SPLINE OR THE WALK
 
@@ -179,6 +180,27 @@ public class AvAvatarController : MonoBehaviour
             Speed = 0.0f;
         }
 
-        AvAvatar.PlayAnim(inWalking ? "Walk" : "Idle", WrapMode.Loop);
+        AvAvatar.PlayAnim(GetAnimName(inWalking), WrapMode.Loop);
+    }
+
+    /// <summary>
+    /// The walk or idle animation of the avatar's sub state, from its _StateAnims entry; "Walk" or
+    /// "Idle" when it has none.
+    /// </summary>
+    private string GetAnimName(bool inWalking)
+    {
+        if (_StateAnims != null)
+        {
+            foreach (AvAvatarStateAnims anims in _StateAnims)
+            {
+                string name = (anims == null || anims._State != AvAvatar.pSubState) ? null : (inWalking ? anims._Walk : anims._Idle);
+                if (!string.IsNullOrEmpty(name))
+                {
+                    return name;
+                }
+            }
+        }
+
+        return inWalking ? "Walk" : "Idle";
     }
 }
