@@ -111,4 +111,36 @@ public class LevelLoadingJobTests : EngineTest
         Assert.Null(bundle.Load("TxHairBrown", typeof(GameObject)));
         Assert.Null(BundleCollection.GetBundle("RS_DATA/Town"));
     }
+
+    // A start of the game sets RsResourceManager's statics afresh (its persistent values are read back).
+    private static void StartGame(string inStartLevel)
+    {
+        Application.LoadLevel(inStartLevel);
+        typeof(RsResourceManager).TypeInitializer.Invoke(null, null);
+        AddLoadingScreen();
+        new GameObject("LevelScenes").AddComponent(typeof(LevelScenes));
+    }
+
+    [Fact]
+    public void LevelThatNeedsARestartLoadsAfterTheRestartFromWhereTheGameLeft()
+    {
+        StartGame("Neighborhood");
+        RsResourceManager.LoadLevel("Library");
+        Assert.True(PlayerLoop.RunUntil(() => Application.Executed.Count > 0, 100));
+        Assert.Equal("Library", PlayerPrefs.GetString("load_level"));
+        Assert.StartsWith("images/", PlayerPrefs.GetString("tex_1"));
+        Assert.Equal("Neighborhood", RsResourceManager.pLastLevel);
+        Assert.DoesNotContain("LoadTransition", Application.LoadedLevels);
+
+        // the console restarts the game; the startup finds the level to load and shows the loading screen for it
+        PlayerLoop.Reset();
+        StartGame("Startup");
+        Assert.True(RsResourceManager.ProcessReset());
+        Assert.True(PlayerLoop.RunUntil(() => !WiiLoadingScreen.pActive, 200));
+        Assert.Equal(new[] { "Startup", "Library" }, Application.LoadedLevels.ToArray());
+        Assert.Equal("Library", RsResourceManager.pCurrentLevel);
+        Assert.Equal("Neighborhood", RsResourceManager.pLastLevel);
+        Assert.Equal("", PlayerPrefs.GetString("load_level"));
+        Assert.False(RsResourceManager.ProcessReset());
+    }
 }
