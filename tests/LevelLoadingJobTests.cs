@@ -1,36 +1,35 @@
-using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
-
-/// <summary>
-/// What the levels' scenes hold, as the engine would load them (scenes are not written): the LoadTransition
-/// level holds its WiiLoadTransition, and every other level's start code takes the loading screen down.
-/// </summary>
-public class LevelScenes : MonoBehaviour
-{
-    void Awake()
-    {
-        DontDestroyOnLoad(gameObject);
-    }
-
-    void OnLevelWasLoaded(int inLevel)
-    {
-        string name = Application.loadedLevelName;
-        if (name == WiiLoadTransition.TRANSITION_LEVEL)
-        {
-            new GameObject("PfLoadTransition").AddComponent(typeof(WiiLoadTransition));
-        }
-        else if (!name.Contains("_Ext"))
-        {
-            RsResourceManager.DestroyLoadScreen();
-        }
-    }
-}
 
 // Job 4: level loading and transitions, from RsResourceManager.LoadLevel through the loading screen and the
 // LoadTransition level to the level and its extra parts, and back to the last level.
 public class LevelLoadingJobTests : EngineTest
 {
+    /// <summary>
+    /// What the levels' scenes hold, as the engine would load them (scenes are not written): the LoadTransition
+    /// level holds its WiiLoadTransition, and every other level's start code takes the loading screen down.
+    /// </summary>
+    public class LevelScenes : MonoBehaviour
+    {
+        void Awake()
+        {
+            DontDestroyOnLoad(gameObject);
+        }
+
+        void OnLevelWasLoaded(int inLevel)
+        {
+            string name = Application.loadedLevelName;
+            if (name == WiiLoadTransition.TRANSITION_LEVEL)
+            {
+                new GameObject("PfLoadTransition").AddComponent(typeof(WiiLoadTransition));
+            }
+            else if (!name.Contains("_Ext"))
+            {
+                RsResourceManager.DestroyLoadScreen();
+            }
+        }
+    }
+
     private static WiiLoadingScreen AddLoadingScreen()
     {
         WiiLoadingScreen screen = (WiiLoadingScreen)new GameObject("PfWiiLoadingScreen").AddComponent(typeof(WiiLoadingScreen));
@@ -41,18 +40,26 @@ public class LevelLoadingJobTests : EngineTest
         return screen;
     }
 
+    // A start of the game sets the level loaders' statics afresh (the persistent values are read back).
+    private static void StartGame(string inStartLevel)
+    {
+        Application.LoadLevel(inStartLevel);
+        typeof(RsResourceManager).TypeInitializer.Invoke(null, null);
+        typeof(WiiLoadTransition).TypeInitializer.Invoke(null, null);
+        AddLoadingScreen();
+        new GameObject("LevelScenes").AddComponent(typeof(LevelScenes));
+    }
+
     [Fact]
     public void LevelLoadsWithItsPartsBehindTheLoadingScreenAndReturnsToTheLastLevel()
     {
-        Application.LoadLevel("Neighborhood");
-        AddLoadingScreen();
-        new GameObject("LevelScenes").AddComponent(typeof(LevelScenes));
-
+        StartGame("Neighborhood");
         RsResourceManager.LoadLevel("Town");
         Assert.True(WiiLoadingScreen.pActive);
         PlayerLoop.RunUntil(() => !WiiLoadingScreen.pActive, 200);
         Assert.Equal("Town", Application.loadedLevelName);
         Assert.Equal("Town", RsResourceManager.pCurrentLevel);
+        Assert.Equal("Neighborhood", RsResourceManager.pLastLevel);
         Assert.Equal(new[] { "Neighborhood", "LoadTransition", "Town", "Town_Ext2", "Town_Ext1" }, Application.LoadedLevels.ToArray());
 
         RsResourceManager.LoadLevel("Beach");
@@ -110,15 +117,6 @@ public class LevelLoadingJobTests : EngineTest
         Assert.Same(found.transform.Find("PfHatCap"), bundle.Load("PfHatCap", typeof(Transform)));
         Assert.Null(bundle.Load("TxHairBrown", typeof(GameObject)));
         Assert.Null(BundleCollection.GetBundle("RS_DATA/Town"));
-    }
-
-    // A start of the game sets RsResourceManager's statics afresh (its persistent values are read back).
-    private static void StartGame(string inStartLevel)
-    {
-        Application.LoadLevel(inStartLevel);
-        typeof(RsResourceManager).TypeInitializer.Invoke(null, null);
-        AddLoadingScreen();
-        new GameObject("LevelScenes").AddComponent(typeof(LevelScenes));
     }
 
     [Fact]
