@@ -1,0 +1,194 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+// Jobs 16, 40, 41, 42 and 44: the story retell and the lunchbox, soundbox, critter and animal-tile activities, each
+// from its Ui* component as its level joins it (the toolbar with its done and incomplete dialogs on
+// PfUiXsAppButtons, the round indicator on PfRoundIndicator, placeholder art), its lesson's default content from
+// data/RS_CONTENT and its bundle from the disc, played through one round with clicks.
+public class ActivityRoundJobTests : EngineTest, IDisposable
+{
+    private UiXsDoneDB mDoneDB;
+    private UiXsIncompleteDB mIncompleteDB;
+    private UiRoundIndicator mRounds;
+
+    public ActivityRoundJobTests()
+    {
+        UiInterface.mClickProcessedFrame = -1;
+        CmLessonData.pSetByLessonMenu = false;
+        CmLessonData.pPlayTutorial = false;
+        CmLessonData.pCurMastered = false;
+        CmLessonData.pIsExposure = false;
+    }
+
+    private static UiItemInfo Item(string name, UiItemType type, float x, float y, float w, float h)
+    {
+        UiItemInfo info = new UiItemInfo();
+        info._Name = name;
+        info._Type = type;
+        info._Pos = new Vector2(x, y);
+        info._Rect = new Rect(0f, 0f, w, h);
+        return info;
+    }
+
+    private static AudioClip Clip(string name)
+    {
+        AudioClip clip = new AudioClip();
+        clip.name = name;
+        return clip;
+    }
+
+    private static AudioClip[] Clips(string name, int count)
+    {
+        AudioClip[] clips = new AudioClip[count];
+        for (int i = 0; i < count; i++) clips[i] = Clip(name + i);
+        return clips;
+    }
+
+    private static Texture2D Tex(string name, int w, int h)
+    {
+        Texture2D tex = new Texture2D(w, h);
+        tex.name = name;
+        return tex;
+    }
+
+    // the activity's object, not awake yet, with its interface and the components beside it
+    private static T Level<T>(string name, UiItemInfo[] items, params Type[] others) where T : UiInterface
+    {
+        GameObject go = new GameObject(name);
+        go.active = false;
+        T ui = (T)go.AddComponent(typeof(T));
+        ui._ItemInfo = items;
+        foreach (Type t in others) go.AddComponent(t);
+        return ui;
+    }
+
+    // the toolbar forwarding to the activity, its done and incomplete dialogs (hidden), and the round indicator
+    private void Toolbar(MonoBehaviour activity, string forwardUI)
+    {
+        GameObject bar = new GameObject("PfUiXsAppButtons");
+        bar.active = false;
+        UiXsAppButtons buttons = (UiXsAppButtons)bar.AddComponent(typeof(UiXsAppButtons));
+        buttons._ItemInfo = new[]
+        {
+            Item("XsBtnBack", UiItemType.BUTTON, 10, 420, 50, 50),
+            Item("XsBtnHelp", UiItemType.BUTTON, 70, 420, 50, 50),
+            Item("XsBtnSpeaker", UiItemType.ANIM2D, 580, 420, 50, 50),
+        };
+        buttons._MessageForwardObject = activity.gameObject;
+        buttons._MessageForwardUI = forwardUI;
+        mDoneDB = (UiXsDoneDB)bar.AddComponent(typeof(UiXsDoneDB));
+        mDoneDB._ItemInfo = new[] { Item("AniPresent", UiItemType.ITEM, 270, 40, 100, 100), Item("BtnDoneDB", UiItemType.BUTTON, 270, 300, 100, 50) };
+        mDoneDB._VOs = new[] { Clip("VoDone") };
+        mDoneDB._Visible = false;
+        mIncompleteDB = (UiXsIncompleteDB)bar.AddComponent(typeof(UiXsIncompleteDB));
+        mIncompleteDB._ItemInfo = new[] { Item("BtnIncompleteDB", UiItemType.BUTTON, 270, 300, 100, 50) };
+        mIncompleteDB._VOs = new[] { Clip("VoIncomplete") };
+        mIncompleteDB._Visible = false;
+        bar.active = true;
+
+        GameObject ind = new GameObject("PfRoundIndicator");
+        ind.active = false;
+        mRounds = (UiRoundIndicator)ind.AddComponent(typeof(UiRoundIndicator));
+        mRounds._RoundMeterEmpty = Tex("RoundEmpty", 20, 20);
+        mRounds._RoundMeterProgress = Tex("RoundProgress", 20, 20);
+        mRounds._RoundMeterFinished = Tex("RoundFinished", 20, 20);
+        mRounds._FirstRoundPosition = new Vector2(500, 10);
+        mRounds._Padding = 4;
+        mRounds._MaxRoundsInRow = 10;
+        ind.active = true;
+    }
+
+    private string RoundMeter(int round)
+    {
+        UiItem meter = mRounds.FindItem("RoundStatusIndicator" + round);
+        return meter != null ? meter.GetTexture().name : null;
+    }
+
+    private static void Click(UiItem item)
+    {
+        Rect r = item.GetRenderRectOnScreen();
+        Play("click " + (int)(r.x + r.width / 2) + " " + (int)(r.y + r.height / 2));
+    }
+
+    // the round is over: the done dialog is up, the incomplete one isn't, and nothing went wrong on the way
+    private void AssertRoundDone(int rounds)
+    {
+        for (int i = 0; i < rounds; i++) Assert.Equal("RoundFinished", RoundMeter(i));
+        Assert.True(mDoneDB._Visible);
+        Assert.False(mIncompleteDB._Visible);
+        Assert.True(CmLessonData.pCurMastered);
+        Assert.Empty(PlayerLoop.Exceptions);
+    }
+
+    public new void Dispose()
+    {
+        RsResourceManager.Unload("RS_CONTENT/Assets/ContentLetters.unity3d");
+        RsResourceManager.Unload("RS_CONTENT/ContentStoryBooks/SrStoryRetell/SrEleanor.unity3d");
+        base.Dispose();
+    }
+
+    // ---- job 44: animal letters and numbers ----
+
+    // a tile that has come up and stands still, showing the right letter or a wrong one
+    private static UiItem RevealedTile(UiPnAnimal ui, bool right)
+    {
+        string answer = "LetterUpper" + ((UiText)ui.FindItem("DisplayArea")).GetText();
+        for (int i = 1; i <= 4; i++)
+        {
+            UiItem tile = ui.FindItem("AniPnBunnyTile" + i);
+            if (tile.IsInteractive() && tile.GetPosition().y == 300 - 191 && (tile.FindChildItemAt(0).GetTexture().name == answer) == right)
+            {
+                return tile;
+            }
+        }
+        return null;
+    }
+
+    [Fact]
+    public void AnimalTilesRoundTakesAWrongLetterThenTheRightOnesAndEndsWithTheDoneDialog()
+    {
+        List<UiItemInfo> items = new List<UiItemInfo> { Item("DisplayArea", UiItemType.TEXT, 270, 20, 100, 60) };
+        for (int i = 1; i <= 4; i++)
+        {
+            items.Add(Item("AniPnBunnyTile" + i, UiItemType.ANIM2D, 150 * i - 110, 300, 120, 150));
+            items.Add(Item("AniPnBunnyIndicator" + i, UiItemType.ANIM2D, 150 * i - 70, 455, 20, 20));
+        }
+        UiPnBunny bunny = Level<UiPnBunny>("PfUiPnBunny", items.ToArray(), typeof(CoIdleManager));
+        bunny._ShortIntroVO = Clip("VoBunnyShortIntro");
+        bunny._LongIntroVO = Clip("VoBunnyLongIntro");
+        bunny._DirectionsVO = Clip("VoBunnyDirections");
+        bunny._HelpVOs = Clips("VoBunnyHelp", 2);
+        bunny._CorrectVOs = Clips("VoBunnyCorrect", 2);
+        bunny._WrongVOs = Clips("VoBunnyWrong", 2);
+        bunny._BackgroundMusic = Clip("MusBunny");
+        bunny._CorrectSFX = Clip("SfxCorrect");
+        bunny._WrongSFX = Clip("SfxWrong");
+        bunny._RevealSFX = Clip("SfxReveal");
+        bunny._IndicatorSFX = Clip("SfxIndicator");
+        bunny._TileRolloverSFX = Clip("SfxRollover");
+        Toolbar(bunny, "UiPnBunny");
+        bunny.gameObject.active = true;
+
+        // the bundle, the content and the intro; then each letter is asked and the tiles pop up with letters
+        for (int q = 0; q < 3; q++)
+        {
+            if (q == 0)
+            {
+                UiItem wrong = null;
+                Assert.True(PlayerLoop.RunUntil(() => (wrong = RevealedTile(bunny, false)) != null, 600));
+                Assert.Equal("RoundProgress", RoundMeter(0));
+                Click(wrong);
+                // the wrong tile goes back down, and comes up again later
+                Assert.True(PlayerLoop.RunUntil(() => wrong.GetPosition().y == 300, 30));
+            }
+            UiItem right = null;
+            Assert.True(PlayerLoop.RunUntil(() => (right = RevealedTile(bunny, true)) != null, 900));
+            Click(right);
+            int round = q;
+            Assert.True(PlayerLoop.RunUntil(() => RoundMeter(round) == "RoundFinished", 60));
+        }
+        AssertRoundDone(3);
+    }
+}
