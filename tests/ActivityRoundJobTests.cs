@@ -129,6 +129,67 @@ public class ActivityRoundJobTests : EngineTest, IDisposable
         base.Dispose();
     }
 
+    // ---- job 16: story retell ----
+
+    [Fact]
+    public void StoryRetellIsReadPageByPageAndTheBackButtonThenEndsTheRound()
+    {
+        // the camera that renders the page text into the book's page textures
+        GameObject main = new GameObject("Main Camera");
+        main.AddComponent(typeof(Camera));
+        main.AddComponent(typeof(GrTextDelayRenderer));
+        GameObject textCam = new GameObject("PfSrPageTextCamera");
+        textCam.AddComponent(typeof(Camera));
+        GameObject text = new GameObject("PfSrPageText");
+        text.AddComponent(typeof(GUIText));
+
+        UiSrStoryRetell ui = Level<UiSrStoryRetell>("PfUiSrStoryRetell", new[]
+        {
+            Item("BtnSrScrollLeft", UiItemType.BUTTON, 10, 200, 60, 60),
+            Item("BtnSrScrollRight", UiItemType.BUTTON, 570, 200, 60, 60),
+            Item("BtnSrListenAgain", UiItemType.BUTTON, 290, 380, 60, 40),
+            Item("PageNumberText", UiItemType.TEXT, 290, 440, 60, 20),
+        });
+        // the book: its page turn and the mesh whose materials show the pages
+        GameObject book = new GameObject("PfSrStoryBookObject");
+        book.active = false;
+        ((Animation)book.AddComponent(typeof(Animation))).clip = new AnimationClip("Play", 1f);
+        GameObject joint = new GameObject("joint1");
+        joint.transform.parent = book.transform;
+        Renderer mesh = (Renderer)joint.AddComponent(typeof(Renderer));
+        Material page = mesh.material;
+        mesh.materials = new[] { page, new Material(page), new Material(page), new Material(page), new Material(page), new Material(page) };
+        SrStoryBookAnimation story = (SrStoryBookAnimation)book.AddComponent(typeof(SrStoryBookAnimation));
+        story._PageTextGUITextObj = text.transform;
+        story._PageTextCamera = textCam.transform;
+        story._HelpVOs = Clips("VoSrHelp", 2);
+        story._IntroVOs = Clips("VoSrIntro", 2);
+        story._ListenAgainVOs = Clips("VoSrListenAgain", 1);
+        Toolbar(ui, "UiSrStoryRetell");
+        ui.gameObject.active = true;
+        book.active = true;
+
+        // the story (one picked from the lesson's table) is loaded and its intro told; then each page is turned
+        UiText pageNumber = (UiText)ui.FindItem("PageNumberText");
+        for (int p = 2; p <= 4; p++)
+        {
+            Assert.True(PlayerLoop.RunUntil(() => story.mRightPageclickEnable, 60));
+            Click(ui.FindItem("BtnSrScrollRight"));
+            int shown = p;
+            Assert.True(PlayerLoop.RunUntil(() => pageNumber.GetText() == shown + " of 4", 10));
+        }
+        // the closing page: no more turns, and the story counts as read
+        Assert.False(story.mRightPageclickEnable);
+        Assert.True(story.mbStoryReadCompleted);
+        Assert.Equal("SrEleanorPageEnd", mesh.materials[5].mainTexture.name);
+
+        // leaving the finished story ends the round
+        Click(GameObject.Find("PfUiXsAppButtons").GetComponent<UiXsAppButtons>().FindItem("XsBtnBack"));
+        PlayerLoop.RunFrame();
+        Assert.False(ui.IsTakingInput());
+        AssertRoundDone(0);
+    }
+
     // ---- job 44: animal letters and numbers ----
 
     // a tile that has come up and stands still, showing the right letter or a wrong one
