@@ -106,10 +106,14 @@ public class ActivityRoundJobTests : EngineTest, IDisposable
         return meter != null ? meter.GetTexture().name : null;
     }
 
+    private static string Centre(Rect r)
+    {
+        return (int)(r.x + r.width / 2) + " " + (int)(r.y + r.height / 2);
+    }
+
     private static void Click(UiItem item)
     {
-        Rect r = item.GetRenderRectOnScreen();
-        Play("click " + (int)(r.x + r.width / 2) + " " + (int)(r.y + r.height / 2));
+        Play("click " + Centre(item.GetRenderRectOnScreen()));
     }
 
     // the round is over: the done dialog is up, the incomplete one isn't, and nothing went wrong on the way
@@ -188,6 +192,74 @@ public class ActivityRoundJobTests : EngineTest, IDisposable
         PlayerLoop.RunFrame();
         Assert.False(ui.IsTakingInput());
         AssertRoundDone(0);
+    }
+
+    // ---- job 41: soundbox ----
+
+    [Fact]
+    public void SoundboxRoundTakesAWrongLetterThenTheRightOnesAndEndsWithTheDoneDialog()
+    {
+        UiSbMain sb = Level<UiSbMain>("PfUiSbMain", new[]
+        {
+            Item("Speaker", UiItemType.ANIM2D, 20, 20, 50, 50),
+            Item("SpeakerSoundAnimLeft", UiItemType.ANIM2D, 80, 20, 20, 20),
+            Item("SpeakerSoundAnimRight", UiItemType.ANIM2D, 110, 20, 20, 20),
+            Item("HighLightLetter", UiItemType.ANIM2D, 0, 0, 64, 64),
+        }, typeof(MenuSbLetters), typeof(CoIdleManager));
+        // the letter tiles: 26 in rows of 9
+        MenuSbLetters menu = sb.GetComponent<MenuSbLetters>();
+        menu._ParentInterfaceName = "UiSbMain";
+        menu._ScrollPrevBtnName = "";
+        menu._ScrollNextBtnName = "";
+        menu._BitmapList = new Texture[0];
+        menu._MenuRect = new Rect(30, 120, 576, 192);
+        menu._ItemRect = new Rect(0, 0, 64, 64);
+        menu._NumRowOrCol = 9;
+        List<UiItemInfo> letters = new List<UiItemInfo>();
+        sb._LetterTileData = new LetterTileData[26];
+        for (int i = 0; i < 26; i++)
+        {
+            string letter = ((char)('A' + i)).ToString();
+            letters.Add(Item("Help" + letter, UiItemType.BUTTON, 0, 0, 60, 60));
+            sb._LetterTileData[i] = new LetterTileData();
+            sb._LetterTileData[i].letterVO = Clip("VoLetter" + letter);
+            sb._LetterTileData[i].rollOverVO = Clip("VoWord" + letter);
+        }
+        menu._ItemInfo = letters.ToArray();
+        sb._IntroVO = Clip("VoSbIntro");
+        sb._QuestionPromptVO = Clip("VoSbWhichLetter");
+        sb._HelpVOs = Clips("VoSbHelp", 2);
+        sb._CorrectVOs = Clips("VoSbCorrect", 2);
+        sb._FirstWrongVOs = Clips("VoSbFirstWrong", 2);
+        sb._SecondWrongVOs = Clips("VoSbSecondWrong", 2);
+        sb._ThirdWrongVOs = Clips("VoSbThirdWrong", 2);
+        sb._BackgroundMusic = Clip("MusSoundbox");
+        sb._RandomHighlightSFX = Clip("SfxHighlight");
+        sb._CorrectSFX = Clip("SfxCorrect");
+        sb._WrongSFX = Clip("SfxWrong");
+        Toolbar(sb, "UiSbMain");
+        sb.gameObject.active = true;
+
+        // each question: the prompt, then the letter it asks for is said, and the tiles take clicks
+        SnIChannel vo = SnChannel.FindChannel("VO_Pool", "VOChannel");
+        for (int q = 0; q < 3; q++)
+        {
+            int answer = -1;
+            Assert.True(PlayerLoop.RunUntil(() => sb.IsTakingInput() && menu.IsTakingInput()
+                && (answer = Array.FindIndex(sb._LetterTileData, d => d.letterVO == vo.pClip)) >= 0, 600));
+            if (q == 0)
+            {
+                Play("click " + Centre(menu.GetMenuItemRect((answer + 1) % 26)) + "\npointer 5 5");
+                Assert.False(sb.IsTakingInput());
+                // the wrong letter's sound and the first hint; then it may be answered again
+                Assert.True(PlayerLoop.RunUntil(() => sb.IsTakingInput(), 30));
+                Assert.Equal("RoundProgress", RoundMeter(0));
+            }
+            Play("click " + Centre(menu.GetMenuItemRect(answer)) + "\npointer 5 5");
+            int round = q;
+            Assert.True(PlayerLoop.RunUntil(() => RoundMeter(round) == "RoundFinished", 30));
+        }
+        AssertRoundDone(3);
     }
 
     // ---- job 44: animal letters and numbers ----
