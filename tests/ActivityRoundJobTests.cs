@@ -194,6 +194,87 @@ public class ActivityRoundJobTests : EngineTest, IDisposable
         AssertRoundDone(0);
     }
 
+    // ---- job 40: lunchbox ----
+
+    [Fact]
+    public void LunchboxRoundIsPackedWrongOnceThenInOrderAndEndsWithTheDoneDialog()
+    {
+        UiLbMain lb = Level<UiLbMain>("PfUiLbMain", new[]
+        {
+            Item("LunchboxLeft", UiItemType.ANIM2D, 60, 110, 140, 140),
+            Item("LunchboxMiddle", UiItemType.ANIM2D, 305, 110, 140, 140),
+            Item("LunchboxRight", UiItemType.ANIM2D, 550, 110, 140, 140),
+            Item("DoneButton", UiItemType.BUTTON, 700, 400, 80, 80),
+            Item("Speaker", UiItemType.ANIM2D, 20, 520, 50, 50),
+            Item("LeftLabel", UiItemType.TEXT, 140, 20, 120, 40),
+            Item("RightLabel", UiItemType.TEXT, 540, 20, 120, 40),
+        }, typeof(CoIdleManager));
+        // the level's GUI space is 800x600
+        lb._ScreenHorRes = 800;
+        lb._ScreenVerRes = 600;
+        lb._ContentDataTextAsset = (TextAsset)Resources.Load("TbLbPuzzles");
+        string[] fruit = { "IcoLbGrape", "IcoLbApple", "IcoLbWatermelon" };
+        lb._ItemTextures = new Texture[93];
+        for (int i = 0; i < lb._ItemTextures.Length; i++) lb._ItemTextures[i] = Tex(i < 3 ? fruit[i] : "IcoLb" + i, i < 87 ? 85 : 40, i < 87 ? 85 : 40);
+        lb._ItemVOs = new[] { Clip("VoLbGrape"), Clip("VoLbApple"), Clip("VoLbWatermelon") };
+        lb._ShortIntrosVO = Clips("VoLbShortIntro", 3);
+        lb._LongIntrosVO = Clips("VoLbLongIntro", 5);
+        lb._PromptPlaceVO = Clip("VoLbPlace");
+        lb._PromptToVO = Clip("VoLbTo");
+        lb._ShortestVO = Clip("VoLbShortest");
+        lb._LongestVO = Clip("VoLbLongest");
+        lb._SmallestVO = Clip("VoLbSmallest");
+        lb._TallestVO = Clip("VoLbTallest");
+        lb._BiggestVO = Clip("VoLbBiggest");
+        lb._HelpVOs = Clips("VoLbHelp", 2);
+        lb._CorrectVOs = Clips("VoLbCorrect", 2);
+        lb._Wrong1VO = Clip("VoLbWrong1");
+        lb._Wrong2VO = Clip("VoLbWrong2");
+        lb._DefaultIdleVOs = Clips("VoLbIdle", 2);
+        lb._ClickCheckMarkIdleVO = Clip("VoLbClickCheckMark");
+        lb._BackgroundMusic = Clip("MusLunchbox");
+        lb._PickupSFX = Clip("SfxPickup");
+        lb._PutDownSFX = Clip("SfxPutDown");
+        Toolbar(lb, "UiLbMain");
+        lb.gameObject.active = true;
+
+        string[] boxes = { "LunchboxLeft", "LunchboxMiddle", "LunchboxRight" };
+        Action<string, int> pack = (item, box) =>
+        {
+            Click(lb.FindItem(item));
+            Click(lb.FindItem(boxes[box]));
+        };
+        UiItem last = null;
+        for (int q = 0; q < 3; q++)
+        {
+            // the question's three items wait in the bottom row, the labels name the ends
+            Assert.True(PlayerLoop.RunUntil(() => lb._Visible && lb.FindItem(fruit[0]) != null && lb.FindItem(fruit[0]) != last, 60));
+            Assert.Equal("Smallest", ((UiText)lb.FindItem("LeftLabel")).GetText());
+            if (q == 0)
+            {
+                // backwards: the two wrong ones come out again
+                pack(fruit[2], 0);
+                pack(fruit[1], 1);
+                pack(fruit[0], 2);
+                Click(lb.FindItem("DoneButton"));
+                Assert.True(PlayerLoop.RunUntil(() => lb.FindItem(fruit[0]).GetPosition().y == 380 && lb.FindItem(fruit[2]).GetPosition().y == 380, 30));
+                Assert.Equal(130, lb.FindItem(fruit[1]).GetPosition().y);
+                Assert.Equal("RoundProgress", RoundMeter(0));
+                pack(fruit[0], 0);
+                pack(fruit[2], 2);
+            }
+            else
+            {
+                for (int i = 0; i < 3; i++) pack(fruit[i], i);
+            }
+            last = lb.FindItem(fruit[0]);
+            Click(lb.FindItem("DoneButton"));
+            Assert.Equal("RoundFinished", RoundMeter(q));
+        }
+        Assert.True(PlayerLoop.RunUntil(() => mDoneDB._Visible, 30));
+        AssertRoundDone(3);
+    }
+
     // ---- job 41: soundbox ----
 
     [Fact]

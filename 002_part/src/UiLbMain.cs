@@ -138,7 +138,6 @@ public class UiLbMain : UiInterface
 		mIncompleteDB	= (UiXsIncompleteDB)GameObject.Find("PfUiXsAppButtons").GetComponent("UiXsIncompleteDB");			
 
 		InitializeContent();
-		mRoundIndicatorManager.SetInProgress(mRoundNum);
 	}
 	
 	private void InitializeContent()
@@ -166,6 +165,9 @@ public class UiLbMain : UiInterface
 		// One indicator step is shown per question. A round ends after this many questions.
 		mRoundIndicatorManager.SetNumRounds(mMinNumQuestionsPerRound);
 		mRoundIndicatorManager.Initialize();
+		// The meters exist from here on (the content is read after Start), so the first one is
+		// marked now.
+		mRoundIndicatorManager.SetInProgress(mRoundNum);
 		
 		mCM.BeginRound();
 		
@@ -289,7 +291,8 @@ public class UiLbMain : UiInterface
 
 	private void PlayIconAnimation()
 	{
-		if(null != mIconItems[0] && null != mIconItems[1])
+		// The icons exist once the content is read, some frames after Start.
+		if(null != mIconItems && null != mIconItems[0] && null != mIconItems[1])
 		{
 			Vector2 curPos0 = mIconItems[0].GetPosition();
 			Vector2 curPos1 = mIconItems[1].GetPosition();
