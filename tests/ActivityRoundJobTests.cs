@@ -343,6 +343,90 @@ public class ActivityRoundJobTests : EngineTest, IDisposable
         AssertRoundDone(3);
     }
 
+    // ---- job 42: critter ----
+
+    // an item in hand is let go over a point: pressed elsewhere, carried there and released (a release that is no click)
+    private static void Drop(float x, float y)
+    {
+        Play("pointer 5 460\npress A\nwait\npointer " + (int)x + " " + (int)y + "\nwait\nrelease A\nwait");
+    }
+
+    [Fact]
+    public void CritterRoundIsAnsweredIncompleteOnceThenDressedAndEndsWithTheDoneDialog()
+    {
+        UiItemInfo left = Item("CpCurtainLeft", UiItemType.ITEM, 0, 0, 320, 480);
+        UiItemInfo right = Item("CpCurtainRight", UiItemType.ITEM, 320, 0, 320, 480);
+        left._NotInteractive = right._NotInteractive = true;
+        UiCpMain cp = Level<UiCpMain>("PfUiCpMain", new[]
+        {
+            Item("BtnCpLeftBox", UiItemType.BUTTON, 150, 440, 50, 35),
+            Item("BtnCpCenterBox", UiItemType.BUTTON, 210, 440, 50, 35),
+            Item("BtnCpRightBox", UiItemType.BUTTON, 270, 440, 50, 35),
+            Item("BtnCpRecycleBin", UiItemType.BUTTON, 330, 440, 50, 35),
+            Item("BtnCpDone", UiItemType.BUTTON, 420, 440, 50, 35),
+            Item("BtnCpSpeaker", UiItemType.ANIM2D, 480, 440, 35, 35),
+            Item("AniCpLights", UiItemType.ANIM2D, 0, 0, 10, 10),
+            left, right,
+        }, typeof(CoIdleManager));
+        cp._CritterTextures = new Texture[10];
+        for (int i = 0; i < 10; i++) cp._CritterTextures[i] = Tex("CpCritter" + i, 40, 40);
+        // 0-9 bows, 10-20 hats, 21-30 shoes
+        cp._ItemTextures = new Texture[31];
+        for (int i = 0; i < 31; i++) cp._ItemTextures[i] = Tex("CpItem" + i, 20, 16);
+        cp._CritterSpotlight = Tex("CpSpotlight", 60, 10);
+        cp._LongIntrosVO = Clips("VoCpIntro", 5);
+        cp._PromptVOs = Clips("VoCpPrompt", 7);
+        cp._CorrectVOs = Clips("VoCpCorrect", 2);
+        cp._IdleVOs = Clips("VoCpIdle", 2);
+        cp._HelpVOs = Clips("VoCpHelp", 2);
+        cp._WrongVOs = Clips("VoCpWrong", 3);
+        cp._WrongFinishVOs = Clips("VoCpWrongFinish", 1);
+        cp._PickupSFX = Clip("SfxPickup");
+        cp._PutDownSFX = Clip("SfxPutDown");
+        cp._RecycleSFX = Clip("SfxRecycle");
+        cp._WrongBinSFX = Clip("SfxWrongBin");
+        cp._WrongAnswerSFX = Clip("SfxWrongAnswer");
+        cp._CorrectAnswerSFX = Clip("SfxCorrectAnswer");
+        cp._CurtainCloseFX = Clip("SfxCurtainClose");
+        cp._CurtainOpenFX = Clip("SfxCurtainOpen");
+        cp._BackgroundMusic = Clip("MusCritter");
+        Toolbar(cp, "UiCpMain");
+        cp.gameObject.active = true;
+
+        SnIChannel vo = SnChannel.FindChannel("VO_Pool", "VOChannel");
+        UiItem done = cp.FindItem("BtnCpDone");
+        for (int q = 0; q < 3; q++)
+        {
+            // the curtain opens on the critters, some already dressed, and the prompt asks for what they should wear
+            Assert.True(PlayerLoop.RunUntil(() => cp.FindItem("CpCurtainLeft").GetPosition().x <= -410
+                && Array.IndexOf(cp._PromptVOs, vo.pClip) >= 0 && !vo.pIsPlaying, 300));
+            if (q == 0)
+            {
+                Click(done);
+                Assert.True(done.IsDisabled());
+                Assert.True(PlayerLoop.RunUntil(() => !done.IsDisabled(), 30));
+                Assert.Equal("RoundProgress", RoundMeter(0));
+            }
+            // a hat, a bow and shoes from the boxes for every critter; what it wore before goes to the bin
+            foreach (UiItem area in cp.mItems.FindAll(i => i.GetName().StartsWith("critter|")))
+            {
+                Vector2 at = area.GetPosition();
+                foreach (string box in new[] { "BtnCpLeftBox", "BtnCpCenterBox", "BtnCpRightBox" })
+                {
+                    Click(cp.FindItem(box));
+                    Assert.False(Screen.showCursor);
+                    Drop(at.x + 20, at.y + 35);
+                    if (!Screen.showCursor) Drop(355, 457);
+                    Assert.True(Screen.showCursor);
+                }
+            }
+            Click(done);
+            Assert.Equal("RoundFinished", RoundMeter(q));
+        }
+        Assert.True(PlayerLoop.RunUntil(() => mDoneDB._Visible, 60));
+        AssertRoundDone(3);
+    }
+
     // ---- job 44: animal letters and numbers ----
 
     // a tile that has come up and stands still, showing the right letter or a wrong one
