@@ -175,6 +175,10 @@ public class ActivityRoundJobTests : EngineTest, IDisposable
 
         // the story (one picked from the lesson's table) is loaded and its intro told; then each page is turned
         UiText pageNumber = (UiText)ui.FindItem("PageNumberText");
+        Assert.True(PlayerLoop.RunUntil(() => story.mRightPageclickEnable, 60));
+        // nothing lies before the first page
+        Assert.True(ui.FindItem("BtnSrScrollLeft").IsDisabled());
+        Assert.False(story.mLeftPageclickEnable);
         for (int p = 2; p <= 4; p++)
         {
             Assert.True(PlayerLoop.RunUntil(() => story.mRightPageclickEnable, 60));
