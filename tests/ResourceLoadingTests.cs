@@ -54,6 +54,9 @@ public class ResourceLoadingTests : EngineTest
     [Fact]
     public void StartupDataReachesReadyFromDataFolder()
     {
+        // the startup object of another test may have loaded them
+        CoLevelData.Uninit();
+        CoGlobalListing.Uninit();
         try
         {
             Assert.Equal(UtStatus.NONE, CoLevelData.Init());

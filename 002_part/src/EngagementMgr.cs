@@ -98,7 +98,7 @@ public class EngagementMgr: MonoBehaviour
     /// Only one engagement runs at a time; further calls are ignored until the mode goes back to
     /// NONE. The camera offset and focus height are saved here so RestoreCamera can put them back.
     /// </summary>
-    public void StartEngagement(NPCAvatar npcObj, EngagementMode startMode, AudioClip customIntroVO)
+    public void StartEngagement(NPCAvatar npcObj, EngagementMode startMode, AudioClip customIntroVO = null)
 	{
 		if (mMode !=  EngagementMode.NONE)
 		{
@@ -783,7 +783,7 @@ public class EngagementMgr: MonoBehaviour
 		PlayNpcVO(mHintData.mDlg[0], true, false);					
 	}
 
-	public void PlayNpcVO(AudioClip vo, bool bInterruptable, bool bOther)
+	public void PlayNpcVO(AudioClip vo, bool bInterruptable = true, bool bOther = false)
 	{
 		if (bOther)
 		{

@@ -321,6 +321,15 @@ public class TaskManager
         get { return mQuestEndDlg; }
     }
 
+    /// <summary>
+    /// The values of pStatusMode: Motivators while quests run and their tasks are offered by NPCs
+    /// and instant messages; otherwise AvAvatarStatus.CanChangeToLevel's refusal (-100 to -103).
+    /// </summary>
+    public static class TaskSTATUSMODES
+    {
+        public const int Motivators = AvAvatarStatus.AS_NO_ERROR;
+    }
+
     public int pStatusMode
     {
         get { return mStatusMode; }

@@ -262,7 +262,7 @@ public class UiMovieMain : UiMoviePlayer
         // Pause stays disabled while playing and is re-enabled only in StopMovie.
         UiPauseMenu.pDisablePause = true;
         // Quest data is saved only when watching this movie completed a task.
-        Transform qTask = TaskManager.CheckForTaskCompletion("WatchMovie", mvName);
+        Task qTask = TaskManager.CheckForTaskCompletion("WatchMovie", mvName);
 		if (qTask!=null)
 		{
 			TaskManager.pInstance.SaveQuestData();

@@ -746,7 +746,7 @@ public class UiPetHouseMain : UiInterface
 	{
 		if (this.mCurSelectedIdx != -1)
 		{
-			if(TaskManager.CheckForTaskCompletion("PetVisit") != null)
+			if(TaskManager.CheckForTaskCompletion("PetVisit", "") != null)
 			{
 				TaskManager.pInstance.SaveQuestData();
 			}
