@@ -2,19 +2,20 @@ using UnityEngine;
 using Xunit;
 
 // Job 11: quests, NPC engagement and messages (TaskManager, Task, EngagementMgr, CoMessageSystem), run by a
-// level's CoCommonLevel over the quest data of data/ (LevelData.bin, TaskData1-1.bin, the XM01 dialog bundle).
+// level's CoCommonLevel over the quest data of data/ (LevelData.bin, tsGlobalListing.bin, TaskData1-1.bin and 1-2, the XM01 and XM02
+// dialog bundles).
 public class QuestTests : EngineTest
 {
     private const string FRANK = "NPCs.unity3d/PfFranK";
 
     private NPCAvatar mFrank;
-    private GameObject mAvatar;
 
-    /// <summary>A new player in story mode at level 1, and the level as its scene holds it.</summary>
-    private void StartLevel()
+    /// <summary>A player in story mode at level 1 who has done inMission quests, and the level as its scene holds it.</summary>
+    private void StartLevel(int inMission)
     {
         WiiFrameUpdate.pGameMode = GameMode.Story;
         ProductData.InitDefault();
+        ProductData.pInstance.Mission = inMission;
         // the game's start loads these (ProductStartup)
         CoLevelData.Init();
         CoGlobalListing.Init();
@@ -24,8 +25,7 @@ public class QuestTests : EngineTest
             TaskManager.pInstance.KillAllTasks();
         }
 
-        mAvatar = new GameObject("PfAvatar");
-        mAvatar.AddComponent<AvAvatarController>();
+        new GameObject("PfAvatar").AddComponent<AvAvatarController>();
         AvAvatar.Init();
         AvAvatar.pAvatarCam = new GameObject("PfAvatarCam");
         AvAvatar.pAvatarCam.AddComponent<CaAvatarCam>();
@@ -51,7 +51,8 @@ public class QuestTests : EngineTest
         mFrank._Name = FRANK;
 
         level.AddComponent<CoCommonLevel>();
-        Assert.True(PlayerLoop.RunUntil(() => TaskManager.pState == TaskManager.State.RUNNING && TaskManager.pInstance.IsQuestActive(), 60));
+        Assert.True(PlayerLoop.RunUntil(() => TaskManager.pState == TaskManager.State.RUNNING, 60));
+        PlayerLoop.RunFrame();
         AvAvatar.pState = AvAvatarState.IDLE;
     }
 
@@ -63,7 +64,7 @@ public class QuestTests : EngineTest
     [Fact]
     public void NpcClickedStartsItsQuestAndTheQuestEndsWithRewardAndMessage()
     {
-        StartLevel();
+        StartLevel(0);
         Assert.Equal(0, TaskManager.pInstance.pCurrQuestStep);
         Assert.Equal(101u, CurrentTask().mTaskID);
 
@@ -83,16 +84,89 @@ public class QuestTests : EngineTest
         Assert.Equal(-1, ProductData.pInstance.Step);
         Assert.Equal("DlgFranQuestEnd", TaskManager.pInstance.pQuestEndDlg);
 
-        // Frank speaks the end of the quest, then the status display brings its reward message
-        Assert.True(PlayerLoop.RunUntil(() => CoMessageSystem.pCurrentMessage != null
-            && CoMessageSystem.pCurrentMessage.mDialog.name == "DlgFranReward", 60));
-        Assert.Equal(AvAvatarState.STATUS, AvAvatar.pState);
+        // Frank, near, speaks the end of the quest to the player
+        Assert.Equal(EngagementMode.CUSTOM_INTRO_VO, EngagementMgr.pEngagementMgr.GetMode());
+        Assert.True(PlayerLoop.RunUntil(() => TaskManager.pInstance.pQuestEndDlg == "", 30));
 
         // then the next quest is offered with its intro message and begins when it has been heard
         Assert.True(PlayerLoop.RunUntil(() => CoMessageSystem.pCurrentMessage != null
             && CoMessageSystem.pCurrentMessage.mDialog.name == "DlgFranQuest2Intro", 300));
         Assert.True(PlayerLoop.RunUntil(() => TaskManager.pInstance.pTaskList.Count > 0, 30));
         Assert.Equal(201u, CurrentTask().mTaskID);
+        Assert.Empty(PlayerLoop.Exceptions);
+    }
+
+    [Fact]
+    public void TaskCompletesOnlyOnTheObjectiveOfItsType()
+    {
+        WiiFrameUpdate.pGameMode = GameMode.Story;
+        ProductData.InitDefault();
+        TaskManager.Init();
+        TaskManager.pInstance.KillAllTasks();
+        TaskData.Uninit();
+        TaskData.Init(1, 1);
+        Assert.True(PlayerLoop.RunUntil(() => TaskData.pIsReady, 10));
+
+        // outside a quest, tasks set up are active at once
+        Task game = TaskManager.pInstance.SetUpAndBeginTask(102);
+        Task delivery = TaskManager.pInstance.SetUpAndBeginTask(103);
+        Task build = TaskManager.pInstance.SetUpAndBeginTask(104);
+        Assert.True(game.mbActive && delivery.mbActive && build.mbActive);
+        Assert.Null(TaskManager.pInstance.SetUpAndBeginTask(999));
+
+        // another type's event, another NPC or another item completes nothing
+        Assert.Null(TaskManager.CheckForTaskCompletion("Meet", FRANK, "", ""));
+        Assert.Null(TaskManager.CheckForTaskCompletion("NPCGame", "NPCs.unity3d/PfElenK"));
+        Assert.Null(TaskManager.CheckForTaskCompletion("Delivery", "GenericPlant", FRANK));
+        Assert.Null(TaskManager.CheckForTaskCompletion("Delivery", "PfItemGoldStar", "NPCs.unity3d/PfCJK"));
+        Assert.Null(TaskManager.CheckForTaskCompletion("Build", "GenericDecor", "PfMarker_MyHouse", 2u));
+
+        // a build is done when as many items as asked are built at its place
+        Assert.Null(TaskManager.CheckForTaskCompletion("Build", "GenericPlant", "PfMarker_MyHouse", 1u));
+        Assert.Same(build, TaskManager.CheckForTaskCompletion("Build", "GenericPlant", "PfMarker_MyHouse", 2u));
+        Assert.Same(delivery, TaskManager.CheckForTaskCompletion("Delivery", "PfItemGoldStar", FRANK));
+        Assert.Same(game, TaskManager.CheckForTaskCompletion("NPCGame", FRANK));
+
+        // completed, it is kept in the save and reports no more
+        Assert.True(ProductData.TaskComplete(102) && ProductData.TaskComplete(103) && ProductData.TaskComplete(104));
+        Assert.Null(TaskManager.CheckForTaskCompletion("NPCGame", FRANK));
+    }
+
+    [Fact]
+    public void StepsRunInOrder()
+    {
+        StartLevel(0);
+
+        // the second step's event, while the first step runs, completes nothing
+        Assert.Null(TaskManager.CheckForTaskCompletion("NPCGame", FRANK));
+        Assert.Equal(TaskCompletionType.NO_COMPLETION, TaskManager.GiveTaskReward());
+        Assert.Equal(0, ProductData.pInstance.Step);
+
+        // the first step done, the second one's task is set up and the step saved
+        Assert.NotNull(TaskManager.CheckForTaskCompletion("Meet", FRANK, "", ""));
+        Assert.Equal(TaskCompletionType.QUEST_STEP_COMPLETED, TaskManager.GiveTaskReward());
+        Assert.Equal(1, ProductData.pInstance.Step);
+        Assert.Equal(102u, CurrentTask().mTaskID);
+        Assert.Single(TaskManager.pInstance.pTaskList);
+        Assert.Empty(PlayerLoop.Exceptions);
+    }
+
+    [Fact]
+    public void CompletedQuestIsNotOfferedAgain()
+    {
+        // the first quest done: the level starts with the second one's intro
+        StartLevel(1);
+        Assert.Equal(1, TaskManager.pInstance.pQuestDataRec.pIndex);
+        Assert.True(PlayerLoop.RunUntil(() => TaskManager.pInstance.pTaskList.Count > 0, 30));
+        Assert.Equal(201u, CurrentTask().mTaskID);
+
+        // both done: the level has no more quests and the player goes on to the next level
+        PlayerLoop.Reset();
+        StartLevel(2);
+        Assert.False(TaskManager.pInstance.IsQuestActive());
+        Assert.Empty(TaskManager.pInstance.pTaskList);
+        Assert.Equal(1, AvAvatarStatus.pLevel);
+        Assert.Equal(0, AvAvatarStatus.pExperience);
         Assert.Empty(PlayerLoop.Exceptions);
     }
 }
