@@ -10,12 +10,21 @@ public class QuestTests : EngineTest
 
     private NPCAvatar mFrank;
 
+    /// <summary>A new game's save data in story mode, as the game menu starts it.</summary>
+    private static void NewPlayer()
+    {
+        WiiFrameUpdate.pGameMode = GameMode.Story;
+        WsWebService.InitGameSaveData();
+        ProductData.Init();
+    }
+
     /// <summary>A player in story mode at level 1 who has done inMission quests, and the level as its scene holds it.</summary>
     private void StartLevel(int inMission)
     {
-        WiiFrameUpdate.pGameMode = GameMode.Story;
-        ProductData.InitDefault();
+        NewPlayer();
+        // as the end of a quest saves it: the quests done, none under way
         ProductData.pInstance.Mission = inMission;
+        ProductData.pInstance.Step = -1;
         // the game's start loads these (ProductStartup)
         CoLevelData.Init();
         CoGlobalListing.Init();
@@ -99,8 +108,7 @@ public class QuestTests : EngineTest
     [Fact]
     public void TaskCompletesOnlyOnTheObjectiveOfItsType()
     {
-        WiiFrameUpdate.pGameMode = GameMode.Story;
-        ProductData.InitDefault();
+        NewPlayer();
         TaskManager.Init();
         TaskManager.pInstance.KillAllTasks();
         TaskData.Uninit();

@@ -11,6 +11,8 @@ public abstract class StartupTest : EngineTest
     {
         // the console's buttons latch their flags until the game restarts; a test starts with none
         WiiFrameUpdate.pWiiSystemFlags = WiiSystemFlags.NONE;
+        // and as on a first start no game mode is kept, so ProductStartup reloads no slot
+        WiiFrameUpdate.pGameMode = GameMode.Restart;
     }
 
     protected static void StartGame()
