@@ -68,7 +68,35 @@ public static class Program
             Console.WriteLine("Player: startup scripts still out of the build: " + string.Join(", ", missing.ToArray()));
         }
         go.active = true;
+
+        // the loading screen the startup level holds, kept across levels
+        GameObject screen = new GameObject("PfWiiLoadingScreen");
+        screen.active = false;
+        if (FindScript("WiiLoadingScreen") != null)
+        {
+            SetLevelFields(screen.AddComponent("WiiLoadingScreen"));
+        }
+        screen.active = true;
+        new GameObject("PlayerLevels").AddComponent<PlayerLevels>();
         return go;
+    }
+
+    /// <summary>What the engine does on a level load: the levels the start passes through hold their objects.</summary>
+    private class PlayerLevels : MonoBehaviour
+    {
+        private void Awake()
+        {
+            DontDestroyOnLoad(gameObject);
+        }
+
+        private void OnLevelWasLoaded(int level)
+        {
+            // the transition level holds the script that goes on to the level asked for
+            if (Application.loadedLevelName == "LoadTransition" && FindScript("WiiLoadTransition") != null)
+            {
+                new GameObject("PfLoadTransition").AddComponent("WiiLoadTransition");
+            }
+        }
     }
 
     private static Type FindScript(string name)
@@ -98,6 +126,12 @@ public static class Program
                 break;
             case "UiStartup":
                 Set(c, "_SplashTime", 2f);
+                break;
+            case "WiiLoadingScreen":
+                Set(c, "_ImageTextures", new Texture[] { blank, new Texture2D(4, 4) });
+                Set(c, "_FadeTexture", blank);
+                Set(c, "_FadeTime", 0.5f);
+                Set(c, "_ChangeDelay", 0f);
                 break;
         }
     }

@@ -53,7 +53,10 @@ public class GameMenuJobTests : StartupTest
     // the game started, then GameMenu's objects as the level holds them
     private UiStartGame StartToGameMenu()
     {
+        // the start loads GameMenu after its splash time; the level's objects are built once it has
         StartGame();
+        Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "GameMenu", 300));
+        RsResourceManager.DestroyLoadScreen();
 
         Camera startCam = (Camera)new GameObject("StartCamera").AddComponent(typeof(Camera));
         Camera menuCam = (Camera)new GameObject("MenuCamera").AddComponent(typeof(Camera));

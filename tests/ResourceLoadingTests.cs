@@ -54,6 +54,9 @@ public class ResourceLoadingTests : EngineTest
     [Fact]
     public void StartupDataReachesReadyFromDataFolder()
     {
+        // the startup object of another test may have loaded them
+        CoLevelData.Uninit();
+        CoGlobalListing.Uninit();
         try
         {
             Assert.Equal(UtStatus.NONE, CoLevelData.Init());
@@ -64,7 +67,7 @@ public class ResourceLoadingTests : EngineTest
             Assert.True(CoLevelData.pIsReady);
             Assert.True(CoGlobalListing.pIsReady);
             Assert.Equal(5, CoLevelData.GetRecordCount());
-            Assert.Equal(1, CoGlobalListing.GetRecordCount());
+            Assert.Equal(2, CoGlobalListing.GetRecordCount());
             Assert.Equal("GenericPlant", CoGlobalListing.GetValueByObjectNsName<string>(CoGlobalListing.tfUniqueNameKey, "GenericPlant"));
         }
         finally

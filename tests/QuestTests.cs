@@ -1,0 +1,180 @@
+using UnityEngine;
+using Xunit;
+
+// Job 11: quests, NPC engagement and messages (TaskManager, Task, EngagementMgr, CoMessageSystem), run by a
+// level's CoCommonLevel over the quest data of data/ (LevelData.bin, tsGlobalListing.bin, TaskData1-1.bin and 1-2, the XM01 and XM02
+// dialog bundles).
+public class QuestTests : EngineTest
+{
+    private const string FRANK = "NPCs.unity3d/PfFranK";
+
+    private NPCAvatar mFrank;
+
+    /// <summary>A new game's save data in story mode, as the game menu starts it.</summary>
+    private static void NewPlayer()
+    {
+        WiiFrameUpdate.pGameMode = GameMode.Story;
+        WsWebService.InitGameSaveData();
+        ProductData.Init();
+    }
+
+    /// <summary>A player in story mode at level 1 who has done inMission quests, and the level as its scene holds it.</summary>
+    private void StartLevel(int inMission)
+    {
+        NewPlayer();
+        // as the end of a quest saves it: the quests done, none under way
+        ProductData.pInstance.Mission = inMission;
+        ProductData.pInstance.Step = -1;
+        // the game's start loads these (ProductStartup)
+        CoLevelData.Init();
+        CoGlobalListing.Init();
+        if (TaskManager.pInstance != null)
+        {
+            // the quest state of the last level played
+            TaskManager.pInstance.KillAllTasks();
+        }
+
+        new GameObject("PfAvatar").AddComponent<AvAvatarController>();
+        AvAvatar.Init();
+        AvAvatar.pAvatarCam = new GameObject("PfAvatarCam");
+        AvAvatar.pAvatarCam.AddComponent<CaAvatarCam>();
+        UiBookPopUp popup = new GameObject("PfUiBookPopUp").AddComponent<UiBookPopUp>();
+        popup._BadgeBoardAppearSnd = new SnSound();
+
+        GameObject level = new GameObject("PfCommonLevel");
+        GameObject toolbar = new GameObject("PfUiToolbar");
+        toolbar.transform.parent = level.transform;
+        toolbar.AddComponent<UiToolbar>();
+        NPCManager npcs = level.AddComponent<NPCManager>();
+        npcs._NPCInfo = new NPCManager.Info[0];
+        AudioClip greeting = new AudioClip();
+        greeting.name = "DlgFranGreet";
+        npcs._NPCAudio = new[] { greeting };
+        level.AddComponent<CoMessageSystem>();
+        new GameObject("PfEngagementMgr").AddComponent<EngagementMgr>();
+
+        GameObject frank = new GameObject("PfFranK");
+        frank.transform.position = new Vector3(20f, 0f, 0f);
+        frank.AddComponent<ObClickable>();
+        mFrank = frank.AddComponent<NPCAvatar>();
+        mFrank._Name = FRANK;
+
+        level.AddComponent<CoCommonLevel>();
+        Assert.True(PlayerLoop.RunUntil(() => TaskManager.pState == TaskManager.State.RUNNING, 60));
+        PlayerLoop.RunFrame();
+        AvAvatar.pState = AvAvatarState.IDLE;
+    }
+
+    private Task CurrentTask()
+    {
+        return TaskManager.pInstance.pTaskList.First.Value;
+    }
+
+    [Fact]
+    public void NpcClickedStartsItsQuestAndTheQuestEndsWithRewardAndMessage()
+    {
+        StartLevel(0);
+        Assert.Equal(0, TaskManager.pInstance.pCurrQuestStep);
+        Assert.Equal(101u, CurrentTask().mTaskID);
+
+        // the player clicks Frank: the avatar walks to him, and meeting him completes the first step
+        mFrank.gameObject.GetComponent<ObClickable>().OnMouseEnter();
+        mFrank.gameObject.GetComponent<ObClickable>().OnMouseUp();
+        Assert.True(PlayerLoop.RunUntil(() => EngagementMgr.pEngagementMgr.GetMode() == EngagementMode.NORMAL, 200));
+        Assert.True(PlayerLoop.RunUntil(() => TaskManager.pInstance.pCurrQuestStep == 1, 30));
+        Assert.True(ProductData.TaskComplete(101));
+        Assert.Equal(102u, CurrentTask().mTaskID);
+        Assert.True(PlayerLoop.RunUntil(() => EngagementMgr.pEngagementMgr.GetMode() == EngagementMode.NONE, 30));
+
+        // Frank's game won reports the second step's task; the reward of the quest follows
+        Assert.Same(CurrentTask(), TaskManager.CheckForTaskCompletion("NPCGame", FRANK));
+        Assert.Equal(TaskCompletionType.QUEST_STEP_COMPLETED, TaskManager.GiveTaskReward());
+        Assert.Equal(1, AvAvatarStatus.pExperience);
+        Assert.Equal(-1, ProductData.pInstance.Step);
+        Assert.Equal("DlgFranQuestEnd", TaskManager.pInstance.pQuestEndDlg);
+
+        // Frank, near, speaks the end of the quest to the player
+        Assert.Equal(EngagementMode.CUSTOM_INTRO_VO, EngagementMgr.pEngagementMgr.GetMode());
+        Assert.True(PlayerLoop.RunUntil(() => TaskManager.pInstance.pQuestEndDlg == "", 30));
+
+        // then the next quest is offered with its intro message and begins when it has been heard
+        Assert.True(PlayerLoop.RunUntil(() => CoMessageSystem.pCurrentMessage != null
+            && CoMessageSystem.pCurrentMessage.mDialog.name == "DlgFranQuest2Intro", 300));
+        Assert.True(PlayerLoop.RunUntil(() => TaskManager.pInstance.pTaskList.Count > 0, 30));
+        Assert.Equal(201u, CurrentTask().mTaskID);
+        Assert.Empty(PlayerLoop.Exceptions);
+    }
+
+    [Fact]
+    public void TaskCompletesOnlyOnTheObjectiveOfItsType()
+    {
+        NewPlayer();
+        TaskManager.Init();
+        TaskManager.pInstance.KillAllTasks();
+        TaskData.Uninit();
+        TaskData.Init(1, 1);
+        Assert.True(PlayerLoop.RunUntil(() => TaskData.pIsReady, 10));
+
+        // outside a quest, tasks set up are active at once
+        Task game = TaskManager.pInstance.SetUpAndBeginTask(102);
+        Task delivery = TaskManager.pInstance.SetUpAndBeginTask(103);
+        Task build = TaskManager.pInstance.SetUpAndBeginTask(104);
+        Assert.True(game.mbActive && delivery.mbActive && build.mbActive);
+        Assert.Null(TaskManager.pInstance.SetUpAndBeginTask(999));
+
+        // another type's event, another NPC or another item completes nothing
+        Assert.Null(TaskManager.CheckForTaskCompletion("Meet", FRANK, "", ""));
+        Assert.Null(TaskManager.CheckForTaskCompletion("NPCGame", "NPCs.unity3d/PfElenK"));
+        Assert.Null(TaskManager.CheckForTaskCompletion("Delivery", "GenericPlant", FRANK));
+        Assert.Null(TaskManager.CheckForTaskCompletion("Delivery", "PfItemGoldStar", "NPCs.unity3d/PfCJK"));
+        Assert.Null(TaskManager.CheckForTaskCompletion("Build", "GenericDecor", "PfMarker_MyHouse", 2u));
+
+        // a build is done when as many items as asked are built at its place
+        Assert.Null(TaskManager.CheckForTaskCompletion("Build", "GenericPlant", "PfMarker_MyHouse", 1u));
+        Assert.Same(build, TaskManager.CheckForTaskCompletion("Build", "GenericPlant", "PfMarker_MyHouse", 2u));
+        Assert.Same(delivery, TaskManager.CheckForTaskCompletion("Delivery", "PfItemGoldStar", FRANK));
+        Assert.Same(game, TaskManager.CheckForTaskCompletion("NPCGame", FRANK));
+
+        // completed, it is kept in the save and reports no more
+        Assert.True(ProductData.TaskComplete(102) && ProductData.TaskComplete(103) && ProductData.TaskComplete(104));
+        Assert.Null(TaskManager.CheckForTaskCompletion("NPCGame", FRANK));
+    }
+
+    [Fact]
+    public void StepsRunInOrder()
+    {
+        StartLevel(0);
+
+        // the second step's event, while the first step runs, completes nothing
+        Assert.Null(TaskManager.CheckForTaskCompletion("NPCGame", FRANK));
+        Assert.Equal(TaskCompletionType.NO_COMPLETION, TaskManager.GiveTaskReward());
+        Assert.Equal(0, ProductData.pInstance.Step);
+
+        // the first step done, the second one's task is set up and the step saved
+        Assert.NotNull(TaskManager.CheckForTaskCompletion("Meet", FRANK, "", ""));
+        Assert.Equal(TaskCompletionType.QUEST_STEP_COMPLETED, TaskManager.GiveTaskReward());
+        Assert.Equal(1, ProductData.pInstance.Step);
+        Assert.Equal(102u, CurrentTask().mTaskID);
+        Assert.Single(TaskManager.pInstance.pTaskList);
+        Assert.Empty(PlayerLoop.Exceptions);
+    }
+
+    [Fact]
+    public void CompletedQuestIsNotOfferedAgain()
+    {
+        // the first quest done: the level starts with the second one's intro
+        StartLevel(1);
+        Assert.Equal(1, TaskManager.pInstance.pQuestDataRec.pIndex);
+        Assert.True(PlayerLoop.RunUntil(() => TaskManager.pInstance.pTaskList.Count > 0, 30));
+        Assert.Equal(201u, CurrentTask().mTaskID);
+
+        // both done: the level has no more quests and the player goes on to the next level
+        PlayerLoop.Reset();
+        StartLevel(2);
+        Assert.False(TaskManager.pInstance.IsQuestActive());
+        Assert.Empty(TaskManager.pInstance.pTaskList);
+        Assert.Equal(1, AvAvatarStatus.pLevel);
+        Assert.Equal(0, AvAvatarStatus.pExperience);
+        Assert.Empty(PlayerLoop.Exceptions);
+    }
+}
