@@ -36,6 +36,7 @@ public class DtStar : MonoBehaviour
     {
         mDtMain = (DtDotsMain)(GameObject.Find("PfDtMain").GetComponent("DtDotsMain"));
         mOrigScale = transform.localScale;
+        mActive = true;
     }
 
     // rotate the stars as part of our sparkle effect. Spin until stopped, then settle at 0 degrees.
