@@ -96,6 +96,36 @@ public class LessonActivitiesJobTests : EngineTest
         return ((UiInterface)appButtons.GetComponent(box))._Visible;
     }
 
+    // the pointer to the middle of the item as it stands on the screen now
+    private static string At(UiItem item)
+    {
+        Rect r = item.GetRenderRectOnScreen();
+        return (int)(r.x + r.width / 2) + " " + (int)(r.y + r.height / 2);
+    }
+
+    private static void Click(UiItem item)
+    {
+        Play("click " + At(item));
+    }
+
+    // a drop: A goes down off the target, the pointer moves onto it and A comes up there
+    private static void DropOn(UiItem target)
+    {
+        Play("pointer 630 5\npress A\nwait 1\npointer " + At(target) + "\nwait 1\nrelease A\nwait 1");
+    }
+
+    private static GameObject RoundIndicator()
+    {
+        GameObject go = new GameObject("PfRoundIndicator");
+        go.active = false;
+        UiRoundIndicator rounds = (UiRoundIndicator)go.AddComponent(typeof(UiRoundIndicator));
+        rounds._RoundMeterEmpty = new Texture2D(20, 20);
+        rounds._RoundMeterProgress = new Texture2D(20, 20);
+        rounds._RoundMeterFinished = new Texture2D(20, 20);
+        rounds._MaxRoundsInRow = 5;
+        return go;
+    }
+
     [Fact]
     public void ConnectTheDotsTakesTheStarsInOrderAndRevealsThePicture()
     {
@@ -172,6 +202,74 @@ public class LessonActivitiesJobTests : EngineTest
         Assert.Null(GameObject.Find("Dot00"));
         Assert.True(dots._FullImagePlane.renderer.material.color.a > 0.9f);
         Assert.False(Shown(bar, typeof(UiXsIncompleteDB)));
+        Assert.Empty(PlayerLoop.Exceptions);
+    }
+
+    [Fact]
+    public void CratesTakeEachShapeToItsBasketOverTwoRounds()
+    {
+        GameObject go = new GameObject("PfUiCrMain");
+        go.active = false;
+        UiCrMain crates = (UiCrMain)go.AddComponent(typeof(UiCrMain));
+        crates._ScreenHorRes = 800;
+        crates._ScreenVerRes = 600;
+        List<UiItemInfo> items = new List<UiItemInfo>();
+        items.Add(Item("BtnCrSpeaker", UiItemType.ANIM2D, 700, 20, 60, 60));
+        for (int i = 1; i <= 5; i++) items.Add(Item("CrBaloon" + i, UiItemType.ITEM, i * 120, 50, 60, 80));
+        for (int i = 1; i <= 2; i++)
+        {
+            items.Add(Item("CrDisplayBaloon" + i, UiItemType.ITEM, 300 * i - 150, -430, 200, 200));
+            items.Add(Item("BtnCrBasket" + i, UiItemType.BUTTON, 300 * i - 150, -200, 200, 150));
+        }
+        for (int i = 1; i <= 4; i++)
+        {
+            items.Add(Item("CrCloudBkg" + i, UiItemType.ITEM, 180 * i - 150 - 750, 380, 110, 110));
+            UiItemInfo cloud = Item("BtnCrCloud" + i, UiItemType.BUTTON, 0, 0, 100, 100);
+            cloud._Bitmap = new Texture2D(100, 100);
+            items.Add(cloud);
+        }
+        crates._ItemInfo = items.ToArray();
+        crates._BasketTextures = new[] { Tex("BasketRight"), Tex("BasketLit"), Tex("Basket"), Tex("BasketWrong") };
+        crates._LongIntroVO = Clip("VoCrIntro");
+        crates._ShortIntroVO = Clip("VoCrShortIntro");
+        crates._WinVO = Clip("VoCrWin");
+        crates._LoseVOs = Clips("VoCrLose", 2);
+        crates._IdleVO = Clip("VoCrIdle");
+        crates._HelpVOs = Clips("VoCrHelp", 1);
+        crates._DirectionsVOs = Clips("VoCrDirections", 2);
+        crates._BackgroundMusic = Clip("MusCr");
+        crates._PickupSFX = Clip("SfxCrPickup");
+        crates._SelectedSFX = Clip("SfxCrSelected");
+        crates._CorrectSFX = Clip("SfxCrCorrect");
+        crates._WrongSFX = Clip("SfxCrWrong");
+        GameObject rounds = RoundIndicator();
+        GameObject bar = AppButtons(go, "UiCrMain");
+        Activate(rounds, bar, go);
+
+        // each round: the balloons come down with a shape in each basket, and four coloured shapes in the clouds
+        for (int round = 0; round < 2; round++)
+        {
+            PlayerLoop.RunUntil(() => crates.FindItem("CrDisplayBaloon1").GetPosition().y >= -130f, 200);
+            PlayerLoop.RunFrames(10);
+            for (int i = 1; i <= 4; i++)
+            {
+                UiItem cloud = crates.FindItem("BtnCrCloud" + i);
+                string answer = cloud.FindChildItemAt(0).GetName();
+                bool first = answer.EndsWith(crates.FindItem("BtnCrBasket1").FindChildItemAt(0).GetTexture().name.Substring(5));
+                bool wrong = round == 0 && i == 1;
+                Click(cloud);
+                DropOn(crates.FindItem(first != wrong ? "BtnCrBasket1" : "BtnCrBasket2"));
+                Assert.Equal(wrong ? "VoCrLose" : "VoCrWin", VoPlaying().TrimEnd('0', '1'));
+                Assert.False(cloud.IsVisible());
+                PlayerLoop.RunFrames(3);
+            }
+        }
+
+        // seven of eight right: the lesson is done
+        Assert.True(PlayerLoop.RunUntil(() => Shown(bar, typeof(UiXsDoneDB)), 300));
+        Assert.True(CmLessonData.pCurMastered);
+        Click(((UiInterface)bar.GetComponent(typeof(UiXsDoneDB))).FindItem("BtnDoneDB"));
+        Assert.False(crates._Visible);
         Assert.Empty(PlayerLoop.Exceptions);
     }
 }

@@ -4,7 +4,7 @@ public class ProductConfig
 {
 	static int mResetFadeTime;
 	static Vector2 mResetTextureSize;
-	static string[] mTexturesUsed;
+	static string[] mTexturesUsed = new string[2];
 
 	public static int pResetFadeTime {
 		get { return mResetFadeTime; }
