@@ -272,4 +272,93 @@ public class LessonActivitiesJobTests : EngineTest
         Assert.False(crates._Visible);
         Assert.Empty(PlayerLoop.Exceptions);
     }
+
+    [Fact]
+    public void ChestSequenceIsFilledInOrderAndCheckedWithTheDoneButton()
+    {
+        new GameObject("SqBackground");
+        new GameObject("SqBackgroundJewels");
+        new GameObject("SqChestCrab").AddComponent(typeof(Animation));
+        GameObject go = new GameObject("PfUiSqMain");
+        go.active = false;
+        UiSqMain chest = (UiSqMain)go.AddComponent(typeof(UiSqMain));
+        go.AddComponent(typeof(CoIdleManager));
+        chest._ScreenHorRes = 800;
+        chest._ScreenVerRes = 600;
+        List<UiItemInfo> items = new List<UiItemInfo>();
+        items.Add(Item("BtnSqDone", UiItemType.BUTTON, 620, 460, 120, 60));
+        items.Add(Item("BtnSqSpeaker", UiItemType.ANIM2D, 700, 20, 60, 60));
+        for (int i = 1; i <= 8; i++)
+        {
+            items.Add(Item("SqDestSlot" + i, UiItemType.BUTTON, i * 85, 100, 70, 70));
+            items.Add(Item("SqDestText" + i, UiItemType.TEXT, i * 85, 180, 70, 30));
+            UiItemInfo src = Item("SqSrcSlot" + i, UiItemType.BUTTON, i * 85, 300, 70, 70);
+            UiItemInfo label = Item("SqSrcText" + i, UiItemType.TEXT, 0, 0, 70, 70);
+            label._NotInteractive = true;
+            src._ChildItemInfo = new UiItemInfoC[] { label };
+            items.Add(src);
+        }
+        chest._ItemInfo = items.ToArray();
+        chest._LongIntrosVO = Clips("VoSqIntro", 3);
+        chest._HelpVOs = Clips("VoSqHelp", 1);
+        chest._CorrectVOs = Clips("VoSqCorrect", 2);
+        chest._WrongVOs = Clips("VoSqWrong", 2);
+        chest._CorrectSeqVO = Clip("VoSqCorrectSeq");
+        chest._BackgroundMusic = Clip("MusSq");
+        chest._CrabWinSFX = Clips("SfxCrabWin", 1);
+        chest._CrabLoseSFX = Clips("SfxCrabLose", 1);
+        chest._CrabIdleSFX = Clip("SfxCrabIdle");
+        chest._CrabSleepSFX = Clip("SfxCrabSleep");
+        chest._SlotStill = Tex("SlotStill");
+        chest._SlotHi = Tex("SlotHi");
+        chest._SquareCorrect = Tex("SquareCorrect");
+        chest._SquareHi = Tex("SquareHi");
+        chest._SquareIncorrect = Tex("SquareIncorrect");
+        chest._SquareStill = Tex("SquareStill");
+        GameObject rounds = RoundIndicator();
+        GameObject bar = AppButtons(go, "UiSqMain");
+        Activate(rounds, bar, go);
+
+        // three sequences of four letters, two of each to be carried from the pool into the chest's empty slots
+        for (int round = 0; round < 3; round++)
+        {
+            PlayerLoop.RunUntil(() => chest._Visible && chest.FindItem("SqSrcSlot1").IsVisible(), 100);
+            PlayerLoop.RunFrames(5);
+            List<UiItem> empty = new List<UiItem>();
+            for (int i = 1; i <= 4; i++)
+            {
+                if (((UiText)chest.FindItem("SqDestText" + i)).GetText() == "") empty.Add(chest.FindItem("SqDestSlot" + i));
+            }
+            Assert.Equal(2, empty.Count);
+            UiItem done = chest.FindItem("BtnSqDone");
+            bool wrong = round == 0;
+            Click(chest.FindItem("SqSrcSlot1"));
+            Click(empty[wrong ? 1 : 0]);
+            Assert.True(done.IsDisabled());
+            Click(chest.FindItem("SqSrcSlot2"));
+            Click(empty[wrong ? 0 : 1]);
+            Assert.False(done.IsDisabled());
+            Click(done);
+            Assert.StartsWith(wrong ? "VoSqWrong" : "VoSqCorrect", VoPlaying());
+            if (wrong)
+            {
+                // the misplaced letters go back to the pool; placed right they pass, though only the first check counts
+                PlayerLoop.RunFrames(5);
+                Assert.True(chest.FindItem("SqSrcSlot1").IsVisible());
+                Assert.True(done.IsDisabled());
+                Click(chest.FindItem("SqSrcSlot1"));
+                Click(empty[0]);
+                Click(chest.FindItem("SqSrcSlot2"));
+                Click(empty[1]);
+                Click(done);
+                Assert.StartsWith("VoSqCorrect", VoPlaying());
+            }
+            PlayerLoop.RunFrames(10);
+        }
+
+        // one of three wrong at first: mastered against the lesson's 10% target
+        Assert.True(PlayerLoop.RunUntil(() => Shown(bar, typeof(UiXsDoneDB)), 100));
+        Assert.True(CmLessonData.pCurMastered);
+        Assert.Empty(PlayerLoop.Exceptions);
+    }
 }
