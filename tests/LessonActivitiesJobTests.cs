@@ -361,4 +361,167 @@ public class LessonActivitiesJobTests : EngineTest
         Assert.True(CmLessonData.pCurMastered);
         Assert.Empty(PlayerLoop.Exceptions);
     }
+
+    // a bug or notepad icon of one shape: its body is the MainRoot child, which the game colours and hit-tests
+    private static GameObject BugPrefab(string name, bool bug)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.position = new Vector3(100f, 0f, 100f);
+        if (bug) go.AddComponent(typeof(BuBugBehavior));
+        go.AddComponent(typeof(Animation));
+        GameObject body = Plane("MainRoot");
+        body.transform.parent = go.transform;
+        body.transform.localPosition = Vector3.zero;
+        body.renderer.material.color = Color.white;
+        return go;
+    }
+
+    // the pointer over a point of the ground, as the level's camera looking down shows it
+    private static string Over(Vector3 world)
+    {
+        Vector3 screen = Camera.main.WorldToScreenPoint(world);
+        return (int)Math.Round(screen.x) + " " + (int)Math.Round(Screen.height - screen.y);
+    }
+
+    // a point on this bug's body (a unit box around it) that no other bug's body but those of the kind wanted covers,
+    // with room for the bugs' walk over the two frames of a click; null if there is none
+    private static Vector3? Spot(BuBugBehavior bug, Predicate<BuBugBehavior> wanted)
+    {
+        Vector3 p = bug.transform.Find("MainRoot").position;
+        for (int i = 0; i < 25; i++)
+        {
+            Vector3 at = p + new Vector3(0.35f * (i % 5 - 2) / 2f, 0f, 0.35f * (i / 5 - 2) / 2f);
+            bool free = true;
+            foreach (BuBugBehavior other in UnityEngine.Object.FindObjectsOfType(typeof(BuBugBehavior)))
+            {
+                Vector3 q = other.transform.Find("MainRoot").position;
+                if (!wanted(other) && Math.Abs(at.x - q.x) < 0.65f && Math.Abs(at.z - q.z) < 0.65f) free = false;
+            }
+            if (free) return at;
+        }
+        return null;
+    }
+
+    [Fact]
+    public void BugCatcherBoxesTheBugsTheNotepadAsksFor()
+    {
+        GameObject cam = new GameObject("Main Camera");
+        Camera camera = (Camera)cam.AddComponent(typeof(Camera));
+        camera.orthographic = true;
+        camera.orthographicSize = 16f;
+        cam.transform.position = new Vector3(-10.5f, 30f, -0.33f);
+        cam.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
+        new GameObject("BuBackground");
+        Plane("BuNotepadBox");
+        for (int i = 1; i <= 3; i++) new GameObject("polySurface" + i);
+        GameObject rounds = RoundIndicator();
+        GameObject go = new GameObject("PfUiBuMain");
+        go.active = false;
+        GameObject bar = AppButtons(go, "UiBuMain");
+        rounds.active = true;
+        bar.active = true;
+        UiBuMain bugs = (UiBuMain)go.AddComponent(typeof(UiBuMain));
+        go.AddComponent(typeof(CoIdleManager));
+        List<UiItemInfo> items = new List<UiItemInfo>();
+        items.Add(Item("BtnBuDone", UiItemType.BUTTON, 590, 400, 45, 60));
+        items.Add(Item("BtnBuSpeaker", UiItemType.ANIM2D, 590, 20, 45, 45));
+        for (int i = 1; i <= 3; i++)
+        {
+            items.Add(Item("BuNoteColor" + i, UiItemType.ITEM, 580, 60 + 50 * i, 20, 40));
+            items.Add(Item("BuNoteText" + i, UiItemType.TEXT, 605, 60 + 50 * i, 20, 40));
+            items[items.Count - 1]._NotInteractive = items[items.Count - 2]._NotInteractive = true;
+        }
+        bugs._ItemInfo = items.ToArray();
+        bugs._BugList = new GameObject[5];
+        bugs._NoteList = new GameObject[5];
+        bugs._BugColors = new Texture[5];
+        bugs._ColorBlotches = new Texture[5];
+        for (int i = 0; i < 5; i++)
+        {
+            bugs._BugList[i] = BugPrefab("PfBuBug" + i, true);
+            bugs._NoteList[i] = BugPrefab("PfBuNote" + i, false);
+            bugs._BugColors[i] = Tex("BuBugColor" + i);
+            bugs._ColorBlotches[i] = Tex("BuBlotch" + i);
+        }
+        bugs.BugMinHeight = 1f;
+        bugs.BugMaxHeight = 3f;
+        bugs._ShortIntrosVO = Clips("VoBuIntro", 4);
+        bugs._LongIntrosVO = Clips("VoBuLongIntro", 4);
+        bugs._HelpVOs = Clips("VoBuHelp", 1);
+        bugs._WinVOs = Clips("VoBuWin", 2);
+        bugs._WrongVOs = Clips("VoBuWrong", 2);
+        bugs._Wrong3VO = Clip("VoBuWrong3");
+        bugs._WrongColorVO = Clip("VoBuWrongColor");
+        bugs._WrongShapeVO = Clip("VoBuWrongShape");
+        bugs._WrongColorShapeVO = Clip("VoBuWrongColorShape");
+        bugs._PromptVO = Clip("VoBuPrompt");
+        bugs._BackgroundMusic = Clip("MusBu");
+        go.active = true;
+
+        for (int question = 0; question < 3; question++)
+        {
+            Assert.True(PlayerLoop.RunUntil(() => !bugs.IsClickShieldEnabled(), 50));
+            PlayerLoop.RunFrames(3);
+
+            // the notepad: how many bugs of each colour (a blotch) or each shape (an icon in its row)
+            List<BuBugBehavior> inPlay = new List<BuBugBehavior>();
+            foreach (BuBugBehavior b in UnityEngine.Object.FindObjectsOfType(typeof(BuBugBehavior)))
+            {
+                if (b.name.Contains("(Clone)")) inPlay.Add(b);
+            }
+            List<Predicate<BuBugBehavior>> kinds = new List<Predicate<BuBugBehavior>>();
+            List<int> counts = new List<int>();
+            float[] rows = { 10.68f, 8f, 6.43f };
+            for (int row = 0; row < 2; row++)
+            {
+                counts.Add(int.Parse(((UiText)bugs.FindItem("BuNoteText" + (row + 1))).GetText()));
+                UiItem blotch = bugs.FindItem("BuNoteColor" + (row + 1));
+                int color = blotch.IsVisible() ? Array.IndexOf(bugs._ColorBlotches, blotch.GetTexture()) : -1;
+                int shape = -1;
+                for (int s = 0; s < 5 && color < 0; s++)
+                {
+                    GameObject icon = GameObject.Find("PfBuNote" + s + "(Clone)");
+                    if (icon != null && Math.Abs(icon.transform.position.x - rows[row]) < 0.01f) shape = s;
+                }
+                Assert.True(color >= 0 || shape >= 0);
+                kinds.Add(b => b.GetColor() == color || b.GetShape() == shape);
+            }
+
+            // the first time Done goes with an empty box: wrong
+            if (question == 0)
+            {
+                Click(bugs.FindItem("BtnBuDone"));
+                Assert.True(VoPlaying() == "VoBuWrongColor" || VoPlaying() == "VoBuWrongShape");
+                Assert.True(PlayerLoop.RunUntil(() => !bugs.IsClickShieldEnabled(), 10));
+                PlayerLoop.RunFrames(2);
+            }
+
+            // as many bugs of each kind as asked are caught, each put down in the box's next slot
+            List<BuBugBehavior> boxed = new List<BuBugBehavior>();
+            for (int row = 0; row < 2; row++)
+            {
+                Predicate<BuBugBehavior> kind = kinds[row];
+                for (int n = 0; n < counts[row]; n++)
+                {
+                    Vector3? at = null;
+                    Predicate<BuBugBehavior> free = b => kind(b) && !boxed.Contains(b);
+                    Assert.True(PlayerLoop.RunUntil(() => inPlay.Exists(b => free(b) && (at = Spot(b, free)) != null), 300));
+                    Play("click " + Over(at.Value) + "\nwait 1");
+                    Vector3 slot = new Vector3(-11.75f + 1.5f * (boxed.Count % 4), 0f, 0.6f + 1.2f * (boxed.Count / 4));
+                    Play("click " + Over(slot) + "\nwait 1");
+                    BuBugBehavior bug = inPlay.Find(b => Math.Abs(b.transform.position.x - slot.x) < 0.001f && Math.Abs(b.transform.position.z - slot.z) < 0.001f);
+                    Assert.True(bug != null && kind(bug));
+                    boxed.Add(bug);
+                }
+            }
+            Click(bugs.FindItem("BtnBuDone"));
+            Assert.StartsWith("VoBuWin", VoPlaying());
+            PlayerLoop.RunFrames(3);
+        }
+
+        // one question of three wrong at first: mastered against the lesson's 10% target
+        Assert.True(PlayerLoop.RunUntil(() => Shown(bar, typeof(UiXsDoneDB)), 20));
+        Assert.True(CmLessonData.pCurMastered);
+        Assert.Empty(PlayerLoop.Exceptions);
+    }
 }

@@ -162,11 +162,11 @@ public class BuBugBehavior : MonoBehaviour
 			Vector3 pos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
 			Vector2 clickPos = new Vector2(pos.x, pos.z);
 			
-			// A dropped bug goes back into play inside the play area; in the box it stays dragged
-			// if AddBugToBox refuses it.
+			// A dropped bug goes back into play inside the play area but outside the box, which lies
+			// within it; in the box it stays dragged if AddBugToBox refuses it.
 			if(mDragging)
 			{
-				if(mPlayArea.Contains(clickPos))
+				if(mPlayArea.Contains(clickPos) && !mBoxRect.Contains(clickPos))
 				{
 					mClickedBug = this;
 					mDragging = false;

@@ -125,6 +125,47 @@ public class UiBuMain : UiInterface
 	{
 	}
 	
+	/// <summary>
+	/// Finds the toolbar, buttons, notepad items and the level's scene objects, and lays out the
+	/// box's slots: 4 across and 5 down over the box's 6x6 area from x -12.5, z 0, so slot 1 is
+	/// one cell right of slot 0 and slot 4 one cell below it.
+	/// </summary>
+	public override void Initialize()
+	{
+		base.Initialize();
+		
+		mToolbarInterface = (UiXsAppButtons)GameObject.Find("PfUiXsAppButtons").GetComponent("UiXsAppButtons");
+		mRoundIndicatorManager = (UiRoundIndicator)GameObject.Find("PfRoundIndicator").GetComponent("UiRoundIndicator");
+		mIdleMgr = (CoIdleManager)GetComponent("CoIdleManager");
+		mDoneButton = FindItem("BtnBuDone");
+		mSpeakerButton = (UiAnim2D)FindItem("BtnBuSpeaker");
+		
+		mNoteColors = new UiItem[3];
+		mNoteText = new UiText[3];
+		for(int i=0; i<3; i++)
+		{
+			mNoteColors[i] = FindItem("BuNoteColor"+(i+1));
+			mNoteText[i] = (UiText)FindItem("BuNoteText"+(i+1));
+		}
+		
+		mBuBackgroung = GameObject.Find("BuBackground");
+		mNotepadBox = GameObject.Find("BuNotepadBox");
+		mPolySurface1 = GameObject.Find("polySurface1");
+		mPolySurface2 = GameObject.Find("polySurface2");
+		mPolySurface3 = GameObject.Find("polySurface3");
+		mSavedColor = mNotepadBox.renderer.material.color;
+		
+		mSlotsInBox = new Vector2[MAX_BUGS_IN_BOX];
+		mSlotsUse = new bool[MAX_BUGS_IN_BOX];
+		for(int i=0; i<MAX_BUGS_IN_BOX; i++)
+		{
+			mSlotsInBox[i] = new Vector2(-12.5f + 0.75f + 1.5f*(i%4), 0.6f + 1.2f*(i/4));
+		}
+		
+		SetVisibility(false);
+		SetBackgroundVisibility(false);
+	}
+	
 	public override void Start()
 	{
 		Debug.Log("Start");

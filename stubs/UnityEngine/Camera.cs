@@ -11,6 +11,8 @@ namespace UnityEngine
         private CameraClearFlags mClearFlags = CameraClearFlags.Skybox;
         private int mCullingMask = -1;
         private float mFieldOfView = 60f;
+        private bool mOrthographic;
+        private float mOrthographicSize = 5f;
         private RenderTexture mTargetTexture;
 
         // The enabled cameras on active objects, in the order their objects were made.
@@ -77,6 +79,20 @@ namespace UnityEngine
             set { mFieldOfView = value; }
         }
 
+        // A level's camera may show the world without perspective: a view orthographicSize high on each side of
+        // its centre, whatever the distance.
+        public bool orthographic
+        {
+            get { return mOrthographic; }
+            set { mOrthographic = value; }
+        }
+
+        public float orthographicSize
+        {
+            get { return mOrthographicSize; }
+            set { mOrthographicSize = value; }
+        }
+
         // The texture the camera renders into instead of the screen; null for the screen.
         public RenderTexture targetTexture
         {
@@ -97,7 +113,7 @@ namespace UnityEngine
             float depth = v.z;
             // a point in the camera's own plane has no projection; it is taken as just in front
             float d = Math.Abs(depth) < 1e-6f ? (depth < 0f ? -1e-6f : 1e-6f) : depth;
-            float halfHeight = d * TanHalfFov();
+            float halfHeight = mOrthographic ? mOrthographicSize : d * TanHalfFov();
             float halfWidth = halfHeight * Aspect();
             float x = (v.x / halfWidth + 1f) * 0.5f * Screen.width;
             float y = (v.y / halfHeight + 1f) * 0.5f * Screen.height;
@@ -109,6 +125,11 @@ namespace UnityEngine
         {
             Transform t = transform;
             Vector3 v = ViewDirection(position) * position.z;
+            if (mOrthographic)
+            {
+                v = ViewDirection(position) * mOrthographicSize;
+                v.z = position.z;
+            }
             return t.position + t.rotation * v;
         }
 
@@ -116,13 +137,18 @@ namespace UnityEngine
         public Ray ScreenPointToRay(Vector3 position)
         {
             Transform t = transform;
+            if (mOrthographic)
+            {
+                return new Ray(ScreenToWorldPoint(new Vector3(position.x, position.y, 0f)), t.rotation * Vector3.forward);
+            }
             return new Ray(t.position, t.rotation * ViewDirection(position));
         }
 
-        // the point in the camera's space, one unit in front of it, that a screen point shows
+        // the point in the camera's space, one unit in front of it, that a screen point shows (orthographic: one
+        // unit of orthographicSize off its centre)
         private Vector3 ViewDirection(Vector3 screen)
         {
-            float tan = TanHalfFov();
+            float tan = mOrthographic ? 1f : TanHalfFov();
             float x = (screen.x / Screen.width * 2f - 1f) * tan * Aspect();
             float y = (screen.y / Screen.height * 2f - 1f) * tan;
             return new Vector3(x, y, 1f);
