@@ -524,4 +524,92 @@ public class LessonActivitiesJobTests : EngineTest
         Assert.True(CmLessonData.pCurMastered);
         Assert.Empty(PlayerLoop.Exceptions);
     }
+
+    [Fact]
+    public void DuckyPairsAreMatchedToRevealThePicture()
+    {
+        GameObject main = new GameObject("PfCnMain");
+        main.active = false;
+        CnBase game = (CnBase)main.AddComponent(typeof(CnBase));
+        main.AddComponent(typeof(CoIdleManager));
+        game._ItemList = new GameObject[9];
+        game._SlotList = new GameObject[9];
+        for (int i = 0; i < 9; i++)
+        {
+            game._SlotList[i] = new GameObject("Square" + i);
+            game._SlotList[i].AddComponent(typeof(Animation));
+            if (i == 4) continue;   // the centre square has no duck
+            GameObject duck = new GameObject("Ducky" + i);
+            duck.transform.position = new Vector3(i % 3 - 1, 0f, 1 - i / 3);
+            new GameObject("Main").transform.parent = duck.transform;
+            Plane("DuckyIcon").transform.parent = duck.transform;
+            Animation anim = (Animation)duck.AddComponent(typeof(Animation));
+            anim.clip = new AnimationClip("Highlight", 1f);
+            anim.clip = new AnimationClip("Reveal", 1f);
+            CnBaseItemBehavior item = (CnBaseItemBehavior)duck.AddComponent(typeof(CnBaseItemBehavior));
+            item._MainSceneObj = main;
+            game._ItemList[i] = duck;
+        }
+        game._ShortIntroVO = Clip("VoCnShortIntro");
+        game._LongIntroVO = Clip("VoCnLongIntro");
+        game._CorrectVOs = Clips("VoCnCorrect", 2);
+        game._WrongVOs = Clips("VoCnWrong", 2);
+        game._HelpVOs = Clips("VoCnHelp", 1);
+        game._BackgroundMusic = Clip("MusCn");
+        game._SndTileRemove = Clip("SfxCnTile");
+        game._SndFlip = Clip("SfxCnFlip");
+        game._SndRollover = Clip("SfxCnRollover");
+        game._SndExitScreen = Clip("SfxCnSwim");
+        GameObject picture = Plane("PfRevealPictureBG");
+        Material paper = picture.renderer.material;
+        picture.renderer.materials = new[] { paper, new Material(paper) };
+        CnRevealImage reveal = (CnRevealImage)picture.AddComponent(typeof(CnRevealImage));
+        reveal._RevealImageList = new[] { Tex("RevealBoat"), Tex("RevealSun") };
+        reveal._RevealRhymesList = new[] { Clip("VoRhymeBoat"), Clip("VoRhymeSun") };
+        GameObject bar = AppButtons(main, "");
+        Activate(bar, main);
+
+        // the picture of the saved index is under the squares; the intro and the prompt uncover the centre
+        Assert.True(PlayerLoop.RunUntil(() => CnBaseItemBehavior.pAllowClicks, 30));
+        Assert.Equal("RevealBoat", picture.renderer.materials[1].mainTexture.name);
+        List<CnBaseItemBehavior> ducks = new List<CnBaseItemBehavior>();
+        foreach (GameObject duck in game._ItemList)
+        {
+            if (duck != null) ducks.Add((CnBaseItemBehavior)duck.GetComponent(typeof(CnBaseItemBehavior)));
+        }
+        Assert.Equal(8, ducks.Count);
+        Assert.NotNull(ducks[0].transform.Find("DuckyIcon").renderer.material.mainTexture);
+
+        // two ducks of different pairs: they turn back; then each pair in turn swims off, uncovering its squares
+        CnBaseItemBehavior odd = ducks.Find(d => d.getPairID() != ducks[0].getPairID());
+        Open(ducks[0], odd);
+        Assert.StartsWith("VoCnWrong", VoPlaying());
+        PlayerLoop.RunFrames(5);
+        for (int pair = 0; pair < 4; pair++)
+        {
+            List<CnBaseItemBehavior> two = ducks.FindAll(d => d.getPairID() == pair);
+            Open(two[0], two[1]);
+            Assert.StartsWith("VoCnCorrect", VoPlaying());
+            PlayerLoop.RunFrames(5);
+        }
+
+        // the last duck home: the rhyme, the next picture saved, and the round's end box; the game gives one result
+        // for its four pairs, fewer than the content manager's minimum of four, so it is the incomplete one
+        Assert.True(PlayerLoop.RunUntil(() => game.mGameOver, 600));
+        Assert.Equal("VoRhymeBoat", VoPlaying());
+        Assert.True(PlayerLoop.RunUntil(() => Shown(bar, typeof(UiXsIncompleteDB)), 10));
+        RevealData saved = null;
+        WsWebService.GetRevealData((type, e, progress, data, user) => saved = (RevealData)data, null);
+        Assert.Equal(1, saved.Index);
+        Assert.Empty(PlayerLoop.Exceptions);
+    }
+
+    // the pointer clicks one duck then the other (the engine tells the object under it); each says its name first
+    private static void Open(CnBaseItemBehavior first, CnBaseItemBehavior second)
+    {
+        first.SendMessage("OnMouseUp");
+        PlayerLoop.RunFrames(4);
+        second.SendMessage("OnMouseUp");
+        PlayerLoop.RunFrames(3);
+    }
 }
