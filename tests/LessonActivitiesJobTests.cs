@@ -181,11 +181,12 @@ public class LessonActivitiesJobTests : EngineTest
         Activate(ui, bar, main);
 
         // the stars of set 1 are placed, labelled 1 to 3, and the intro and directions play
-        PlayerLoop.RunUntil(() => GameObject.Find("Dot02") != null, 20);
+        Assert.True(PlayerLoop.RunUntil(() => GameObject.Find("Dot02") != null, 20));
         Assert.Equal("3", ((UiText)uiDots.FindItem("TxtDot02")).GetText());
         PlayerLoop.RunFrames(5);
 
-        // star 2 before star 1 is wrong; then 1, 2 and 3 in order, the comet drawing the line behind it
+        // star 2 before star 1 is wrong; then 1, 2 and 3 in order, the comet drawing the line behind it (a click
+        // reaches the star under the pointer as the engine's OnMouseUp)
         GameObject.Find("Dot01").SendMessage("OnMouseUp");
         Assert.StartsWith("VoDtWrong", VoPlaying());
         for (int i = 0; i < 3; i++)
