@@ -105,7 +105,9 @@ public class ContentTests : EngineTest
             }
         }
 
-        // four drops, one wrong: 75% right of the four asked for
+        // the activity's second round hands out two more (four in all, its minimum); four drops, one wrong
+        mCM.GetContent<CmMCManyToMany>(2, true, "MCContentMany", HOST, ICON,
+            Params("NumCorrect", 2, "NumDistract", 0, "UseDisplay", true, "AllowDups", true));
         CmRK rk = content.pGroupList[0].pAnswerList[0].pRK;
         mCM.SetResultFailure(rk);
         mCM.SetResultSuccess(rk);
@@ -242,31 +244,39 @@ public class ContentTests : EngineTest
     }
 
     [Fact]
-    public void MasteryNeedsACompleteRoundEnoughResultsAndTheTargetShare()
+    public void MasteryNeedsACompleteRoundEnoughQuestionsAndTheTargetShare()
     {
         Launch("BugCatcherContent.xml", "BugCatcherContent1to10", 3);
-        CmRK rk = mCM.GetContent<CmBasicContent>(1, false, "BasicContent", ICON, HOST, null).pBasicList[0].pRK;
         CmLessonData.pTargetMasteryPercentage = 50f;
+        CmRK rk = null;
 
-        Action<int, int> results = (right, wrong) =>
+        // a round that hands out so many questions and gets so many results
+        Action<int, int, int> round = (questions, right, wrong) =>
         {
             mCM.BeginRound();
+            for (int i = 0; i < questions; i++)
+            {
+                rk = mCM.GetContent<CmBasicContent>(1, false, "BasicContent", ICON, HOST, null).pBasicList[0].pRK;
+            }
             for (int i = 0; i < right; i++) mCM.SetResultSuccess(rk);
             for (int i = 0; i < wrong; i++) mCM.SetResultFailure(rk);
         };
-        results(2, 1);
+        round(3, 2, 1);
         Assert.False(mCM.EndRound(false));      // left early
         Assert.False(CmLessonData.pCurMastered);
-        results(1, 1);
-        Assert.False(mCM.EndRound(true));       // fewer than the minimum
-        results(1, 2);
+        round(2, 2, 0);
+        Assert.False(mCM.EndRound(true));       // fewer questions than the minimum
+        round(3, 1, 2);
         Assert.False(mCM.EndRound(true));       // 33% < 50%
-        results(2, 2);
+        round(1, 0, 0);
+        Assert.False(mCM.EndRound(true));       // no result
+        // one result for a whole game of several questions, as the ducky gives
+        round(3, 1, 0);
         Assert.True(mCM.EndRound(true));
         Assert.True(CmLessonData.pCurMastered);
 
         CmLessonData.pIsExposure = true;
-        results(0, 3);
+        round(3, 0, 3);
         Assert.True(mCM.EndRound(true));
 
         // results outside a round, or without a key, are not kept

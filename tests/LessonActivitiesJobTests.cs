@@ -594,11 +594,12 @@ public class LessonActivitiesJobTests : EngineTest
             PlayerLoop.RunFrames(5);
         }
 
-        // the last duck home: the rhyme, the next picture saved, and the round's end box; the game gives one result
-        // for its four pairs, fewer than the content manager's minimum of four, so it is the incomplete one
+        // the last duck home: the rhyme, the next picture saved, and the round's end box: its four pairs handed out
+        // meet the minimum of four, and the game's one result is right, so the lesson is mastered
         Assert.True(PlayerLoop.RunUntil(() => game.mGameOver, 600));
         Assert.Equal("VoRhymeBoat", VoPlaying());
-        Assert.True(PlayerLoop.RunUntil(() => Shown(bar, typeof(UiXsIncompleteDB)), 10));
+        Assert.True(PlayerLoop.RunUntil(() => Shown(bar, typeof(UiXsDoneDB)), 10));
+        Assert.True(CmLessonData.pCurMastered);
         RevealData saved = null;
         WsWebService.GetRevealData((type, e, progress, data, user) => saved = (RevealData)data, null);
         Assert.Equal(1, saved.Index);

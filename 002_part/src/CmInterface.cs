@@ -39,6 +39,8 @@ public class CmInterface
     private int mSuccesses;
     private int mFailures;
     private int mExposures;
+    // questions (records) handed out this round, which the round's minimum counts
+    private int mQuestions;
     // content handed out this round, whose state EndRound reads
     private List<CmContentBase> mContents = new List<CmContentBase>();
     // records not yet handed out this round, for unique draws, in shuffled order
@@ -147,6 +149,7 @@ public class CmInterface
         mSuccesses = 0;
         mFailures = 0;
         mExposures = 0;
+        mQuestions = 0;
         mContents.Clear();
         mDeck = null;
     }
@@ -193,9 +196,9 @@ public class CmInterface
 
     /// <summary>
     /// Ends the round and returns whether it masters the lesson: the round was played through
-    /// (inRoundComplete), it holds at least the minimum number of results, and right (or exposed)
-    /// results make at least CmLessonData.pTargetMasteryPercentage of them; an exposure lesson
-    /// needs only the first two. Content set to RESULTS_EXPOSED counts as an exposed result. A
+    /// (inRoundComplete), it handed out at least the minimum number of questions and holds a
+    /// result, and right (or exposed) results make at least CmLessonData.pTargetMasteryPercentage
+    /// of them; an exposure lesson needs only the first two. Content set to RESULTS_EXPOSED counts as an exposed result. A
     /// mastered round sets CmLessonData.pCurMastered.
     /// </summary>
     public bool EndRound(bool inRoundComplete)
@@ -216,7 +219,7 @@ public class CmInterface
         }
         int total = mSuccesses + mFailures + exposed;
         bool mastered = false;
-        if (inRoundComplete && total > 0 && total >= GetMinQuestionsPerRound())
+        if (inRoundComplete && total > 0 && mQuestions >= GetMinQuestionsPerRound())
         {
             if (CmLessonData.pIsExposure)
             {
@@ -288,6 +291,7 @@ public class CmInterface
             records = records.FindAll(delegate(XmlElement r) { return Children(r, "Item").Count <= maxLength; });
         }
         List<XmlElement> picked = Pick(records, inCount, inUnique);
+        mQuestions += picked.Count;
 
         switch (content.pContentType)
         {
