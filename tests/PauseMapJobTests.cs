@@ -1,0 +1,125 @@
+using UnityEngine;
+using Xunit;
+
+// Job 8, the menus of a level: the pause menu (Plus pauses, resume, end the game) and the toolbar's map, which
+// travels to another level.
+public class PauseMapJobTests : StartupTest
+{
+    public PauseMapJobTests()
+    {
+        UiInterface.mClickProcessedFrame = -1;
+        ObClickable.pGlobalActive = true;
+    }
+
+    // from the level shown to another, its start taking the loading screen down as a level's start does
+    private static void GoToLevel(string inLevel)
+    {
+        RsResourceManager.DestroyLoadScreen();
+        Assert.True(PlayerLoop.RunUntil(() => !WiiLoadingScreen.pActive, 300));
+        RsResourceManager.LoadLevel(inLevel);
+        Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == inLevel, 300));
+        RsResourceManager.DestroyLoadScreen();
+        Assert.True(PlayerLoop.RunUntil(() => !WiiLoadingScreen.pActive, 300));
+    }
+
+    [Fact]
+    public void PlusPausesALevelResumesAndEndsTheGame()
+    {
+        StartGame();
+        // the pause menu, kept across levels, pauses nothing in the menus
+        UiPauseMenu pause = JobUi.Add<UiPauseMenu>("PfUiPauseMenu",
+            JobUi.Button("TxtResume", 270, 100), JobUi.Button("TxtSaveGame", 270, 200), JobUi.Button("TxtEndGame", 270, 300));
+        pause._BGMask = new Texture2D(4, 4);
+        JobUi.Wake(pause, true);
+        Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "GameMenu", 300));
+        Play("click Plus\nwait");
+        Assert.False(UiPauseMenu.pGamePaused);
+
+        GoToLevel("Town");
+        Time.timeScale = 0.5f;
+        Play("click Plus\nwait");
+        Assert.True(UiPauseMenu.pGamePaused);
+        Assert.Equal(0f, Time.timeScale);
+        Assert.True(AudioListener.pause);
+        Assert.False(ObClickable.pGlobalActive);
+
+        Play("click 320 120\nwait");
+        Assert.False(UiPauseMenu.pGamePaused);
+        Assert.Equal(0.5f, Time.timeScale);
+        Assert.False(AudioListener.pause);
+        Assert.True(ObClickable.pGlobalActive);
+
+        // paused again, End Game leaves the slot and restarts into the game menu
+        Play("click Plus\nwait\nclick 320 320\nwait");
+        Assert.False(UiPauseMenu.pGamePaused);
+        Assert.Equal(0.5f, Time.timeScale);
+        Assert.Equal(GameMode.NONE, WiiFrameUpdate.pGameMode);
+        Assert.Equal(-1, WiiFrameUpdate.pSlotIndex);
+        Assert.Equal("GameMenu", PlayerPrefs.GetString("load_level"));
+        Assert.Empty(PlayerLoop.Exceptions);
+    }
+
+    [Fact]
+    public void ToolbarOpensTheMapWhichTravelsOnlyToTheLevelsReached()
+    {
+        StartGame();
+        LoadSlot(1, false);
+        WiiFrameUpdate.pGameMode = GameMode.Story;
+        ProductData.pInstance.Level = 1;
+        ProductData.pInstance.Mission = 0;
+        Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "GameMenu", 300));
+        GoToLevel("Neighborhood");
+
+        // the level's avatar, and its common object holding the toolbar and the map, the map off
+        GameObject avatar = new GameObject("PfAvatar");
+        avatar.AddComponent<AvAvatarController>();
+        AvAvatar.Init();
+        UiBookPopUp popup = new GameObject("PfUiBookPopUp").AddComponent<UiBookPopUp>();
+        popup._BadgeBoardAppearSnd = new SnSound();
+        AvAvatarStatus.Init();
+        GameObject level = new GameObject("PfCommonLevel");
+        GameObject bar = new GameObject("PfUiToolbar");
+        bar.active = false;
+        bar.transform.parent = level.transform;
+        UiToolbar toolbar = bar.AddComponent<UiToolbar>();
+        toolbar._ItemInfo = new UiItemInfo[] { JobUi.Button("MapBtn", 20, 420), JobUi.Button("HelpBtn", 140, 420),
+            JobUi.Button("TurnLtBtn", 260, 420), JobUi.Button("TurnRtBtn", 380, 420) };
+        UiMap map = bar.AddComponent<UiMap>();
+        map.enabled = false;
+        map._ItemInfo = new UiItemInfo[] {
+            JobUi.Item("NeighborhoodBook", UiItemType.ITEM, 20, 100, 100, 80), JobUi.Item("PetlandBook", UiItemType.ITEM, 140, 100, 100, 80),
+            JobUi.Item("TownBook", UiItemType.ITEM, 260, 100, 100, 80), JobUi.Item("BeachBook", UiItemType.ITEM, 380, 100, 100, 80),
+            JobUi.Item("JungleBook", UiItemType.ITEM, 500, 100, 100, 80),
+            JobUi.Button("MapNeighborBtn", 20, 200), JobUi.Button("MapPetlandBtn", 140, 200), JobUi.Button("MapTownBtn", 260, 200),
+            JobUi.Button("MapBeachBtn", 380, 200), JobUi.Button("MapJungleBtn", 500, 200), JobUi.Button("MapBackBtn", 520, 20) };
+        bar.active = true;
+        Assert.False(toolbar.enabled);
+        Assert.Same(bar, AvAvatar.pToolbar);
+        // the level's start hands the toolbar over
+        toolbar.enabled = true;
+        AvAvatar.pState = AvAvatarState.IDLE;
+
+        Play("click 70 440\nwait");
+        Assert.True(map.enabled);
+        Assert.False(toolbar.enabled);
+        Assert.Equal(AvAvatarState.PAUSED, AvAvatar.pState);
+        Assert.False(ObClickable.pGlobalActive);
+        // level 1 reached: Petland open, the levels after it shut
+        Assert.False(map.FindItem("MapPetlandBtn").IsDisabled());
+        Assert.True(map.FindItem("MapTownBtn").IsDisabled());
+        Play("click 310 220\nwait");
+        Assert.True(map.enabled);
+
+        Play("click 570 40\nwait");
+        Assert.False(map.enabled);
+        Assert.True(toolbar.enabled);
+        Assert.Equal(AvAvatarState.IDLE, AvAvatar.pState);
+        Assert.True(ObClickable.pGlobalActive);
+
+        Play("click 70 440\nwait\nclick 190 220\nwait");
+        Assert.False(map.enabled);
+        Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "Petland", 300));
+        Assert.Equal("Neighborhood", RsResourceManager.pLastLevel);
+        Assert.Empty(PlayerLoop.Exceptions);
+    }
+}
