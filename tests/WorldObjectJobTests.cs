@@ -207,6 +207,137 @@ public class WorldObjectJobTests : EngineTest
     }
 
     [Fact]
+    public void BillboardShakenUncoversItsPictureAndClosesBackToTheToolbar()
+    {
+        GameObject avatar = Avatar(new Vector3(-6f, 0f, 0f));
+        GameObject avatarCam = AvatarCamera().gameObject;
+        // the level's toolbar object holds the build mode, off, with its camera
+        GameObject buildCam = new GameObject("PfBuildModeCamera");
+        buildCam.AddComponent<Camera>();
+        buildCam.active = false;
+        UiBuildMode build = AvAvatar.pToolbar.AddComponent<UiBuildMode>();
+        build.enabled = false;
+        build._Camera = buildCam;
+        UiToolbar toolbar = AvAvatar.pToolbar.AddComponent<UiToolbar>();
+        toolbar.enabled = true;
+
+        UiBillboard ui = JobUi.Add<UiBillboard>("PfBillboard", JobUi.Button("BackBtn", 20, 400), JobUi.Button("HelpBtn", 520, 400));
+        GameObject board = ui.gameObject;
+        GameObject frame = new GameObject("Billboard");
+        frame.transform.parent = board.transform;
+        GameObject mesh = new GameObject("BillboardMesh");
+        mesh.transform.parent = frame.transform;
+        Renderer meshRenderer = mesh.AddComponent<Renderer>();
+        meshRenderer.materials = new Material[] { meshRenderer.material, new Material(meshRenderer.material) };
+        ObBillboard billboard = board.AddComponent<ObBillboard>();
+        billboard._IntroVO = new AudioClip("VoBillboardIntro", 3f);
+        billboard._SwipeSFX = new AudioClip("SfxSwipe", 0.5f);
+        billboard._FadeDoneSFX = new AudioClip("SfxFadeDone", 1f);
+        billboard._ResultTexture = new Texture2D(4, 4);
+        billboard._FadeConstant = 2f;
+        ObClickable clickable = board.AddComponent<ObClickable>();
+        JobUi.Wake(ui, false);
+        PlayerLoop.RunFrame();
+
+        // clicked, the avatar walks over; then the billboard's camera and interface take over from it
+        clickable.OnMouseEnter();
+        clickable.OnMouseUp();
+        Assert.True(PlayerLoop.RunUntil(() => ui.enabled, 100));
+        Assert.False(avatar.active || avatarCam.active || toolbar.enabled || ObClickable.pGlobalActive);
+        Assert.Equal(AvAvatarState.PAUSED, AvAvatar.pState);
+        Assert.True(buildCam.active && ObBillboard.pBillboardActive);
+        Near(new Vector3(0f, 2.5f, 6f), buildCam.transform.position);
+        Assert.Equal("VoBillboardIntro", LastClip("VO_Pool", "VOChannel"));
+
+        // shaking the remote wipes the canvas off, only while it shakes
+        Material canvas = meshRenderer.materials[1];
+        Play("accel 0 2 0\nwait 5\naccel 0 0 0\nwait 5");
+        float alpha = canvas.color.a;
+        Assert.InRange(alpha, 0.1f, 0.9f);
+        Assert.Equal("SfxSwipe", LastClip("SFX_Pool", "SFXChannel"));
+        Play("wait 5");
+        Assert.Equal(alpha, canvas.color.a);
+        Play("accel 0 2 0\nwait 30\naccel 0 0 0");
+        Assert.Equal(0f, canvas.color.a);
+        Assert.Equal("SfxFadeDone", LastClip("SFX_Pool", "SFXChannel"));
+        Assert.Equal("PfBillboard", PlayerPrefs.GetString(TaskManager.PrefsKey_TaskCompletionValue2));
+
+        Play("click 70 420\nwait");
+        Assert.False(ui.enabled || buildCam.active || ObBillboard.pBillboardActive);
+        Assert.True(avatar.active && toolbar.enabled);
+        Assert.Equal(AvAvatarState.IDLE, AvAvatar.pState);
+        Assert.Empty(PlayerLoop.Exceptions);
+    }
+
+    // a hoverfly of the catch game's round, as the game adds it to a fly of its bundle
+    private static HoverflyScript Hoverfly(GameObject inGame, string inColor, string inRightColor, float inX)
+    {
+        GameObject fly = new GameObject("PfHoverfly" + inColor);
+        fly.transform.parent = inGame.transform;
+        fly.transform.position = new Vector3(inX, 2f, 0f);
+        fly.AddComponent<Animation>();
+        HoverflyScript script = fly.AddComponent<HoverflyScript>();
+        script._RightColor = inRightColor;
+        script._HoverflyColor = inColor;
+        script._Type = CatchGameType.CATCHING;
+        return script;
+    }
+
+    [Fact]
+    public void HoverfliesClickedSparkWhenRightAndTheLastEndsTheRound()
+    {
+        WsWebService.InitGameSaveData();
+        GameObject game = new GameObject("CatchingGame");
+        game.active = false;
+        CatchGame catching = game.AddComponent<CatchGame>();
+        catching._Type = CatchGameType.CATCHING;
+        catching._StarSignModuleName = "EleanorCatch";
+        catching._Sparks = new GameObject("PfSparks");
+        catching._SoundRight = "SfxFlyRight";
+        catching._SoundWrong = "SfxFlyWrong";
+        catching._AudioWrong = "DlgElenWrong";
+        catching._AudioNo = "DlgElenNo";
+        catching._AudioRight = "DlgElenRight";
+        game.active = true;
+        JobUi.Wake(JobUi.Add<UiEleanorCatch>("PfUiEleanorCatch", JobUi.Item("AniSpeakerFX", UiItemType.ANIM2D, 20, 20, 40, 40)), true);
+        PlayerLoop.RunFrame();
+
+        // a round under way as the game's bundle and level table set it: two red flies to catch among others
+        PseudoBundle round = new GameObject("PfCatchBundle").AddComponent<PseudoBundle>();
+        round._Objects = new Object[] { new AudioClip("SfxFlyRight", 1f), new AudioClip("SfxFlyWrong", 1f),
+            new AudioClip("DlgElenWrong", 1f), new AudioClip("DlgElenNo", 1f), new AudioClip("DlgElenRight", 2f) };
+        catching.mBundle = RsBundle.CreateReference(round);
+        catching._FlyCnt = 2;
+        HoverflyScript red1 = Hoverfly(game, "Red", "Red", -2f), red2 = Hoverfly(game, "Red", "Red", 2f);
+        HoverflyScript blue = Hoverfly(game, "Blue", "Red", 0f);
+        PlayerLoop.RunFrame();
+
+        // a wrong fly shakes; the first time the game says why, after that just no
+        blue.SendMessage("OnMouseUp");
+        Assert.NotNull(blue.animation["Wrong"]);
+        Assert.Equal("DlgElenWrong", LastClip("VO_Pool", "VOChannel"));
+        Assert.Equal("SfxFlyWrong", LastClip("SFX_Pool", "SFXChannel"));
+        PlayerLoop.RunFrame();
+        blue.SendMessage("OnMouseUp");
+        Assert.Equal("DlgElenNo", LastClip("VO_Pool", "VOChannel"));
+
+        red1.SendMessage("OnMouseUp");
+        PlayerLoop.RunFrame();
+        Assert.Equal(1, catching._FlyCnt);
+        Assert.Equal("SfxFlyRight", LastClip("SFX_Pool", "SFXChannel"));
+        Assert.True(red1 == null);
+        Assert.Equal(new Vector3(-2f, 2f, 0f), GameObject.Find("PfSparks(Clone)").transform.position);
+
+        // the last right fly ends the round with its star and praise (the replay dialog follows the praise)
+        red2.SendMessage("OnMouseUp");
+        Assert.Equal(0, catching._FlyCnt);
+        Assert.True(catching._Disabled);
+        Assert.Equal("DlgElenRight", LastClip("VO_Pool", "VOChannel"));
+        Assert.Equal(1, SceneData.GetGoldStars("EleanorCatch"));
+        Assert.Empty(PlayerLoop.Exceptions);
+    }
+
+    [Fact]
     public void FloatingRotatingAndGrowingObjectsMoveWithTime()
     {
         GameObject lily = new GameObject("PfLilyPad");
