@@ -207,6 +207,69 @@ public class WorldObjectJobTests : EngineTest
     }
 
     [Fact]
+    public void BillboardShakenUncoversItsPictureAndClosesBackToTheToolbar()
+    {
+        GameObject avatar = Avatar(new Vector3(-6f, 0f, 0f));
+        GameObject avatarCam = AvatarCamera().gameObject;
+        // the level's toolbar object holds the build mode, off, with its camera
+        GameObject buildCam = new GameObject("PfBuildModeCamera");
+        buildCam.AddComponent<Camera>();
+        buildCam.active = false;
+        UiBuildMode build = AvAvatar.pToolbar.AddComponent<UiBuildMode>();
+        build.enabled = false;
+        build._Camera = buildCam;
+        UiToolbar toolbar = AvAvatar.pToolbar.AddComponent<UiToolbar>();
+        toolbar.enabled = true;
+
+        UiBillboard ui = JobUi.Add<UiBillboard>("PfBillboard", JobUi.Button("BackBtn", 20, 400), JobUi.Button("HelpBtn", 520, 400));
+        GameObject board = ui.gameObject;
+        GameObject frame = new GameObject("Billboard");
+        frame.transform.parent = board.transform;
+        GameObject mesh = new GameObject("BillboardMesh");
+        mesh.transform.parent = frame.transform;
+        Renderer meshRenderer = mesh.AddComponent<Renderer>();
+        meshRenderer.materials = new Material[] { meshRenderer.material, new Material(meshRenderer.material) };
+        ObBillboard billboard = board.AddComponent<ObBillboard>();
+        billboard._IntroVO = new AudioClip("VoBillboardIntro", 3f);
+        billboard._SwipeSFX = new AudioClip("SfxSwipe", 0.5f);
+        billboard._FadeDoneSFX = new AudioClip("SfxFadeDone", 1f);
+        billboard._ResultTexture = new Texture2D(4, 4);
+        billboard._FadeConstant = 2f;
+        ObClickable clickable = board.AddComponent<ObClickable>();
+        JobUi.Wake(ui, false);
+        PlayerLoop.RunFrame();
+
+        // clicked, the avatar walks over; then the billboard's camera and interface take over from it
+        clickable.OnMouseEnter();
+        clickable.OnMouseUp();
+        Assert.True(PlayerLoop.RunUntil(() => ui.enabled, 100));
+        Assert.False(avatar.active || avatarCam.active || toolbar.enabled || ObClickable.pGlobalActive);
+        Assert.Equal(AvAvatarState.PAUSED, AvAvatar.pState);
+        Assert.True(buildCam.active && ObBillboard.pBillboardActive);
+        Near(new Vector3(0f, 2.5f, 6f), buildCam.transform.position);
+        Assert.Equal("VoBillboardIntro", LastClip("VO_Pool", "VOChannel"));
+
+        // shaking the remote wipes the canvas off, only while it shakes
+        Material canvas = meshRenderer.materials[1];
+        Play("accel 0 2 0\nwait 5\naccel 0 0 0\nwait 5");
+        float alpha = canvas.color.a;
+        Assert.InRange(alpha, 0.1f, 0.9f);
+        Assert.Equal("SfxSwipe", LastClip("SFX_Pool", "SFXChannel"));
+        Play("wait 5");
+        Assert.Equal(alpha, canvas.color.a);
+        Play("accel 0 2 0\nwait 30\naccel 0 0 0");
+        Assert.Equal(0f, canvas.color.a);
+        Assert.Equal("SfxFadeDone", LastClip("SFX_Pool", "SFXChannel"));
+        Assert.Equal("PfBillboard", PlayerPrefs.GetString(TaskManager.PrefsKey_TaskCompletionValue2));
+
+        Play("click 70 420\nwait");
+        Assert.False(ui.enabled || buildCam.active || ObBillboard.pBillboardActive);
+        Assert.True(avatar.active && toolbar.enabled);
+        Assert.Equal(AvAvatarState.IDLE, AvAvatar.pState);
+        Assert.Empty(PlayerLoop.Exceptions);
+    }
+
+    [Fact]
     public void FloatingRotatingAndGrowingObjectsMoveWithTime()
     {
         GameObject lily = new GameObject("PfLilyPad");
