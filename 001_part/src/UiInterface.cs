@@ -478,13 +478,17 @@ public class UiInterface : MonoBehaviour
         }
     }
 
-    /// <summary>Shows the chosen menu and hides the others.</summary>
+    /// <summary>Shows the chosen menu and hides the others of its tab group (a menu without a tab, such as a
+    /// cart beside them, stays as it is).</summary>
     public virtual void SelectMenu(UiMenu menu)
     {
         mSelectedMenu = menu;
         foreach (UiMenu m in mMenus)
         {
-            m.SetVisibility(m == menu);
+            if (m == menu || m.mTabBtn != null)
+            {
+                m.SetVisibility(m == menu);
+            }
         }
     }
 
