@@ -10,7 +10,18 @@ public static class CmLessonData
 {
     public static bool pSetByLessonMenu = false;
     public static int pActivityID;
-    public static int pLessonID;
+    /// <summary>
+    /// The lesson and whether it was mastered come back to the Learning House, whose load restarts the
+    /// console, so they are kept as persistent values (keys "Cm_...").
+    /// </summary>
+    private static PersistInt mLessonID = new PersistInt("Cm_mLessonID");
+    private static PersistBool mCurMastered = new PersistBool("Cm_mCurMastered", false);
+
+    public static int pLessonID
+    {
+        get { return (int)mLessonID; }
+        set { mLessonID.pValue = value; }
+    }
     public static string pLessonDisplayName;
 
     /// <summary>Content XML under RS_CONTENT/, and the table of it that holds this lesson.</summary>
@@ -27,5 +38,9 @@ public static class CmLessonData
     public static bool pPlayTutorial;
 
     public static bool pPrevMastered;
-    public static bool pCurMastered;
+    public static bool pCurMastered
+    {
+        get { return (bool)mCurMastered; }
+        set { mCurMastered.pValue = value; }
+    }
 }

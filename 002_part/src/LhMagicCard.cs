@@ -24,6 +24,12 @@ public class LhMagicCard : MonoBehaviour
 	//when true, start showing
 	private bool mReveal = false;
 	
+	// finds the menu, and keeps the size the level gives this card as the size it grows to
+	void Awake () {
+		mLhLessonMenu = (LhLessonMenu)GameObject.Find("PfLearningHouse").GetComponent("LhLessonMenu");
+		mFullScale = transform.localScale;
+	}
+	
 	// Update is called once per frame
 	void Update () {
 

@@ -1,0 +1,222 @@
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+// Job 12: the Learning House as its level joins it: PfLearningHouse (LhLessonMenu, idle manager), the toolbar
+// PfLearningHouseUi (UiLearningHouse), the bunny, the hat prefab and markers, three cards, a present, the decor
+// manager and the decor's spline; activities, lessons and rewards from data/ (TbLearningActivities.xml and
+// TbLGLessons.xml in RS_CONTENT, RS_DATA/TbRewards.xml). Stand-in physics and animation send nothing, so the clicks
+// on hats and cards (OnMouseUp) and the bunny's hat tap (its Play animation at 1.33 s) are sent here.
+public class LearningHouseJobTests : EngineTest
+{
+    private LhLessonMenu mMenu;
+    private UiLearningHouse mToolbar;
+    private GameObject[] mCards;
+
+    public LearningHouseJobTests()
+    {
+        UiInterface.mClickProcessedFrame = -1;
+        WsWebService.InitGameSaveData();
+    }
+
+    private static GameObject Marker(string inName, float inX, float inY)
+    {
+        GameObject marker = new GameObject(inName);
+        marker.transform.position = new Vector3(inX, inY, 0f);
+        return marker;
+    }
+
+    private static AudioClip Clip(string inName)
+    {
+        AudioClip clip = new AudioClip();
+        clip.name = inName;
+        return clip;
+    }
+
+    private static Texture2D Tex(string inName)
+    {
+        Texture2D tex = new Texture2D(4, 4);
+        tex.name = inName;
+        return tex;
+    }
+
+    private static UiItemInfo Button(string inName, float inX, float inY)
+    {
+        UiItemInfo info = new UiItemInfo();
+        info._Name = inName;
+        info._Type = UiItemType.BUTTON;
+        info._Pos = new Vector2(inX, inY);
+        info._Rect = new Rect(0f, 0f, 40f, 40f);
+        return info;
+    }
+
+    // the level's objects, as the LearningHouse level holds them each time it loads
+    private void BuildLevel()
+    {
+        GameObject ui = new GameObject("PfLearningHouseUi");
+        ui.active = false;
+        mToolbar = ui.AddComponent<UiLearningHouse>();
+        mToolbar._ItemInfo = new[]
+        {
+            Button("BackBtn", 10, 430), Button("HelpBtn", 590, 430), Button("HatScrollLt", 10, 200),
+            Button("HatScrollRt", 590, 200), Button("CardScrollLt", 10, 330), Button("CardScrollRt", 590, 330),
+        };
+
+        GameObject go = new GameObject("PfLearningHouse");
+        go.active = false;
+        mMenu = go.AddComponent<LhLessonMenu>();
+        go.AddComponent<CoIdleManager>();
+        mMenu._MainCamera = new GameObject("Main Camera").AddComponent<Camera>();
+        mMenu._Bunny = new GameObject("PfMagicBunny");
+        mMenu._Bunny.AddComponent<Animation>();
+        mMenu._Bunny.AddComponent<LhMagicBunny>();
+        mMenu._ActIconList = new Texture[] { Tex("IcoActCritter"), Tex("IcoActDucky"), Tex("IcoActCrates") };
+        mMenu._ActVoList = new[] { Clip("VoActCritter"), Clip("VoActDucky"), Clip("VoActCrates") };
+        mMenu._LessonIconList = new Texture[] { Tex("IcoLesNumbers"), Tex("IcoLesLetters"), Tex("IcoLesShapes") };
+        mMenu._HatMarkers = new GameObject[5];
+        for (int i = 0; i < 5; i++) mMenu._HatMarkers[i] = Marker("PfMarker_Hat" + i, -4f + 2f * i, 2f);
+        mMenu._HatNormalTexture = Tex("TxHat");
+        mMenu._HatHighlightTexture = Tex("TxHatHighlight");
+        mCards = new GameObject[3];
+        mMenu._CardMarkers = new GameObject[3];
+        for (int i = 0; i < 3; i++)
+        {
+            mCards[i] = new GameObject("PfLhCard" + i);
+            mCards[i].active = false;
+            mCards[i].AddComponent<LhMagicCard>();
+            mMenu._CardMarkers[i] = Marker("PfMarker_Card" + i, -3f + 3f * i, -1f);
+        }
+        mMenu._CardList = mCards;
+        mMenu._CardMasteredTex = Tex("TxCardMastered");
+        mMenu._CardNormalTex = Tex("TxCard");
+        // the hat prefab (kept off the markers)
+        GameObject hat = new GameObject("PfLhHat");
+        hat.transform.position = new Vector3(0f, 100f, 0f);
+        hat.AddComponent<Animation>();
+        hat.AddComponent<LhMagicHat>();
+        mMenu._HatPrefab = hat;
+        mMenu._CardParticles = new GameObject("PfCardBurst");
+        mMenu._CardParticles.AddComponent<ParticleEmitter>();
+        mMenu._PresentParticles = new GameObject("PfPresentBurst");
+        mMenu._PresentParticles.AddComponent<ParticleEmitter>();
+        GameObject present = new GameObject("PfLhPresent");
+        present.active = false;
+        present.AddComponent<LhMagicPresent>();
+        mMenu._Presents = new[] { present };
+        mMenu._DiscDecor = new GameObject("PfDecorDisc");
+        mMenu._CenterMarker = Marker("PfMarker_Center", 0f, 0f);
+        mMenu._PresentStartMarker = Marker("PfMarker_PresentStart", 0f, 3f);
+        mMenu._PresentEndMarker = Marker("PfMarker_PresentEnd", 0f, 0f);
+        mMenu._LongIntroVO = new[] { Clip("VoIntro0"), Clip("VoIntro1"), Clip("VoIntro2"), Clip("VoIntro3") };
+        mMenu._ShortIntroVO = Clip("VoIntroShort");
+        mMenu._HelpVOs = new[] { Clip("VoHelp") };
+        mMenu._MasteredVO = Clip("VoMastered");
+        mMenu._NotMasteredVO = Clip("VoNotMastered");
+        mMenu._AllGamesVO = Clip("VoAllGames");
+        mMenu._SndHatSelect = Clip("SfxHat");
+        mMenu._SndCardSelect = Clip("SfxCard");
+        mMenu._SndPresent = Clip("SfxPresent");
+        mMenu._BackgroundMusic = Clip("MusLearningHouse");
+
+        // the rewards' objects and the path the reward flies off along
+        DecorManager decor = new GameObject("PfDecorManager").AddComponent<DecorManager>();
+        DecorManager.DecorItem sunflower = new DecorManager.DecorItem();
+        sunflower._Name = "DecorSunflower";
+        sunflower._Object = new GameObject("PfDecorSunflower");
+        sunflower._Sound = Clip("VoSunflower");
+        decor._ItemList = new[] { sunflower };
+        GameObject spline = new GameObject("PfLhDecorSpline");
+        Marker("PfLhDecorSpline0", 0f, 0f).transform.parent = spline.transform;
+        Marker("PfLhDecorSpline1", 3f, -3f).transform.parent = spline.transform;
+
+        go.active = true;
+        ui.active = true;
+        foreach (GameObject card in mCards) card.active = true;
+    }
+
+    // a start of the game at that level: the level loaders' plain statics set afresh, the persistent values read
+    // back, the loading screen and the levels' scenes (LevelLoadingJobTests) in place
+    private static void StartGame(string inLevel)
+    {
+        Application.LoadLevel(inLevel);
+        typeof(RsResourceManager).TypeInitializer.Invoke(null, null);
+        typeof(WiiLoadTransition).TypeInitializer.Invoke(null, null);
+        WiiLoadingScreen screen = new GameObject("PfWiiLoadingScreen").AddComponent<WiiLoadingScreen>();
+        screen._ImageTextures = new Texture[] { new Texture2D(4, 4) };
+        screen._FadeTexture = new Texture2D(4, 4);
+        screen._FadeTime = 0.5f;
+        screen._ChangeDelay = 0f;
+        new GameObject("LevelScenes").AddComponent<LevelLoadingJobTests.LevelScenes>();
+    }
+
+    private LhMagicHat MiddleHat()
+    {
+        foreach (LhMagicHat hat in Object.FindObjectsOfType(typeof(LhMagicHat)))
+        {
+            if (hat.name.StartsWith("Hat0") && hat.pPos == 2) return hat;
+        }
+        return null;
+    }
+
+    [Fact]
+    public void LessonPickedFromItsHatAndCardLaunchesItsActivityAndItsMasteryOnReturnGivesAReward()
+    {
+        // a returning player: the short intro, then hats and cards take clicks
+        ProductData.Init();
+        ProductData.AddTutorial("LearningHouse");
+        StartGame("LearningHouse");
+        BuildLevel();
+        Assert.True(PlayerLoop.RunUntil(() => !mMenu.pIntroPlaying, 100));
+
+        // the middle hat (the second activity) brings its lesson cards in at the bunny's tap
+        LhMagicHat hat = MiddleHat();
+        Assert.Equal(1, hat.pIdx);
+        hat.SendMessage("OnMouseUp");
+        Assert.Equal(2, LhStatics.pActivityID);
+        mMenu.SendMessage("PlayHatTap");
+        PlayerLoop.RunFrames(60);
+        Assert.True(Vector3.Distance(mMenu._CardMarkers[1].transform.position, mCards[1].transform.position) <= 0.1f);
+        Assert.Equal(Vector3.one, mCards[1].transform.localScale);
+        Assert.False(mCards[2].active);
+
+        // the second card: its lesson's content goes to the activity, whose level loads
+        mCards[1].SendMessage("OnMouseUp");
+        Assert.Equal(2, CmLessonData.pActivityID);
+        Assert.Equal(2, CmLessonData.pLessonID);
+        Assert.Equal("DuckyContent.xml", CmLessonData.pContentFile);
+        Assert.Equal("DuckyContentLowItoQ", CmLessonData.pContentTableName);
+        Assert.Equal("ContentLetters.unity3d", CmLessonData.pAssetBundleName);
+        Assert.True(CmLessonData.pIsExposure);
+        Assert.True(CmLessonData.pPlayTutorial);
+        Assert.True(CmLessonData.pSetByLessonMenu);
+        Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "CnDucky" && !WiiLoadingScreen.pActive, 300));
+
+        // the activity masters the lesson and returns; the Learning House's load restarts the console (the game's
+        // statics start afresh, the persistent values stay, the save slot is read back): mastery and the lesson's tutorial are kept, the
+        // lesson's cards come back at once, and the first reward flies out of a present and off along its path
+        CmLessonData.pCurMastered = true;
+        RsResourceManager.LoadLevel("LearningHouse");
+        Assert.True(PlayerLoop.RunUntil(() => Application.Executed.Count > 0, 100));
+        byte[] slot = WsWebService.SaveGameSaveData();
+        PlayerLoop.Reset();
+        typeof(EngineTest).GetMethod("FreshStatics", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+        Assert.True(WsWebService.LoadGameSaveData(slot));
+        StartGame("Startup");
+        Assert.True(RsResourceManager.ProcessReset());
+        Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "LearningHouse", 100));
+        BuildLevel();
+        Assert.True(PlayerLoop.RunUntil(() => GameObject.Find("DecorReward") != null, 100));
+        Assert.True(MasteryData.IsMastered(2, 2));
+        Assert.True(ProductData.TutorialComplete("A2L2"));
+        Assert.False(LhStatics.pLaunchedLesson);
+        Assert.Equal(1, InventoryData.GetQuantity("DecorSunflower"));
+        Assert.Equal(1, PresentData.pInstance.Index);
+        // the mastered voice over, the bunny taps the hat again for the present
+        PlayerLoop.RunFrames(30);
+        Assert.True(Vector3.Distance(mMenu._CardMarkers[1].transform.position, mCards[1].transform.position) <= 0.1f);
+        mMenu.SendMessage("PlayHatTap");
+        Assert.True(PlayerLoop.RunUntil(() => GameObject.Find("DecorReward") == null, 300));
+        Assert.False(mMenu.pIntroPlaying);
+        Assert.Empty(PlayerLoop.Exceptions);
+    }
+}
