@@ -310,7 +310,7 @@ public class PsPet : MonoBehaviour
 
 	public void DoRefuseEat(Transform inFood)
 	{
-		mEatObj = null;
+		mEatObj = inFood;
 		mState = Character_State.action;
 		PlayAnim(_RefuseAnimName);
 	}
@@ -529,7 +529,7 @@ public class PsPet : MonoBehaviour
 		}
 		if (mEatObj != null)
 		{
-			// Eaten.
+			// Eaten, or refused: the food is taken away.
 			mEatObj.gameObject.active = false;
 			mEatObj = null;
 		}
