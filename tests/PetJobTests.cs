@@ -38,7 +38,8 @@ public class PetJobTests : EngineTest
         PlayerWithDog();
         foreach (string m in inMarkers)
         {
-            new GameObject(m).transform.position = new Vector3(1f, 0f, 2f);
+            // in front of the screen's camera: the pet's head comes at the middle of the screen
+            new GameObject(m).transform.position = new Vector3(0f, -0.8f, 4f);
         }
         T ui = JobUi.Add<T>("PfUi" + typeof(T).Name.Substring(2), inItems);
         ui.gameObject.AddComponent(typeof(CoIdleManager));
@@ -62,6 +63,7 @@ public class PetJobTests : EngineTest
     {
         M menu = (M)inUi.AddComponent(typeof(M));
         menu._ParentInterfaceName = inParent;
+        menu._ParentBtnName = "";
         menu._MenuRect = inRect;
         menu._ItemRect = new Rect(0, 0, 100, 100);
         menu._IsRow = true;
@@ -116,6 +118,76 @@ public class PetJobTests : EngineTest
         Play("click 70 440\nwait");
         Assert.Equal("Petland", WiiLoadTransition.mNextLevel);
         Assert.Equal(1f, petBody.localScale.x);
+        Assert.Empty(PlayerLoop.Exceptions);
+    }
+
+    // ---- job 22: pet groom and bath, and job 24's hats (the groom screen's hat menu) ----
+
+    [Fact]
+    public void GroomBrushesSoapsRinsesAndDressesThePet()
+    {
+        // the dirt overlays, as the pet house has loaded them
+        PsPet.LoadDirtyTextures();
+        MenuPetBath bath = null;
+        MenuPetHat hats = null;
+        ObClickable chain = null;
+        UiPetGroom ui = PetLevel<UiPetGroom>(Pet_Bundle_Type.Groom, new[] { "PfMarker_PetGroom" }, g =>
+        {
+            g._Camera = ScreenCamera("PetGroomCam");
+            // the shower around the screen, and its pull chain
+            GameObject shower = new GameObject("PfPetGroom");
+            Animation anim = (Animation)shower.AddComponent(typeof(Animation));
+            anim.clip = new AnimationClip("Wash", 6f);
+            anim.clip = new AnimationClip("Still", 1f);
+            g.transform.parent = shower.transform;
+            chain = (ObClickable)new GameObject("GroomHandle").AddComponent(typeof(ObClickable));
+            chain._MessageObject = g.gameObject;
+            bath = Menu<MenuPetBath>(g.gameObject, "UiPetGroom", new Rect(200, 360, 400, 100));
+            bath._ParentBtnName = "BathBtn";
+            bath._BlankTexture = new Texture2D(4, 4);
+            hats = Menu<MenuPetHat>(g.gameObject, "UiPetGroom", new Rect(200, 360, 400, 100));
+            hats._ParentBtnName = "HatBtn";
+            hats._BlankTexture = bath._BlankTexture;
+            hats._Visible = false;
+        }, JobUi.Button("BathBtn", 20, 20), JobUi.Button("HatBtn", 20, 80), JobUi.Button("BackBtn", 20, 420), JobUi.Button("HelpBtn", 520, 420));
+
+        // the pet comes in dirty; the brush and the shampoo are in the bath menu
+        Assert.True(PlayerLoop.RunUntil(() => ui._Camera.gameObject.active && bath.GetNumItems() == 2 && !ui.mBBundleLoader.IsLoading(), 60));
+        PsPet pet = PsPet.GetCurrentPet();
+        pet.SetCleaness(0.5f, true);
+        Material skin = pet.GetComponent<Renderer>().material;
+        Assert.NotNull(skin.GetTexture("_DirtTex"));
+
+        // brushed on the head (the middle of the screen), which the dog likes
+        ClickItem(bath, 0);
+        Play("click 320 200\nwait");
+        Assert.NotNull(pet.GetComponent<Animation>()["NavRubReactHead"]);
+
+        // a rinse before any soap only annoys it; three soap stamps, then the chain: washed clean
+        PlayerLoop.RunFrames(5);
+        chain.OnMouseEnter();
+        chain.OnMouseUp();
+        Assert.NotNull(pet.GetComponent<Animation>()["NavReactNegative"]);
+        ClickItem(bath, 1);
+        Assert.Equal("CurShampoo", UiCursorManager.FindCursorItem("GroomCursor").GetTexture().name);
+        Play("click 320 200\nwait\nclick 340 210\nwait\nclick 300 190\nwait");
+        chain.OnMouseUp();
+        Assert.Equal("PetNurture/Groom", TaskDone());
+        Assert.True(ui._NotInteractive);
+        Assert.True(PlayerLoop.RunUntil(() => !ui._NotInteractive, 300));
+        Assert.Null(skin.GetTexture("_DirtTex"));
+
+        // the hat tab, then the cap: the pet wears it and keeps it
+        Play("click 70 100\nwait");
+        Assert.True(PlayerLoop.RunUntil(() => hats.GetNumItems() == 1 && !ui.mHBundleLoader.IsLoading(), 20));
+        Assert.False(chain._Active);
+        ClickItem(hats, 0);
+        Assert.NotNull(pet.transform.Find("PfHatCap(Clone)"));
+        Assert.Equal("RS_DATA/PetHats.unity3d/PfHatCap", PsPet.mData.AccessoryGeometry);
+        Assert.Equal("PetNurture/DressUp", TaskDone());
+
+        Play("click 70 440\nwait");
+        Assert.Equal("Petland", WiiLoadTransition.mNextLevel);
         Assert.Empty(PlayerLoop.Exceptions);
     }
 }
