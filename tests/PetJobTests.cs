@@ -190,4 +190,65 @@ public class PetJobTests : EngineTest
         Assert.Equal("Petland", WiiLoadTransition.mNextLevel);
         Assert.Empty(PlayerLoop.Exceptions);
     }
+
+    // ---- job 21: pet stage ----
+
+    /// <summary>A swing of the remote from right to left (as GestureTests draws one), which the recogniser takes for
+    /// SwingRight: the stage's RT gesture.</summary>
+    private static string SwingRight()
+    {
+        System.Text.StringBuilder s = new System.Text.StringBuilder("accel 0 -1 0\nwait 2\n");
+        for (int i = 0; i <= 10; i++)
+        {
+            s.Append("accel ").Append((1.5f - 0.3f * i).ToString(System.Globalization.CultureInfo.InvariantCulture)).Append(" -1 2\nwait 1\n");
+        }
+        return s.Append("accel 0 -1 0\nwait 2\n").ToString();
+    }
+
+    [Fact]
+    public void StageTeachesATrickByItsMovieAndThePetDoesItOnAGesture()
+    {
+        MenuPetTricks tricks = null;
+        UiPetStage ui = PetLevel<UiPetStage>(Pet_Bundle_Type.Show, new[] { "PfMarker_PetStage" }, st =>
+        {
+            st._Camera = ScreenCamera("PetStageCam");
+            st._ShortIntroVO = new AudioClip();
+            st._LongIntroVO = new AudioClip();
+            st._HelpVOs = new[] { new AudioClip() };
+            st.gameObject.AddComponent(typeof(WiiSimpleGestureRecognition));
+            tricks = Menu<MenuPetTricks>(st.gameObject, "UiPetStage", new Rect(200, 360, 400, 100));
+            tricks._BlankTexture = new Texture2D(4, 4);
+        }, JobUi.Item("MovieFrame", UiItemType.ITEM, 160, 110, 320, 320), JobUi.Button("CloseBtn", 500, 100),
+           JobUi.Button("BackBtn", 20, 420), JobUi.Button("HelpBtn", 520, 20));
+
+        // every trick but the dance is on the menu; the pet is on the stage, kept clean
+        Assert.True(PlayerLoop.RunUntil(() => ui._Camera.gameObject.active && tricks.GetNumItems() == 12 && !ui.mBundleLoader.IsLoading(), 60));
+        PsPet pet = PsPet.GetCurrentPet();
+        Assert.Equal(0.9f, pet.transform.localScale.x);
+        Assert.True(PsPet._DirtyTimerPaused);
+        Assert.Equal(13, ui.mTrickData.Length);
+
+        // a trick chosen: its help movie shows how, with gestures off until it is closed
+        WiiSimpleGestureRecognition wsgr = (WiiSimpleGestureRecognition)ui.GetComponent("WiiSimpleGestureRecognition");
+        ClickItem(tricks, 0);
+        Assert.True(WiiMoviePlayer.IsPlaying());
+        Assert.True(ui.FindItem("MovieFrame").IsVisible());
+        Assert.False(wsgr.mbGestureRecognitionActive);
+        Play("click 550 120\nwait");
+        Assert.False(WiiMoviePlayer.IsPlaying());
+
+        // the pointer off the buttons, a swing to the left: the pet stands on its head; with B held, it spins
+        Play("pointer 320 240\nwait 2\n" + SwingRight());
+        Assert.NotNull(pet.GetComponent<Animation>()["TrickStandOnHead"]);
+        Assert.Null(pet.GetComponent<Animation>()["TrickSpin"]);
+        Assert.Equal("PetTrick/", TaskDone());
+        Assert.True(PlayerLoop.RunUntil(() => wsgr.mbGestureRecognitionActive, 10));
+        Play("press B\n" + SwingRight() + "release B\nwait");
+        Assert.NotNull(pet.GetComponent<Animation>()["TrickSpin"]);
+
+        Play("click 70 440\nwait");
+        Assert.Equal("Petland", WiiLoadTransition.mNextLevel);
+        Assert.False(PsPet._DirtyTimerPaused);
+        Assert.Empty(PlayerLoop.Exceptions);
+    }
 }
