@@ -251,4 +251,69 @@ public class PetJobTests : EngineTest
         Assert.False(PsPet._DirtyTimerPaused);
         Assert.Empty(PlayerLoop.Exceptions);
     }
+
+    // ---- job 24: ball play ----
+
+    [Fact]
+    public void BallChosenFromTheRackIsKickedWithTheRemoteAndThePetFetchesIt()
+    {
+        // Petland's avatar, its toolbar, the ball rack and the ball (a prefab with its rigid body)
+        GameObject avatar = new GameObject(AvAvatar.AVATAR_NAME);
+        avatar.AddComponent<AvAvatarController>();
+        AvAvatar.Init();
+        GameObject common = new GameObject("PfCommonLevel");
+        UiToolbar toolbar = JobUi.Add<UiToolbar>("PfUiToolbar", JobUi.Button("MapBtn", 540, 100), JobUi.Button("HelpBtn", 540, 150),
+            JobUi.Button("TurnLtBtn", 540, 200), JobUi.Button("TurnRtBtn", 540, 250));
+        toolbar.transform.parent = common.transform;
+        JobUi.Wake(toolbar, true);
+        ObClickable rack = (ObClickable)new GameObject("BallRack").AddComponent(typeof(ObClickable));
+        GameObject ball = new GameObject("PfBallRed");
+        ball.AddComponent(typeof(Rigidbody));
+        PetBallData red = new PetBallData();
+        red._Object = ball.transform;
+        red._Icon = new Texture2D(4, 4);
+        red._VO = new AudioClip();
+        red._KickSound = new AudioClip();
+
+        MenuPetBalls balls = null;
+        UiPetPlayBall ui = PetLevel<UiPetPlayBall>(Pet_Bundle_Type.Navigation, new[] { "PfMarker_PetBall", "PfMarker_PetBallExit" }, b =>
+        {
+            rack._MessageObject = b.gameObject;
+            b._KickForce = 300f;
+            b._FetchFeedbacks = new[] { new AudioClip() };
+            b._Fetch5Times = new AudioClip();
+            balls = Menu<MenuPetBalls>(b.gameObject, "UiPetPlayBall", new Rect(200, 360, 400, 100));
+            balls._BallData = new[] { red };
+        }, JobUi.Button("KickBallBtn", 270, 300), JobUi.Item("MenuBkg", UiItemType.ITEM, 190, 350, 420, 120),
+           JobUi.Button("ScrollLt", 150, 380), JobUi.Button("ScrollRt", 610, 380), JobUi.Button("BackBtn", 20, 420), JobUi.Button("HelpBtn", 20, 20));
+        GameObject.Find("PfMarker_PetBallExit").transform.position = new Vector3(5f, 0f, 0f);
+
+        // the pet in, the avatar at the ball field with the pet in front of it, the rack's balls shown
+        Assert.True(PlayerLoop.RunUntil(() => ui.mPet != null, 60));
+        PlayerLoop.RunFrame();
+        Assert.Equal(new Vector3(0f, -0.8f, 4f), avatar.transform.position);
+        Assert.False(rack._Active);
+        Assert.Equal(1, balls.GetNumItems());
+
+        // the ball picked: it lies by the avatar, close enough to kick; a flick of the remote kicks it
+        ClickItem(balls, 0);
+        Assert.False(balls._Visible);
+        Assert.NotNull(GameObject.Find("PfBallRed(Clone)"));
+        Assert.True(PlayerLoop.RunUntil(() => !ui.FindItem("KickBallBtn").IsDisabled(), 5));
+        Play("accel 3 0 0\nwait\naccel 0 -1 0\nwait");
+        Assert.Equal("PetNurture/PlayBall", TaskDone());
+        Assert.True(PlayerLoop.RunUntil(() => ui.mBallPlayGround._BallThrown, 30));
+
+        // the pet runs for it and brings it back to the avatar
+        Assert.True(PlayerLoop.RunUntil(() => !ui.mBallPlayGround._BallThrown, 60));
+        Assert.Equal(Character_State.idle, ui.mPet.GetState());
+
+        // back: the ball is put away and the avatar leaves the field
+        Play("click 70 440\nwait 2");
+        Assert.False(ui.gameObject.active);
+        Assert.Null(GameObject.Find("PfBallRed(Clone)"));
+        Assert.Equal(new Vector3(5f, 0f, 0f), avatar.transform.position);
+        Assert.True(ObClickable.pGlobalActive);
+        Assert.Empty(PlayerLoop.Exceptions);
+    }
 }
