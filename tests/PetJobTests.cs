@@ -316,4 +316,43 @@ public class PetJobTests : EngineTest
         Assert.True(ObClickable.pGlobalActive);
         Assert.Empty(PlayerLoop.Exceptions);
     }
+
+    // ---- job 25: petland activities ----
+
+    [Fact]
+    public void PetlandBringsThePetThatWalksWithTheAvatarAndADoorEntersTheSubLevel()
+    {
+        PlayerWithDog();
+        GameObject avatar = new GameObject(AvAvatar.AVATAR_NAME);
+        avatar.AddComponent<AvAvatarController>();
+        AvAvatar.Init();
+        // the level's activity (waiting for the pet), its pet marker template and the stage's door
+        GameObject activity = new GameObject("PfPetlandActivity");
+        activity.active = false;
+        GameObject marker = new GameObject("PfPetMarker");
+        marker.active = false;
+        GameObject door = new GameObject("PfPetStageDoor");
+        door.active = false;
+        ((PetlandLoadSubLevel)door.AddComponent(typeof(PetlandLoadSubLevel)))._Sublevel = "PetStage";
+        PetLandActivityLevel level = (PetLandActivityLevel)new GameObject("PfPetland").AddComponent(typeof(PetLandActivityLevel));
+        level._ActivityPrefabObject = activity;
+        level._PetMarkerPrefab = marker.transform;
+        level._Pet_Bundle_Type = Pet_Bundle_Type.Navigation;
+
+        // the activity wakes once the pet is in, with its marker
+        Assert.True(PlayerLoop.RunUntil(() => activity.active, 60));
+        PsPet pet = PsPet.GetCurrentPet();
+        Assert.NotNull(pet.transform.Find("PfPetMarker(Clone)"));
+
+        // the avatar walks off and the pet walks after it
+        avatar.transform.position = new Vector3(10f, 0f, 0f);
+        PlayerLoop.RunFrame();
+        Assert.InRange(pet.transform.position.x, 0.01f, 1f);
+        Assert.True(PlayerLoop.RunUntil(() => Vector3.Distance(pet.transform.position, avatar.transform.position) < 3.1f, 300));
+
+        // the stage's door opened: its level loads
+        door.active = true;
+        Assert.Equal("PetStage", WiiLoadTransition.mNextLevel);
+        Assert.Empty(PlayerLoop.Exceptions);
+    }
 }
