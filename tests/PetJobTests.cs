@@ -10,7 +10,6 @@ public class PetJobTests : EngineTest
     public PetJobTests()
     {
         UiInterface.mClickProcessedFrame = -1;
-        CoPetBundleLoader.mLoadedXmlName = "";
     }
 
     /// <summary>A player whose current pet is a brown dog.</summary>
@@ -164,7 +163,6 @@ public class PetJobTests : EngineTest
         Assert.NotNull(pet.GetComponent<Animation>()["NavRubReactHead"]);
 
         // a rinse before any soap only annoys it; three soap stamps, then the chain: washed clean
-        PlayerLoop.RunFrames(5);
         chain.OnMouseEnter();
         chain.OnMouseUp();
         Assert.NotNull(pet.GetComponent<Animation>()["NavReactNegative"]);
