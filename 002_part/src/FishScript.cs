@@ -50,15 +50,30 @@ public class FishScript : MonoBehaviour {
   /// line.
   /// </summary>
   static bool mbIsFirstWrongFly = true;
+
+  void Start()
+  {
+    // The game the fish belongs to, and its level's jump: a fish jumps again every interval.
+    mCatchGame = GameObject.Find("FishingGame");
+    mCatchGameComponent = (CatchGame)mCatchGame.GetComponent("CatchGame");
+    mJumpSpeed = mCatchGameComponent.pJumpSpeed;
+    mJumpHeight = mCatchGameComponent.pJumpHeight;
+    mHangTime = mCatchGameComponent.pHangTime;
+    mInterval = mCatchGameComponent.pInterval;
+    mCycleTime = mInterval;
+    mFirstTime = true;
+  }
+
   // Update is called once per frame
   void Update () {
 
     if (_StartJump)
     {
       mLocalTimer += Time.deltaTime;
-      // mFirstTime is never set true in this class, so this branch depends on outside setup.
+      // Start sets mFirstTime, so the first jump takes the height the fish swims at.
       if (mFirstTime)
       {
+        mOriginalPos = transform.position;
         mLocalTimer = 0;
         mCurState = State.Up;
         mFirstTime = false;

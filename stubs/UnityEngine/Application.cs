@@ -149,6 +149,7 @@ namespace UnityEngine
             LoadedLevels.Clear();
             Executed.Clear();
             LoadingScreen = eLoadingType.NoLoadingScreen;
+            Resources.sLoaded.Clear();
         }
     }
 

@@ -11,6 +11,8 @@ namespace UnityEngine
         internal readonly List<Component> mComponents = new List<Component>();
         private Transform mTransform;
         private bool mActive = true;
+        // a prefab asset: kept inactive itself, its copies are made active as the engine makes them
+        internal bool mPrefab;
         private string mTag = "Untagged";
         public int layer;
 
@@ -396,7 +398,7 @@ namespace UnityEngine
         // copies this object, its components and its children; fields are remapped by the caller once the tree stands
         internal GameObject CloneTree(Dictionary<Object, Object> map)
         {
-            GameObject copy = new GameObject(name, mActive);
+            GameObject copy = new GameObject(name, mActive || mPrefab);
             copy.mTag = mTag;
             copy.layer = layer;
             map[this] = copy;

@@ -11,6 +11,7 @@ namespace UnityEngine
         private static readonly string[] sTextExt = { ".txt", ".xml", ".bytes", ".bin", ".csv", ".json", "" };
         private static readonly string[] sImageExt = { ".png", ".jpg", ".tga", ".psd" };
         private static readonly string[] sSoundExt = { ".wav", ".ogg", ".aif", ".mp3" };
+        internal static readonly System.Collections.Generic.Dictionary<string, Object> sLoaded = new System.Collections.Generic.Dictionary<string, Object>();
 
         public static Object Load(string path)
         {
@@ -27,7 +28,11 @@ namespace UnityEngine
             {
                 if (Path.GetFileNameWithoutExtension(candidate) == Path.GetFileName(basePath) || Path.GetFileName(candidate) == Path.GetFileName(basePath))
                 {
-                    Object asset = LoadFile(candidate, type);
+                    // the engine gives the same asset each time it is loaded (until it is destroyed)
+                    Object asset;
+                    if (sLoaded.TryGetValue(candidate, out asset) && asset != null && type.IsInstanceOfType(asset)) return asset;
+                    asset = LoadFile(candidate, type);
+                    if (asset != null) sLoaded[candidate] = asset;
                     if (asset != null) return asset;
                     file = candidate;
                 }
@@ -72,6 +77,7 @@ namespace UnityEngine
             GameObject go = new GameObject(name);
             go.active = false;
             go.mKeepOnLoad = true;
+            go.mPrefab = true;
             foreach (string line in File.ReadAllLines(file))
             {
                 string component = line.Trim();

@@ -1,0 +1,185 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Jobs 30 to 34: the town's mini-games, each from its entry component as its level holds it (public fields set as the
+// level sets them, placeholder art), with its table from data/Resources/RS_DATA and its bundle from the disc. Stand-in
+// physics hits nothing, so the clicks the engine would send to the game's objects (OnMouseUp) are sent here.
+public class MiniGameJobTests : EngineTest
+{
+    public MiniGameJobTests()
+    {
+        UiInterface.mClickProcessedFrame = -1;
+        ObClickable.pGlobalActive = true;
+        // the player's save data, where the games keep their stars
+        WsWebService.InitGameSaveData();
+        ProductData.Init();
+    }
+
+    private static UiItemInfo Item(string name, UiItemType type, float x, float y, float w, float h)
+    {
+        UiItemInfo info = new UiItemInfo();
+        info._Name = name;
+        info._Type = type;
+        info._Pos = new Vector2(x, y);
+        info._Rect = new Rect(0f, 0f, w, h);
+        return info;
+    }
+
+    private static AudioClip Clip(string name)
+    {
+        AudioClip clip = new AudioClip();
+        clip.name = name;
+        return clip;
+    }
+
+    private static void Click(UiItem item)
+    {
+        Rect r = item.GetRenderRectOnScreen();
+        Play("click " + (int)(r.x + r.width / 2) + " " + (int)(r.y + r.height / 2));
+    }
+
+    // the clip last given to the pool's own channel
+    private static string LastClip(string inPool)
+    {
+        SnIChannel channel = SnChannel.FindChannel(inPool, inPool.Replace("_Pool", "") + "Channel");
+        return (channel != null && channel.pClip != null) ? channel.pClip.name : null;
+    }
+
+    // a group of the level holding splines (each with its points) that the game's creatures follow
+    private static GameObject SplineGroup(string inName, int inCount)
+    {
+        GameObject group = new GameObject(inName);
+        for (int s = 0; s < inCount; s++)
+        {
+            GameObject spline = new GameObject(inName + "Spline" + s);
+            spline.transform.parent = group.transform;
+            for (int p = 0; p < 4; p++)
+            {
+                GameObject point = new GameObject("Point" + p);
+                point.transform.parent = spline.transform;
+                point.transform.position = new Vector3(s * 5f + (p % 2) * 3f, 0f, (p / 2) * 3f);
+            }
+            spline.AddComponent<SplineControl>();
+        }
+        return group;
+    }
+
+    // the interface prefab of a bundle, with its inspector fields as the bundle holds them (the stand-in's prefab
+    // file names only its scripts)
+    private static void BundlePrefab<T>(string inBundle, string inPrefab, params UiItemInfo[] inItems) where T : UiInterface
+    {
+        RsResourceManager.Load(inBundle);
+        Assert.True(PlayerLoop.RunUntil(() => RsResourceManager.LoadAssetFromBundle(inBundle, inPrefab, typeof(GameObject)) != null, 10));
+        ((GameObject)RsResourceManager.LoadAssetFromBundle(inBundle, inPrefab, typeof(GameObject))).GetComponent<T>()._ItemInfo = inItems;
+    }
+
+    // the replay dialog of data/Resources, with its buttons
+    private static void GenericDBPrefab()
+    {
+        ((GameObject)Resources.Load("PfUiGenericDB")).GetComponent<UiGenericDB>()._ItemInfo = new[]
+        {
+            Item("YesBtn", UiItemType.BUTTON, 220, 300, 80, 50),
+            Item("NoBtn", UiItemType.BUTTON, 340, 300, 80, 50),
+        };
+    }
+
+    // the catching or fishing game's object, its fields set as its level sets them
+    private static CatchGame CatchLevel(string inName, CatchGameType inType, string inTable, string inModule, string inPrefix)
+    {
+        GameObject go = new GameObject(inName);
+        go.active = false;
+        CatchGame game = go.AddComponent<CatchGame>();
+        game._Type = inType;
+        game._TableName = inTable;
+        game._Camera = new GameObject(inName + "Camera");
+        game._Camera.active = false;
+        game._Interface = inType == CatchGameType.CATCHING ? "PfUiEleanorCatch" : "PfUiCJFish";
+        game._StarSignModuleName = inModule;
+        game._MaxLevel = 3;
+        game._AudioIntro = inPrefix + "Intro";
+        game._AudioRight = inPrefix + "Right";
+        game._AudioWrong = inPrefix + "Wrong";
+        game._AudioNo = inPrefix + "No";
+        game._AudioYes = inPrefix + "Yes";
+        game._AudioHelp = inPrefix + "Help";
+        game._AudioPlayAgain = inPrefix + "PlayAgain";
+        string sfx = inType == CatchGameType.CATCHING ? "SfxHoverfly" : "SfxFish";
+        game._SoundAppear = sfx + "Appear";
+        game._SoundRight = sfx + "Right";
+        game._SoundWrong = sfx + "Wrong";
+        game._BackgroundMusic = inType == CatchGameType.CATCHING ? "MusEleanorCatch" : "MusCJFishing";
+        game._InterfaceGenericDB = "PfUiGenericDB";
+        game._ClassGenericDB = "UiGenericDB";
+        game._Sparks = new GameObject("PfSparks");
+        return game;
+    }
+
+    // ---- job 31: catch game ----
+
+    [Fact]
+    public void CatchGameRoundIsWonByCatchingTheRightHoverfliesAndReplayedFromTheDialog()
+    {
+        SplineGroup("GrpECatLevel01", 4);
+        BundlePrefab<UiEleanorCatch>("RS_DATA/EleanorCatch.unity3d", "PfUiEleanorCatch",
+            Item("AniSpeakerFX", UiItemType.ANIM2D, 20, 20, 50, 50),
+            Item("AniECatMenu", UiItemType.ANIM2D, 80, 20, 50, 50),
+            Item("BtnECatHelp", UiItemType.BUTTON, 520, 420, 50, 50),
+            Item("BtnECatBack", UiItemType.BUTTON, 580, 420, 50, 50));
+        GenericDBPrefab();
+        CatchGame game = CatchLevel("CatchingGame", CatchGameType.CATCHING, "RS_DATA/TbEleanorCatch.xml", "EleanorCatch", "DlgElenCatch");
+        game.gameObject.active = true;
+
+        // the level's table, then its bundle: the interface, and four hoverflies on the group's splines, two of the
+        // colour that Eleanor names after her intro
+        HoverflyScript[] flies = null;
+        Assert.True(PlayerLoop.RunUntil(() => (flies = game.GetComponentsInChildren<HoverflyScript>()).Length == 4, 30));
+        PlayerLoop.RunFrame();
+        UiEleanorCatch ui = game.GetComponentInChildren<UiEleanorCatch>();
+        Assert.Same(ui, game._ObjUiInterface);
+        Assert.True(game._Camera.active);
+        HoverflyScript[] right = flies.Where(f => f._HoverflyColor == f._RightColor).ToArray();
+        Assert.Equal(2, right.Length);
+        Assert.Equal("DlgElenCatch" + right[0]._RightColor.Substring("Hoverfly".Length), game._AudioCorrect);
+        Assert.All(flies, f => Assert.Equal(f._HoverflyColor, f.renderer.material.mainTexture.name));
+        Assert.True(PlayerLoop.RunUntil(() => LastClip("VO_Pool") == game._AudioCorrect, 10));
+        Vector3 at = right[0].transform.position;
+        PlayerLoop.RunFrames(5);
+        Assert.NotEqual(at, right[0].transform.position);
+
+        // help from the interface; a wrong hoverfly is told so and stays
+        Click(ui.FindItem("BtnECatHelp"));
+        Assert.Equal("DlgElenCatchHelp", LastClip("VO_Pool"));
+        PlayerLoop.RunFrames(2);
+        HoverflyScript wrong = flies.First(f => f._HoverflyColor != f._RightColor);
+        wrong.SendMessage("OnMouseUp");
+        Assert.Equal("DlgElenCatchWrong", LastClip("VO_Pool"));
+        Assert.Equal("SfxHoverflyWrong", LastClip("SFX_Pool"));
+        Assert.Equal(2, game._FlyCnt);
+
+        // the right ones are caught; the last ends the round with a star, then the replay dialog
+        right[0].SendMessage("OnMouseUp");
+        PlayerLoop.RunFrame();
+        Assert.False(right[0]);
+        Assert.False(game._Disabled);
+        right[1].SendMessage("OnMouseUp");
+        Assert.True(game._Disabled);
+        Assert.False(ui.IsTakingInput());
+        Assert.Equal("DlgElenCatchRight", LastClip("VO_Pool"));
+        Assert.Equal(1, SceneData.GetGoldStars("EleanorCatch"));
+        UiGenericDB db = null;
+        Assert.True(PlayerLoop.RunUntil(() => (db = UnityEngine.Object.FindObjectOfType(typeof(UiGenericDB)) as UiGenericDB) != null, 30));
+        Assert.True(PlayerLoop.RunUntil(() => LastClip("VO_Pool") == "DlgElenCatchPlayAgain", 10));
+
+        // yes plays again: new hoverflies, the colour named without the intro
+        Click(db.FindItem("YesBtn"));
+        PlayerLoop.RunFrame();
+        Assert.False(db);
+        Assert.False(game._Disabled);
+        Assert.True(ui.IsTakingInput());
+        Assert.Equal(4, game.GetComponentsInChildren<HoverflyScript>().Length);
+        Assert.Equal(game._AudioCorrect, LastClip("VO_Pool"));
+        Assert.Empty(PlayerLoop.Exceptions);
+    }
+}
