@@ -116,6 +116,69 @@ public class MiniGameJobTests : EngineTest
         return game;
     }
 
+    // ---- job 30: fishing ----
+
+    // a fish of the game that is in the air, of the right colour or not
+    private static FishScript Jumping(CatchGame inGame, bool inRight)
+    {
+        return inGame.GetComponentsInChildren<FishScript>().FirstOrDefault(f => (f._FishColor == f._RightColor) == inRight
+            && f.transform.position.y > 0.5f);
+    }
+
+    [Fact]
+    public void FishingRoundIsWonByCatchingTheRightFishAsTheyJump()
+    {
+        SplineGroup("GrpCJFishLevel01", 3);
+        // the hut CJ's game is played from, clickable outside the game
+        new GameObject("FishingHut").AddComponent<ObClickable>();
+        BundlePrefab<UiCJFish>("RS_DATA/CJFishing.unity3d", "PfUiCJFish",
+            Item("AniSpeakerFX", UiItemType.ANIM2D, 20, 20, 50, 50),
+            Item("AniCJFishMenu", UiItemType.ANIM2D, 80, 20, 50, 50),
+            Item("BtnCJFishHelp", UiItemType.BUTTON, 520, 420, 50, 50),
+            Item("BtnCJFishBack", UiItemType.BUTTON, 580, 420, 50, 50));
+        GenericDBPrefab();
+        RenderSettings.ambientLight = new Color(0.4f, 0.2f, 0.1f, 1f);
+        CatchGame game = CatchLevel("FishingGame", CatchGameType.FISHING, "RS_DATA/TbCJFishing.xml", "FishingHut", "DlgCJFish");
+        game.gameObject.active = true;
+
+        // three fish swim on the group's splines, two of the colour CJ names; the hut takes no clicks meanwhile
+        Assert.True(PlayerLoop.RunUntil(() => game.GetComponentsInChildren<FishScript>().Length == 3, 30));
+        PlayerLoop.RunFrame();
+        Assert.False(GameObject.Find("FishingHut").GetComponent<ObClickable>()._Active);
+        Assert.Equal(new Color(0.4f, 0.4f, 0.4f, 1f), RenderSettings.ambientLight);
+        UiCJFish ui = game.GetComponentInChildren<UiCJFish>();
+        Assert.Same(ui, game._ObjUiInterface);
+
+        // every two seconds one more fish starts jumping; one swimming can't be caught, a wrong one in the air is told so
+        FishScript swimming = game.GetComponentsInChildren<FishScript>().First(f => f._FishColor == f._RightColor);
+        swimming.SendMessage("OnMouseUp");
+        Assert.Equal(2, game._FlyCnt);
+        FishScript fish = null;
+        Assert.True(PlayerLoop.RunUntil(() => (fish = Jumping(game, false)) != null, 600));
+        PlayerLoop.RunFrames(2);
+        fish.SendMessage("OnMouseUp");
+        Assert.Equal("DlgCJFishWrong", LastClip("VO_Pool"));
+        Assert.Equal(2, game._FlyCnt);
+
+        // each right fish is caught in the air; the last wins the round, its star and the replay dialog
+        for (int i = 0; i < 2; i++)
+        {
+            Assert.True(PlayerLoop.RunUntil(() => (fish = Jumping(game, true)) != null, 600));
+            fish.SendMessage("OnMouseUp");
+            PlayerLoop.RunFrame();
+            Assert.False(fish);
+        }
+        Assert.Equal(0, game._FlyCnt);
+        Assert.Equal(1, SceneData.GetGoldStars("FishingHut"));
+        UiGenericDB db = null;
+        Assert.True(PlayerLoop.RunUntil(() => (db = UnityEngine.Object.FindObjectOfType(typeof(UiGenericDB)) as UiGenericDB) != null, 30));
+
+        // no more: leaving gives the scene its light back
+        Click(db.FindItem("NoBtn"));
+        Assert.Equal(new Color(0.4f, 0.2f, 0.1f, 1f), RenderSettings.ambientLight);
+        Assert.Empty(PlayerLoop.Exceptions);
+    }
+
     // ---- job 31: catch game ----
 
     [Fact]
