@@ -245,4 +245,92 @@ public class MiniGameJobTests : EngineTest
         Assert.Equal(game._AudioCorrect, LastClip("VO_Pool"));
         Assert.Empty(PlayerLoop.Exceptions);
     }
+    // ---- job 34: music ----
+
+    // an instrument of the music room: clickable, telling the room, with its playing animation
+    private static GameObject Instrument(string inName, GameObject inRoom)
+    {
+        GameObject go = new GameObject(inName);
+        go.AddComponent<Animation>().clip = new AnimationClip("Play", 2f);
+        go.AddComponent<ObClickable>()._MessageObject = inRoom;
+        return go;
+    }
+
+    private static void Tap(GameObject inInstrument)
+    {
+        ObClickable clickable = inInstrument.GetComponent<ObClickable>();
+        clickable.OnMouseEnter();
+        clickable.OnMouseUp();
+        clickable.OnMouseExit();
+    }
+
+    private static SnIChannel Part(int inInstrument, int inClip)
+    {
+        return SnChannel.FindChannel("Instrument_Pool", "PsMusicInstrument" + inInstrument + "Channel" + inClip);
+    }
+
+    [Fact]
+    public void MusicRoomPlaysEachTappedInstrumentInTimeAfterTheIntroAndLeavesForTown()
+    {
+        GameObject room = new GameObject("PfPsMusic");
+        room.active = false;
+        PsMusic music = room.AddComponent<PsMusic>();
+        room.AddComponent<CoIdleManager>();
+        music._PsMusicTable = (TextAsset)Resources.Load("TbPsMusic");
+        music._Guitar = Instrument("PsGuitarRoot", room);
+        music._Drums = Instrument("PfPsDrums", room);
+        music._Sax = Instrument("PfPsSaxophone", room);
+        music._Trumpet = Instrument("PfPsTrumpet", room);
+        music._Piano = Instrument("PfPsPiano", room);
+        music._ShortIntroVO = Clip("DlgPsMusicShortIntro");
+        music._LongIntroVO = Clip("DlgPsMusicLongIntro");
+        music._HelpVOs = new[] { Clip("DlgPsMusicHelp01"), Clip("DlgPsMusicHelp02") };
+        GameObject bar = new GameObject("PfUiXsAppButtons");
+        bar.active = false;
+        UiXsAppButtons buttons = bar.AddComponent<UiXsAppButtons>();
+        buttons._ItemInfo = new[] { Item("XsBtnBack", UiItemType.BUTTON, 10, 420, 50, 50), Item("XsBtnHelp", UiItemType.BUTTON, 70, 420, 50, 50) };
+        buttons._MessageForwardObject = room;
+        bar.active = true;
+        room.active = true;
+
+        // the music set's bundle: every part starts at once, looping and silent; the first visit hears the long intro,
+        // then both help lines, and only then are the instruments taken
+        Assert.True(PlayerLoop.RunUntil(() => Part(4, 2) != null, 30));
+        Assert.True(Part(1, 0).pIsPlaying && Part(1, 0).pLoop);
+        Assert.Equal(0f, Part(1, 0).pVolume);
+        Assert.Equal("MusDrums01", Part(1, 0).pClip.name);
+        Assert.Equal("DlgPsMusicLongIntro", LastClip("VO_Pool"));
+        Tap(music._Drums);
+        Assert.Equal(0f, Part(1, 0).pVolume);
+        Assert.True(PlayerLoop.RunUntil(() => music._Drums.GetComponent<ObClickable>()._Active, 30));
+        Assert.Equal("DlgPsMusicHelp02", LastClip("VO_Pool"));
+        Assert.True(ProductData.TutorialComplete("PsMusic"));
+        Assert.True(buttons.IsTakingInput());
+
+        // a tap unmutes an instrument's part and plays it; the next mutes it and moves it on to its next clip
+        Tap(music._Drums);
+        Assert.Equal(1f, Part(1, 0).pVolume);
+        Assert.NotNull(music._Drums.animation["Play"]);
+        Tap(music._Drums);
+        Assert.Equal(0f, Part(1, 0).pVolume);
+        Tap(music._Drums);
+        Assert.Equal(1f, Part(1, 1).pVolume);
+
+        // the whole band plays its song together
+        foreach (GameObject instrument in new[] { music._Guitar, music._Sax, music._Trumpet, music._Piano }) Tap(instrument);
+        PlayerLoop.RunFrames(10);
+        Assert.Equal(new[] { 1f, 1f, 1f, 1f, 1f }, new[] { Part(0, 0), Part(1, 1), Part(2, 0), Part(3, 0), Part(4, 0) }.Select(c => c.pVolume));
+        Assert.True(Enumerable.Range(0, 5).All(i => Part(i, 0).pIsPlaying));
+
+        // back to town behind the loading screen, by the music house's door
+        WiiLoadingScreen screen = new GameObject("PfWiiLoadingScreen").AddComponent<WiiLoadingScreen>();
+        screen._ImageTextures = new Texture[] { new Texture2D(4, 4) };
+        screen._FadeTexture = new Texture2D(4, 4);
+        Click(buttons.FindItem("XsBtnBack"));
+        Assert.Equal("PfMarker_MusicHouseExit", AvAvatar.pStartLocation);
+        Assert.False(Part(1, 1).pIsPlaying);
+        Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "LoadTransition", 200));
+        Assert.Equal("Town", WiiLoadTransition.mNextLevel);
+        Assert.Empty(PlayerLoop.Exceptions);
+    }
 }
