@@ -270,7 +270,7 @@ public class MiniGameJobTests : EngineTest
     }
 
     [Fact]
-    public void MusicRoomPlaysEachTappedInstrumentInTimeAfterTheIntroAndLeavesForTown()
+    public void MusicRoomPlaysEachTappedInstrumentInTimeAfterTheIntroAndLeavesForTownAndACutSceneEndCountsAsAVisit()
     {
         GameObject room = new GameObject("PfPsMusic");
         room.active = false;
@@ -331,6 +331,13 @@ public class MiniGameJobTests : EngineTest
         Assert.False(Part(1, 1).pIsPlaying);
         Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "LoadTransition", 200));
         Assert.Equal("Town", WiiLoadTransition.mNextLevel);
+
+        // a cut scene's end keeper: no clicks in the world while it plays, and its end counts as a visit
+        PsCutSceneMain cutScene = new GameObject("PfPsCutSceneMain").AddComponent<PsCutSceneMain>();
+        PlayerLoop.RunFrame();
+        Assert.False(ObClickable.pGlobalActive);
+        cutScene.SendMessage("OnCutSceneMessage", new CsCutSceneEvent(CsCutSceneEventType.END, ""));
+        Assert.Equal("Visit", PlayerPrefs.GetString(TaskManager.PrefsKey_TaskCompletionType, ""));
         Assert.Empty(PlayerLoop.Exceptions);
     }
 }
