@@ -245,6 +245,144 @@ public class MiniGameJobTests : EngineTest
         Assert.Equal(game._AudioCorrect, LastClip("VO_Pool"));
         Assert.Empty(PlayerLoop.Exceptions);
     }
+    // ---- job 33: flute game ----
+
+    // the avatar as a level has it: controller and animation, its camera and toolbar, free to move
+    private static GameObject Avatar()
+    {
+        GameObject avatar = new GameObject("PfAvatar");
+        avatar.AddComponent<AvAvatarController>();
+        avatar.AddComponent<Animation>();
+        avatar.AddComponent<AvAvatarAnim>();
+        AvAvatar.Init();
+        AvAvatar.pToolbar = new GameObject("PfUiToolbar");
+        AvAvatar.pAvatarCam = new GameObject("PfAvatarCamera");
+        AvAvatar.pAvatarCam.AddComponent<Camera>();
+        AvAvatar.pState = AvAvatarState.IDLE;
+        return avatar;
+    }
+
+    [Fact]
+    public void FluteGameLeadsTheAvatarToTheBucketHidingThePrizeAndLiftsIt()
+    {
+        SceneData.Init("Beach");
+        GameObject avatar = Avatar();
+        avatar.transform.position = new Vector3(0f, 0f, -20f);
+        GameObject kiosk = new GameObject("PfPierreKiosk");
+        kiosk.transform.position = new Vector3(0f, 0f, -10f);
+        GameObject sign = new GameObject("PfStarSign_PierreFlute");
+        sign.AddComponent<Renderer>();
+        new GameObject("TextCamera").AddComponent<Camera>().transform.parent = sign.transform;
+        new GameObject("StarTextGUIText").AddComponent<GUIText>();
+        sign.AddComponent<StarSign>()._ModuleName = "PierreFlute";
+
+        GameObject uiObject = new GameObject("PfUiPierreFlute");
+        uiObject.active = false;
+        UiPierreFlute ui = uiObject.AddComponent<UiPierreFlute>();
+        ui._ItemInfo = new[]
+        {
+            Item("Flute", UiItemType.ANIM2D, 20, 20, 60, 200),
+            Item("HelpBtn", UiItemType.BUTTON, 520, 420, 50, 50),
+            Item("BackBtn", UiItemType.BUTTON, 580, 420, 50, 50),
+        };
+        uiObject.active = true;
+        GameObject dbObject = new GameObject("PfPierreFluteUiGenericDB");
+        dbObject.active = false;
+        UiGenericDB db = dbObject.AddComponent<UiGenericDB>();
+        db._ItemInfo = new[] { Item("YesBtn", UiItemType.BUTTON, 220, 300, 80, 50), Item("NoBtn", UiItemType.BUTTON, 340, 300, 80, 50) };
+        db.enabled = false;
+        dbObject.active = true;
+
+        GameObject managerObject = new GameObject("PfPierreFluteManager");
+        managerObject.active = false;
+        PierreFluteManager flute = managerObject.AddComponent<PierreFluteManager>();
+        managerObject.AddComponent<CoIdleManager>();
+        db._MessageObject = managerObject;
+        db._YesMessage = "DialogYes";
+        db._NoMessage = "DialogNo";
+        flute._Kiosk = kiosk;
+        flute._Camera = new GameObject("PfPierreFluteCamera");
+        flute._Camera.active = false;
+        flute._FluteLevelSnds = Enumerable.Range(1, 5).Select(i => Clip("SfxFluteLevel" + i)).ToArray();
+        flute._FluteFoundItemSnd = Clip("SfxFluteFound");
+        flute._FluteColderSnd = Clip("SfxFluteColder");
+        flute._WrongBucketSnd = Clip("SfxWrongBucket");
+        flute._ShortIntroVO = Clip("DlgPierreShortIntro");
+        flute._LongIntroVO = Clip("DlgPierreLongIntro");
+        flute._ReadyToPlayVO = Clip("DlgPierreReady");
+        flute._FrankieInstructionsVO = Clip("DlgFrankieInstructions");
+        flute._HelpVO = Clip("DlgPierreHelp");
+        flute._WinVO = Clip("DlgPierreWin");
+        flute._PlayAgainVO = Clip("DlgPierrePlayAgain");
+        flute._RewardItemObj = new GameObject("PfPierreReward");
+        managerObject.active = true;
+
+        // one of the five bucket groups is loaded, as its level holds it: five buckets, the prize under one
+        Assert.False(AvAvatar.pToolbar.active);
+        string group = Application.LoadedLevels.Last();
+        Assert.StartsWith("GrpBePierre0", group);
+        GameObject buckets = new GameObject(group);
+        PierreFluteClickable[] bucket = new PierreFluteClickable[5];
+        for (int i = 0; i < 5; i++)
+        {
+            GameObject b = new GameObject("PfBeachBucket0" + (i + 1));
+            b.transform.parent = buckets.transform;
+            b.transform.position = new Vector3(i * 8f - 16f, 0f, 10f);
+            bucket[i] = b.AddComponent<PierreFluteClickable>();
+            bucket[i]._TriggerRadius = 1.5f;
+        }
+
+        // the intro, then the dialog: yes starts the game
+        Assert.True(PlayerLoop.RunUntil(() => db.enabled, 30));
+        Assert.Equal("DlgPierreReady", LastClip("VO_Pool"));
+        Assert.True(ProductData.TutorialComplete("PierreFlute"));
+        Click(db.FindItem("YesBtn"));
+        Assert.False(db.enabled);
+        Assert.Equal("DlgFrankieInstructions", LastClip("VO_Pool"));
+
+        // the flute plays higher the nearer the avatar comes to the prize: highest at one bucket only
+        UiAnim2D meter = (UiAnim2D)ui.FindItem("Flute");
+        int[] levels = new int[5];
+        for (int i = 0; i < 5; i++)
+        {
+            avatar.transform.position = bucket[i].transform.position - new Vector3(0f, 0f, 1f);
+            PlayerLoop.RunFrame();
+            levels[i] = meter.GetCurrAnimID();
+        }
+        Assert.Single(levels, 5);
+        int prize = Array.IndexOf(levels, 5);
+        avatar.transform.position = new Vector3(0f, 0f, -20f);
+        PlayerLoop.RunFrame();
+        Assert.Equal(0, meter.GetCurrAnimID());
+        Assert.Equal("SfxFluteColder", LastClip("SFX_Pool"));
+
+        // a wrong bucket, reached and clicked, lifts to show nothing and goes down again
+        int wrong = (prize + 1) % 5;
+        Vector3 wrongAt = bucket[wrong].transform.position;
+        avatar.transform.position = wrongAt - new Vector3(0f, 0f, 1f);
+        bucket[wrong].OnMouseEnter();
+        bucket[wrong].OnMouseUp();
+        Assert.True(flute._Camera.active);
+        Assert.True(PlayerLoop.RunUntil(() => LastClip("SFX_Pool") == "SfxWrongBucket", 60));
+        Assert.True(PlayerLoop.RunUntil(() => AvAvatar.pState == AvAvatarState.IDLE, 120));
+        Assert.Equal(wrongAt, bucket[wrong].transform.position);
+        Assert.False(flute._Camera.active);
+
+        // the prize's bucket lifts to show it: a star, the win, and the dialog asking to play again; no ends the game
+        avatar.transform.position = bucket[prize].transform.position - new Vector3(0f, 0f, 1f);
+        bucket[prize].OnMouseEnter();
+        bucket[prize].OnMouseUp();
+        Assert.True(PlayerLoop.RunUntil(() => meter.GetCurrAnimID() == 6, 60));
+        Assert.Equal(1, SceneData.GetGoldStars("PierreFlute"));
+        Assert.True(PlayerLoop.RunUntil(() => db.enabled && LastClip("VO_Pool") == "DlgPierrePlayAgain", 60));
+        Click(db.FindItem("NoBtn"));
+        Assert.False(managerObject.active);
+        Assert.True(AvAvatar.pToolbar.active);
+        Assert.Equal(kiosk.transform.position - Vector3.forward * 5, avatar.transform.position);
+        Assert.Contains(group, Application.UnloadedLevels);
+        Assert.Empty(PlayerLoop.Exceptions);
+    }
+
     // ---- job 34: music ----
 
     // an instrument of the music room: clickable, telling the room, with its playing animation

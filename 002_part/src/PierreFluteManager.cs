@@ -278,7 +278,9 @@ public class PierreFluteManager : MonoBehaviour
 	{
 		if(sndEvent.mClip == _LongIntroVO || sndEvent.mClip == _ShortIntroVO)
 		{
-			if(sndEvent.mType == SnEventType.COMPLETE)
+			// The intro plays out ahead of _ReadyToPlayVO in one queue, so its own end is END; the
+			// queue's COMPLETE names the last clip.
+			if(sndEvent.mType == SnEventType.END)
 			{
 				Debug.Log("Enabling dialog");
 				
