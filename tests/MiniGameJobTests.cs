@@ -245,6 +245,106 @@ public class MiniGameJobTests : EngineTest
         Assert.Equal(game._AudioCorrect, LastClip("VO_Pool"));
         Assert.Empty(PlayerLoop.Exceptions);
     }
+    // ---- job 32: hide and seek ----
+
+    [Fact]
+    public void HideAndSeekIsWonByWalkingToWhereHopsHidesAfterHisHints()
+    {
+        SceneData.Init("Town");
+        // the town's quests and the global listing with Hops's speech, which the engagement looks through
+        TaskManager.Init();
+        CoGlobalListing.Init();
+        GameObject avatar = Avatar();
+        avatar.transform.position = new Vector3(0f, 0f, -5f);
+        AvAvatar.pToolbar.AddComponent<UiToolbar>();
+        AvAvatar.pAvatarCam.AddComponent<CaAvatarCam>();
+        new GameObject("PfEngagementMgr").AddComponent<EngagementMgr>();
+        new GameObject("PfMarker_HopsHideAvatar").transform.position = new Vector3(2f, 0f, -8f);
+        GameObject hops = new GameObject("PfHopsK");
+        hops.transform.position = new Vector3(3f, 0f, 0f);
+        hops.AddComponent<ObClickable>();
+        hops.AddComponent<NPCAvatar>()._Name = "NPCs.unity3d/PfHopsK";
+        GameObject sign = new GameObject("PfStarSign_HopsHide");
+        sign.AddComponent<Renderer>();
+        new GameObject("TextCamera").AddComponent<Camera>().transform.parent = sign.transform;
+        new GameObject("StarTextGUIText").AddComponent<GUIText>();
+        StarSign stars = sign.AddComponent<StarSign>();
+        stars._ModuleName = "HopsHide";
+
+        GameObject gameObject = new GameObject("PfHopsHideGame");
+        gameObject.active = false;
+        HopsHideGame game = gameObject.AddComponent<HopsHideGame>();
+        GameObject bar = new GameObject("PfUiHopsHide");
+        bar.active = false;
+        UiHopsHide toolbar = bar.AddComponent<UiHopsHide>();
+        toolbar._ItemInfo = new[]
+        {
+            Item("TurnLtBtn", UiItemType.BUTTON, 10, 420, 50, 50),
+            Item("TurnRtBtn", UiItemType.BUTTON, 70, 420, 50, 50),
+            Item("HelpBtn", UiItemType.BUTTON, 520, 420, 50, 50),
+            Item("BackBtn", UiItemType.BUTTON, 580, 420, 50, 50),
+        };
+        toolbar._MessageForwardObject = gameObject;
+        bar.active = true;
+        GameObject dbObject = new GameObject("PfUiHopsHideDB");
+        dbObject.active = false;
+        UiGenericDB db = dbObject.AddComponent<UiGenericDB>();
+        db._ItemInfo = new[] { Item("YesBtn", UiItemType.BUTTON, 220, 300, 80, 50), Item("NoBtn", UiItemType.BUTTON, 340, 300, 80, 50) };
+        db._MessageObject = gameObject;
+        db._YesMessage = "SetUpNewGame";
+        db._NoMessage = "ExitHopsHide";
+        dbObject.active = true;
+        game._Toolbar = bar;
+        game._ConfirmDialogBox = dbObject;
+        game._StarSign = sign;
+        game._HideNSeekData = (TextAsset)Resources.Load("TbHopsHide");
+        game._TutorialTextAsset = (TextAsset)Resources.Load("TbHopsHideTutorial");
+        gameObject.active = true;
+
+        // the avatar waits, the game's bundle loads and Hops tells how to play, then asks to begin
+        Assert.False(AvAvatar.pToolbar.active || ObClickable.pGlobalActive);
+        Assert.True(PlayerLoop.RunUntil(() => db._Visible, 60));
+        Assert.True(ProductData.TutorialComplete("tnHopsHideIntro"));
+        Assert.Equal("DlgHopsKHideBegin", LastClip("VO_Pool"));
+        Assert.False(toolbar.IsTakingInput());
+
+        // yes: Hops hides at one of the places, its level loaded with its marker, and gives his first hint
+        Click(db.FindItem("YesBtn"));
+        string place = Application.LoadedLevels.Last();
+        Assert.StartsWith("GrpHopsHide", place);
+        GameObject group = new GameObject(place);
+        GameObject marker = new GameObject("PfMarker_HopsHide" + place.Substring("GrpHopsHide".Length));
+        marker.transform.parent = group.transform;
+        marker.transform.position = new Vector3(30f, 0f, 30f);
+        Assert.True(PlayerLoop.RunUntil(() => hops.transform.position == marker.transform.position, 10));
+        Assert.False(db._Visible);
+        Assert.True(toolbar.IsTakingInput());
+        Assert.Equal("DlgHopsKHideHint" + place.Substring("GrpHopsHide".Length), LastClip("VO_Pool"));
+        PlayerLoop.RunFrames(2);
+        Click(toolbar.FindItem("HelpBtn"));
+        Assert.Equal("DlgHopsKHideHintLook", LastClip("VO_Pool"));
+
+        // far off he isn't found; near his marker he is: a star, and he says so
+        PlayerLoop.RunFrames(10);
+        Assert.Equal(0, SceneData.GetGoldStars("HopsHide"));
+        avatar.transform.position = new Vector3(28f, 0f, 28f);
+        PlayerLoop.RunFrame();
+        Assert.Equal(1, SceneData.GetGoldStars("HopsHide"));
+        Assert.Equal("DlgHopsKHideWin", LastClip("VO_Pool"));
+
+        // then he asks to play again; no ends the game, Hops back where he stood and the avatar at the game's marker
+        Assert.True(PlayerLoop.RunUntil(() => db._Visible && LastClip("VO_Pool") == "DlgHopsKHidePlayAgain", 120));
+        Click(db.FindItem("NoBtn"));
+        PlayerLoop.RunFrame();
+        Assert.False(gameObject.active);
+        Assert.True(AvAvatar.pToolbar.active && ObClickable.pGlobalActive);
+        Assert.Equal(new Vector3(3f, 0f, 0f), hops.transform.position);
+        Assert.Equal(new Vector3(2f, 0f, -8f), avatar.transform.position);
+        Assert.Equal(AvAvatarState.IDLE, AvAvatar.pState);
+        Assert.Contains(place, Application.UnloadedLevels);
+        Assert.Empty(PlayerLoop.Exceptions);
+    }
+
     // ---- job 33: flute game ----
 
     // the avatar as a level has it: controller and animation, its camera and toolbar, free to move
