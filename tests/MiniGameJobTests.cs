@@ -247,8 +247,9 @@ public class MiniGameJobTests : EngineTest
     }
     // ---- job 32: hide and seek ----
 
-    [Fact]
-    public void HideAndSeekIsWonByWalkingToWhereHopsHidesAfterHisHints()
+    // Hops's hide and seek as the town holds it: the avatar, Hops, the star sign, the game's toolbar and dialog, and
+    // the game's object (not active yet), its fields set as the level sets them
+    private static HopsHideGame HideLevel()
     {
         SceneData.Init("Town");
         // the town's quests and the global listing with Hops's speech, which the engagement looks through
@@ -299,6 +300,18 @@ public class MiniGameJobTests : EngineTest
         game._StarSign = sign;
         game._HideNSeekData = (TextAsset)Resources.Load("TbHopsHide");
         game._TutorialTextAsset = (TextAsset)Resources.Load("TbHopsHideTutorial");
+        return game;
+    }
+
+    [Fact]
+    public void HideAndSeekIsWonByWalkingToWhereHopsHidesAfterHisHints()
+    {
+        HopsHideGame game = HideLevel();
+        GameObject gameObject = game.gameObject;
+        GameObject avatar = AvAvatar.pObject;
+        GameObject hops = GameObject.Find("PfHopsK");
+        UiGenericDB db = game._ConfirmDialogBox.GetComponent<UiGenericDB>();
+        UiHopsHide toolbar = game._Toolbar.GetComponent<UiHopsHide>();
         gameObject.active = true;
 
         // the avatar waits, the game's bundle loads and Hops tells how to play, then asks to begin
@@ -343,6 +356,17 @@ public class MiniGameJobTests : EngineTest
         Assert.Equal(AvAvatarState.IDLE, AvAvatar.pState);
         Assert.Contains(place, Application.UnloadedLevels);
         Assert.Empty(PlayerLoop.Exceptions);
+    }
+
+    [Fact]
+    public void HideAndSeekComesToItsDialogOnEveryVisitOnceItsTutorialsHavePlayed()
+    {
+        HopsHideGame game = HideLevel();
+        ProductData.AddTutorial("tnHopsHideIntro");
+        ProductData.AddTutorial("tnHopsHideReturn");
+        game.gameObject.active = true;
+        Assert.True(PlayerLoop.RunUntil(() => game._ConfirmDialogBox.GetComponent<UiGenericDB>()._Visible, 60));
+        Assert.Equal("DlgHopsKHideBegin", LastClip("VO_Pool"));
     }
 
     // ---- job 33: flute game ----

@@ -166,7 +166,11 @@ public class HopsHideGame : MonoBehaviour
 			// Returning players get the short tutorial; the flag and 2u are passed straight to
 			// TutorialManager.
 			if (TutorialManager.HasTutorialPlayed("tnHopsHideIntro"))
-				TutorialManager.StartTutorial(_TutorialTextAsset, "tnHopsHideReturn", true, 2u, gameObject);
+			{
+				// The return tutorial plays once too; later visits go straight to the dialog.
+				if (!TutorialManager.StartTutorial(_TutorialTextAsset, "tnHopsHideReturn", true, 2u, gameObject))
+					ShowConfimDB();
+			}
 			else
 				TutorialManager.StartTutorial(_TutorialTextAsset, "tnHopsHideIntro", false, 2u, gameObject);
 		}			
