@@ -32,8 +32,9 @@ public class LhConsole : MonoBehaviour
 			
 			// The LhLessonMenu lookup is cached in a static field and shared by every use of the
 			// command.
-			if( mLhLessonMenu == null )
-				mLhLessonMenu = (LhLessonMenu) GameObject.Find( "PfLearningHouse" ).GetComponent( "LhLessonMenu" );
+			GameObject house = GameObject.Find( "PfLearningHouse" );
+			if( mLhLessonMenu == null && house != null )
+				mLhLessonMenu = (LhLessonMenu) house.GetComponent( "LhLessonMenu" );
 			
 			if( mLhLessonMenu == null )
 			{

@@ -99,6 +99,7 @@ namespace UnityEngine
         internal static void BeginFrame()
         {
             sSpaces.Clear();
+            Labels.Clear();
             sEnabled = true;
             sChanged = false;
             sDownOnControl = false;
@@ -190,8 +191,12 @@ namespace UnityEngine
             return DoButton(position);
         }
 
+        /// <summary>The texts of the labels drawn this frame, in drawing order (the stand-in's record of the screen's text).</summary>
+        public static readonly List<string> Labels = new List<string>();
+
         public static void Label(Rect position, string text)
         {
+            Labels.Add(text);
         }
 
         public static void Label(Rect position, Texture image)
@@ -200,6 +205,7 @@ namespace UnityEngine
 
         public static void Label(Rect position, string text, GUIStyle style)
         {
+            Labels.Add(text);
         }
 
         public static void DrawTexture(Rect position, Texture image)
