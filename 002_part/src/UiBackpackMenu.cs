@@ -127,7 +127,16 @@ public class UiBackpackMenu : UiMenu
 			for (int i = sIdx; i <= eIdx; ++i)
 			{
 				UiItem item = menu.FindItemAt(i);				
-				// Every item in the range must carry CoBundleItemData user data.
+				// The backpack's items carry InventoryItemData, read from the level's decor manager
+				// as UiBuildMode reads its own; any other item must carry CoBundleItemData.
+				InventoryItemData inv = item.GetUserData() as InventoryItemData;
+				if (inv != null)
+				{
+					UnityEngine.GameObject decor = UnityEngine.GameObject.Find("PfDecorManager");
+					if (inv.pDecorItem == null && decor != null)
+						inv.ReadDataFromManager((DecorManager)decor.GetComponent(typeof(DecorManager)));
+					continue;
+				}
 				CoBundleItemData ud = (CoBundleItemData)item.GetUserData();
 				if (ud.IsNotLoaded())
 				{
