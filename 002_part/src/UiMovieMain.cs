@@ -60,6 +60,9 @@ public class UiMovieMain : UiMoviePlayer
     public void OnAllIconsLoaded()
     {
         SetCurMovie(0);
+        // The first movie is already selected (and its icon shown), so SetCurMovie returns early:
+        // the arrows are set here for the loaded list.
+        UpdateArrowBtnState();
         Debug.Log("All movie icons loaded.");
         mIdleMgr.StartIdles();
     }
