@@ -43,6 +43,7 @@ public class MyHouseJobTests : EngineTest
         UiMyHouse ui = JobUi.Add<UiMyHouse>("PfUiMyHouse", JobUi.Button("BtnMhBack", 10, 430), JobUi.Button("BtnMhHelp", 530, 430));
         ui.transform.parent = house.transform;
         ui._Camera = new GameObject("PfMyHouseCamera");
+        ui._GoodJob = new AudioClip[] { new AudioClip() };
         ui.gameObject.AddComponent(typeof(CoIdleManager));
         UiMyHouseRoofMenu roofs = (UiMyHouseRoofMenu)ui.gameObject.AddComponent(typeof(UiMyHouseRoofMenu));
         roofs._ParentInterfaceName = "UiMyHouse";
