@@ -71,4 +71,91 @@ public class MyHouseJobTests : EngineTest
         Assert.Equal("MyHouse.unity3d/PfFenceWhite", saved.FindPart(HousePartType.Fence, ""));
         Assert.Empty(PlayerLoop.Exceptions);
     }
+
+    private static GameObject Spot(string name, Vector3 at)
+    {
+        GameObject spot = new GameObject(name);
+        spot.transform.position = at;
+        spot.AddComponent(typeof(ObClickable));
+        spot.AddComponent(typeof(ObBuildSpot));
+        return spot;
+    }
+
+    [Fact]
+    public void BuildModePlacesADecorItemFromTheInventoryOnASpot()
+    {
+        // the player carries one statue; the level's decor manager knows it
+        WsWebService.InitGameSaveData();
+        InventoryDataItem carried = new InventoryDataItem();
+        carried.Name = "PfDecorStatue";
+        carried.Quantity = 1;
+        WsWebService.mWiiSaveGame.pInventoryData.Item = new InventoryDataItem[] { carried };
+        CoGlobalListing.Init();
+        new GameObject("PfAvatar").AddComponent(typeof(AvAvatarController));
+        AvAvatar.Init();
+        AvAvatar.pAvatarCam = new GameObject("PfAvatarCam");
+        new GameObject("PfUiBookPopUp").AddComponent<UiBookPopUp>()._BadgeBoardAppearSnd = new SnSound();
+        DecorManager decor = (DecorManager)new GameObject("PfDecorManager").AddComponent(typeof(DecorManager));
+        DecorManager.DecorItem statue = new DecorManager.DecorItem();
+        statue._Name = "PfDecorStatue";
+        statue._Icon = new Texture2D(4, 4);
+        statue._Object = new GameObject("PfDecorStatue");
+        decor._ItemList = new DecorManager.DecorItem[] { statue };
+        Spot("PfBuildSpotA", Vector3.zero);
+        GameObject spotB = Spot("PfBuildSpotB", new Vector3(3f, 0f, 0f));
+
+        // the level's common object, its tables, and the toolbar carrying build mode and its menu
+        GameObject level = new GameObject("PfCommonLevel");
+        CoCommonLevel common = (CoCommonLevel)level.AddComponent(typeof(CoCommonLevel));
+        common._CameraTable = (TextAsset)Resources.Load("RS_DATA/TbBuildCameras");
+        common._BuildTable = (TextAsset)Resources.Load("RS_DATA/TbBuildSpots");
+        GameObject toolbar = new GameObject("PfUiToolbar");
+        toolbar.active = false;
+        toolbar.transform.parent = level.transform;
+        UiToolbar bar = (UiToolbar)toolbar.AddComponent(typeof(UiToolbar));
+        bar._ItemInfo = new UiItemInfo[0];
+        UiBuildMode build = (UiBuildMode)toolbar.AddComponent(typeof(UiBuildMode));
+        UiItemInfo decorTab = JobUi.Button("BtnBmDecor", 0, 0);
+        decorTab._Visible = false;
+        UiItemInfo quantity = JobUi.Item("QuantityTemplate", UiItemType.TEXT, 0, 0, 30, 20);
+        quantity._Visible = false;
+        quantity._Skin = new GUISkin();
+        quantity._NotInteractive = true;
+        build._ItemInfo = new UiItemInfo[] { JobUi.Button("BtnBmBack", 10, 430), JobUi.Button("BtnBmHelp", 530, 430), decorTab, quantity };
+        GameObject buildCam = new GameObject("PfBuildModeCam");
+        buildCam.AddComponent(typeof(Camera));
+        buildCam.active = false;
+        build._Camera = buildCam;
+        build.enabled = false;
+        UiBuildModeMenu menu = (UiBuildModeMenu)toolbar.AddComponent(typeof(UiBuildModeMenu));
+        menu._ParentInterfaceName = "UiBuildMode";
+        menu._MenuRect = new Rect(20, 100, 80, 320);
+        menu._ItemRect = new Rect(0, 0, 80, 80);
+        menu._NumRowOrCol = 1;
+        toolbar.active = true;
+        Assert.True(PlayerLoop.RunUntil(() => InventoryData.pIsReady && SceneData.pIsReady, 30));
+        PlayerLoop.RunFrames(2);
+
+        // the avatar reaches the spot: build mode opens on the decor page with the statue in its menu
+        GameObject.Find("PfBuildSpotA").SendMessage("OnActivate");
+        Assert.True(UiBuildMode.pBuildModeActive);
+        PlayerLoop.RunFrames(3);
+        Assert.Equal(1, menu.GetNumItems());
+
+        // the statue taken from the menu and put on the other spot (its collider's click sent)
+        Play("click 60 140\nwait");
+        spotB.SendMessage("OnMouseEnter");
+        spotB.SendMessage("OnMouseUp");
+        Assert.Equal("PfDecorStatue", SceneData.GetBuildObject("PfBuildSpotB"));
+        GameObject placed = (GameObject)spotB.GetComponent<ObBuildSpot>().pObject;
+        Assert.Equal(spotB.transform.position, placed.transform.position);
+        Assert.Equal(0, InventoryData.GetQuantity("PfDecorStatue"));
+
+        // leaving build mode saves the scene and the inventory and gives the toolbar back
+        Play("click 60 450\nwait");
+        Assert.False(UiBuildMode.pBuildModeActive);
+        Assert.True(bar.enabled);
+        Assert.Empty(WsWebService.mWiiSaveGame.pInventoryData.Item);
+        Assert.Empty(PlayerLoop.Exceptions);
+    }
 }
