@@ -69,6 +69,17 @@ public class MyHouseJobTests : EngineTest
         WsWebService.GetHouseData((t, e, p, o, u) => saved = o as HouseData, null);
         Assert.Equal("MyHouse.unity3d/PfRoofBlue", saved.FindPart(HousePartType.Roof, ""));
         Assert.Equal("MyHouse.unity3d/PfFenceWhite", saved.FindPart(HousePartType.Fence, ""));
+
+        // the house's toolbar, once on, takes the player back out to the neighborhood
+        UiMhToolbar bar = JobUi.Add<UiMhToolbar>("PfUiMhToolbar", JobUi.Button("ExitBtn", 530, 10), JobUi.Button("HelpBtn", 530, 60));
+        bar.gameObject.AddComponent(typeof(CoIdleManager));
+        JobUi.Wake(bar, true);
+        Assert.Same(bar.gameObject, AvAvatar.pToolbar);
+        Assert.False(bar.enabled);
+        bar.enabled = true;
+        Play("click 580 30\nwait");
+        Assert.Equal("PfMarker_MyHouseExit", AvAvatar.pStartLocation);
+        Assert.False(ObClickable.pGlobalActive);
         Assert.Empty(PlayerLoop.Exceptions);
     }
 
@@ -156,6 +167,21 @@ public class MyHouseJobTests : EngineTest
         Assert.False(UiBuildMode.pBuildModeActive);
         Assert.True(bar.enabled);
         Assert.Empty(WsWebService.mWiiSaveGame.pInventoryData.Item);
+
+        // on the next visit the spot puts up what the scene data holds, and a jukebox puts on its song
+        ObBuildSpot again = (ObBuildSpot)Spot("PfBuildSpotB", new Vector3(3f, 0f, 0f)).GetComponent(typeof(ObBuildSpot));
+        DecorManager.DecorItem song = new DecorManager.DecorItem();
+        song._Name = "MusicSong";
+        song._Object = new AudioClip();
+        decor._ItemList = new DecorManager.DecorItem[] { statue, song };
+        SceneData.AddBuildSpot("PfJukeBox", "MusicSong");
+        GameObject jukebox = new GameObject("PfJukeBox");
+        jukebox.AddComponent(typeof(Animation));
+        jukebox.AddComponent(typeof(ObJukeBox));
+        PlayerLoop.RunFrames(2);
+        Assert.Equal("PfDecorStatue", ((GameObject)again.pObject).name);
+        SnIChannel music = SnChannel.FindChannel("JukeBox", "JukeBoxChannel");
+        Assert.Same(song._Object, music.pClip);
         Assert.Empty(PlayerLoop.Exceptions);
     }
 }
