@@ -1,0 +1,187 @@
+using UnityEngine;
+using Xunit;
+
+// Job 19: my house (MyHouse with HouseManager and its loaders MhUserBundleLoader, MhBundleLoader; UiMyHouse with
+// its part menus), and build mode (UiBuildMode, UiBuildModeMenu, ObBuildSpot, DecorManager).
+public class MyHouseJobTests : EngineTest
+{
+    public MyHouseJobTests()
+    {
+        UiInterface.mClickProcessedFrame = -1;
+    }
+
+    private static HouseManager.HouseItem Part(string name)
+    {
+        HouseManager.HouseItem item = new HouseManager.HouseItem();
+        item._Name = "MyHouse.unity3d/" + name;
+        item._Object = new GameObject(name);
+        item._Icon = new Texture2D(4, 4);
+        item._Icon.name = name.Replace("Pf", "Ico");
+        return item;
+    }
+
+    // the house's parts are named by their full resource name, slash and all
+    private static bool HasPart(GameObject house, string name)
+    {
+        foreach (Transform t in house.transform)
+        {
+            if (t.name == name) return true;
+        }
+        return false;
+    }
+
+    [Fact]
+    public void NewHouseGetsTheDefaultPartsThenANewRoofIsSaved()
+    {
+        HouseManager manager = (HouseManager)new GameObject("PfHouseManager").AddComponent(typeof(HouseManager));
+        manager._ItemList = new HouseManager.HouseItem[] { Part("PfRoofRed"), Part("PfRoofBlue"), Part("PfRoofGold"),
+            Part("PfBaseBrick"), Part("PfDoorWood"), Part("PfMailboxRed"), Part("PfWindowRound"), Part("PfFenceWhite") };
+        new GameObject("PfMarker_MyHouseExit");
+
+        GameObject house = new GameObject("PfMyHouse");
+        house.AddComponent(typeof(ObClickable));
+        UiMyHouse ui = JobUi.Add<UiMyHouse>("PfUiMyHouse", JobUi.Button("BtnMhBack", 10, 430), JobUi.Button("BtnMhHelp", 530, 430));
+        ui.transform.parent = house.transform;
+        ui._Camera = new GameObject("PfMyHouseCamera");
+        ui._GoodJob = new AudioClip[] { new AudioClip() };
+        ui.gameObject.AddComponent(typeof(CoIdleManager));
+        UiMyHouseRoofMenu roofs = (UiMyHouseRoofMenu)ui.gameObject.AddComponent(typeof(UiMyHouseRoofMenu));
+        roofs._ParentInterfaceName = "UiMyHouse";
+        roofs._PartType = HousePartType.Roof;
+        roofs._MenuRect = new Rect(20, 60, 100, 300);
+        roofs._ItemRect = new Rect(0, 0, 100, 100);
+        roofs._NumRowOrCol = 1;
+        roofs._BlankTexture = new Texture2D(4, 4);
+        house.AddComponent(typeof(MyHouse));
+        JobUi.Wake(ui, true);
+
+        // a new game's house has no parts: the default ones are put up
+        Assert.True(PlayerLoop.RunUntil(() => house.transform.childCount == 1 + (int)HousePartType.NUM, 30));
+        Assert.True(HasPart(house, "MyHouse.unity3d/PfRoofRed"));
+
+        // the roof menu lists the two open roofs; the blue one replaces the red, and leaving saves the house
+        Assert.True(PlayerLoop.RunUntil(() => roofs.GetNumItems() == 2 && roofs.FindItemAt(1).GetTexture().name == "IcoRoofBlue", 30));
+        Play("click 70 210\nwait");
+        Assert.True(HasPart(house, "MyHouse.unity3d/PfRoofBlue"));
+        Assert.False(HasPart(house, "MyHouse.unity3d/PfRoofRed"));
+        Play("click 60 450\nwait");
+        HouseData saved = null;
+        WsWebService.GetHouseData((t, e, p, o, u) => saved = o as HouseData, null);
+        Assert.Equal("MyHouse.unity3d/PfRoofBlue", saved.FindPart(HousePartType.Roof, ""));
+        Assert.Equal("MyHouse.unity3d/PfFenceWhite", saved.FindPart(HousePartType.Fence, ""));
+
+        // the house's toolbar, once on, takes the player back out to the neighborhood
+        UiMhToolbar bar = JobUi.Add<UiMhToolbar>("PfUiMhToolbar", JobUi.Button("ExitBtn", 530, 10), JobUi.Button("HelpBtn", 530, 60));
+        bar.gameObject.AddComponent(typeof(CoIdleManager));
+        JobUi.Wake(bar, true);
+        Assert.Same(bar.gameObject, AvAvatar.pToolbar);
+        Assert.False(bar.enabled);
+        bar.enabled = true;
+        Play("click 580 30\nwait");
+        Assert.Equal("PfMarker_MyHouseExit", AvAvatar.pStartLocation);
+        Assert.False(ObClickable.pGlobalActive);
+        Assert.Empty(PlayerLoop.Exceptions);
+    }
+
+    private static GameObject Spot(string name, Vector3 at)
+    {
+        GameObject spot = new GameObject(name);
+        spot.transform.position = at;
+        spot.AddComponent(typeof(ObClickable));
+        spot.AddComponent(typeof(ObBuildSpot));
+        return spot;
+    }
+
+    [Fact]
+    public void BuildModePlacesADecorItemFromTheInventoryOnASpot()
+    {
+        // the player carries one statue; the level's decor manager knows it
+        WsWebService.InitGameSaveData();
+        InventoryDataItem carried = new InventoryDataItem();
+        carried.Name = "PfDecorStatue";
+        carried.Quantity = 1;
+        WsWebService.mWiiSaveGame.pInventoryData.Item = new InventoryDataItem[] { carried };
+        CoGlobalListing.Init();
+        new GameObject("PfAvatar").AddComponent(typeof(AvAvatarController));
+        AvAvatar.Init();
+        AvAvatar.pAvatarCam = new GameObject("PfAvatarCam");
+        new GameObject("PfUiBookPopUp").AddComponent<UiBookPopUp>()._BadgeBoardAppearSnd = new SnSound();
+        DecorManager decor = (DecorManager)new GameObject("PfDecorManager").AddComponent(typeof(DecorManager));
+        DecorManager.DecorItem statue = new DecorManager.DecorItem();
+        statue._Name = "PfDecorStatue";
+        statue._Icon = new Texture2D(4, 4);
+        statue._Object = new GameObject("PfDecorStatue");
+        decor._ItemList = new DecorManager.DecorItem[] { statue };
+        Spot("PfBuildSpotA", Vector3.zero);
+        GameObject spotB = Spot("PfBuildSpotB", new Vector3(3f, 0f, 0f));
+
+        // the level's common object, its tables, and the toolbar carrying build mode and its menu
+        GameObject level = new GameObject("PfCommonLevel");
+        CoCommonLevel common = (CoCommonLevel)level.AddComponent(typeof(CoCommonLevel));
+        common._CameraTable = (TextAsset)Resources.Load("RS_DATA/TbBuildCameras");
+        common._BuildTable = (TextAsset)Resources.Load("RS_DATA/TbBuildSpots");
+        GameObject toolbar = new GameObject("PfUiToolbar");
+        toolbar.active = false;
+        toolbar.transform.parent = level.transform;
+        UiToolbar bar = (UiToolbar)toolbar.AddComponent(typeof(UiToolbar));
+        bar._ItemInfo = new UiItemInfo[0];
+        UiBuildMode build = (UiBuildMode)toolbar.AddComponent(typeof(UiBuildMode));
+        UiItemInfo decorTab = JobUi.Button("BtnBmDecor", 0, 0);
+        decorTab._Visible = false;
+        UiItemInfo quantity = JobUi.Item("QuantityTemplate", UiItemType.TEXT, 0, 0, 30, 20);
+        quantity._Visible = false;
+        quantity._Skin = new GUISkin();
+        quantity._NotInteractive = true;
+        build._ItemInfo = new UiItemInfo[] { JobUi.Button("BtnBmBack", 10, 430), JobUi.Button("BtnBmHelp", 530, 430), decorTab, quantity };
+        GameObject buildCam = new GameObject("PfBuildModeCam");
+        buildCam.AddComponent(typeof(Camera));
+        buildCam.active = false;
+        build._Camera = buildCam;
+        build.enabled = false;
+        UiBuildModeMenu menu = (UiBuildModeMenu)toolbar.AddComponent(typeof(UiBuildModeMenu));
+        menu._ParentInterfaceName = "UiBuildMode";
+        menu._MenuRect = new Rect(20, 100, 80, 320);
+        menu._ItemRect = new Rect(0, 0, 80, 80);
+        menu._NumRowOrCol = 1;
+        toolbar.active = true;
+        Assert.True(PlayerLoop.RunUntil(() => InventoryData.pIsReady && SceneData.pIsReady, 30));
+        PlayerLoop.RunFrames(2);
+
+        // the avatar reaches the spot: build mode opens on the decor page with the statue in its menu
+        GameObject.Find("PfBuildSpotA").SendMessage("OnActivate");
+        Assert.True(UiBuildMode.pBuildModeActive);
+        PlayerLoop.RunFrames(3);
+        Assert.Equal(1, menu.GetNumItems());
+
+        // the statue taken from the menu and put on the other spot (its collider's click sent)
+        Play("click 60 140\nwait");
+        spotB.SendMessage("OnMouseEnter");
+        spotB.SendMessage("OnMouseUp");
+        Assert.Equal("PfDecorStatue", SceneData.GetBuildObject("PfBuildSpotB"));
+        GameObject placed = (GameObject)spotB.GetComponent<ObBuildSpot>().pObject;
+        Assert.Equal(spotB.transform.position, placed.transform.position);
+        Assert.Equal(0, InventoryData.GetQuantity("PfDecorStatue"));
+
+        // leaving build mode saves the scene and the inventory and gives the toolbar back
+        Play("click 60 450\nwait");
+        Assert.False(UiBuildMode.pBuildModeActive);
+        Assert.True(bar.enabled);
+        Assert.Empty(WsWebService.mWiiSaveGame.pInventoryData.Item);
+
+        // on the next visit the spot puts up what the scene data holds, and a jukebox puts on its song
+        ObBuildSpot again = (ObBuildSpot)Spot("PfBuildSpotB", new Vector3(3f, 0f, 0f)).GetComponent(typeof(ObBuildSpot));
+        DecorManager.DecorItem song = new DecorManager.DecorItem();
+        song._Name = "MusicSong";
+        song._Object = new AudioClip();
+        decor._ItemList = new DecorManager.DecorItem[] { statue, song };
+        SceneData.AddBuildSpot("PfJukeBox", "MusicSong");
+        GameObject jukebox = new GameObject("PfJukeBox");
+        jukebox.AddComponent(typeof(Animation));
+        jukebox.AddComponent(typeof(ObJukeBox));
+        PlayerLoop.RunFrames(2);
+        Assert.Equal("PfDecorStatue", ((GameObject)again.pObject).name);
+        SnIChannel music = SnChannel.FindChannel("JukeBox", "JukeBoxChannel");
+        Assert.Same(song._Object, music.pClip);
+        Assert.Empty(PlayerLoop.Exceptions);
+    }
+}
