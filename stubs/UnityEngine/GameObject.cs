@@ -217,6 +217,14 @@ namespace UnityEngine
             {
                 if (!c.mDestroyed && c.GetType().Name == type) return c;
             }
+            // as the engine does, a script of a class derived from the one named (a UiInterface's screen)
+            foreach (Component c in mComponents)
+            {
+                for (Type t = c.GetType().BaseType; t != null && !c.mDestroyed; t = t.BaseType)
+                {
+                    if (t.Name == type) return c;
+                }
+            }
             return null;
         }
 
