@@ -81,11 +81,12 @@ public class UiGridplay : UiInterface
         SetItemText("TxtTimer", ((int)mTime).ToString());
     }
 
-    /// <summary>Starts the timer at the given milliseconds.</summary>
-    public void ResetTimer(uint milliseconds)
+    /// <summary>Starts the timer at the given milliseconds for each cell of the current room's board.</summary>
+    public void ResetTimer(uint msPerGrid)
     {
         ResetTimer(0);
-        mTime = milliseconds / 1000f;
+        SubGrid room = ((GridManager)mGridManager)._currentGrid;
+        mTime = msPerGrid * (room._gameRight - room._gameLeft + 1) * (room._gameTop - room._gameBottom + 1) / 1000f;
     }
 
     public void EndTimer()

@@ -1,0 +1,166 @@
+using UnityEngine;
+using Xunit;
+
+// Job 29: the catacomb grid games, from GridGames on the level's object as the catacomb level joins it (the grid
+// interface on PfUiGridplay, the avatar camera with its GridCamera, the floor and wall prefabs as placeholders), its
+// rooms read from data/Resources/TbCatacomb*.xml and its art from the CatacombCJ bundle; the grid is walked with
+// the pad's axes, which the game reads beside the pointer (tile clicks need a raycast the stand-in never hits).
+public class CatacombJobTests : EngineTest
+{
+    public CatacombJobTests()
+    {
+        UiInterface.mClickProcessedFrame = -1;
+        WsWebService.InitGameSaveData();
+    }
+
+    private static UiItemInfo Item(string name, UiItemType type, float x, float y)
+    {
+        UiItemInfo info = new UiItemInfo();
+        info._Name = name;
+        info._Type = type;
+        info._Pos = new Vector2(x, y);
+        info._Rect = new Rect(0f, 0f, 60f, 30f);
+        return info;
+    }
+
+    private static GameObject Prefab(string name)
+    {
+        return new GameObject(name, typeof(Renderer));
+    }
+
+    [Fact]
+    public void CatacombIsBuiltAndWalkedThroughItsMazeRoomsWithTheMovesCounted()
+    {
+        // the catacombs are entered from the jungle
+        Application.LoadLevel("Jungle");
+        typeof(RsResourceManager).TypeInitializer.Invoke(null, null);
+        new GameObject("LevelScenes").AddComponent(typeof(LevelLoadingJobTests.LevelScenes));
+        RsResourceManager.LoadLevel("JungleCaverns");
+        Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "JungleCaverns", 300));
+
+        GameObject avatar = new GameObject("PfAvatar", typeof(Animation), typeof(AvAvatarController));
+        GameObject camObj = new GameObject("PfAvatarCamera");
+        camObj.AddComponent(typeof(Camera));
+        camObj.AddComponent(typeof(GridCamera));
+
+        GameObject uiObj = new GameObject("PfUiGridplay");
+        uiObj.active = false;
+        UiGridplay ui = (UiGridplay)uiObj.AddComponent(typeof(UiGridplay));
+        ui._ItemInfo = new[]
+        {
+            Item("TxtMoves", UiItemType.TEXT, 20, 20), Item("TxtTimer", UiItemType.TEXT, 100, 20),
+            Item("TxtInstruction", UiItemType.TEXT, 200, 20), Item("CcExit", UiItemType.BUTTON, 20, 420),
+            Item("CcHelp", UiItemType.BUTTON, 100, 420),
+        };
+        uiObj.active = true;
+
+        // the level's own objects: the door decor, CJ who leads the maze, the pickup sparkle and the teleport effect
+        new GameObject("PfWallDoorR60x4", typeof(Renderer));
+        new GameObject("PfCJKMF", typeof(Animation));
+        new GameObject("PfPrtCometSparkle", typeof(EllipsoidParticleEmitter));
+        new GameObject("PfTeleport", typeof(Teleport));
+
+        GameObject level = new GameObject("PfGridManager");
+        level.active = false;
+        GridGames grid = (GridGames)level.AddComponent(typeof(GridGames));
+        // a floor tile two units across
+        grid.mPfGameFloor = Prefab("PfGameFloor");
+        ((MeshFilter)grid.mPfGameFloor.AddComponent(typeof(MeshFilter))).mesh.bounds = new Bounds(Vector3.zero, new Vector3(2f, 0.1f, 2f));
+        grid.mPfWalls = Prefab("PfWalls");
+        grid.mPfWallDoor = Prefab("PfWallDoor");
+        grid.mPfWallEndCap = Prefab("PfWallEndCap");
+        grid.mPfPrtMagicNotes = Prefab("PfPrtMagicNotes");
+        grid._PfBanjo = Prefab("PfItemBanjo");
+        foreach (string tex in new[] { "mGameFloorStart", "mGameFloorFinish", "mGameFloor", "mGameFloorGrid", "mGameFloorLeft", "mGameFloorRight", "mGameFloorDef", "mGameFloorC" })
+        {
+            typeof(GridManager).GetField(tex).SetValue(grid, new Texture2D(4, 4) { name = tex });
+        }
+        grid.mAudioClips = new AudioClip[8];
+        for (int i = 0; i < 8; i++) grid.mAudioClips[i] = new AudioClip() { name = "SndCatacomb" + i };
+        grid.mTableLevel = (TextAsset)Resources.Load("TbCatacombLevel");
+        grid.mTableTerrain = (TextAsset)Resources.Load("TbCatacombTerrain");
+        grid.mTableTerrainDecor = (TextAsset)Resources.Load("TbCatacombTerrainDecor");
+        grid.mTableTextures = (TextAsset)Resources.Load("TbCatacombTextures");
+        level.active = true;
+
+        Assert.True(PlayerLoop.RunUntil(() => grid._setupComplete, 300));
+        SubGrid first = grid._currentGrid;
+        Assert.NotNull(first._next);
+        Assert.Equal(2f, grid._gridSize);
+
+        // each maze room: the items on its one way through first, each counted off the moves, then the exit
+        foreach (SubGrid room in new[] { first, first._next })
+        {
+            Assert.True(PlayerLoop.RunUntil(() => grid._currentGrid == room && room._playing && room._gridAvatar._moveState == 0, 600));
+            int items = ui._numMoves;
+            Assert.True(items > 0);
+            for (int left = items; left > 0; left--)
+            {
+                Walk(grid, n => n._itemObj != null && n.GetVisibility(ref n._itemObj));
+                Assert.Equal(left - 1, ui._numMoves);
+            }
+            Assert.True(room._gridArray[room._gameEndGridX, room._gameEndGridY].GetVisibility(ref room._gridArray[room._gameEndGridX, room._gameEndGridY]._floorObj));
+            Walk(grid, n => n._gameState == GGNODESTATE.eFinish);
+            Assert.False(room._playing);
+        }
+
+        // on out of the last room to its gold star and the reward; then back to the jungle with a gold star kept
+        Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "Jungle", 900));
+        Assert.Equal(1, SceneData.GetGoldStars("JungleCaverns"));
+        Assert.Equal("PfMarker_GridPlayExit", AvAvatar.pStartLocation);
+        Assert.Empty(PlayerLoop.Exceptions);
+    }
+
+    // the pad's direction (axis and value) that steps the avatar by dx, dy on the grid as the camera stands
+    private static string Direction(GridManager gm, int dx, int dy)
+    {
+        int[] dirX = { 0, 1, 0, -1 };
+        int[] dirY = { -1, 0, 1, 0 };
+        string[] axes = { "Vertical 1", "Horizontal 1", "Vertical -1", "Horizontal -1" };
+        for (int d = 0; d < 4; d++)
+        {
+            int m = d + gm._controlMod;
+            m = m < 0 ? 3 : m > 3 ? 0 : m;
+            if (dirX[m] == dx && dirY[m] == dy) return axes[d];
+        }
+        return null;
+    }
+
+    // walks the avatar the shortest way over the room's safe cells to the nearest cell that fits, one pad push a step
+    private static void Walk(GridManager gm, System.Predicate<GridNode> goal)
+    {
+        SubGrid g = gm._currentGrid;
+        GridPlayer p = g._gridAvatar;
+        int w = g._gridWidth, h = g._gridHeight;
+        int[] from = new int[w * h];
+        for (int i = 0; i < from.Length; i++) from[i] = -1;
+        System.Collections.Generic.Queue<int> open = new System.Collections.Generic.Queue<int>();
+        int start = p._curLocY * w + p._curLocX, found = -1;
+        from[start] = start;
+        open.Enqueue(start);
+        while (open.Count > 0 && found < 0)
+        {
+            int c = open.Dequeue();
+            foreach (int[] d in new[] { new[] { 1, 0 }, new[] { -1, 0 }, new[] { 0, 1 }, new[] { 0, -1 } })
+            {
+                int x = c % w + d[0], y = c / w + d[1];
+                if (x < 0 || y < 0 || x >= w || y >= h || from[y * w + x] >= 0) continue;
+                GridNode n = g._gridArray[x, y];
+                if (n == null || n._walkable == 0 || n._gameState == GGNODESTATE.eIncorrect || !g.CheckMoveTo(x, y)) continue;
+                from[y * w + x] = c;
+                if (goal(n)) { found = y * w + x; break; }
+                open.Enqueue(y * w + x);
+            }
+        }
+        Assert.True(found >= 0, "no way on from " + p._curLocX + "," + p._curLocY);
+        System.Collections.Generic.List<int> path = new System.Collections.Generic.List<int>();
+        for (int c = found; c != start; c = from[c]) path.Insert(0, c);
+        foreach (int c in path)
+        {
+            string dir = Direction(gm, c % w - p._curLocX, c / w - p._curLocY);
+            Play("axis " + dir + "\nwait\naxis " + dir.Split(' ')[0] + " 0");
+            Assert.True(PlayerLoop.RunUntil(() => p._moveState == 0, 60));
+            Assert.Equal(c, p._curLocY * w + p._curLocX);
+        }
+    }
+}
