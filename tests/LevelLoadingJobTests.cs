@@ -30,7 +30,7 @@ public class LevelLoadingJobTests : EngineTest
         }
     }
 
-    private static WiiLoadingScreen AddLoadingScreen()
+    internal static WiiLoadingScreen AddLoadingScreen()
     {
         WiiLoadingScreen screen = (WiiLoadingScreen)new GameObject("PfWiiLoadingScreen").AddComponent(typeof(WiiLoadingScreen));
         screen._ImageTextures = new Texture[] { new Texture2D(4, 4), new Texture2D(4, 4) };

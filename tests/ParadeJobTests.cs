@@ -63,9 +63,35 @@ public class ParadeJobTests : EngineTest
     }
 
     [Fact]
-    public void SubParadeRidesItsSplineWithTheGasHeldCyclesCamerasAndStopsToTheBeach()
+    public void SubParadeSinksFromTheBeachRidesItsSplineWithTheGasHeldCyclesCamerasAndStopsToTheBeach()
     {
+        // the loading screen and the levels' scenes (the LoadTransition level takes the game on to the level asked for)
+        LevelLoadingJobTests.AddLoadingScreen();
+        new GameObject("LevelScenes").AddComponent(typeof(LevelLoadingJobTests.LevelScenes));
+
+        // on the beach: the sub clicked, the avatar is seated on it, it sinks and the Submarine level loads
         GameObject avatar = new GameObject("PfAvatar");
+        AvAvatar.Init();
+        Transform beachJoint;
+        GameObject beachSub = Vehicle("PfSubBeach", out beachJoint);
+        beachSub.AddComponent(typeof(ObClickable));
+        GameObject fixedCam = new GameObject("PfSubFixedCam", typeof(Camera));
+        fixedCam.active = false;
+        GameObject loaderObj = new GameObject("PfSubParadeLoader");
+        loaderObj.active = false;
+        SubParadeLoader loader = (SubParadeLoader)loaderObj.AddComponent(typeof(SubParadeLoader));
+        loader._Sub = beachSub;
+        loader._SubJointTransform = beachJoint;
+        loader._SubPetJointTransform = beachJoint;
+        loader._FixedCam = fixedCam;
+        loaderObj.active = true;
+        Assert.Same(beachJoint, avatar.transform.parent);
+        Assert.True(fixedCam.active);
+        Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "Submarine", 400));
+        Assert.InRange(beachSub.transform.position.y, -4f, -3.9f);
+        Assert.False(fixedCam.active);
+
+        // the Submarine level
         new GameObject("PfUiBookPopUp").AddComponent(typeof(UiBookPopUp));
         GameObject uiObj = new GameObject("PfUiSubParade");
         uiObj.active = false;
@@ -115,8 +141,6 @@ public class ParadeJobTests : EngineTest
         Assert.False(cams[0].active);
         Assert.True(cams[1].active);
 
-        // the LoadTransition level's scene, that takes the game on to the level asked for
-        new GameObject("LevelScenes").AddComponent(typeof(LevelLoadingJobTests.LevelScenes));
         Play("click 50 40\nwait 5");
         Assert.False(ride.enabled);
         Assert.False(cams[1].active);
