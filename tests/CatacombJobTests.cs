@@ -35,8 +35,8 @@ public class CatacombJobTests : EngineTest
         Application.LoadLevel("Jungle");
         typeof(RsResourceManager).TypeInitializer.Invoke(null, null);
         new GameObject("LevelScenes").AddComponent(typeof(LevelLoadingJobTests.LevelScenes));
-        RsResourceManager.LoadLevel("JungleCaverns");
-        Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "JungleCaverns", 300));
+        RsResourceManager.LoadLevel("Catacomb");
+        Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "Catacomb", 300));
 
         GameObject avatar = new GameObject("PfAvatar", typeof(Animation), typeof(AvAvatarController));
         GameObject camObj = new GameObject("PfAvatarCamera");
