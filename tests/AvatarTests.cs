@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// Issue 8's rules: a level's idle voice-overs, and the world's objects clicked with the pointer.
+// Issue 8's rules: a level's idle voice-overs, the world's objects clicked with the pointer, and tutorials.
 public class AvatarTests : EngineTest
 {
     public class MessageRecorder : MonoBehaviour
@@ -11,6 +11,26 @@ public class AvatarTests : EngineTest
 
         void OnClick(GameObject inObject) { mMessages.Add("OnClick " + inObject.name); }
         void OnActivate() { mMessages.Add("OnActivate"); }
+        void OnTutorialDone(string inName) { mMessages.Add("OnTutorialDone " + inName); }
+    }
+
+    [Fact]
+    public void TutorialPlaysOnceUnlessTheCompletedCheckIsOff()
+    {
+        WsWebService.InitGameSaveData();
+        ProductData.Init();
+        TextAsset table = (TextAsset)Resources.Load("TbHopsHideTutorial");
+        MessageRecorder level = new GameObject("Level").AddComponent<MessageRecorder>();
+
+        Assert.True(TutorialManager.StartTutorial(table, "tnHopsHideIntro", false, 12u, level.gameObject));
+        PlayerLoop.RunFrames(3);
+        Assert.Equal(new[] { "OnTutorialDone tnHopsHideIntro" }, level.mMessages.ToArray());
+        Assert.True(TutorialManager.HasTutorialPlayed("tnHopsHideIntro"));
+
+        Assert.False(TutorialManager.StartTutorial(table, "tnHopsHideIntro", false, 12u, level.gameObject));
+        Assert.False(TutorialManager.StartTutorial(table, "tnNoSuchTutorial", false, 12u, level.gameObject));
+        TutorialManager.mIgnoreCompletedCheck = true;
+        Assert.True(TutorialManager.StartTutorial(table, "tnHopsHideIntro", false, 12u, level.gameObject));
     }
 
     [Fact]
