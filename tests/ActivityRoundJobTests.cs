@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static JobUi;
 
 // Jobs 16, 40, 41, 42 and 44: the story retell and the lunchbox, soundbox, critter and animal-tile activities, each
 // from its Ui* component as its level joins it (the toolbar with its done and incomplete dialogs on
@@ -20,16 +21,6 @@ public class ActivityRoundJobTests : EngineTest, IDisposable
         CmLessonData.pPlayTutorial = false;
         CmLessonData.pCurMastered = false;
         CmLessonData.pIsExposure = false;
-    }
-
-    private static UiItemInfo Item(string name, UiItemType type, float x, float y, float w, float h)
-    {
-        UiItemInfo info = new UiItemInfo();
-        info._Name = name;
-        info._Type = type;
-        info._Pos = new Vector2(x, y);
-        info._Rect = new Rect(0f, 0f, w, h);
-        return info;
     }
 
     private static AudioClip Clip(string name)

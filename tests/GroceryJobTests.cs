@@ -1,5 +1,6 @@
 using UnityEngine;
 using Xunit;
+using static JobUi;
 
 // Job 18: the grocery store as its level joins it: UiGroceryStore with its main bar, its popup, its idle manager,
 // the four food menus (tabs on the store's bar) and the cart on one object, the questions read from
@@ -12,16 +13,6 @@ public class GroceryJobTests : EngineTest
     {
         UiInterface.mClickProcessedFrame = -1;
         WsWebService.InitGameSaveData();
-    }
-
-    private static UiItemInfo Item(string name, UiItemType type, float x, float y, float w, float h)
-    {
-        UiItemInfo info = new UiItemInfo();
-        info._Name = name;
-        info._Type = type;
-        info._Pos = new Vector2(x, y);
-        info._Rect = new Rect(0f, 0f, w, h);
-        return info;
     }
 
     private static AudioClip Clip(string name)

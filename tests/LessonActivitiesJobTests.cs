@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static JobUi;
 
 // Jobs 35-39: the learning activities (connect the dots, the ducky reveal, crates, chest sequence, bug catcher),
 // each started from its entry component as its level holds it, with the lesson's default content, and played
@@ -37,16 +38,6 @@ public class LessonActivitiesJobTests : EngineTest
         Texture2D t = new Texture2D(4, 4);
         t.name = name;
         return t;
-    }
-
-    private static UiItemInfo Item(string name, UiItemType type, float x, float y, float w, float h)
-    {
-        UiItemInfo info = new UiItemInfo();
-        info._Name = name;
-        info._Type = type;
-        info._Pos = new Vector2(x, y);
-        info._Rect = new Rect(0f, 0f, w, h);
-        return info;
     }
 
     // the shared toolbar (help, back, speaker) with its done and incomplete boxes, forwarding to the activity

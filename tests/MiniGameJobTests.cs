@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static JobUi;
 
 // Jobs 30 to 34: the town's mini-games, each from its entry component as its level holds it (public fields set as the
 // level sets them, placeholder art), with its table from data/Resources/RS_DATA and its bundle from the disc. Stand-in
@@ -15,16 +16,6 @@ public class MiniGameJobTests : EngineTest
         // the player's save data, where the games keep their stars
         WsWebService.InitGameSaveData();
         ProductData.Init();
-    }
-
-    private static UiItemInfo Item(string name, UiItemType type, float x, float y, float w, float h)
-    {
-        UiItemInfo info = new UiItemInfo();
-        info._Name = name;
-        info._Type = type;
-        info._Pos = new Vector2(x, y);
-        info._Rect = new Rect(0f, 0f, w, h);
-        return info;
     }
 
     private static AudioClip Clip(string name)

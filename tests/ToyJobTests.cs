@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using Xunit;
+using static JobUi;
 
 // Job 43: the toy finder (UiPtMain with PtPetBehavior and PtMouseBehavior), from its component as its level joins
 // it: the toolbar with its done and incomplete dialogs on PfUiXsAppButtons, the round indicator, the toy mouse, the
@@ -14,16 +15,6 @@ public class ToyJobTests : EngineTest
         CmLessonData.pPlayTutorial = false;
         CmLessonData.pCurMastered = false;
         CmLessonData.pIsExposure = false;
-    }
-
-    private static UiItemInfo Item(string name, UiItemType type, float x, float y, float w, float h)
-    {
-        UiItemInfo info = new UiItemInfo();
-        info._Name = name;
-        info._Type = type;
-        info._Pos = new Vector2(x, y);
-        info._Rect = new Rect(0f, 0f, w, h);
-        return info;
     }
 
     private static AudioClip Clip(string name)

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static JobUi;
 
 /// <summary>An interface that writes down what its items tell it.</summary>
 public class RecordingUi : UiInterface
@@ -47,16 +48,6 @@ public class UiTests : EngineTest
     {
         // the frame count starts again with each test; the game's own count never goes back
         UiInterface.mClickProcessedFrame = -1;
-    }
-
-    private static UiItemInfo Item(string name, UiItemType type, float x, float y, float w, float h)
-    {
-        UiItemInfo info = new UiItemInfo();
-        info._Name = name;
-        info._Type = type;
-        info._Pos = new Vector2(x, y);
-        info._Rect = new Rect(0f, 0f, w, h);
-        return info;
     }
 
     // an interface as its level holds it: the component's fields are set before it wakes

@@ -1,0 +1,37 @@
+using UnityEngine;
+
+/// <summary>Interfaces as a level holds them: the component's fields set before it wakes.</summary>
+public static class JobUi
+{
+    public static UiItemInfo Item(string name, UiItemType type, float x, float y, float w, float h)
+    {
+        UiItemInfo info = new UiItemInfo();
+        info._Name = name;
+        info._Type = type;
+        info._Pos = new Vector2(x, y);
+        info._Rect = new Rect(0f, 0f, w, h);
+        return info;
+    }
+
+    public static UiItemInfo Button(string name, float x, float y)
+    {
+        return Item(name, UiItemType.BUTTON, x, y, 100, 40);
+    }
+
+    /// <summary>An inactive object with the component added; set its fields, then call Wake.</summary>
+    public static T Add<T>(string name, params UiItemInfo[] items) where T : UiInterface
+    {
+        GameObject go = new GameObject(name);
+        go.active = false;
+        T ui = (T)go.AddComponent(typeof(T));
+        ui._ItemInfo = items;
+        return ui;
+    }
+
+    public static T Wake<T>(T ui, bool enabled) where T : MonoBehaviour
+    {
+        ui.enabled = enabled;
+        ui.gameObject.active = true;
+        return ui;
+    }
+}
