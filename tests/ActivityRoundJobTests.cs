@@ -14,14 +14,6 @@ public class ActivityRoundJobTests : EngineTest, IDisposable
     private UiXsIncompleteDB mIncompleteDB;
     private UiRoundIndicator mRounds;
 
-    public ActivityRoundJobTests()
-    {
-        UiInterface.mClickProcessedFrame = -1;
-        CmLessonData.pSetByLessonMenu = false;
-        CmLessonData.pPlayTutorial = false;
-        CmLessonData.pCurMastered = false;
-        CmLessonData.pIsExposure = false;
-    }
 
     private static AudioClip Clip(string name)
     {

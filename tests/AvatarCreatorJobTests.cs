@@ -6,11 +6,6 @@ using Xunit;
 // AvatarData).
 public class AvatarCreatorJobTests : StartupTest
 {
-    public AvatarCreatorJobTests()
-    {
-        UiInterface.mClickProcessedFrame = -1;
-    }
-
     private static T Menu<T>(GameObject go, string tab, Rect rect) where T : UiAVMenu
     {
         T menu = (T)go.AddComponent(typeof(T));

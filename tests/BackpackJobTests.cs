@@ -9,10 +9,6 @@ public class BackpackJobTests : EngineTest
     private const string FRANK = "NPCs.unity3d/PfFranK";
     private const string STAR = "PfItemGoldStar";
 
-    public BackpackJobTests()
-    {
-        UiInterface.mClickProcessedFrame = -1;
-    }
 
     [Fact]
     public void BackpackShowsTheCarriedGiftAndGivesItToTheNpcWhoAskedForIt()

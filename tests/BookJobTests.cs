@@ -4,11 +4,6 @@ using Xunit;
 // Jobs 14 and 15: the ABC book (UiABCBook, MenuABCDecal) and the story book (UiStStoryBook, StStoryBookAnimation).
 public class BookJobTests : EngineTest
 {
-    public BookJobTests()
-    {
-        UiInterface.mClickProcessedFrame = -1;
-    }
-
     private static Texture2D Art(string name, int w, int h)
     {
         Texture2D t = new Texture2D(w, h);

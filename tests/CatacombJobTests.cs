@@ -9,7 +9,6 @@ public class CatacombJobTests : EngineTest
 {
     public CatacombJobTests()
     {
-        UiInterface.mClickProcessedFrame = -1;
         WsWebService.InitGameSaveData();
     }
 

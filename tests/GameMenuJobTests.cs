@@ -9,10 +9,6 @@ public class GameMenuJobTests : StartupTest
     private UiGameMenu mGameMenu;
     private UiGenericDB mConfirmDB;
 
-    public GameMenuJobTests()
-    {
-        UiInterface.mClickProcessedFrame = -1;
-    }
 
     // the game started, then GameMenu's objects as the level holds them
     private UiStartGame StartToGameMenu()

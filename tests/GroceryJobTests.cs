@@ -11,7 +11,6 @@ public class GroceryJobTests : EngineTest
 
     public GroceryJobTests()
     {
-        UiInterface.mClickProcessedFrame = -1;
         WsWebService.InitGameSaveData();
     }
 

@@ -8,7 +8,6 @@ public class KishaCanoeJobTests : EngineTest
 {
     public KishaCanoeJobTests()
     {
-        UiInterface.mClickProcessedFrame = -1;
         WsWebService.InitGameSaveData();
     }
 

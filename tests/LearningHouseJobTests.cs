@@ -15,7 +15,6 @@ public class LearningHouseJobTests : EngineTest
 
     public LearningHouseJobTests()
     {
-        UiInterface.mClickProcessedFrame = -1;
         WsWebService.InitGameSaveData();
     }
 

@@ -11,14 +11,7 @@ public class LessonActivitiesJobTests : EngineTest
 {
     public LessonActivitiesJobTests()
     {
-        // the frame count starts again with each test; the game's own count never goes back
-        UiInterface.mClickProcessedFrame = -1;
-        CmLessonData.pSetByLessonMenu = false;
-        CmLessonData.pPlayTutorial = false;
         CmLessonData.pTargetMasteryPercentage = 50f;
-        CmLessonData.pIsExposure = false;
-        CmLessonData.pCurMastered = false;
-        SnChannel.pGlobalVolume = 1f;
     }
 
     private static AudioClip Clip(string name)

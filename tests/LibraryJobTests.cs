@@ -5,11 +5,6 @@ using Xunit;
 // from the level's components: books the player hasn't reached are greyed and shut; a book chosen opens the story book.
 public class LibraryJobTests : EngineTest
 {
-    public LibraryJobTests()
-    {
-        UiInterface.mClickProcessedFrame = -1;
-    }
-
     [Fact]
     public void LibraryTurnsItsShelfAndOpensAReachedBookButNotAGreyOne()
     {

@@ -11,8 +11,6 @@ public class MiniGameJobTests : EngineTest
 {
     public MiniGameJobTests()
     {
-        UiInterface.mClickProcessedFrame = -1;
-        ObClickable.pGlobalActive = true;
         // the player's save data, where the games keep their stars
         WsWebService.InitGameSaveData();
         ProductData.Init();

@@ -4,11 +4,6 @@ using Xunit;
 // Job 17: the movie house (UiMovieMain on UiMoviePlayer, its UiMovie screen item, MovieHouseBundleLoader).
 public class MovieHouseJobTests : EngineTest
 {
-    public MovieHouseJobTests()
-    {
-        UiInterface.mClickProcessedFrame = -1;
-    }
-
     [Fact]
     public void MoviesAreListedAndOnePlaysUntilStopped()
     {

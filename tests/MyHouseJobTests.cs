@@ -5,11 +5,6 @@ using Xunit;
 // its part menus), and build mode (UiBuildMode, UiBuildModeMenu, ObBuildSpot, DecorManager).
 public class MyHouseJobTests : EngineTest
 {
-    public MyHouseJobTests()
-    {
-        UiInterface.mClickProcessedFrame = -1;
-    }
-
     private static HouseManager.HouseItem Part(string name)
     {
         HouseManager.HouseItem item = new HouseManager.HouseItem();

@@ -6,11 +6,6 @@ using Xunit;
 // ridden with the gas button held, the cameras cycled and the ride stopped.
 public class ParadeJobTests : EngineTest
 {
-    public ParadeJobTests()
-    {
-        UiInterface.mClickProcessedFrame = -1;
-    }
-
     private static UiItemInfo Button(string name, float x, float y)
     {
         UiItemInfo info = new UiItemInfo();

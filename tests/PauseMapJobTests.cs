@@ -5,12 +5,6 @@ using Xunit;
 // travels to another level.
 public class PauseMapJobTests : StartupTest
 {
-    public PauseMapJobTests()
-    {
-        UiInterface.mClickProcessedFrame = -1;
-        ObClickable.pGlobalActive = true;
-    }
-
     // from the level shown to another, its start taking the loading screen down as a level's start does
     private static void GoToLevel(string inLevel)
     {

@@ -5,11 +5,6 @@ using Xunit;
 // the rack, name it, leave (the pets and the current pet saved), and visit it again.
 public class PetHouseJobTests : EngineTest
 {
-    public PetHouseJobTests()
-    {
-        UiInterface.mClickProcessedFrame = -1;
-    }
-
     // the pet tent's screen as the level holds it: two rack slots on the tent's bones
     private static UiPetHouseMain PetHouse()
     {

@@ -7,11 +7,6 @@ using Xunit;
 // data/unity/Data, and are then played with clicks and the remote.
 public class PetJobTests : EngineTest
 {
-    public PetJobTests()
-    {
-        UiInterface.mClickProcessedFrame = -1;
-    }
-
     /// <summary>A player whose current pet is a brown dog.</summary>
     private static void PlayerWithDog()
     {

@@ -29,12 +29,6 @@ public class SnRecorder : MonoBehaviour
 // The sound channels (SnChannel): the reports the levels wait on, pools, queues, stops and volumes.
 public class SoundTests : EngineTest
 {
-    public SoundTests()
-    {
-        SnChannel.pGlobalVolume = 1f;
-        SnChannel.SetGlobalVolumeReduction(null, null, 1f);
-    }
-
     private static SnRecorder Listener(string name)
     {
         return (SnRecorder)new GameObject(name).AddComponent(typeof(SnRecorder));

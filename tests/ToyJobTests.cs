@@ -8,15 +8,6 @@ using static JobUi;
 // win particle and the background, the pet and box templates (placeholder art), its default content from data/RS_CONTENT.
 public class ToyJobTests : EngineTest
 {
-    public ToyJobTests()
-    {
-        UiInterface.mClickProcessedFrame = -1;
-        CmLessonData.pSetByLessonMenu = false;
-        CmLessonData.pPlayTutorial = false;
-        CmLessonData.pCurMastered = false;
-        CmLessonData.pIsExposure = false;
-    }
-
     private static AudioClip Clip(string name)
     {
         AudioClip clip = new AudioClip();

@@ -44,12 +44,6 @@ public class DialogReceiver : MonoBehaviour
 // The UI framework (UiInterface, UiItem and the item kinds) as the game's screens use it.
 public class UiTests : EngineTest
 {
-    public UiTests()
-    {
-        // the frame count starts again with each test; the game's own count never goes back
-        UiInterface.mClickProcessedFrame = -1;
-    }
-
     // an interface as its level holds it: the component's fields are set before it wakes
     private static T Screen<T>(string name, params UiItemInfo[] items) where T : UiInterface
     {

@@ -6,12 +6,6 @@ using Xunit;
 // messages the engine (or a bump of the avatar) would send are sent here where they would come.
 public class WorldObjectJobTests : EngineTest
 {
-    public WorldObjectJobTests()
-    {
-        ObClickable.pGlobalActive = true;
-        UiInterface.mClickProcessedFrame = -1;
-    }
-
     // the avatar as a level has it: controller and animation, its toolbar up, free to move
     private static GameObject Avatar(Vector3 inPosition)
     {
