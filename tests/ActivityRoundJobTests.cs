@@ -14,21 +14,6 @@ public class ActivityRoundJobTests : EngineTest, IDisposable
     private UiXsIncompleteDB mIncompleteDB;
     private UiRoundIndicator mRounds;
 
-
-    private static AudioClip Clip(string name)
-    {
-        AudioClip clip = new AudioClip();
-        clip.name = name;
-        return clip;
-    }
-
-    private static AudioClip[] Clips(string name, int count)
-    {
-        AudioClip[] clips = new AudioClip[count];
-        for (int i = 0; i < count; i++) clips[i] = Clip(name + i);
-        return clips;
-    }
-
     private static Texture2D Tex(string name, int w, int h)
     {
         Texture2D tex = new Texture2D(w, h);

@@ -14,27 +14,6 @@ public class GroceryJobTests : EngineTest
         WsWebService.InitGameSaveData();
     }
 
-    private static AudioClip Clip(string name)
-    {
-        AudioClip clip = new AudioClip();
-        clip.name = name;
-        return clip;
-    }
-
-    private static AudioClip[] Clips(string name, int count)
-    {
-        AudioClip[] clips = new AudioClip[count];
-        for (int i = 0; i < count; i++) clips[i] = Clip(name + i);
-        return clips;
-    }
-
-    private static Texture2D Tex(string name)
-    {
-        Texture2D tex = new Texture2D(4, 4);
-        tex.name = name;
-        return tex;
-    }
-
     // six foods of a category in a 3x2 grid of 100x100 cells under the tabs; only the fruits show at first
     private static T FoodMenu<T>(GameObject go, string tab, string food) where T : UiMenu
     {

@@ -34,4 +34,27 @@ public static class JobUi
         ui.gameObject.active = true;
         return ui;
     }
+
+    /// <summary>A placeholder clip with its name (a sound is done as soon as it starts).</summary>
+    public static AudioClip Clip(string name)
+    {
+        AudioClip clip = new AudioClip();
+        clip.name = name;
+        return clip;
+    }
+
+    public static AudioClip[] Clips(string name, int count)
+    {
+        AudioClip[] clips = new AudioClip[count];
+        for (int i = 0; i < count; i++) clips[i] = Clip(name + i);
+        return clips;
+    }
+
+    /// <summary>A blank placeholder texture with its name.</summary>
+    public static Texture2D Tex(string name)
+    {
+        Texture2D tex = new Texture2D(4, 4);
+        tex.name = name;
+        return tex;
+    }
 }

@@ -1,5 +1,6 @@
 using UnityEngine;
 using Xunit;
+using static JobUi;
 
 // Job 28: the Kisha canoe race, from its CanoeController on the KishaCanoe object as its level joins it (the canoe
 // with Kisha and the oar, the camera that follows the river, the race's interface and count-down screen, the race
@@ -26,13 +27,6 @@ public class KishaCanoeJobTests : EngineTest
         GameObject go = new GameObject(name);
         go.transform.parent = parent.transform;
         return go;
-    }
-
-    private static AudioClip Clip(string name)
-    {
-        AudioClip clip = new AudioClip();
-        clip.name = name;
-        return clip;
     }
 
     // a river spline along -z

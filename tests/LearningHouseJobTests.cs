@@ -1,6 +1,7 @@
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static JobUi;
 
 // Job 12: the Learning House as its level joins it: PfLearningHouse (LhLessonMenu, idle manager), the toolbar
 // PfLearningHouseUi (UiLearningHouse), the bunny, the hat prefab and markers, three cards, a present, the decor
@@ -23,20 +24,6 @@ public class LearningHouseJobTests : EngineTest
         GameObject marker = new GameObject(inName);
         marker.transform.position = new Vector3(inX, inY, 0f);
         return marker;
-    }
-
-    private static AudioClip Clip(string inName)
-    {
-        AudioClip clip = new AudioClip();
-        clip.name = inName;
-        return clip;
-    }
-
-    private static Texture2D Tex(string inName)
-    {
-        Texture2D tex = new Texture2D(4, 4);
-        tex.name = inName;
-        return tex;
     }
 
     private static UiItemInfo Button(string inName, float inX, float inY)

@@ -16,13 +16,6 @@ public class MiniGameJobTests : EngineTest
         ProductData.Init();
     }
 
-    private static AudioClip Clip(string name)
-    {
-        AudioClip clip = new AudioClip();
-        clip.name = name;
-        return clip;
-    }
-
     private static void Click(UiItem item)
     {
         Rect r = item.GetRenderRectOnScreen();

@@ -1,5 +1,6 @@
 using UnityEngine;
 using Xunit;
+using static JobUi;
 
 // Jobs 26 and 27: the submarine and truck parades, each from its manager as its level joins it (the ride's
 // interface on PfUiSubParade / PfUiTruckParade, the cameras, the vehicle with its spline ride, placeholder art),
@@ -38,13 +39,6 @@ public class ParadeJobTests : EngineTest
             cams[i].active = false;
         }
         return cams;
-    }
-
-    private static AudioClip Clip(string name)
-    {
-        AudioClip clip = new AudioClip();
-        clip.name = name;
-        return clip;
     }
 
     // the vehicle: its animations and the joint the avatar is seated on

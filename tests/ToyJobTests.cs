@@ -8,20 +8,6 @@ using static JobUi;
 // win particle and the background, the pet and box templates (placeholder art), its default content from data/RS_CONTENT.
 public class ToyJobTests : EngineTest
 {
-    private static AudioClip Clip(string name)
-    {
-        AudioClip clip = new AudioClip();
-        clip.name = name;
-        return clip;
-    }
-
-    private static AudioClip[] Clips(string name, int count)
-    {
-        AudioClip[] clips = new AudioClip[count];
-        for (int i = 0; i < count; i++) clips[i] = Clip(name + i);
-        return clips;
-    }
-
     // an inactive template, as a prefab the level's fields point at, with the clips its scripts play
     private static GameObject Template(string name, params string[] clips)
     {
