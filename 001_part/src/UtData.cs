@@ -311,7 +311,8 @@ public class UtData
         return array;
     }
 
-    private static Type ElementClass(UtType inType)
+    /// <summary>The element class of an array of the given kind.</summary>
+    internal static Type ElementClass(UtType inType)
     {
         switch (inType)
         {

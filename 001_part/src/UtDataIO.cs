@@ -111,7 +111,7 @@ public static class UtDataIO
                 if (IsArray(type))
                 {
                     List<string> texts = (arrays[f] != null) ? arrays[f] : new List<string>();
-                    Array array = Array.CreateInstance(ElementClass(type - 1), texts.Count);
+                    Array array = Array.CreateInstance(UtData.ElementClass(type - 1), texts.Count);
                     for (int i = 0; i < texts.Count; i++)
                     {
                         object value;
@@ -146,18 +146,6 @@ public static class UtDataIO
     {
         // every array kind sits right after its scalar kind, at an odd value
         return ((int)inType % 2) == 1;
-    }
-
-    private static Type ElementClass(UtType inType)
-    {
-        switch (inType)
-        {
-            case UtType.ULONG:    return typeof(uint);
-            case UtType.SLONG:    return typeof(int);
-            case UtType.FLOAT:    return typeof(float);
-            case UtType.VECTOR3D: return typeof(Vector3);
-            default:              return typeof(string);
-        }
     }
 
     private static bool ParseValue(string inText, UtType inType, out object outValue)

@@ -23,7 +23,6 @@ namespace UnityEngine
             string basePath = Path.Combine(Folders.InData("Resources"), path.Replace('\\', '/'));
             string dir = Path.GetDirectoryName(basePath);
             if (!Directory.Exists(dir)) return null;
-            string file = null;
             foreach (string candidate in Directory.GetFiles(dir, Path.GetFileName(basePath) + "*"))
             {
                 if (Path.GetFileNameWithoutExtension(candidate) == Path.GetFileName(basePath) || Path.GetFileName(candidate) == Path.GetFileName(basePath))
@@ -32,9 +31,11 @@ namespace UnityEngine
                     Object asset;
                     if (sLoaded.TryGetValue(candidate, out asset) && asset != null && type.IsInstanceOfType(asset)) return asset;
                     asset = LoadFile(candidate, type);
-                    if (asset != null) sLoaded[candidate] = asset;
-                    if (asset != null) return asset;
-                    file = candidate;
+                    if (asset != null)
+                    {
+                        sLoaded[candidate] = asset;
+                        return asset;
+                    }
                 }
             }
             return null;
