@@ -120,21 +120,6 @@ public class LearningHouseJobTests : EngineTest
         foreach (GameObject card in mCards) card.active = true;
     }
 
-    // a start of the game at that level: the level loaders' plain statics set afresh, the persistent values read
-    // back, the loading screen and the levels' scenes (LevelLoadingJobTests) in place
-    private static void StartGame(string inLevel)
-    {
-        Application.LoadLevel(inLevel);
-        typeof(RsResourceManager).TypeInitializer.Invoke(null, null);
-        typeof(WiiLoadTransition).TypeInitializer.Invoke(null, null);
-        WiiLoadingScreen screen = new GameObject("PfWiiLoadingScreen").AddComponent<WiiLoadingScreen>();
-        screen._ImageTextures = new Texture[] { new Texture2D(4, 4) };
-        screen._FadeTexture = new Texture2D(4, 4);
-        screen._FadeTime = 0.5f;
-        screen._ChangeDelay = 0f;
-        new GameObject("LevelScenes").AddComponent<LevelLoadingJobTests.LevelScenes>();
-    }
-
     private LhMagicHat MiddleHat()
     {
         foreach (LhMagicHat hat in Object.FindObjectsOfType(typeof(LhMagicHat)))
@@ -150,7 +135,7 @@ public class LearningHouseJobTests : EngineTest
         // a returning player: the short intro, then hats and cards take clicks
         ProductData.Init();
         ProductData.AddTutorial("LearningHouse");
-        StartGame("LearningHouse");
+        LevelLoadingJobTests.StartGame("LearningHouse");
         BuildLevel();
         Assert.True(PlayerLoop.RunUntil(() => !mMenu.pIntroPlaying, 100));
 
@@ -187,7 +172,7 @@ public class LearningHouseJobTests : EngineTest
         PlayerLoop.Reset();
         typeof(EngineTest).GetMethod("FreshStatics", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
         Assert.True(WsWebService.LoadGameSaveData(slot));
-        StartGame("Startup");
+        LevelLoadingJobTests.StartGame("Startup");
         Assert.True(RsResourceManager.ProcessReset());
         Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "LearningHouse", 100));
         BuildLevel();

@@ -41,7 +41,7 @@ public class LevelLoadingJobTests : EngineTest
     }
 
     // A start of the game sets the level loaders' statics afresh (the persistent values are read back).
-    private static void StartGame(string inStartLevel)
+    internal static void StartGame(string inStartLevel)
     {
         Application.LoadLevel(inStartLevel);
         typeof(RsResourceManager).TypeInitializer.Invoke(null, null);
