@@ -41,11 +41,7 @@ public class CutSceneJobTests : EngineTest
     {
         // the game's loading screen and the levels' scenes (the transition level's script)
         Application.LoadLevel("Town");
-        WiiLoadingScreen screen = new GameObject("PfWiiLoadingScreen").AddComponent<WiiLoadingScreen>();
-        screen._ImageTextures = new Texture[] { new Texture2D(4, 4) };
-        screen._FadeTexture = new Texture2D(4, 4);
-        screen._FadeTime = 0.5f;
-        screen._ChangeDelay = 0f;
+        LevelLoadingJobTests.AddLoadingScreen();
         new GameObject("LevelScenes").AddComponent<LevelLoadingJobTests.LevelScenes>();
         GameObject oldCam = new GameObject("Main Camera");
         oldCam.AddComponent<Camera>();

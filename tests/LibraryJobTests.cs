@@ -14,11 +14,7 @@ public class LibraryJobTests : EngineTest
         ProductData.pInstance.Level = 1;
         Application.LoadLevel("Library");
         // the loading screen and what the levels' scenes hold, as the level loading job has them
-        WiiLoadingScreen screen = (WiiLoadingScreen)new GameObject("PfWiiLoadingScreen").AddComponent(typeof(WiiLoadingScreen));
-        screen._ImageTextures = new Texture[] { new Texture2D(4, 4) };
-        screen._FadeTexture = new Texture2D(4, 4);
-        screen._FadeTime = 0.5f;
-        screen._ChangeDelay = 0.0f;
+        LevelLoadingJobTests.AddLoadingScreen();
         new GameObject("LevelScenes").AddComponent(typeof(LevelLoadingJobTests.LevelScenes));
 
         UiBookPopUp popup = JobUi.Wake(JobUi.Add<UiBookPopUp>("PfUiBookPopUp", JobUi.Item("BkgBookPopUp", UiItemType.ITEM, 200, 100, 240, 280)), true);
