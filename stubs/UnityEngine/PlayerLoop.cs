@@ -112,8 +112,9 @@ namespace UnityEngine
                 // each camera renders: the scripts on its object hear of it first (rendering itself draws nothing)
                 ForEachLive(mb =>
                 {
+                    if (!mb.mStarted || !mb.HasMethod("OnPreRender")) return;
                     Camera cam = mb.GetComponent(typeof(Camera)) as Camera;
-                    if (mb.mStarted && cam != null && cam.enabled) mb.CallMessage("OnPreRender", null, false);
+                    if (cam != null && cam.enabled) mb.CallMessage("OnPreRender", null, false);
                 });
                 GUI.BeginFrame();
                 ForEachLive(mb => { if (mb.mStarted) mb.CallMessage("OnGUI", null, false); });
