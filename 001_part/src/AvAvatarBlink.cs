@@ -7,8 +7,6 @@ using UnityEngine;
 /// </summary>
 public class AvAvatarBlink : AvAvatarAnim
 {
-    public const string SHADER_PROP_EYES = "_MainTex2";  // EYE TEXTURE UNIFORM, AS AvPart.SHADER_PROP_EYES
-
     public Texture _EyesOpen;
     public Texture _EyesClosed;
     public float   _BlinkInterval = 4.0f;
@@ -51,7 +49,7 @@ public class AvAvatarBlink : AvAvatarAnim
             return false;
         }
 
-        renderer.material.SetTexture(SHADER_PROP_EYES, inEyes);
+        renderer.material.SetTexture(AvPart.SHADER_PROP_EYES, inEyes);
         return true;
     }
 }

@@ -7,8 +7,6 @@ using UnityEngine;
 /// </summary>
 public class AvAvatarProperties : MonoBehaviour
 {
-    public const string SHADER_PROP_SKIN = "_MultiLayerGlobal";  // SKIN TEXTURE UNIFORM, AS AvPart.SHADER_PROP_SKIN
-
     public bool    _Modifiable = true;
     public Texture _DefaultSkin;
 
@@ -16,7 +14,7 @@ public class AvAvatarProperties : MonoBehaviour
     {
         if (_DefaultSkin != null)
         {
-            Shader.SetGlobalTexture(SHADER_PROP_SKIN, _DefaultSkin);
+            Shader.SetGlobalTexture(AvPart.SHADER_PROP_SKIN, _DefaultSkin);
         }
     }
 }
