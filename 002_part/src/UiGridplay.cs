@@ -15,7 +15,7 @@ public class UiGridplay : UiInterface
 
     /// <summary>The GridManager driving the panel.</summary>
     [System.NonSerialized]
-    public MonoBehaviour mGridManager;
+    public GridManager mGridManager;
 
     // seconds on the timer
     private float mTime;
@@ -85,7 +85,7 @@ public class UiGridplay : UiInterface
     public void ResetTimer(uint msPerGrid)
     {
         ResetTimer(0);
-        SubGrid room = ((GridManager)mGridManager)._currentGrid;
+        SubGrid room = mGridManager._currentGrid;
         mTime = msPerGrid * (room._gameRight - room._gameLeft + 1) * (room._gameTop - room._gameBottom + 1) / 1000f;
     }
 
