@@ -27,11 +27,10 @@ public class CatacombJobTests : EngineTest
         return new GameObject(name, typeof(Renderer));
     }
 
-    [Fact]
-    public void CatacombIsBuiltAndWalkedThroughItsMazeRoomsWithTheMovesCounted()
+    // the catacomb level as it is entered from the given level, built up to its first room
+    private static GridGames Enter(string from, out UiGridplay ui)
     {
-        // the catacombs are entered from the jungle
-        Application.LoadLevel("Jungle");
+        Application.LoadLevel(from);
         typeof(RsResourceManager).TypeInitializer.Invoke(null, null);
         new GameObject("LevelScenes").AddComponent(typeof(LevelLoadingJobTests.LevelScenes));
         RsResourceManager.LoadLevel("Catacomb");
@@ -44,7 +43,7 @@ public class CatacombJobTests : EngineTest
 
         GameObject uiObj = new GameObject("PfUiGridplay");
         uiObj.active = false;
-        UiGridplay ui = (UiGridplay)uiObj.AddComponent(typeof(UiGridplay));
+        ui = (UiGridplay)uiObj.AddComponent(typeof(UiGridplay));
         ui._ItemInfo = new[]
         {
             Item("TxtMoves", UiItemType.TEXT, 20, 20), Item("TxtTimer", UiItemType.TEXT, 100, 20),
@@ -53,22 +52,25 @@ public class CatacombJobTests : EngineTest
         };
         uiObj.active = true;
 
-        // the level's own objects: the door decor, CJ who leads the maze, the pickup sparkle and the teleport effect
+        // the level's own objects: the door decor, CJ who leads the maze, Pierre who shows the pattern, the pickup sparkle
+        // and the teleport effect
         new GameObject("PfWallDoorR60x4", typeof(Renderer));
         new GameObject("PfCJKMF", typeof(Animation));
+        new GameObject("PfPierKMF", typeof(Animation), typeof(ObClickable), typeof(NPCAvatar));
         new GameObject("PfPrtCometSparkle", typeof(EllipsoidParticleEmitter));
         new GameObject("PfTeleport", typeof(Teleport));
 
         GameObject level = new GameObject("PfGridManager");
         level.active = false;
         GridGames grid = (GridGames)level.AddComponent(typeof(GridGames));
+        level.AddComponent(typeof(CoIdleManager));
         // a floor tile two units across
         grid.mPfGameFloor = Prefab("PfGameFloor");
         ((MeshFilter)grid.mPfGameFloor.AddComponent(typeof(MeshFilter))).mesh.bounds = new Bounds(Vector3.zero, new Vector3(2f, 0.1f, 2f));
         grid.mPfWalls = Prefab("PfWalls");
         grid.mPfWallDoor = Prefab("PfWallDoor");
         grid.mPfWallEndCap = Prefab("PfWallEndCap");
-        grid.mPfPrtMagicNotes = Prefab("PfPrtMagicNotes");
+        grid.mPfPrtMagicNotes = new GameObject("PfPrtMagicNotes", typeof(EllipsoidParticleEmitter));
         grid._PfBanjo = Prefab("PfItemBanjo");
         foreach (string tex in new[] { "mGameFloorStart", "mGameFloorFinish", "mGameFloor", "mGameFloorGrid", "mGameFloorLeft", "mGameFloorRight", "mGameFloorDef", "mGameFloorC" })
         {
@@ -83,6 +85,15 @@ public class CatacombJobTests : EngineTest
         level.active = true;
 
         Assert.True(PlayerLoop.RunUntil(() => grid._setupComplete, 300));
+        return grid;
+    }
+
+    [Fact]
+    public void CatacombIsBuiltAndWalkedThroughItsMazeRoomsWithTheMovesCounted()
+    {
+        // the catacombs are entered from the jungle
+        UiGridplay ui;
+        GridGames grid = Enter("Jungle", out ui);
         SubGrid first = grid._currentGrid;
         Assert.NotNull(first._next);
         Assert.Equal(2f, grid._gridSize);
@@ -110,6 +121,55 @@ public class CatacombJobTests : EngineTest
         Assert.Empty(PlayerLoop.Exceptions);
     }
 
+    [Fact]
+    public void CrystalCatacombShowsEachRoomsPatternWhichThePlayerFollowsToTheFinish()
+    {
+        // from the town the catacombs are Pierre's: he hops the room's path of colours first, then the player follows it
+        UiGridplay ui;
+        GridGames grid = Enter("Town", out ui);
+        SubGrid first = grid._currentGrid;
+        Assert.IsType<GridGameFollowPattern>(first);
+        bool retried = false;
+        foreach (SubGrid room in new[] { first, first._next })
+        {
+            Assert.True(PlayerLoop.RunUntil(() => grid._currentGrid == room && room._playing, 600));
+            System.Collections.Generic.List<GridNode> shown = new System.Collections.Generic.List<GridNode>();
+            Assert.True(PlayerLoop.RunUntil(() =>
+            {
+                GridNode at = room._gridArray[room._gridNPC._curLocX, room._gridNPC._curLocY];
+                if (!grid._allowInput && at._gameState == GGNODESTATE.eCorrect && !shown.Contains(at)) shown.Add(at);
+                return grid._allowInput;
+            }, 1200));
+            // the whole path was shown, and only it
+            int path = 0;
+            foreach (GridNode n in room._gridArray) if (n != null && n._gameState == GGNODESTATE.eCorrect) path++;
+            Assert.Equal(path, shown.Count);
+
+            if (!retried)
+            {
+                // a wrong colour sends the player back to the start, where the pattern is shown again
+                retried = true;
+                Walk(grid, n => n._gameState == GGNODESTATE.eIncorrect, true);
+                Assert.Equal(GGNODESTATE.eStart, room._gridArray[room._gridAvatar._curLocX, room._gridAvatar._curLocY]._gameState);
+                Assert.False(grid._allowInput);
+                Assert.True(PlayerLoop.RunUntil(() => grid._allowInput, 1200));
+            }
+
+            int moves = ui._numMoves;
+            foreach (GridNode step in shown)
+            {
+                Walk(grid, n => n == step);
+            }
+            Assert.Equal(moves + path, ui._numMoves);
+            Walk(grid, n => n._gameState == GGNODESTATE.eFinish);
+            Assert.False(room._playing);
+        }
+
+        Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "Town", 900));
+        Assert.Equal(1, SceneData.GetGoldStars("CrystalCaverns"));
+        Assert.Empty(PlayerLoop.Exceptions);
+    }
+
     // the pad's direction (axis and value) that steps the avatar by dx, dy on the grid as the camera stands
     private static string Direction(GridManager gm, int dx, int dy)
     {
@@ -126,7 +186,7 @@ public class CatacombJobTests : EngineTest
     }
 
     // walks the avatar the shortest way over the room's safe cells to the nearest cell that fits, one pad push a step
-    private static void Walk(GridManager gm, System.Predicate<GridNode> goal)
+    private static void Walk(GridManager gm, System.Predicate<GridNode> goal, bool intoGoal = false)
     {
         SubGrid g = gm._currentGrid;
         GridPlayer p = g._gridAvatar;
@@ -145,7 +205,8 @@ public class CatacombJobTests : EngineTest
                 int x = c % w + d[0], y = c / w + d[1];
                 if (x < 0 || y < 0 || x >= w || y >= h || from[y * w + x] >= 0) continue;
                 GridNode n = g._gridArray[x, y];
-                if (n == null || n._walkable == 0 || n._gameState == GGNODESTATE.eIncorrect || !g.CheckMoveTo(x, y)) continue;
+                if (n == null || n._walkable == 0 || !g.CheckMoveTo(x, y)) continue;
+                if (n._gameState == GGNODESTATE.eIncorrect && !(intoGoal && goal(n))) continue;
                 from[y * w + x] = c;
                 if (goal(n)) { found = y * w + x; break; }
                 open.Enqueue(y * w + x);
@@ -159,7 +220,7 @@ public class CatacombJobTests : EngineTest
             string dir = Direction(gm, c % w - p._curLocX, c / w - p._curLocY);
             Play("axis " + dir + "\nwait\naxis " + dir.Split(' ')[0] + " 0");
             Assert.True(PlayerLoop.RunUntil(() => p._moveState == 0, 60));
-            Assert.Equal(c, p._curLocY * w + p._curLocX);
+            if (!intoGoal || c != found) Assert.Equal(c, p._curLocY * w + p._curLocX);
         }
     }
 }

@@ -1017,6 +1017,54 @@ public class GridGameFollowPattern : GridGamePattern
 		base.EndGame(win);		
 	}
 	
+	public override void Tick()
+	{
+		// The guide's hops are moved on here while it shows the pattern.
+		if (_instructMode == 1)
+		{
+			MoveToSlice(ref _gridNPC, true);
+		}
+		base.Tick();
+	}
+	
+	public override void NotifyEndMove(ref GameObject obj)
+	{
+		if (obj != _gridNPC._avatar)
+		{
+			base.NotifyEndMove(ref obj);
+			return;
+		}
+		
+		// The guide has landed on a step of the path: its colour's note plays, and it hops on to the
+		// correct neighbour it has not stood on yet (MoveNPCAvatar counts its hits).
+		GridNode node = _gridArray[_gridNPC._curLocX, _gridNPC._curLocY];
+		if (node._audio != null)
+		{
+			SnChannel.Play((AudioClip)mGridManager.mCurrentAssetBundle.Load(node._audio), "Music_Pool", false);
+		}
+		DoMusicEmitter(node._floorObj.transform.position, _gridSize * 0.25f);
+		
+		int[] dirX = {-1, 1, 0, 0};
+		int[] dirY = {0, 0, -1, 1};
+		for (int i = 0; i < 4; i++)
+		{
+			GridNode next = _gridArray[_gridNPC._curLocX + dirX[i], _gridNPC._curLocY + dirY[i]];
+			if ((next != null) && (next._gameState == GGNODESTATE.eCorrect) && (next._hitcount == 0))
+			{
+				mGridManager.MoveNPCAvatar(ref _gridNPC, dirX[i], dirY[i], _npcSpeed, 400, true, false);
+				return;
+			}
+		}
+		
+		// The pattern has been shown: the guide goes back beside the start and the player may follow.
+		_instructMode = 0;
+		_gridNPC._curLocX = _startX;
+		_gridNPC._curLocY = _startY;
+		mGridManager.TeleportToWithEffect(ref _gridNPC, _gridArray[_startX, _startY]._floorObj.transform.position - new Vector3(_gridSize, 0, 0));
+		_gridNPC._avatar.animation.CrossFade("EngageIdleNorm", 0.5f);
+		mGridManager._allowInput = true;
+	}
+	
 	private void DoNPCInstruction()
 	{
 		_instructMode = 1; // do instruction type speed movements
