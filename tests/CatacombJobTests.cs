@@ -14,12 +14,7 @@ public class CatacombJobTests : EngineTest
 
     private static UiItemInfo Item(string name, UiItemType type, float x, float y)
     {
-        UiItemInfo info = new UiItemInfo();
-        info._Name = name;
-        info._Type = type;
-        info._Pos = new Vector2(x, y);
-        info._Rect = new Rect(0f, 0f, 60f, 30f);
-        return info;
+        return JobUi.Item(name, type, x, y, 60f, 30f);
     }
 
     private static GameObject Prefab(string name)

@@ -14,12 +14,7 @@ public class KishaCanoeJobTests : EngineTest
 
     private static UiItemInfo Item(string name, UiItemType type, float x, float y)
     {
-        UiItemInfo info = new UiItemInfo();
-        info._Name = name;
-        info._Type = type;
-        info._Pos = new Vector2(x, y);
-        info._Rect = new Rect(0f, 0f, 40f, 40f);
-        return info;
+        return JobUi.Item(name, type, x, y, 40f, 40f);
     }
 
     private static GameObject Child(GameObject parent, string name)

@@ -28,12 +28,7 @@ public class LearningHouseJobTests : EngineTest
 
     private static UiItemInfo Button(string inName, float inX, float inY)
     {
-        UiItemInfo info = new UiItemInfo();
-        info._Name = inName;
-        info._Type = UiItemType.BUTTON;
-        info._Pos = new Vector2(inX, inY);
-        info._Rect = new Rect(0f, 0f, 40f, 40f);
-        return info;
+        return JobUi.Item(inName, UiItemType.BUTTON, inX, inY, 40f, 40f);
     }
 
     // the level's objects, as the LearningHouse level holds them each time it loads

@@ -9,12 +9,7 @@ public class ParadeJobTests : EngineTest
 {
     private static UiItemInfo Button(string name, float x, float y)
     {
-        UiItemInfo info = new UiItemInfo();
-        info._Name = name;
-        info._Type = UiItemType.BUTTON;
-        info._Pos = new Vector2(x, y);
-        info._Rect = new Rect(0f, 0f, 60f, 40f);
-        return info;
+        return JobUi.Item(name, UiItemType.BUTTON, x, y, 60f, 40f);
     }
 
     // a level's spline object: its children are the control points
