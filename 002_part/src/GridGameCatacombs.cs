@@ -1044,14 +1044,14 @@ public class GridGameFollowPattern : GridGamePattern
 		}
 		DoMusicEmitter(node._floorObj.transform.position, _gridSize * 0.25f);
 		
-		int[] dirX = {-1, 1, 0, 0};
-		int[] dirY = {0, 0, -1, 1};
 		for (int i = 0; i < 4; i++)
 		{
-			GridNode next = _gridArray[_gridNPC._curLocX + dirX[i], _gridNPC._curLocY + dirY[i]];
+			int dirX = GridManager._controlDirX[i];
+			int dirY = GridManager._controlDirY[i];
+			GridNode next = _gridArray[_gridNPC._curLocX + dirX, _gridNPC._curLocY + dirY];
 			if ((next != null) && (next._gameState == GGNODESTATE.eCorrect) && (next._hitcount == 0))
 			{
-				mGridManager.MoveNPCAvatar(ref _gridNPC, dirX[i], dirY[i], _npcSpeed, 400, true, false);
+				mGridManager.MoveNPCAvatar(ref _gridNPC, dirX, dirY, _npcSpeed, 400, true, false);
 				return;
 			}
 		}

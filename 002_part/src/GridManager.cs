@@ -97,8 +97,8 @@ public class GridManager : MonoBehaviour
     float _panCameraBackTimeout;
 
     public static GridNode Node = null;
-    static int[] _controlDirX = new int[] { 0, 1, 0, -1 };
-    static int[] _controlDirY = new int[] { -1, 0, 1, 0 };
+    public static int[] _controlDirX = new int[] { 0, 1, 0, -1 };
+    public static int[] _controlDirY = new int[] { -1, 0, 1, 0 };
     static Vector3 lastat;
     static Vector3 lastup;
 
