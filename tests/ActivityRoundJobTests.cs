@@ -147,13 +147,19 @@ public class ActivityRoundJobTests : EngineTest, IDisposable
         // nothing lies before the first page
         Assert.True(ui.FindItem("BtnSrScrollLeft").IsDisabled());
         Assert.False(story.mLeftPageclickEnable);
-        for (int p = 2; p <= 4; p++)
+        // a turn takes half a second; the page number shows once it is over
+        Action<string, int> turn = (button, shown) =>
         {
-            Assert.True(PlayerLoop.RunUntil(() => story.mRightPageclickEnable, 60));
-            Click(ui.FindItem("BtnSrScrollRight"));
-            int shown = p;
-            Assert.True(PlayerLoop.RunUntil(() => pageNumber.GetText() == shown + " of 4", 10));
-        }
+            Assert.True(PlayerLoop.RunUntil(() => button == "BtnSrScrollRight" ? story.mRightPageclickEnable : story.mLeftPageclickEnable, 60));
+            Click(ui.FindItem(button));
+            Assert.True(PlayerLoop.RunUntil(() => pageNumber.GetText() == shown + " of 4", 30));
+        };
+        turn("BtnSrScrollRight", 2);
+        turn("BtnSrScrollRight", 3);
+        // one page back, then on to the end
+        turn("BtnSrScrollLeft", 2);
+        turn("BtnSrScrollRight", 3);
+        turn("BtnSrScrollRight", 4);
         // the closing page: no more turns, and the story counts as read
         Assert.False(story.mRightPageclickEnable);
         Assert.True(story.mbStoryReadCompleted);

@@ -111,19 +111,29 @@ public class BookJobTests : EngineTest
         Assert.Equal("StPage00", leaves.materials[2].mainTexture.name);
         Assert.True(book.FindItem("BtnStScrollLeft").IsDisabled());
 
-        // forward through the pages: page 1, 2 and the last, the picture alone
-        Play("click 570 220\nwait 3");
+        // forward through the pages: page 1, 2 and the last, the picture alone; a turn takes half a second
+        Play("click 570 220\nwait 20");
         Assert.Equal("StPage01", leaves.materials[5].mainTexture.name);
         Assert.StartsWith("Kisha's kite", text.text.Replace("\n", " "));
         Assert.False(book.FindItem("BtnStScrollLeft").IsDisabled());
-        Play("click 570 220\nwait 3\nclick 570 220\nwait 3");
+        Play("click 570 220\nwait 20\nclick 570 220\nwait 30");
         Assert.Equal("StPage03", leaves.materials[5].mainTexture.name);
         Assert.True(book.FindItem("BtnStScrollRight").IsDisabled());
+        // the last page's turn fades the listen-again button in from its midpoint, over half a second
+        Assert.True(book.FindItem("BtnStListenAgain").IsInteractive());
 
-        // one page back (the stand-in's turns end at once, so the last page's listen-again fade, due
-        // at a turn's midpoint, is not seen here)
-        Play("click 70 220\nwait 3");
+        // one page back, then on to the last page again
+        Play("click 70 220\nwait 20");
         Assert.Equal("StPage02", leaves.materials[2].mainTexture.name);
+        Assert.False(book.FindItem("BtnStListenAgain").IsInteractive());
+        Assert.False(book.FindItem("BtnStScrollRight").IsDisabled() || book.FindItem("BtnStScrollLeft").IsDisabled());
+        Play("click 570 220\nwait 30");
+        Assert.True(book.FindItem("BtnStListenAgain").IsInteractive());
+
+        // listen again: back to the cover
+        Play("click 290 220\nwait 20");
+        Assert.Equal("The Lost Kite", text.text);
+        Assert.True(book.FindItem("BtnStScrollLeft").IsDisabled());
         Assert.False(book.FindItem("BtnStScrollRight").IsDisabled());
         Assert.Empty(PlayerLoop.Exceptions);
     }

@@ -35,7 +35,7 @@ public static class JobUi
         return ui;
     }
 
-    /// <summary>A placeholder clip with its name (a sound is done as soon as it starts).</summary>
+    /// <summary>A placeholder clip with its name and no length (a sound of it is done on the next frame).</summary>
     public static AudioClip Clip(string name)
     {
         AudioClip clip = new AudioClip();

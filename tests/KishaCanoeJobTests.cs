@@ -5,12 +5,8 @@ using static JobUi;
 // Job 28: the Kisha canoe race, from its CanoeController on the KishaCanoe object as its level joins it (the canoe
 // with Kisha and the oar, the camera that follows the river, the race's interface and count-down screen, the race
 // level's rapid groups and splines, placeholder art), its levels read from data/Resources/TbKishaCanoe.xml.
-public class KishaCanoeJobTests : EngineTest
+public class KishaCanoeJobTests : StartupTest
 {
-    public KishaCanoeJobTests()
-    {
-        WsWebService.InitGameSaveData();
-    }
 
     private static UiItemInfo Item(string name, UiItemType type, float x, float y)
     {
@@ -34,13 +30,19 @@ public class KishaCanoeJobTests : EngineTest
         }
     }
 
-    // a pickup or rock of a rapid group: off until the race turns its group on (the stand-in's animations are never
-    // playing, so a rock would take its hit animation as over from its first frame)
+    // a pickup or rock of a rapid group: off until the race turns its group on; a rock bobs on its looping idle and
+    // has a hit of a second
     private static GameObject Pickup(GameObject group, string name, System.Type type)
     {
         GameObject go = Child(group, name);
         go.AddComponent(typeof(Renderer));
-        if (type == typeof(RockCollect)) go.AddComponent(typeof(Animation));
+        if (type == typeof(RockCollect))
+        {
+            Animation anim = (Animation)go.AddComponent(typeof(Animation));
+            anim.clip = new AnimationClip("Hit", 1f);
+            anim.clip = new AnimationClip("Idle", 2f);
+            anim.wrapMode = WrapMode.Loop;
+        }
         go.AddComponent(type);
         go.active = false;
         return go;
@@ -49,6 +51,11 @@ public class KishaCanoeJobTests : EngineTest
     [Fact]
     public void CanoeCountsDownSteersCollectsHitsARockRestartsAndFinishesTheRace()
     {
+        // the game started as the Player starts it, which keeps its loading screen across levels, and a slot loaded
+        StartGame();
+        Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "GameMenu", 300));
+        RsResourceManager.DestroyLoadScreen();
+        LoadSlot(1, false);
         GameObject avatar = new GameObject("PfAvatar");
         GameObject canoe = new GameObject("PfCanoe");
         CanoeMovement movement = (CanoeMovement)canoe.AddComponent(typeof(CanoeMovement));
@@ -99,11 +106,13 @@ public class KishaCanoeJobTests : EngineTest
         {
             if (f.FieldType == typeof(AudioClip)) f.SetValue(controller, Clip(f.Name.Substring(1)));
         }
+        controller._DlgKishKCanoeSuccess = new AudioClip("DlgKishKCanoeSuccess", 3f);
         game.active = true;
 
-        // the count-down, then the canoe sets off at level 1's speed with the avatar and the oar aboard
+        // the count-down, then the canoe sets off at level 1's speed with the avatar and the oar aboard, every rock still shown
         Assert.True(PlayerLoop.RunUntil(() => movement.Speed > 0f, 600));
         Assert.Equal(5f, movement.Speed);
+        Assert.True(rock.renderer.enabled);
         Assert.Same(canoe.transform, avatar.transform.parent);
         Assert.Same(avatar.transform, oar.transform.parent);
         Assert.True(star.active && rock.active && orb.active);
@@ -121,8 +130,10 @@ public class KishaCanoeJobTests : EngineTest
         rock.SendMessage("OnTriggerEnter", null);
         Assert.Equal(0f, movement.Speed);
         Assert.False(ui.FindItem("FuelMeter10").IsVisible());
-        PlayerLoop.RunFrames(2);
-        Assert.Equal(5f, movement.Speed);
+        PlayerLoop.RunFrames(20);
+        Assert.Equal(0f, movement.Speed);
+        Assert.True(PlayerLoop.RunUntil(() => movement.Speed == 5f, 30));
+        Assert.False(rock.renderer.enabled);
 
         // the restart dialog's Yes: a new run from the start of the river, with the score and meter cleared
         game.SendMessage("Restart");
@@ -138,7 +149,10 @@ public class KishaCanoeJobTests : EngineTest
         new GameObject("LevelScenes").AddComponent(typeof(LevelLoadingJobTests.LevelScenes));
         Assert.True(PlayerLoop.RunUntil(() => controller.mGameComplete, 900));
         Assert.InRange(canoe.transform.position.z, -80.01f, -79.99f);
-        Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "Jungle", 100));
+        Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "Jungle", 300));
+        Assert.True(PlayerLoop.RunUntil(() => !WiiLoadingScreen.pActive, 300));
+        PlayerLoop.RunFrames(150);
+        Assert.Single(Application.LoadedLevels.FindAll(level => level == "Jungle"));
         Assert.Equal(1, SceneData.GetGoldStars("KishaCanoe"));
         Assert.Equal("PfMarker_CanoeExit", AvAvatar.pStartLocation);
         Assert.Empty(PlayerLoop.Exceptions);

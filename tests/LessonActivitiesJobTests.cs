@@ -14,9 +14,10 @@ public class LessonActivitiesJobTests : EngineTest
         CmLessonData.pTargetMasteryPercentage = 50f;
     }
 
+    // a level's clip: a spoken line lasts a second, a sound effect a fifth of one
     private static AudioClip Clip(string name)
     {
-        return new AudioClip(name, 1f);
+        return new AudioClip(name, name.StartsWith("Sfx") ? 0.2f : 1f);
     }
 
     private static AudioClip[] Clips(string name, int count)
@@ -75,6 +76,12 @@ public class LessonActivitiesJobTests : EngineTest
         return SnChannel.FindChannel("VO_Pool", "VOChannel").pClip.name;
     }
 
+    // runs until the voice channel has said all it was given
+    private static void VoDone()
+    {
+        Assert.True(PlayerLoop.RunUntil(() => !SnChannel.FindChannel("VO_Pool", "VOChannel").pIsPlaying, 300));
+    }
+
     private static bool Shown(GameObject appButtons, Type box)
     {
         return ((UiInterface)appButtons.GetComponent(box))._Visible;
@@ -92,10 +99,12 @@ public class LessonActivitiesJobTests : EngineTest
         Play("click " + At(item));
     }
 
-    // a drop: A goes down off the target, the pointer moves onto it and A comes up there
+    // a drop: A goes down off the target, the pointer moves onto it, stays while it is named, and A comes up there
     private static void DropOn(UiItem target)
     {
-        Play("pointer 630 5\npress A\nwait 1\npointer " + At(target) + "\nwait 1\nrelease A\nwait 1");
+        Play("pointer 630 5\npress A\nwait 1\npointer " + At(target) + "\nwait 8");
+        VoDone();
+        Play("release A\nwait 1");
     }
 
     private static GameObject RoundIndicator()
@@ -234,8 +243,10 @@ public class LessonActivitiesJobTests : EngineTest
         // each round: the balloons come down with a shape in each basket, and four coloured shapes in the clouds
         for (int round = 0; round < 2; round++)
         {
+            // (the last round's balloons go up first)
+            if (round > 0) PlayerLoop.RunUntil(() => crates.FindItem("CrDisplayBaloon1").GetPosition().y <= -430f, 200);
             PlayerLoop.RunUntil(() => crates.FindItem("CrDisplayBaloon1").GetPosition().y >= -130f, 200);
-            PlayerLoop.RunFrames(10);
+            VoDone();
             for (int i = 1; i <= 4; i++)
             {
                 UiItem cloud = crates.FindItem("BtnCrCloud" + i);
@@ -246,7 +257,7 @@ public class LessonActivitiesJobTests : EngineTest
                 DropOn(crates.FindItem(first != wrong ? "BtnCrBasket1" : "BtnCrBasket2"));
                 Assert.Equal(wrong ? "VoCrLose" : "VoCrWin", VoPlaying().TrimEnd('0', '1'));
                 Assert.False(cloud.IsVisible());
-                PlayerLoop.RunFrames(3);
+                VoDone();
             }
         }
 
@@ -263,7 +274,8 @@ public class LessonActivitiesJobTests : EngineTest
     {
         new GameObject("SqBackground");
         new GameObject("SqBackgroundJewels");
-        new GameObject("SqChestCrab").AddComponent(typeof(Animation));
+        Animation crab = (Animation)new GameObject("SqChestCrab").AddComponent(typeof(Animation));
+        foreach (string clip in new[] { "Lose", "Sleepy", "Win", "Idle" }) crab.clip = new AnimationClip(clip, 1f);
         GameObject go = new GameObject("PfUiSqMain");
         go.active = false;
         UiSqMain chest = (UiSqMain)go.AddComponent(typeof(UiSqMain));
@@ -308,7 +320,7 @@ public class LessonActivitiesJobTests : EngineTest
         for (int round = 0; round < 3; round++)
         {
             PlayerLoop.RunUntil(() => chest._Visible && chest.FindItem("SqSrcSlot1").IsVisible(), 100);
-            PlayerLoop.RunFrames(5);
+            VoDone();
             List<UiItem> empty = new List<UiItem>();
             for (int i = 1; i <= 4; i++)
             {
@@ -328,7 +340,7 @@ public class LessonActivitiesJobTests : EngineTest
             if (wrong)
             {
                 // the misplaced letters go back to the pool; placed right they pass, though only the first check counts
-                PlayerLoop.RunFrames(5);
+                VoDone();
                 Assert.True(chest.FindItem("SqSrcSlot1").IsVisible());
                 Assert.True(done.IsDisabled());
                 Click(chest.FindItem("SqSrcSlot1"));
@@ -338,7 +350,7 @@ public class LessonActivitiesJobTests : EngineTest
                 Click(done);
                 Assert.StartsWith("VoSqCorrect", VoPlaying());
             }
-            PlayerLoop.RunFrames(10);
+            VoDone();
         }
 
         // one of three wrong at first: mastered against the lesson's 10% target
@@ -477,7 +489,7 @@ public class LessonActivitiesJobTests : EngineTest
             {
                 Click(bugs.FindItem("BtnBuDone"));
                 Assert.True(VoPlaying() == "VoBuWrongColor" || VoPlaying() == "VoBuWrongShape");
-                Assert.True(PlayerLoop.RunUntil(() => !bugs.IsClickShieldEnabled(), 10));
+                Assert.True(PlayerLoop.RunUntil(() => !bugs.IsClickShieldEnabled(), 60));
                 PlayerLoop.RunFrames(2);
             }
 
@@ -505,7 +517,7 @@ public class LessonActivitiesJobTests : EngineTest
         }
 
         // one question of three wrong at first: mastered against the lesson's 10% target
-        Assert.True(PlayerLoop.RunUntil(() => Shown(bar, typeof(UiXsDoneDB)), 20));
+        Assert.True(PlayerLoop.RunUntil(() => Shown(bar, typeof(UiXsDoneDB)), 60));
         Assert.True(CmLessonData.pCurMastered);
         Assert.Empty(PlayerLoop.Exceptions);
     }
@@ -555,7 +567,7 @@ public class LessonActivitiesJobTests : EngineTest
         Activate(bar, main);
 
         // the picture of the saved index is under the squares; the intro and the prompt uncover the centre
-        Assert.True(PlayerLoop.RunUntil(() => CnBaseItemBehavior.pAllowClicks, 30));
+        Assert.True(PlayerLoop.RunUntil(() => CnBaseItemBehavior.pAllowClicks, 120));
         Assert.Equal("RevealBoat", picture.renderer.materials[1].mainTexture.name);
         List<CnBaseItemBehavior> ducks = new List<CnBaseItemBehavior>();
         foreach (GameObject duck in game._ItemList)
@@ -569,20 +581,20 @@ public class LessonActivitiesJobTests : EngineTest
         CnBaseItemBehavior odd = ducks.Find(d => d.getPairID() != ducks[0].getPairID());
         Open(ducks[0], odd);
         Assert.StartsWith("VoCnWrong", VoPlaying());
-        PlayerLoop.RunFrames(5);
+        Closed();
         for (int pair = 0; pair < 4; pair++)
         {
             List<CnBaseItemBehavior> two = ducks.FindAll(d => d.getPairID() == pair);
             Open(two[0], two[1]);
             Assert.StartsWith("VoCnCorrect", VoPlaying());
-            PlayerLoop.RunFrames(5);
+            Closed();
         }
 
         // the last duck home: the rhyme, the next picture saved, and the round's end box: its four pairs handed out
         // meet the minimum of four, and the game's one result is right, so the lesson is mastered
         Assert.True(PlayerLoop.RunUntil(() => game.mGameOver, 600));
         Assert.Equal("VoRhymeBoat", VoPlaying());
-        Assert.True(PlayerLoop.RunUntil(() => Shown(bar, typeof(UiXsDoneDB)), 10));
+        Assert.True(PlayerLoop.RunUntil(() => Shown(bar, typeof(UiXsDoneDB)), 60));
         Assert.True(CmLessonData.pCurMastered);
         RevealData saved = null;
         WsWebService.GetRevealData((type, e, progress, data, user) => saved = (RevealData)data, null);
@@ -590,12 +602,19 @@ public class LessonActivitiesJobTests : EngineTest
         Assert.Empty(PlayerLoop.Exceptions);
     }
 
-    // the pointer clicks one duck then the other (the engine tells the object under it); each says its name first
+    // the pointer clicks one duck then the other (the engine tells the object under it); each turns over in a second
+    // and says its name, then the pair is judged
     private static void Open(CnBaseItemBehavior first, CnBaseItemBehavior second)
     {
         first.SendMessage("OnMouseUp");
-        PlayerLoop.RunFrames(4);
+        PlayerLoop.RunFrames(35);
         second.SendMessage("OnMouseUp");
-        PlayerLoop.RunFrames(3);
+        Assert.True(PlayerLoop.RunUntil(() => VoPlaying().StartsWith("VoCnWrong") || VoPlaying().StartsWith("VoCnCorrect"), 120));
+    }
+
+    // the open ducks have turned back over
+    private static void Closed()
+    {
+        Assert.True(PlayerLoop.RunUntil(() => CnBaseItemBehavior.pNumOpen == 0, 120));
     }
 }

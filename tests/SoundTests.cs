@@ -44,8 +44,8 @@ public class SoundTests : EngineTest
         sound._SoundClip = new AudioClip("SfxWaterfall", 2f);
         SnRecorder log = (SnRecorder)marker.AddComponent(typeof(SnRecorder));
 
-        // the clip ends each frame and the marker starts it again: the channel never stops
-        PlayerLoop.RunFrames(4);
+        // the clip ends after its two seconds and the marker starts it again: the channel never stops
+        PlayerLoop.RunFrames(64);
         Assert.Equal(new[] { "STARTED SfxWaterfall", "END SfxWaterfall", "OnSnEnd SfxWaterfall", "STARTED SfxWaterfall" }, log.mLog.GetRange(0, 4).ToArray());
         Assert.DoesNotContain("STOPPED SfxWaterfall", log.mLog);
         SnIChannel channel = SnChannel.FindChannel("", "Channel");
@@ -59,7 +59,7 @@ public class SoundTests : EngineTest
     }
 
     [Fact]
-    public void PlayedClipReportsItsEndOnTheNextFrameToItsHandlerAndMessageObject()
+    public void PlayedClipReportsItsEndOnceItHasPlayedToItsHandlerAndMessageObject()
     {
         SnRecorder target = Listener("Level");
         List<string> handled = new List<string>();
@@ -72,7 +72,9 @@ public class SoundTests : EngineTest
         Assert.True(channel.pIsPlaying);
         Assert.Empty(target.mLog);
 
-        PlayerLoop.RunFrame();
+        PlayerLoop.RunFrames(89);
+        Assert.Equal(new[] { "STARTED DlgIntro VO_Pool" }, handled.ToArray());
+        PlayerLoop.RunFrames(2);
         Assert.Equal(new[] { "STARTED DlgIntro VO_Pool", "END DlgIntro VO_Pool", "STOPPED DlgIntro VO_Pool" }, handled.ToArray());
         Assert.Equal(new[] { "STARTED DlgIntro", "END DlgIntro", "OnSnEnd DlgIntro", "STOPPED DlgIntro", "OnSnEndQueue DlgIntro" }, target.mLog.ToArray());
         Assert.False(channel.pIsPlaying);
@@ -86,7 +88,7 @@ public class SoundTests : EngineTest
         AudioClip a = new AudioClip("A", 1f), b = new AudioClip("B", 1f), c = new AudioClip("C", 1f);
 
         SnChannel.Play(new[] { a, b, c }, "VO_Pool", 0, true, target.gameObject);
-        PlayerLoop.RunFrames(4);
+        PlayerLoop.RunFrames(100);
         target.mLog.RemoveAll(s => s.StartsWith("On"));
         Assert.Equal(new[] { "STARTED A", "END A", "STARTED B", "END B", "STARTED C", "END C", "STOPPED C" }, target.mLog.ToArray());
 
@@ -94,7 +96,7 @@ public class SoundTests : EngineTest
         Assert.NotNull(SnChannel.Play(a, "VO_Pool", 5, false, target.gameObject));
         Assert.Null(SnChannel.Play(b, "VO_Pool", 5, false, target.gameObject));
         Assert.NotNull(SnChannel.Play(c, "VO_Pool", true, target.gameObject));
-        PlayerLoop.RunFrame();
+        PlayerLoop.RunFrames(32);
         Assert.Equal(new[] { "STARTED A", "INTERRUPTED A", "STARTED C", "END C", "STOPPED C" }, target.mLog.FindAll(s => !s.StartsWith("On")).ToArray());
     }
 
@@ -147,7 +149,7 @@ public class SoundTests : EngineTest
         PlayerLoop.RunFrame();
         Assert.Equal(0.4f, music.pAudioSource.volume, 3);
         Assert.Equal(0.5f, voice.pAudioSource.volume, 3);
-        PlayerLoop.RunFrames(2);
+        PlayerLoop.RunFrames(152);
         Assert.Equal(0.5f, music.pAudioSource.volume, 3);
     }
 }

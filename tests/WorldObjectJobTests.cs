@@ -123,6 +123,9 @@ public class WorldObjectJobTests : EngineTest
         board.transform.position = new Vector3(20f, 0f, 0f);
         Animation boardAnim = board.AddComponent<Animation>();
         boardAnim.clip = new AnimationClip("Idle", 2f);
+        boardAnim.wrapMode = WrapMode.Loop;
+        // the avatar's landing as its art holds it
+        avatar.animation.clip = new AnimationClip("Land", 1f);
         DiveBoard dive = board.AddComponent<DiveBoard>();
         dive._DiveBoard = board;
         dive._Spline = Spline("PfDiveSpline", new Vector3(20f, 3f, 0f), new Vector3(20f, 2f, 5f), new Vector3(20f, 0f, 10f));
@@ -139,9 +142,13 @@ public class WorldObjectJobTests : EngineTest
         Assert.Equal(0.5f, boardAnim["Idle"].speed);
         Assert.NotNull(avatar.animation["Land"]);
         Assert.True(cam._IgnoreCollision);
-        // the stand-in's landing is played out at once: the dive starts on the next frame
+        // while the avatar lands it bobs with the board's idle; the dive starts when the landing is over
+        PlayerLoop.RunFrames(3);
+        float bob = avatar.transform.localPosition.y;
         PlayerLoop.RunFrame();
-        Assert.Null(avatar.transform.parent);
+        Assert.Same(board.transform, avatar.transform.parent);
+        Assert.True(avatar.transform.localPosition.y > bob && bob > 0f);
+        Assert.True(PlayerLoop.RunUntil(() => avatar.transform.parent == null, 30));
         Assert.Equal(AvAvatarState.DRIVING, AvAvatar.pState);
         Assert.Equal(WrapMode.ClampForever, avatar.animation["Dive"].wrapMode);
         Assert.Equal(controller._MaxForwardSpeed * 1.5f, controller.Speed);
@@ -285,6 +292,21 @@ public class WorldObjectJobTests : EngineTest
         // a plant not growing goes straight to its looping idle
         Assert.NotNull(flowerAnim["Idle"]);
         Assert.Equal(WrapMode.Loop, flowerAnim.wrapMode);
+        Assert.True(flowerAnim.IsPlaying("Idle"));
+
+        // a plant whose level starts it growing blooms once grown, then idles
+        GameObject rose = new GameObject("PfRose");
+        Animation roseAnim = rose.AddComponent<Animation>();
+        roseAnim.clip = new AnimationClip("Bloom", 0.5f);
+        roseAnim.clip = new AnimationClip("Idle", 1f);
+        roseAnim.clip = new AnimationClip("Grow", 0.5f);
+        rose.AddComponent<ObPlant>();
+        PlayerLoop.RunFrames(2);
+        Assert.True(roseAnim.IsPlaying("Grow"));
+        Assert.True(PlayerLoop.RunUntil(() => roseAnim.IsPlaying("Bloom"), 30));
+        Assert.True(PlayerLoop.RunUntil(() => roseAnim.IsPlaying("Idle"), 30));
+        PlayerLoop.RunFrames(60);
+        Assert.True(roseAnim.IsPlaying("Idle"));
         Assert.Empty(PlayerLoop.Exceptions);
     }
 

@@ -102,20 +102,14 @@ public class CnBaseItemBehavior : MonoBehaviour
             }
             else // just continue ignore
             {
-                // If the reveal or the flip back stopped before Update saw its end, it still counts
-                // as finished so the base always hears OnItemReveal or OnItemHide.
+                // If the reveal stopped before Update saw its end, it still counts as finished so
+                // the base always hears OnItemReveal.
                 if (animation["Reveal"].speed == 1)
                 {
                     mFlipping = false;
                     Debug.Log("got RevealEnd " + gameObject.name);
 
                     mCnBase.SendMessage("OnItemReveal", _ID);
-                }
-                else
-                {
-                    mFlipping = false;
-                    pNumOpen --;
-                    mCnBase.SendMessage("OnItemHide", _ID);
                 }
             }
         }

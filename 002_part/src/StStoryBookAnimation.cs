@@ -239,9 +239,9 @@ public class StStoryBookAnimation : MonoBehaviour {
                     }
                 }
             }
-            else if(animation[mAnimName].speed != 0)
-            {//done turning page, forward or back (a turn that has stopped playing)
-                Debug.Log("Done turning page");
+            else if(animation[mAnimName].speed > 0)
+            {//done turning page forward
+                Debug.Log("Done turning page forward");
                 mTurningPage = false;
                 PlayPageVO();
                 if(mPageNum != 0)

@@ -1,5 +1,7 @@
-// Stand-in for the engine: Animation and its clips, states and events. It moves nothing: a played animation is
-// done at once (isPlaying is false afterwards), and its states keep the time, speed and wrap mode set on them.
+// Stand-in for the engine: Animation and its clips, states and events. It moves nothing, but keeps time: each frame a
+// playing state's time moves by speed x deltaTime; a Once/Default state plays until its time leaves [0, clip length]
+// (still playing in the frame it leaves), a looping one until Stop or another Play. The default clip plays by itself
+// when the object's first frame begins (playAutomatically). No event is sent.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -16,9 +18,21 @@ namespace UnityEngine
 
     public class Animation : Behaviour, IEnumerable
     {
+        // every Animation made, stepped by the frame loop while its object is active
+        private static readonly List<Animation> sAll = new List<Animation>();
+
         private AnimationClip mClip;
         private WrapMode mWrapMode = WrapMode.Default;
+        private bool mPlayAutomatically = true;
         private List<AnimationState> mStates = new List<AnimationState>();
+        // set once the default clip has played by itself, or the game played something first
+        [NonSerialized]
+        private bool mStarted;
+
+        public Animation()
+        {
+            sAll.Add(this);
+        }
 
         // The default clip; setting it adds a state for it (a level sets its clips up this way).
         public AnimationClip clip
@@ -46,14 +60,21 @@ namespace UnityEngine
             get { return Find(name); }
         }
 
+        public bool playAutomatically
+        {
+            get { return mPlayAutomatically; }
+            set { mPlayAutomatically = value; }
+        }
+
         public bool isPlaying
         {
-            get { return false; }
+            get { return mStates.Exists(s => s.mPlaying); }
         }
 
         public bool IsPlaying(string name)
         {
-            return false;
+            AnimationState state = Find(name);
+            return state != null && state.mPlaying;
         }
 
         // Plays the default clip; false if there is none.
@@ -66,24 +87,43 @@ namespace UnityEngine
             return Play(mClip.name);
         }
 
+        // Starts the named state from the time it holds and stops the others.
         public bool Play(string animation)
         {
             Touch(animation);
+            mStarted = true;
+            foreach (AnimationState state in mStates)
+            {
+                if (state.name == animation)
+                {
+                    state.mPlaying = true;
+                    state.mEnded = false;
+                }
+                else if (state.mPlaying)
+                {
+                    state.Stop();
+                }
+            }
             return true;
         }
 
         public void CrossFade(string animation)
         {
-            Touch(animation);
+            Play(animation);
         }
 
         public void CrossFade(string animation, float fadeLength)
         {
-            Touch(animation);
+            Play(animation);
         }
 
+        // Stops every state and rewinds it.
         public void Stop()
         {
+            foreach (AnimationState state in mStates)
+            {
+                state.Stop();
+            }
         }
 
         public IEnumerator GetEnumerator()
@@ -101,6 +141,44 @@ namespace UnityEngine
                 }
             }
             return null;
+        }
+
+        // The frame loop's step: a new object's default clip starts (beginning of its first frame); playing states move
+        // on by deltaTime, and a state that left its clip last step stops.
+        internal static void StepAll(bool startOnly)
+        {
+            sAll.RemoveAll(a => a.mDestroyed);
+            foreach (Animation anim in sAll.ToArray())
+            {
+                if (anim.gameObject == null || !anim.gameObject.active)
+                {
+                    continue;
+                }
+                if (!anim.mStarted)
+                {
+                    anim.mStarted = true;
+                    foreach (AnimationState state in anim.mStates)
+                    {
+                        state.mPlaying = false;
+                    }
+                    if (anim.mPlayAutomatically && anim.mClip != null)
+                    {
+                        anim.Play(anim.mClip.name);
+                    }
+                }
+                if (!startOnly && anim.mEnabled)
+                {
+                    foreach (AnimationState state in anim.mStates)
+                    {
+                        state.Step(anim.mWrapMode);
+                    }
+                }
+            }
+        }
+
+        internal static void Reset()
+        {
+            sAll.Clear();
         }
 
         // A name played has a state from then on.
@@ -123,6 +201,9 @@ namespace UnityEngine
         private float mNormalizedTime;
         private float mSpeed = 1f;
         private WrapMode mWrapMode = WrapMode.Default;
+        internal bool mPlaying;
+        // left its clip in the last step: still playing in this frame, stopped by the next step
+        internal bool mEnded;
 
         internal AnimationState(string name, AnimationClip clip)
         {
@@ -172,6 +253,33 @@ namespace UnityEngine
             get { return mWrapMode; }
             set { mWrapMode = value; }
         }
+
+        internal void Stop()
+        {
+            mPlaying = false;
+            mEnded = false;
+            time = 0f;
+        }
+
+        // one frame of play; Default takes the Animation's wrap mode, and Once or Default stop at the clip's ends
+        internal void Step(WrapMode animationWrapMode)
+        {
+            if (!mPlaying)
+            {
+                return;
+            }
+            if (mEnded)
+            {
+                Stop();
+                return;
+            }
+            time = mTime + mSpeed * Time.deltaTime;
+            WrapMode mode = mWrapMode != WrapMode.Default ? mWrapMode : animationWrapMode;
+            if ((mode == WrapMode.Once || mode == WrapMode.Default) && (mTime < 0f || mTime > length))
+            {
+                mEnded = true;
+            }
+        }
     }
 
     public class AnimationClip : Object
@@ -195,7 +303,7 @@ namespace UnityEngine
             get { return mLength; }
         }
 
-        // Kept on the clip; nothing plays, so no event is sent.
+        // Kept on the clip; no event is sent.
         public void AddEvent(AnimationEvent evt)
         {
             mEvents.Add(evt);

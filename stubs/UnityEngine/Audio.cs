@@ -1,5 +1,5 @@
-// Stand-in for the engine: sound clips, sources and the listener. Nothing sounds: a source is not playing once
-// started, and each keeps what is set on it.
+// Stand-in for the engine: sound clips, sources and the listener. Nothing sounds, but a source keeps time: it plays
+// its clip for the clip's length in game time (a looping one until Stop), and each keeps what is set on it.
 namespace UnityEngine
 {
     public class AudioClip : Object
@@ -32,6 +32,9 @@ namespace UnityEngine
         private float mVolume = 1f;
         private bool mLoop;
         private float mPitch = 1f;
+        private bool mPlaying;
+        private float mStartTime;
+        private int mStartFrame;
 
         public AudioClip clip
         {
@@ -63,18 +66,26 @@ namespace UnityEngine
             set { mPitch = value; }
         }
 
-        // a sound is done as soon as it starts
+        // from Play for the clip's length, or until Stop; a clip without a length is done on the next frame
         public bool isPlaying
         {
-            get { return false; }
+            get
+            {
+                return mPlaying && mClip != null
+                    && (mLoop || Time.frameCount == mStartFrame || Time.time - mStartTime < mClip.length);
+            }
         }
 
         public void Play()
         {
+            mPlaying = true;
+            mStartTime = Time.time;
+            mStartFrame = Time.frameCount;
         }
 
         public void Stop()
         {
+            mPlaying = false;
         }
     }
 

@@ -86,6 +86,7 @@ namespace UnityEngine
             {
                 Time.Advance(FrameStep);
                 Input.BeginFrame();
+                Animation.StepAll(true);
 
                 ForEachLive(mb =>
                 {
@@ -108,6 +109,7 @@ namespace UnityEngine
                 });
                 StepCoroutines(false);
                 RunInvokes();
+                Animation.StepAll(false);
                 ForEachLive(mb => { if (mb.mStarted) mb.CallMessage("LateUpdate", null, false); });
                 // each camera renders: the scripts on its object hear of it first (rendering itself draws nothing)
                 ForEachLive(mb =>
@@ -367,6 +369,7 @@ namespace UnityEngine
             sDestroys.Clear();
             Exceptions.Clear();
             Time.Reset();
+            Animation.Reset();
             Input.Reset();
             Application.Reset();
         }
