@@ -37,6 +37,10 @@ public class BackpackJobTests : EngineTest
         star._Name = STAR;
         star._Icon = new Texture2D(4, 4);
         decor._ItemList = new[] { star };
+        // the NPC manager holds the NPCs' speech that the global listing names
+        NPCManager npcs = new GameObject("PfNPCManager").AddComponent<NPCManager>();
+        npcs._NPCInfo = new NPCManager.Info[0];
+        npcs._NPCAudio = new[] { JobUi.Clip("DlgFranGreet"), JobUi.Clip("DlgFranThankYou"), JobUi.Clip("DlgFranRefuse") };
         EngagementMgr engagement = (EngagementMgr)new GameObject("PfEngagementMgr").AddComponent(typeof(EngagementMgr));
         GameObject frankObj = new GameObject("PfFranK");
         frankObj.AddComponent(typeof(ObClickable));
@@ -44,7 +48,7 @@ public class BackpackJobTests : EngineTest
         frank._Name = FRANK;
         PlayerLoop.RunFrame();
         engagement.mNPC_Obj = frank;
-        engagement.mDlgThankYouID = new AudioClip();
+        engagement.GetDefaultDialogs();
 
         // the backpack on the level's interface object, closed
         UiItemInfo quantity = JobUi.Item("QuantityTemplate", UiItemType.TEXT, 0, 0, 64, 20);
@@ -74,12 +78,14 @@ public class BackpackJobTests : EngineTest
         Assert.Same(star._Icon, item.GetTexture());
         Assert.True(item.IsInteractive());
 
-        // chosen, it goes to Frank: his task is done, the star leaves the backpack, and the backpack closes
+        // chosen, it goes to Frank: his task is done, he thanks the player, the star leaves the backpack, and the backpack
+        // closes
         Rect at = menu.GetMenuItemRect(0);
         Play("click " + (int)(at.x + at.width / 2) + " " + (int)(at.y + at.height / 2));
         Assert.True(delivery.pCompleted);
         Assert.Equal(-1, InventoryData.FindItem(STAR));
         Assert.Equal(1, engagement.mbCompletedDeliveryTask);
+        Assert.Equal("DlgFranThankYou", SnChannel.FindChannel("VO_Pool", "VOChannel").pClip.name);
         Assert.False(backpack.enabled);
         Assert.Empty(PlayerLoop.Exceptions);
     }

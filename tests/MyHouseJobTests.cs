@@ -78,6 +78,16 @@ public class MyHouseJobTests : EngineTest
         Assert.Empty(PlayerLoop.Exceptions);
     }
 
+    private static GameObject JukeBox()
+    {
+        GameObject jukebox = new GameObject("PfJukeBox");
+        jukebox.transform.position = new Vector3(-3f, 0f, 0f);
+        jukebox.AddComponent(typeof(Animation));
+        jukebox.AddComponent(typeof(ObClickable));
+        jukebox.AddComponent(typeof(ObJukeBox));
+        return jukebox;
+    }
+
     private static GameObject Spot(string name, Vector3 at)
     {
         GameObject spot = new GameObject(name);
@@ -90,12 +100,15 @@ public class MyHouseJobTests : EngineTest
     [Fact]
     public void BuildModePlacesADecorItemFromTheInventoryOnASpot()
     {
-        // the player carries one statue; the level's decor manager knows it
+        // the player carries one statue and one song; the level's decor manager knows them
         WsWebService.InitGameSaveData();
         InventoryDataItem carried = new InventoryDataItem();
         carried.Name = "PfDecorStatue";
         carried.Quantity = 1;
-        WsWebService.mWiiSaveGame.pInventoryData.Item = new InventoryDataItem[] { carried };
+        InventoryDataItem tune = new InventoryDataItem();
+        tune.Name = "MusicSong";
+        tune.Quantity = 1;
+        WsWebService.mWiiSaveGame.pInventoryData.Item = new InventoryDataItem[] { carried, tune };
         CoGlobalListing.Init();
         new GameObject("PfAvatar").AddComponent(typeof(AvAvatarController));
         AvAvatar.Init();
@@ -106,9 +119,14 @@ public class MyHouseJobTests : EngineTest
         statue._Name = "PfDecorStatue";
         statue._Icon = new Texture2D(4, 4);
         statue._Object = new GameObject("PfDecorStatue");
-        decor._ItemList = new DecorManager.DecorItem[] { statue };
+        DecorManager.DecorItem song = new DecorManager.DecorItem();
+        song._Name = "MusicSong";
+        song._Icon = new Texture2D(40, 40);
+        song._Object = new AudioClip("MusicSong", 60f);
+        decor._ItemList = new DecorManager.DecorItem[] { statue, song };
         Spot("PfBuildSpotA", Vector3.zero);
         GameObject spotB = Spot("PfBuildSpotB", new Vector3(3f, 0f, 0f));
+        GameObject jukebox = JukeBox();
 
         // the level's common object, its tables, and the toolbar carrying build mode and its menu
         GameObject level = new GameObject("PfCommonLevel");
@@ -123,11 +141,13 @@ public class MyHouseJobTests : EngineTest
         UiBuildMode build = (UiBuildMode)toolbar.AddComponent(typeof(UiBuildMode));
         UiItemInfo decorTab = JobUi.Button("BtnBmDecor", 0, 0);
         decorTab._Visible = false;
+        UiItemInfo musicTab = JobUi.Button("BtnBmMusic", 0, 0);
+        musicTab._Visible = false;
         UiItemInfo quantity = JobUi.Item("QuantityTemplate", UiItemType.TEXT, 0, 0, 30, 20);
         quantity._Visible = false;
         quantity._Skin = new GUISkin();
         quantity._NotInteractive = true;
-        build._ItemInfo = new UiItemInfo[] { JobUi.Button("BtnBmBack", 10, 430), JobUi.Button("BtnBmHelp", 530, 430), decorTab, quantity };
+        build._ItemInfo = new UiItemInfo[] { JobUi.Button("BtnBmBack", 10, 430), JobUi.Button("BtnBmHelp", 530, 430), decorTab, musicTab, quantity };
         GameObject buildCam = new GameObject("PfBuildModeCam");
         buildCam.AddComponent(typeof(Camera));
         buildCam.active = false;
@@ -157,22 +177,27 @@ public class MyHouseJobTests : EngineTest
         Assert.Equal(spotB.transform.position, placed.transform.position);
         Assert.Equal(0, InventoryData.GetQuantity("PfDecorStatue"));
 
+        // the music page (its tab the second, at 168) lists the song; taken, it goes on the jukebox
+        Play("click 200 20\nwait");
+        Assert.Equal(1, menu.GetNumItems());
+        Play("click 60 140\nwait");
+        jukebox.SendMessage("OnMouseEnter");
+        jukebox.SendMessage("OnMouseUp");
+        Assert.Equal("MusicSong", SceneData.GetBuildObject("PfJukeBox"));
+        Assert.Equal(0, InventoryData.GetQuantity("MusicSong"));
+
         // leaving build mode saves the scene and the inventory and gives the toolbar back
         Play("click 60 450\nwait");
         Assert.False(UiBuildMode.pBuildModeActive);
         Assert.True(bar.enabled);
         Assert.Empty(WsWebService.mWiiSaveGame.pInventoryData.Item);
 
-        // on the next visit the spot puts up what the scene data holds, and a jukebox puts on its song
+        // on the next visit the spot puts up what the scene data holds, and the jukebox puts on its song
+        UnityEngine.Object.Destroy(spotB);
+        UnityEngine.Object.Destroy(jukebox);
+        PlayerLoop.RunFrame();
         ObBuildSpot again = (ObBuildSpot)Spot("PfBuildSpotB", new Vector3(3f, 0f, 0f)).GetComponent(typeof(ObBuildSpot));
-        DecorManager.DecorItem song = new DecorManager.DecorItem();
-        song._Name = "MusicSong";
-        song._Object = new AudioClip();
-        decor._ItemList = new DecorManager.DecorItem[] { statue, song };
-        SceneData.AddBuildSpot("PfJukeBox", "MusicSong");
-        GameObject jukebox = new GameObject("PfJukeBox");
-        jukebox.AddComponent(typeof(Animation));
-        jukebox.AddComponent(typeof(ObJukeBox));
+        JukeBox();
         PlayerLoop.RunFrames(2);
         Assert.Equal("PfDecorStatue", ((GameObject)again.pObject).name);
         SnIChannel music = SnChannel.FindChannel("JukeBox", "JukeBoxChannel");

@@ -47,9 +47,7 @@ public class QuestTests : EngineTest
         toolbar.AddComponent<UiToolbar>();
         NPCManager npcs = level.AddComponent<NPCManager>();
         npcs._NPCInfo = new NPCManager.Info[0];
-        AudioClip greeting = new AudioClip();
-        greeting.name = "DlgFranGreet";
-        npcs._NPCAudio = new[] { greeting };
+        npcs._NPCAudio = new[] { JobUi.Clip("DlgFranGreet"), JobUi.Clip("DlgFranThankYou"), JobUi.Clip("DlgFranRefuse") };
         level.AddComponent<CoMessageSystem>();
         new GameObject("PfEngagementMgr").AddComponent<EngagementMgr>();
 
