@@ -18,12 +18,16 @@ public class PetHouseJobTests : EngineTest
         new GameObject("Bone1").transform.parent = house.transform;
         house._BoneColliderPrefab = new GameObject("PfPetSelCollider").transform;
         house._NameListAsset = (TextAsset)Resources.Load("RS_DATA/TbPetNames");
-        house._NameSoundList = new AudioClip[] { new AudioClip(), new AudioClip(), new AudioClip() };
-        house._NameSoundList[0].name = "VoBuddy";
-        house._NameSoundList[1].name = "VoDaisy";
-        house._NameSoundList[2].name = "VoRex";
+        house._NameSoundList = JobUi.Clips("VoName", 16);
         house.gameObject.AddComponent(typeof(CoIdleManager));
         return JobUi.Wake(house, true);
+    }
+
+    // the pet on the rack's slot, or null
+    private static Transform PetOnRack(UiPetHouseMain inHouse, int inSlot)
+    {
+        Transform slot = inHouse.transform.Find("Bone" + inSlot + "/PhSelObj" + inSlot);
+        return slot.childCount > 0 ? slot.GetChild(0) : null;
     }
 
     [Fact]
@@ -34,24 +38,36 @@ public class PetHouseJobTests : EngineTest
         cam.AddComponent(typeof(Camera));
         UiPetHouseMain house = PetHouse();
 
-        // both pets come onto the rack, each with a name of the list
+        // the fifteen pets a new game unlocks, two to a page of the rack, each with a name of the list
         Assert.True(PlayerLoop.RunUntil(() => house._Visible, 30));
-        Assert.Equal(2, house._PetDataList.Length);
-        Assert.Equal("RS_DATA/PetCat.unity3d/PfPetCat", house._PetDataList[1]._PfResName);
+        Assert.Equal(15, house._PetDataList.Length);
         Assert.Equal(1, house.transform.Find("Bone1/PhSelObj1").childCount);
 
-        // the cat is picked (the stand-in's colliders take no clicks: its rack slot's click is sent) and named Rex
-        house.ProcessClicked(house.FindItem("PhSelObj1"));
+        // the rack's right arrow shows the next page; the last page holds the fifteenth pet alone
+        Play("click 560 220\nwait");
+        Assert.Equal(house._PetDataList[3]._PfResName, PetOnRack(house, 1).GetComponent<PsPet>()._PfName);
+        for (int page = 2; page < 8; page++)
+        {
+            Play("click 560 220\nwait");
+        }
+        Assert.Equal(house._PetDataList[14]._TexResName, PetOnRack(house, 0).GetComponent<PsPet>()._TexName);
+        Assert.Null(PetOnRack(house, 1));
+        Assert.True(house.FindItem("Right").IsDisabled());
+
+        // the cat of the last page is picked (the stand-in's colliders take no clicks: its rack slot's click is sent)
+        // and named Rex
+        Assert.Equal("RS_DATA/PetCat.unity3d/PfPetCat", house._PetDataList[14]._PfResName);
+        house.ProcessClicked(house.FindItem("PhSelObj0"));
         Assert.False(house.FindItem("NameRight").IsDisabled());
-        for (int i = 0; i < 3 && ((UiText)house.FindItem("Name")).GetText() != "Rex"; i++)
+        for (int i = 0; i < 16 && ((UiText)house.FindItem("Name")).GetText() != "Rex"; i++)
         {
             Play("click 440 420\nwait");
         }
-        Assert.Equal("Rex", house._PetDataList[1]._Name);
+        Assert.Equal("Rex", house._PetDataList[14]._Name);
 
         // leaving saves the pets and makes the cat the player's pet
         Play("click 60 30\nwait");
-        Assert.Equal("Rex", WsWebService.mWiiSaveGame.pPetData.FindMatch(house._PetDataList[1]._PfResName, house._PetDataList[1]._TexResName).Name);
+        Assert.Equal("Rex", WsWebService.mWiiSaveGame.pPetData.FindMatch(house._PetDataList[14]._PfResName, house._PetDataList[14]._TexResName).Name);
         Assert.Equal("RS_DATA/PetCat.unity3d/PfPetCat", WsWebService.mWiiSaveGame.pCurrentPetData.Pet[0].Geometry);
         Assert.Equal("Rex", WsWebService.mWiiSaveGame.pCurrentPetData.Pet[0].Name);
 
@@ -61,7 +77,6 @@ public class PetHouseJobTests : EngineTest
         UiPetHouseMain again = PetHouse();
         Assert.True(PlayerLoop.RunUntil(() => again._Visible, 30));
         Assert.Equal("Rex", ((UiText)again.FindItem("Name")).GetText());
-        Assert.Equal(0, again.transform.Find("Bone1/PhSelObj1").childCount);
         Assert.Empty(PlayerLoop.Exceptions);
     }
 }
