@@ -70,10 +70,9 @@ public class BookJobTests : EngineTest
         Assert.Empty(PlayerLoop.Exceptions);
     }
 
-    [Fact]
-    public void StoryBookIsReadPageByPageAndBackToTheStart()
+    /// <summary>The story book level's objects as its scene holds them; the rig reads its story on waking.</summary>
+    internal static UiStStoryBook StoryBookLevel(out GUIText outText, out Renderer outLeaves)
     {
-        PlayerPrefs.SetInt("Storybook", 0);
         GameObject mainCamera = new GameObject("Main Camera");
         mainCamera.AddComponent(typeof(Camera));
         mainCamera.AddComponent(typeof(GrTextDelayRenderer));
@@ -104,6 +103,18 @@ public class BookJobTests : EngineTest
         Toolbar(book.gameObject, "UiStStoryBook");
         JobUi.Wake(book, true);
         bookObj.active = true;
+        outText = text;
+        outLeaves = leaves;
+        return book;
+    }
+
+    [Fact]
+    public void StoryBookIsReadPageByPageAndBackToTheStart()
+    {
+        PlayerPrefs.SetInt("Storybook", 0);
+        GUIText text;
+        Renderer leaves;
+        UiStStoryBook book = StoryBookLevel(out text, out leaves);
 
         Assert.True(PlayerLoop.RunUntil(() => book._Visible, 60));
         PlayerLoop.RunFrames(3);

@@ -2,16 +2,19 @@ using UnityEngine;
 using Xunit;
 
 // Job 13: the library (UiLibrary, LiLibrary) with the book status popup (UiBookPopUp) that AvAvatarStatus keeps,
-// from the level's components: books the player hasn't reached are greyed and shut; a book chosen opens the story book.
+// from the level's components: books the player hasn't reached, and the book of a level under way until its quests'
+// experience is reached, are greyed and shut; a book chosen opens the story book, which reads its story's bundle.
 public class LibraryJobTests : EngineTest
 {
     [Fact]
-    public void LibraryTurnsItsShelfAndOpensAReachedBookButNotAGreyOne()
+    public void LibraryTurnsItsShelfAndOpensABookButNotOneOfALevelUnderWay()
     {
-        // the game's data as the start leaves it: the level data read, a player who has finished the first level
+        // the game's data as the start leaves it: the level data read, a player who has done one of the first level's
+        // two quests
         CoLevelData.Init();
         Assert.True(PlayerLoop.RunUntil(() => CoLevelData.pIsReady, 30));
-        ProductData.pInstance.Level = 1;
+        ProductData.pInstance.Level = 0;
+        ProductData.pInstance.Mission = 1;
         Application.LoadLevel("Library");
         // the loading screen and what the levels' scenes hold, as the level loading job has them
         LevelLoadingJobTests.AddLoadingScreen();
@@ -37,11 +40,13 @@ public class LibraryJobTests : EngineTest
         ui._CutSceneMap = new UiLibrary.CutSceneInfo[0];
         JobUi.Wake(ui, true);
 
-        // the books' status pictures come from their bundle; the popup waits hidden
+        // the books' status pictures come from their bundle; the popup waits hidden; the first level's book shows how
+        // far its quests have come
         Assert.True(PlayerLoop.RunUntil(() => AvAvatarStatus.pIsImageReady, 60));
         PlayerLoop.RunFrames(2);
         Assert.False(popup._Visible);
-        Assert.True(ui.FindItem("Book01").IsInteractive());
+        Assert.False(ui.FindItem("Book01").IsInteractive());
+        Assert.Equal("StageLevel01_01", ui.FindItem("Book01").GetTexture().name);
         Assert.False(ui.FindItem("Book03").IsInteractive());
 
         // the shelf turns to the last three books and back
@@ -51,14 +56,23 @@ public class LibraryJobTests : EngineTest
         Play("click 60 320\nwait");
         Assert.True(ui.FindItem("Book01").IsVisible());
 
-        // a grey book stays shut; the first opens the story book at its story
-        Play("click 500 120\nwait");
+        // a grey book stays shut; the sixth, past the levels, opens the story book at its story, read from its bundle
+        Play("click 100 120\nwait");
         Assert.True(ui.enabled);
         PlayerPrefs.SetInt("Storybook", -1);
-        Play("click 100 120\nwait");
+        Play("click 580 320\nwait\nclick 500 120\nwait");
         Assert.False(ui.enabled);
-        Assert.Equal(0, PlayerPrefs.GetInt("Storybook"));
+        Assert.Equal(1, PlayerPrefs.GetInt("Storybook"));
         Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "StStoryBook", 300));
+        GUIText text;
+        Renderer leaves;
+        UiStStoryBook book = BookJobTests.StoryBookLevel(out text, out leaves);
+        Assert.True(PlayerLoop.RunUntil(() => book._Visible, 60));
+        PlayerLoop.RunFrames(3);
+        Assert.Equal("Story 2", text.text);
+        Play("click 570 220\nwait 20");
+        Assert.Equal("StPage01", leaves.materials[5].mainTexture.name);
+        Assert.Equal("Story 2, page 1.", text.text);
         Assert.Empty(PlayerLoop.Exceptions);
     }
 }
