@@ -33,19 +33,13 @@ namespace UnityEngine
         {
             get
             {
-                if (mMaterials.Length == 0)
-                {
-                    Material m = new Material();
-                    m.name = "Default-Diffuse (Instance)";
-                    mMaterials = new Material[] { m };
-                    mOwnMaterials = true;
-                }
                 MakeOwnMaterials();
                 return mMaterials[0];
             }
         }
 
-        // All its materials, its own copies as for material; setting them shares the given ones until the next read.
+        // All its materials, its own copies as for material (the default one if it was given none); setting them
+        // shares the given ones until the next read.
         public Material[] materials
         {
             get
@@ -95,6 +89,13 @@ namespace UnityEngine
 
         private void MakeOwnMaterials()
         {
+            if (mMaterials.Length == 0)
+            {
+                Material m = new Material();
+                m.name = "Default-Diffuse (Instance)";
+                mMaterials = new Material[] { m };
+                mOwnMaterials = true;
+            }
             if (mOwnMaterials) return;
             for (int i = 0; i < mMaterials.Length; i++)
             {
