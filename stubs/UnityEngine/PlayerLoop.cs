@@ -355,7 +355,7 @@ namespace UnityEngine
             c.gameObject.mComponents.Remove(c);
         }
 
-        /// <summary>Destroys every object and resets time, input and levels: a fresh start of the engine.</summary>
+        /// <summary>Destroys every object and resets time, random numbers, input and levels: a fresh start of the engine.</summary>
         public static void Reset()
         {
             foreach (GameObject go in GameObject.sAll.ToArray())
@@ -369,6 +369,7 @@ namespace UnityEngine
             sDestroys.Clear();
             Exceptions.Clear();
             Time.Reset();
+            Random.Reset();
             Animation.Reset();
             Input.Reset();
             Application.Reset();

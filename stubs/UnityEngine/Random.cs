@@ -1,10 +1,19 @@
-// Stand-in for the engine: Random (one generator with a fixed start seed, so every run draws the same numbers)
+// Stand-in for the engine: Random (one generator with a fixed start seed, so every run, and every fresh start of the
+// engine, draws the same numbers)
 namespace UnityEngine
 {
     public static class Random
     {
         // xorshift128; the state is never all zero.
         private static uint s0 = 123456789u, s1 = 362436069u, s2 = 521288629u, s3 = 88675123u;
+
+        internal static void Reset()
+        {
+            s0 = 123456789u;
+            s1 = 362436069u;
+            s2 = 521288629u;
+            s3 = 88675123u;
+        }
 
         private static uint Next()
         {
