@@ -48,25 +48,6 @@ public class MiniGameJobTests : EngineTest
         return group;
     }
 
-    // the interface prefab of a bundle, with its inspector fields as the bundle holds them (the stand-in's prefab
-    // file names only its scripts)
-    private static void BundlePrefab<T>(string inBundle, string inPrefab, params UiItemInfo[] inItems) where T : UiInterface
-    {
-        RsResourceManager.Load(inBundle);
-        Assert.True(PlayerLoop.RunUntil(() => RsResourceManager.LoadAssetFromBundle(inBundle, inPrefab, typeof(GameObject)) != null, 10));
-        ((GameObject)RsResourceManager.LoadAssetFromBundle(inBundle, inPrefab, typeof(GameObject))).GetComponent<T>()._ItemInfo = inItems;
-    }
-
-    // the replay dialog of data/Resources, with its buttons
-    private static void GenericDBPrefab()
-    {
-        ((GameObject)Resources.Load("PfUiGenericDB")).GetComponent<UiGenericDB>()._ItemInfo = new[]
-        {
-            Item("YesBtn", UiItemType.BUTTON, 220, 300, 80, 50),
-            Item("NoBtn", UiItemType.BUTTON, 340, 300, 80, 50),
-        };
-    }
-
     // the catching or fishing game's object, its fields set as its level sets them
     private static CatchGame CatchLevel(string inName, CatchGameType inType, string inTable, string inModule, string inPrefix)
     {
@@ -113,12 +94,6 @@ public class MiniGameJobTests : EngineTest
         SplineGroup("GrpCJFishLevel01", 3);
         // the hut CJ's game is played from, clickable outside the game
         new GameObject("FishingHut").AddComponent<ObClickable>();
-        BundlePrefab<UiCJFish>("RS_DATA/CJFishing.unity3d", "PfUiCJFish",
-            Item("AniSpeakerFX", UiItemType.ANIM2D, 20, 20, 50, 50),
-            Item("AniCJFishMenu", UiItemType.ANIM2D, 80, 20, 50, 50),
-            Item("BtnCJFishHelp", UiItemType.BUTTON, 520, 420, 50, 50),
-            Item("BtnCJFishBack", UiItemType.BUTTON, 580, 420, 50, 50));
-        GenericDBPrefab();
         RenderSettings.ambientLight = new Color(0.4f, 0.2f, 0.1f, 1f);
         CatchGame game = CatchLevel("FishingGame", CatchGameType.FISHING, "RS_DATA/TbCJFishing.xml", "FishingHut", "DlgCJFish");
         game.gameObject.active = true;
@@ -167,12 +142,6 @@ public class MiniGameJobTests : EngineTest
     public void CatchGameRoundIsWonByCatchingTheRightHoverfliesAndReplayedFromTheDialog()
     {
         SplineGroup("GrpECatLevel01", 4);
-        BundlePrefab<UiEleanorCatch>("RS_DATA/EleanorCatch.unity3d", "PfUiEleanorCatch",
-            Item("AniSpeakerFX", UiItemType.ANIM2D, 20, 20, 50, 50),
-            Item("AniECatMenu", UiItemType.ANIM2D, 80, 20, 50, 50),
-            Item("BtnECatHelp", UiItemType.BUTTON, 520, 420, 50, 50),
-            Item("BtnECatBack", UiItemType.BUTTON, 580, 420, 50, 50));
-        GenericDBPrefab();
         CatchGame game = CatchLevel("CatchingGame", CatchGameType.CATCHING, "RS_DATA/TbEleanorCatch.xml", "EleanorCatch", "DlgElenCatch");
         game.gameObject.active = true;
 

@@ -26,6 +26,22 @@ public class PetHouseJobTests : EngineTest
         return JobUi.Wake(house, true);
     }
 
+    /// <summary>The pet of rack slot inSlot adopted as a player adopts it: picked in the pet tent, which is then left
+    /// (saving it as the player's pet).</summary>
+    internal static void Adopt(int inSlot)
+    {
+        GameObject cam = new GameObject("Main Camera");
+        cam.tag = "MainCamera";
+        cam.AddComponent(typeof(Camera));
+        UiPetHouseMain house = PetHouse();
+        Assert.True(PlayerLoop.RunUntil(() => house._Visible, 30));
+        house.ProcessClicked(house.FindItem("PhSelObj" + inSlot));
+        Play("click 60 30\nwait");
+        Object.Destroy(house.gameObject);
+        Object.Destroy(cam);
+        PlayerLoop.RunFrame();
+    }
+
     [Fact]
     public void APetIsAdoptedNamedAndFoundAgainOnTheNextVisit()
     {

@@ -2,26 +2,17 @@ using UnityEngine;
 using Xunit;
 
 // Jobs 21 to 25: the pet levels. Each pet screen is its level's activity object, which the level's
-// PetLandActivityLevel wakes once the player's pet (the save data's current pet, a brown dog) is in the level; the
+// PetLandActivityLevel wakes once the player's pet (the brown dog adopted in the pet tent) is in the level; the
 // screens load their content through their bundle loaders from RS_DATA/TbPetKits.xml and the Pet* bundles of
 // data/unity/Data, and are then played with clicks and the remote.
 public class PetJobTests : EngineTest
 {
-    /// <summary>A player whose current pet is a brown dog.</summary>
+    /// <summary>A player who has adopted the brown dog in the pet tent.</summary>
     private static void PlayerWithDog()
     {
         WsWebService.InitGameSaveData();
         ProductData.Init();
-        PetDataPet dog = new PetDataPet();
-        dog.Geometry = "RS_DATA/PetDog.unity3d/PfPetDog";
-        dog.Texture = "RS_DATA/PetDog.unity3d/PetDogBrown";
-        dog.Name = "Rex";
-        dog.Type = "Dog";
-        dog.AccessoryGeometry = "";
-        dog.AccessoryTexture = "";
-        PetData current = new PetData();
-        current.Pet = new PetDataPet[] { dog };
-        WsWebService.mWiiSaveGame.pCurrentPetData = current;
+        PetHouseJobTests.Adopt(0);
     }
 
     /// <summary>The pet level as its scene holds it: the level object bringing in the pet, then waking the screen
@@ -29,7 +20,6 @@ public class PetJobTests : EngineTest
     /// markers and the screen's camera beside them.</summary>
     private static T PetLevel<T>(Pet_Bundle_Type inType, string[] inMarkers, System.Action<T> inSetUp, params UiItemInfo[] inItems) where T : UiInterface
     {
-        PlayerWithDog();
         foreach (string m in inMarkers)
         {
             // in front of the screen's camera: the pet's head comes at the middle of the screen
@@ -81,6 +71,7 @@ public class PetJobTests : EngineTest
     [Fact]
     public void DinerFeedsThePetTheFoodItLikesAndItRefusesTheRest()
     {
+        PlayerWithDog();
         MenuPetDiner menu = null;
         UiPetDiner ui = PetLevel<UiPetDiner>(Pet_Bundle_Type.Diner, new[] { "PfMarker_PetFood", "PfMarker_Pet" }, d =>
         {
@@ -120,6 +111,7 @@ public class PetJobTests : EngineTest
     [Fact]
     public void GroomBrushesSoapsRinsesAndDressesThePet()
     {
+        PlayerWithDog();
         // the dirt overlays, as the pet house has loaded them
         PsPet.LoadDirtyTextures();
         MenuPetBath bath = null;
@@ -201,6 +193,7 @@ public class PetJobTests : EngineTest
     [Fact]
     public void StageTeachesATrickByItsMovieAndThePetDoesItOnAGesture()
     {
+        PlayerWithDog();
         MenuPetTricks tricks = null;
         UiPetStage ui = PetLevel<UiPetStage>(Pet_Bundle_Type.Show, new[] { "PfMarker_PetStage" }, st =>
         {
@@ -250,6 +243,7 @@ public class PetJobTests : EngineTest
     [Fact]
     public void BallChosenFromTheRackIsKickedWithTheRemoteAndThePetFetchesIt()
     {
+        PlayerWithDog();
         // Petland's avatar, its toolbar, the ball rack and the ball (a prefab with its rigid body)
         GameObject avatar = new GameObject(AvAvatar.AVATAR_NAME);
         avatar.AddComponent<AvAvatarController>();

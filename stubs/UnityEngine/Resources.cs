@@ -1,8 +1,10 @@
 // Stand-in for the engine: Resources, loading from data/Resources/ (text and binary files as TextAsset, images as a
 // blank Texture2D, sounds as AudioClip, a .prefab file as an inactive GameObject template
-// carrying the components its lines name).
+// carrying the components its lines name, with the inspector values its lines set).
 using System;
+using System.Globalization;
 using System.IO;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -71,8 +73,10 @@ namespace UnityEngine
             return type.IsInstanceOfType(asset) ? asset : null;
         }
 
-        // a prefab stands as an inactive object, kept across levels like an asset; each line of its file names a
-        // script (or engine component) the object carries, as the prefab held it
+        // a prefab stands as an inactive object, kept across levels like an asset. Each line of its file names a
+        // script (or engine component) the object carries, or sets an inspector value of one as the prefab holds it:
+        // "Script.field = value", the field found by a path through nested fields and array elements
+        // ("UiGenericDB._ItemInfo[0]._Pos = 200 250"; an array grows to hold the index)
         private static GameObject Prefab(string file, string name)
         {
             GameObject go = new GameObject(name);
@@ -81,10 +85,78 @@ namespace UnityEngine
             go.mPrefab = true;
             foreach (string line in File.ReadAllLines(file))
             {
-                string component = line.Trim();
-                if (component.Length > 0 && !component.StartsWith("#", StringComparison.Ordinal)) go.AddComponent(component);
+                string text = line.Trim();
+                if (text.Length == 0 || text.StartsWith("#", StringComparison.Ordinal)) continue;
+                int equals = text.IndexOf('=');
+                if (equals < 0)
+                {
+                    go.AddComponent(text);
+                    continue;
+                }
+                string path = text.Substring(0, equals).Trim();
+                int dot = path.IndexOf('.');
+                SetField(go.GetComponent(path.Substring(0, dot)), path.Substring(dot + 1), text.Substring(equals + 1).Trim());
             }
             return go;
+        }
+
+        // sets the field at the path ("field", "field.inner", "field[2].inner") of the object to the value
+        private static void SetField(object target, string path, string value)
+        {
+            int dot = path.IndexOf('.');
+            string head = dot < 0 ? path : path.Substring(0, dot);
+            string rest = dot < 0 ? null : path.Substring(dot + 1);
+            int index = -1;
+            int bracket = head.IndexOf('[');
+            if (bracket >= 0)
+            {
+                index = int.Parse(head.Substring(bracket + 1, head.Length - bracket - 2));
+                head = head.Substring(0, bracket);
+            }
+            FieldInfo field = target.GetType().GetField(head, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            if (index < 0)
+            {
+                field.SetValue(target, FieldValue(field.GetValue(target), field.FieldType, rest, value));
+                return;
+            }
+            Array array = (Array)field.GetValue(target);
+            Type element = field.FieldType.GetElementType();
+            if (array == null || array.Length <= index)
+            {
+                Array grown = Array.CreateInstance(element, index + 1);
+                if (array != null) Array.Copy(array, grown, array.Length);
+                array = grown;
+                field.SetValue(target, array);
+            }
+            array.SetValue(FieldValue(array.GetValue(index), element, rest, value), index);
+        }
+
+        // the value of a field of the type: the line's value at the end of the path, else the one it holds (made if
+        // none, as the engine's serializer makes it) with the rest of the path set in it
+        private static object FieldValue(object current, Type type, string rest, string value)
+        {
+            if (rest == null) return Parse(type, value);
+            if (current == null)
+            {
+                current = Activator.CreateInstance(type);
+                GameObject.InitSerializedFields(current, 0);
+            }
+            SetField(current, rest, value);
+            return current;
+        }
+
+        // a value as a line writes it: text, a number, true or false, an enum's name, or the numbers of a Vector2,
+        // Vector3, Rect or Color apart by spaces
+        private static object Parse(Type type, string value)
+        {
+            if (type == typeof(string)) return value;
+            if (type.IsEnum) return Enum.Parse(type, value);
+            if (type.IsPrimitive) return Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+            float[] n = Array.ConvertAll(value.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries), s => float.Parse(s, CultureInfo.InvariantCulture));
+            if (type == typeof(Vector2)) return new Vector2(n[0], n[1]);
+            if (type == typeof(Vector3)) return new Vector3(n[0], n[1], n[2]);
+            if (type == typeof(Rect)) return new Rect(n[0], n[1], n[2], n[3]);
+            return new Color(n[0], n[1], n[2], n[3]);
         }
 
         public static void UnloadAsset(Object asset)
