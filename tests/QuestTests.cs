@@ -3,7 +3,7 @@ using Xunit;
 
 // Job 11: quests, NPC engagement and messages (TaskManager, Task, EngagementMgr, CoMessageSystem), run by a
 // level's CoCommonLevel over the quest data of data/ (LevelData.bin, tsGlobalListing.bin, TaskData1-1.bin and 1-2, the XM01 and XM02
-// dialog bundles).
+// dialog bundles), with the status popup and the catch task of data/Resources (PfUiBookPopUp, PfCatchTask).
 public class QuestTests : EngineTest
 {
     private const string FRANK = "NPCs.unity3d/PfFranK";
@@ -34,17 +34,34 @@ public class QuestTests : EngineTest
             TaskManager.pInstance.KillAllTasks();
         }
 
+        // the town, where the quests of level 1 are played
+        Application.LoadLevel("Town");
+        typeof(RsResourceManager).TypeInitializer.Invoke(null, null);
+
         new GameObject("PfAvatar").AddComponent<AvAvatarController>();
         AvAvatar.Init();
         AvAvatar.pAvatarCam = new GameObject("PfAvatarCam");
         AvAvatar.pAvatarCam.AddComponent<CaAvatarCam>();
-        UiBookPopUp popup = new GameObject("PfUiBookPopUp").AddComponent<UiBookPopUp>();
-        popup._BadgeBoardAppearSnd = new SnSound();
 
+        // the toolbar, with the count that a catch step shows on it
         GameObject level = new GameObject("PfCommonLevel");
-        GameObject toolbar = new GameObject("PfUiToolbar");
+        UiItemInfo countBkg = JobUi.Item("BkgCatchCount", UiItemType.ITEM, 560, 20, 60, 60);
+        UiItemInfo count = JobUi.Item("TxtCatchCount", UiItemType.TEXT, 570, 35, 40, 30);
+        countBkg._Visible = false;
+        count._Visible = false;
+        UiToolbar toolbar = JobUi.Add<UiToolbar>("PfUiToolbar", countBkg, count);
         toolbar.transform.parent = level.transform;
-        toolbar.AddComponent<UiToolbar>();
+        JobUi.Wake(toolbar, true);
+        // Frank's group of things to catch, hidden until its quest step
+        GameObject group = new GameObject("GrpFranCatch");
+        for (int i = 0; i < 3; i++)
+        {
+            GameObject item = new GameObject("PfFranCatch0" + (i + 1));
+            item.transform.parent = group.transform;
+            item.AddComponent<Renderer>();
+            item.AddComponent<ObCollect>();
+            item.active = false;
+        }
         NPCManager npcs = level.AddComponent<NPCManager>();
         npcs._NPCInfo = new NPCManager.Info[0];
         AudioClip greeting = new AudioClip();
@@ -97,11 +114,39 @@ public class QuestTests : EngineTest
         Assert.Equal(EngagementMode.CUSTOM_INTRO_VO, EngagementMgr.pEngagementMgr.GetMode());
         Assert.True(PlayerLoop.RunUntil(() => TaskManager.pInstance.pQuestEndDlg == "", 30));
 
+        // the status popup (the level holds none: data/Resources gives it) shows the badge of the level's book
+        UiBookPopUp popup = GameObject.Find("PfUiBookPopUp").GetComponent<UiBookPopUp>();
+        Assert.True(PlayerLoop.RunUntil(() => popup._Visible, 30));
+        Assert.Equal("BtnBook01Up", popup.FindItem("StatusImage").GetTexture().name);
+
         // then the next quest is offered with its intro message and begins when it has been heard
         Assert.True(PlayerLoop.RunUntil(() => CoMessageSystem.pCurrentMessage != null
             && CoMessageSystem.pCurrentMessage.mDialog.name == "DlgFranQuest2Intro", 300));
         Assert.True(PlayerLoop.RunUntil(() => TaskManager.pInstance.pTaskList.Count > 0, 30));
         Assert.Equal(201u, CurrentTask().mTaskID);
+        Assert.False(popup._Visible);
+
+        // its step is a catch: Frank's group comes out, and the toolbar counts what is left to catch
+        Transform group = GameObject.Find("GrpFranCatch").transform;
+        UiToolbar toolbar = AvAvatar.pToolbar.GetComponent<UiToolbar>();
+        UiText count = (UiText)toolbar.FindItem("TxtCatchCount");
+        Assert.True(toolbar.FindItem("BkgCatchCount").IsVisible() && count.IsVisible());
+        Assert.Equal("3", count.GetText());
+        Assert.True(group.GetChild(2).gameObject.active);
+        // each one touched is caught (stand-in physics hits nothing: the touch the engine would report is sent here)
+        group.GetChild(0).gameObject.SendMessage("OnTriggerEnter", null);
+        Assert.Equal("2", count.GetText());
+        Assert.False(group.GetChild(0).renderer.enabled);
+        group.GetChild(1).gameObject.SendMessage("OnTriggerEnter", null);
+        Assert.Equal(1, AvAvatarStatus.pExperience);
+
+        // the last one caught completes the step, which ends the quest; the count leaves the toolbar
+        group.GetChild(2).gameObject.SendMessage("OnTriggerEnter", null);
+        Assert.Equal(2, AvAvatarStatus.pExperience);
+        Assert.Equal(-1, ProductData.pInstance.Step);
+        PlayerLoop.RunFrame();
+        Assert.Null(GameObject.Find("PfCatchTask"));
+        Assert.False(count.IsVisible());
         Assert.Empty(PlayerLoop.Exceptions);
     }
 
