@@ -142,6 +142,7 @@ public class MiniGameJobTests : EngineTest
     public void CatchGameRoundIsWonByCatchingTheRightHoverfliesAndReplayedFromTheDialog()
     {
         SplineGroup("GrpECatLevel01", 4);
+        SplineGroup("GrpECatLevel02", 5);
         CatchGame game = CatchLevel("CatchingGame", CatchGameType.CATCHING, "RS_DATA/TbEleanorCatch.xml", "EleanorCatch", "DlgElenCatch");
         game.gameObject.active = true;
 
@@ -186,13 +187,15 @@ public class MiniGameJobTests : EngineTest
         Assert.True(PlayerLoop.RunUntil(() => (db = UnityEngine.Object.FindObjectOfType(typeof(UiGenericDB)) as UiGenericDB) != null, 30));
         Assert.True(PlayerLoop.RunUntil(() => LastClip("VO_Pool") == "DlgElenCatchPlayAgain", 10));
 
-        // yes plays again: new hoverflies, the colour named without the intro
+        // with five stars won (four more rounds leave them), yes plays level 2: five hoverflies, the colour named
+        // without the intro
+        for (int round = 0; round < 4; round++) SceneData.AddGoldStar("EleanorCatch");
         Click(db.FindItem("YesBtn"));
         PlayerLoop.RunFrame();
         Assert.False(db);
         Assert.False(game._Disabled);
         Assert.True(ui.IsTakingInput());
-        Assert.Equal(4, game.GetComponentsInChildren<HoverflyScript>().Length);
+        Assert.Equal(5, game.GetComponentsInChildren<HoverflyScript>().Length);
         Assert.Equal(game._AudioCorrect, LastClip("VO_Pool"));
         Assert.Empty(PlayerLoop.Exceptions);
     }
