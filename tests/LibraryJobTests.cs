@@ -20,7 +20,6 @@ public class LibraryJobTests : EngineTest
         LevelLoadingJobTests.AddLoadingScreen();
         new GameObject("LevelScenes").AddComponent(typeof(LevelLoadingJobTests.LevelScenes));
 
-        UiBookPopUp popup = JobUi.Wake(JobUi.Add<UiBookPopUp>("PfUiBookPopUp", JobUi.Item("BkgBookPopUp", UiItemType.ITEM, 200, 100, 240, 280)), true);
         LiLibrary library = (LiLibrary)new GameObject("PfLibrary").AddComponent(typeof(LiLibrary));
         AudioClip music = new AudioClip();
         library._BackgroundMusic = new SnSound();
@@ -44,7 +43,7 @@ public class LibraryJobTests : EngineTest
         // far its quests have come
         Assert.True(PlayerLoop.RunUntil(() => AvAvatarStatus.pIsImageReady, 60));
         PlayerLoop.RunFrames(2);
-        Assert.False(popup._Visible);
+        Assert.False(GameObject.Find("PfUiBookPopUp").GetComponent<UiBookPopUp>()._Visible);
         Assert.False(ui.FindItem("Book01").IsInteractive());
         Assert.Equal("StageLevel01_01", ui.FindItem("Book01").GetTexture().name);
         Assert.False(ui.FindItem("Book03").IsInteractive());

@@ -113,7 +113,6 @@ public class MyHouseJobTests : EngineTest
         new GameObject("PfAvatar").AddComponent(typeof(AvAvatarController));
         AvAvatar.Init();
         AvAvatar.pAvatarCam = new GameObject("PfAvatarCam");
-        new GameObject("PfUiBookPopUp").AddComponent<UiBookPopUp>()._BadgeBoardAppearSnd = new SnSound();
         DecorManager decor = (DecorManager)new GameObject("PfDecorManager").AddComponent(typeof(DecorManager));
         DecorManager.DecorItem statue = new DecorManager.DecorItem();
         statue._Name = "PfDecorStatue";

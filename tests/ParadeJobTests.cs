@@ -76,7 +76,6 @@ public class ParadeJobTests : EngineTest
         Assert.False(fixedCam.active);
 
         // the Submarine level
-        new GameObject("PfUiBookPopUp").AddComponent(typeof(UiBookPopUp));
         GameObject uiObj = new GameObject("PfUiSubParade");
         uiObj.active = false;
         uiObj.AddComponent(typeof(GrFog));

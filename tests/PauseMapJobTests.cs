@@ -68,8 +68,6 @@ public class PauseMapJobTests : StartupTest
         GameObject avatar = new GameObject("PfAvatar");
         avatar.AddComponent<AvAvatarController>();
         AvAvatar.Init();
-        UiBookPopUp popup = new GameObject("PfUiBookPopUp").AddComponent<UiBookPopUp>();
-        popup._BadgeBoardAppearSnd = new SnSound();
         AvAvatarStatus.Init();
         GameObject level = new GameObject("PfCommonLevel");
         GameObject bar = new GameObject("PfUiToolbar");
