@@ -1,8 +1,8 @@
 using UnityEngine;
 using Xunit;
 
-// Job 8, the menus of a level: the pause menu (Plus pauses, resume, end the game) and the toolbar's map, which
-// travels to another level.
+// Job 8, the menus of a level: the pause menu (Plus pauses, resume, end the game) and the toolbar, whose buttons turn
+// the avatar and whose map travels to another level.
 public class PauseMapJobTests : StartupTest
 {
     // from the level shown to another, its start taking the loading screen down as a level's start does
@@ -54,7 +54,7 @@ public class PauseMapJobTests : StartupTest
     }
 
     [Fact]
-    public void ToolbarOpensTheMapWhichTravelsOnlyToTheLevelsReached()
+    public void ToolbarTurnsTheAvatarAndOpensTheMapWhichTravelsOnlyToTheLevelsReached()
     {
         StartGame();
         LoadSlot(1, false);
@@ -92,6 +92,11 @@ public class PauseMapJobTests : StartupTest
         // the level's start hands the toolbar over
         toolbar.enabled = true;
         AvAvatar.pState = AvAvatarState.IDLE;
+
+        // each press of a turn button turns the avatar a step: right twice, left once
+        Play("click 430 440\nclick 430 440\nclick 310 440");
+        float step = AvAvatar.pObject.GetComponent<AvAvatarController>()._TurnStep;
+        Assert.Equal(step, AvAvatar.pObject.transform.eulerAngles.y, 3);
 
         Play("click 70 440\nwait");
         Assert.True(map.enabled);

@@ -102,6 +102,13 @@ public class QuestTests : EngineTest
             && CoMessageSystem.pCurrentMessage.mDialog.name == "DlgFranQuest2Intro", 300));
         Assert.True(PlayerLoop.RunUntil(() => TaskManager.pInstance.pTaskList.Count > 0, 30));
         Assert.Equal(201u, CurrentTask().mTaskID);
+
+        // the conversations over, the avatar and the world take input again: the player clicks Frank, whom the second
+        // quest's one step is to meet, and the quest ends
+        Assert.True(PlayerLoop.RunUntil(() => EngagementMgr.pEngagementMgr.GetMode() == EngagementMode.NONE, 300));
+        mFrank.gameObject.GetComponent<ObClickable>().OnMouseEnter();
+        mFrank.gameObject.GetComponent<ObClickable>().OnMouseUp();
+        Assert.True(PlayerLoop.RunUntil(() => AvAvatarStatus.pExperience == 2, 300));
         Assert.Empty(PlayerLoop.Exceptions);
     }
 

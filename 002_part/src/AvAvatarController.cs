@@ -6,11 +6,14 @@ using UnityEngine;
 /// there is one), and a clicked object (the "OnClick" message an ObClickable sends) makes it walk
 /// there and then sends "OnActivate" to the object. While the state is ONSPLINE or DRIVING it rides
 /// the spline SetSpline gave it at Speed; at the spline's end it is IDLE again with input and
-/// interface back on.
+/// interface back on. The "OnActivate" message (EngagementMgr's, around a conversation) takes the
+/// avatar's input and the world's clicks away and gives them back; "OnRotate" (the toolbars' turn
+/// buttons) turns it.
 /// </summary>
 public class AvAvatarController : MonoBehaviour
 {
     public float     _MaxForwardSpeed = 4.0f;   // WALKING SPEED, UNITS PER SECOND
+    public float     _TurnStep = 45.0f;         // DEGREES A PRESS OF A TURN BUTTON TURNS IT
     public Transform _MainRoot;                 // ROOT OF THE AVATAR'S MODEL, THIS OBJECT IF NOT SET
     public AvAvatarStateAnims[] _StateAnims;    // IDLE AND WALK ANIMATIONS OF EACH SUB STATE
 
@@ -45,6 +48,28 @@ public class AvAvatarController : MonoBehaviour
     public void OnClick(GameObject inObject)
     {
         mWalkTarget = inObject;
+    }
+
+    /// <summary>
+    /// With false the avatar takes no input and the world's clickables take no clicks (a
+    /// conversation has taken the avatar over); with true both come back.
+    /// </summary>
+    public void OnActivate(bool inActive)
+    {
+        AvAvatar.pInputEnabled = inActive;
+        ObClickable.pGlobalActive = inActive;
+    }
+
+    /// <summary>
+    /// A press of a turn button: -1 turns the avatar left and 1 right, by _TurnStep degrees, while
+    /// it takes input (IDLE or FREE, input enabled), as for a walk.
+    /// </summary>
+    public void OnRotate(double inDirection)
+    {
+        if ((AvAvatar.pState == AvAvatarState.IDLE || AvAvatar.pState == AvAvatarState.FREE) && AvAvatar.pInputEnabled)
+        {
+            transform.Rotate(0.0f, (float)inDirection * _TurnStep, 0.0f);
+        }
     }
 
     void Update()

@@ -2020,10 +2020,10 @@ public class TaskManager
     
     public void End_EndQuestDisplay()
     {
-        AvAvatar.pState = AvAvatarState.IDLE;
         mPDA_EndQuestDisplayTime = 0.0f;
         mPDA_EndQuestDisplayTimerSet = false;
         AvAvatarStatus.Hide();
+        AvAvatar.pState = AvAvatarState.IDLE;
         AvAvatar.SetUIActive(true);
         // EndQuest starts the next quest, or the next level when the quests run out.
         EndQuest();
