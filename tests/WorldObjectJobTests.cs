@@ -208,7 +208,7 @@ public class WorldObjectJobTests : EngineTest
     }
 
     [Fact]
-    public void BillboardShakenUncoversItsPictureAndClosesBackToTheToolbar()
+    public void BillboardShakenUncoversItsPictureAndClosesBackToTheToolbarAndWorldClicks()
     {
         GameObject avatar = Avatar(new Vector3(-6f, 0f, 0f));
         GameObject avatarCam = AvatarCamera().gameObject;
@@ -267,6 +267,11 @@ public class WorldObjectJobTests : EngineTest
         Assert.False(ui.enabled || buildCam.active || ObBillboard.pBillboardActive);
         Assert.True(avatar.active && toolbar.enabled);
         Assert.Equal(AvAvatarState.IDLE, AvAvatar.pState);
+
+        // the world takes clicks again: clicked, the billboard takes over once more
+        clickable.OnMouseEnter();
+        clickable.OnMouseUp();
+        Assert.True(PlayerLoop.RunUntil(() => ui.enabled, 100));
         Assert.Empty(PlayerLoop.Exceptions);
     }
 

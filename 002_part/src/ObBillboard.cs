@@ -82,6 +82,7 @@ public class ObBillboard : MonoBehaviour
         AvAvatar.pState = AvAvatarState.IDLE;
 
         PsPet.HideCurrentPet(false);
+        ObClickable.pGlobalActive = true;
         mUiToolBar.enabled = true;
         mUI.enabled = false;
 
