@@ -127,15 +127,26 @@ public class LearningHouseJobTests : EngineTest
     [Fact]
     public void LessonPickedFromItsHatAndCardLaunchesItsActivityAndItsMasteryOnReturnGivesAReward()
     {
-        // a returning player: the short intro, then hats and cards take clicks
+        // a new player: the long intro shows the middle hat's cards at the bunny's tap, then hats and cards take clicks
         ProductData.Init();
-        ProductData.AddTutorial("LearningHouse");
         LevelLoadingJobTests.StartGame("LearningHouse");
         BuildLevel();
+        Assert.True(PlayerLoop.RunUntil(() => LhStatics.pActivityIndex == 1, 100));
+        mMenu.SendMessage("PlayHatTap");
         Assert.True(PlayerLoop.RunUntil(() => !mMenu.pIntroPlaying, 100));
 
-        // the middle hat (the second activity) brings its lesson cards in at the bunny's tap
+        // the right arrow brings the first activity's hat to the middle, where it is picked; its lesson card comes
+        // in at the bunny's tap, and the left arrow takes the hats back
+        Play("click 610 220\nwait 60");
         LhMagicHat hat = MiddleHat();
+        Assert.Equal(0, hat.pIdx);
+        hat.SendMessage("OnMouseUp");
+        Assert.Equal(1, LhStatics.pActivityID);
+        mMenu.SendMessage("PlayHatTap");
+        Play("wait 60\nclick 30 220\nwait 60");
+
+        // the middle hat (the second activity) brings its lesson cards in at the bunny's tap
+        hat = MiddleHat();
         Assert.Equal(1, hat.pIdx);
         hat.SendMessage("OnMouseUp");
         Assert.Equal(2, LhStatics.pActivityID);

@@ -71,7 +71,8 @@ public class UiItem
     protected bool mFlashing;
     protected float mFlashInterval;
     protected int mFlashCount;
-    protected bool mFlashEndVisible;
+    protected bool mFlashVisible;
+    protected bool mFlashInteractive;
     protected float mFlashTime;
 
     public UiItem()
@@ -506,22 +507,31 @@ public class UiItem
         mMoving = false;
     }
 
-    /// <summary>Shows and hides the item every interval seconds, count times (0: until StopFlashing).</summary>
-    public void StartFlashing(float interval, int count, bool endVisible)
+    /// <summary>
+    /// Hides and shows the item (or shows and hides a hidden one) every interval seconds, count
+    /// times, or until StopFlashing when count is below 1. While it flashes it takes the pointer
+    /// and clicks, shown or hidden, only when interactive.
+    /// </summary>
+    public void StartFlashing(float interval, int count, bool interactive)
     {
+        if (!mFlashing)
+        {
+            mFlashVisible = mVisible;
+        }
         mFlashing = true;
         mFlashInterval = interval;
         mFlashCount = count * 2;
-        mFlashEndVisible = endVisible;
+        mFlashInteractive = interactive;
         mFlashTime = 0f;
     }
 
+    /// <summary>Ends the flashing, leaving the item shown or hidden as it was before it flashed.</summary>
     public void StopFlashing()
     {
         if (mFlashing)
         {
             mFlashing = false;
-            mVisible = mFlashEndVisible;
+            mVisible = mFlashVisible;
         }
     }
 
@@ -649,13 +659,14 @@ public class UiItem
     /// <summary>
     /// Runs the item's timers (move, colour blend, flashing, cursor follow), then its input: the
     /// interface is told the item is under the pointer, and that it was clicked when mouse button 0
-    /// went down and came up on it. Hidden, disabled or non-interactive items take no input. Then
-    /// the children update, after the parent, so they lie above it.
+    /// went down and came up on it. Hidden, disabled or non-interactive items take no input, nor
+    /// do flashing ones unless their flashing is interactive. Then the children update, after the
+    /// parent, so they lie above it.
     /// </summary>
     public virtual void Update()
     {
         UpdateTimers();
-        if (mInterface != null && mVisible && !mDisabled && mInteractive)
+        if (mInterface != null && (mFlashing ? mFlashInteractive : mVisible) && !mDisabled && mInteractive)
         {
             if (IsMouseOver())
             {
