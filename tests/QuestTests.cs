@@ -124,10 +124,12 @@ public class QuestTests : EngineTest
         Assert.Equal(201u, CurrentTask().mTaskID);
         Assert.False(popup._Visible);
 
-        // its first step is to meet Frank again
-        Assert.Same(CurrentTask(), TaskManager.CheckForTaskCompletion("Meet", FRANK, "", ""));
-        Assert.Equal(TaskCompletionType.QUEST_STEP_COMPLETED, TaskManager.GiveTaskReward());
-        Assert.True(PlayerLoop.RunUntil(() => TaskManager.pInstance.pCurrQuestStep == 1, 30));
+        // the conversations over, the avatar and the world take input again: the player clicks Frank, whom the second
+        // quest's first step is to meet
+        Assert.True(PlayerLoop.RunUntil(() => EngagementMgr.pEngagementMgr.GetMode() == EngagementMode.NONE, 300));
+        mFrank.gameObject.GetComponent<ObClickable>().OnMouseEnter();
+        mFrank.gameObject.GetComponent<ObClickable>().OnMouseUp();
+        Assert.True(PlayerLoop.RunUntil(() => TaskManager.pInstance.pCurrQuestStep == 1, 300));
         Assert.Equal(202u, CurrentTask().mTaskID);
 
         // its next step is a catch: Frank's group comes out, and the toolbar counts what is left to catch
