@@ -38,9 +38,7 @@ public class BackpackJobTests : EngineTest
         star._Icon = new Texture2D(4, 4);
         decor._ItemList = new[] { star };
         // the NPC manager holds the NPCs' speech that the global listing names
-        NPCManager npcs = new GameObject("PfNPCManager").AddComponent<NPCManager>();
-        npcs._NPCInfo = new NPCManager.Info[0];
-        npcs._NPCAudio = new[] { JobUi.Clip("DlgFranGreet"), JobUi.Clip("DlgFranThankYou"), JobUi.Clip("DlgFranRefuse") };
+        JobUi.NpcSpeech(new GameObject("PfNPCManager"), "DlgFran");
         EngagementMgr engagement = (EngagementMgr)new GameObject("PfEngagementMgr").AddComponent(typeof(EngagementMgr));
         GameObject frankObj = new GameObject("PfFranK");
         frankObj.AddComponent(typeof(ObClickable));

@@ -43,6 +43,16 @@ public static class JobUi
         return clip;
     }
 
+    /// <summary>The level's NPC manager added to the object, holding the greeting, thank-you and refuse clips of the
+    /// NPC whose lines the global listing names with the prefix (e.g. "DlgFran").</summary>
+    public static NPCManager NpcSpeech(GameObject go, string prefix)
+    {
+        NPCManager npcs = go.AddComponent<NPCManager>();
+        npcs._NPCInfo = new NPCManager.Info[0];
+        npcs._NPCAudio = new[] { Clip(prefix + "Greet"), Clip(prefix + "ThankYou"), Clip(prefix + "Refuse") };
+        return npcs;
+    }
+
     public static AudioClip[] Clips(string name, int count)
     {
         AudioClip[] clips = new AudioClip[count];

@@ -215,9 +215,7 @@ public class MiniGameJobTests : EngineTest
         AvAvatar.pAvatarCam.AddComponent<CaAvatarCam>();
         new GameObject("PfEngagementMgr").AddComponent<EngagementMgr>();
         // the NPC manager holds the NPCs' speech that the global listing names
-        NPCManager npcs = new GameObject("PfNPCManager").AddComponent<NPCManager>();
-        npcs._NPCInfo = new NPCManager.Info[0];
-        npcs._NPCAudio = new[] { JobUi.Clip("DlgHopsGreet"), JobUi.Clip("DlgHopsThankYou"), JobUi.Clip("DlgHopsRefuse") };
+        JobUi.NpcSpeech(new GameObject("PfNPCManager"), "DlgHops");
         new GameObject("PfMarker_HopsHideAvatar").transform.position = new Vector3(2f, 0f, -8f);
         GameObject hops = new GameObject("PfHopsK");
         hops.transform.position = new Vector3(3f, 0f, 0f);

@@ -62,9 +62,7 @@ public class QuestTests : EngineTest
             item.AddComponent<ObCollect>();
             item.active = false;
         }
-        NPCManager npcs = level.AddComponent<NPCManager>();
-        npcs._NPCInfo = new NPCManager.Info[0];
-        npcs._NPCAudio = new[] { JobUi.Clip("DlgFranGreet"), JobUi.Clip("DlgFranThankYou"), JobUi.Clip("DlgFranRefuse") };
+        JobUi.NpcSpeech(level, "DlgFran");
         level.AddComponent<CoMessageSystem>();
         new GameObject("PfEngagementMgr").AddComponent<EngagementMgr>();
 
