@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 // Job 8, the menus of a level: the pause menu (Plus pauses, resume, end the game) and the toolbar, whose buttons turn
-// the avatar and whose map travels to another level.
+// the avatar and whose map travels to another level, where the world takes clicks again.
 public class PauseMapJobTests : StartupTest
 {
     // from the level shown to another, its start taking the loading screen down as a level's start does
@@ -59,10 +59,10 @@ public class PauseMapJobTests : StartupTest
         StartGame();
         LoadSlot(1, false);
         WiiFrameUpdate.pGameMode = GameMode.Story;
-        ProductData.pInstance.Level = 1;
+        ProductData.pInstance.Level = 0;
         ProductData.pInstance.Mission = 0;
         Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "GameMenu", 300));
-        GoToLevel("Neighborhood");
+        GoToLevel("Town");
 
         // the level's avatar, and its common object holding the toolbar and the map, the map off
         GameObject avatar = new GameObject("PfAvatar");
@@ -101,10 +101,10 @@ public class PauseMapJobTests : StartupTest
         Assert.False(toolbar.enabled);
         Assert.Equal(AvAvatarState.PAUSED, AvAvatar.pState);
         Assert.False(ObClickable.pGlobalActive);
-        // level 1 reached: Petland open, the levels after it shut
-        Assert.False(map.FindItem("MapPetlandBtn").IsDisabled());
-        Assert.True(map.FindItem("MapTownBtn").IsDisabled());
-        Play("click 310 220\nwait");
+        // level 1 under way: Petland and the levels after it shut
+        Assert.True(map.FindItem("MapPetlandBtn").IsDisabled());
+        Assert.True(map.FindItem("MapBeachBtn").IsDisabled());
+        Play("click 190 220\nwait");
         Assert.True(map.enabled);
 
         Play("click 570 40\nwait");
@@ -113,10 +113,29 @@ public class PauseMapJobTests : StartupTest
         Assert.Equal(AvAvatarState.IDLE, AvAvatar.pState);
         Assert.True(ObClickable.pGlobalActive);
 
-        Play("click 70 440\nwait\nclick 190 220\nwait");
+        Play("click 70 440\nwait\nclick 70 220\nwait");
         Assert.False(map.enabled);
-        Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "Petland", 300));
-        Assert.Equal("Neighborhood", RsResourceManager.pLastLevel);
+        Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "Neighborhood", 300));
+        Assert.Equal("Town", RsResourceManager.pLastLevel);
+
+        // the neighborhood as its scene holds it: its common object with its toolbar, NPCs and messages, and the pet
+        // house's door; the level's start hands control over, and the door takes a click (with no pet, it says so)
+        level = new GameObject("PfCommonLevel");
+        bar = new GameObject("PfUiToolbar");
+        bar.active = false;
+        bar.transform.parent = level.transform;
+        bar.AddComponent<UiToolbar>()._ItemInfo = new UiItemInfo[0];
+        bar.active = true;
+        JobUi.NpcSpeech(level);
+        level.AddComponent<CoMessageSystem>();
+        PlClickable door = new GameObject("PfPetHouseDoor").AddComponent<PlClickable>();
+        door._FailedDlg = JobUi.Clip("DlgNoPet");
+        level.AddComponent<CoCommonLevel>();
+        Assert.True(PlayerLoop.RunUntil(() => AvAvatar.pState == AvAvatarState.FREE, 300));
+        door.OnMouseEnter();
+        door.OnMouseUp();
+        PlayerLoop.RunFrame();
+        Assert.Equal("DlgNoPet", SnChannel.FindChannel("VO_Pool", "VOChannel").pClip.name);
         Assert.Empty(PlayerLoop.Exceptions);
     }
 }

@@ -115,6 +115,8 @@ public class CoCommonLevel : MonoBehaviour
 				// make sure avatar is in running state on start
 				AvAvatar.pState = AvAvatarState.FREE;
 				AvAvatar.pSubState = AvAvatarSubState.NORMAL;
+				// the map or a cut scene of the last level switched clicks off
+				ObClickable.pGlobalActive = true;
 	
 				// check start location
 				string startLocation = AvAvatar.pStartLocation;
