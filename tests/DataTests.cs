@@ -23,8 +23,8 @@ public class DataTests : EngineTest
         Assert.Equal(5, data.GetRecordCount(levels));
 
         // lookup from a start record on; -1 when no record holds the value or the field is missing
-        Assert.Equal(2, data.FindRecord<uint>(levels, 0, "tfQuestLevel", 3u));
-        Assert.Equal(-1, data.FindRecord<uint>(levels, 3, "tfQuestLevel", 3u));
+        Assert.Equal(1, data.FindRecord<uint>(levels, 0, "tfQuestLevel", 3u));
+        Assert.Equal(-1, data.FindRecord<uint>(levels, 2, "tfQuestLevel", 3u));
         Assert.Equal(-1, data.FindRecord<uint>(levels, 0, "tfNone", 3u));
         Assert.Equal(0u, data.GetValue<uint>(levels, "tfQuestLevel", 9));
 
@@ -40,7 +40,7 @@ public class DataTests : EngineTest
         {
             ids.Add(r["tfQuestLevel"]);
         }
-        Assert.Equal(new object[] { 1u, 2u, 3u, 4u, 5u }, ids.ToArray());
+        Assert.Equal(new object[] { 1u, 3u, 2u, 4u, 5u }, ids.ToArray());
     }
 
     [Fact]

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 
 /// <summary>Interfaces as a level holds them: the component's fields set before it wakes.</summary>
@@ -44,12 +45,12 @@ public static class JobUi
     }
 
     /// <summary>The level's NPC manager added to the object, holding the greeting, thank-you and refuse clips of the
-    /// NPC whose lines the global listing names with the prefix (e.g. "DlgFran").</summary>
-    public static NPCManager NpcSpeech(GameObject go, string prefix)
+    /// NPCs whose lines the global listing names with the prefixes (e.g. "DlgFran").</summary>
+    public static NPCManager NpcSpeech(GameObject go, params string[] prefixes)
     {
         NPCManager npcs = go.AddComponent<NPCManager>();
         npcs._NPCInfo = new NPCManager.Info[0];
-        npcs._NPCAudio = new[] { Clip(prefix + "Greet"), Clip(prefix + "ThankYou"), Clip(prefix + "Refuse") };
+        npcs._NPCAudio = prefixes.SelectMany(p => new[] { Clip(p + "Greet"), Clip(p + "ThankYou"), Clip(p + "Refuse") }).ToArray();
         return npcs;
     }
 

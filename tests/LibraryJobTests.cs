@@ -46,7 +46,9 @@ public class LibraryJobTests : EngineTest
         Assert.False(GameObject.Find("PfUiBookPopUp").GetComponent<UiBookPopUp>()._Visible);
         Assert.False(ui.FindItem("Book01").IsInteractive());
         Assert.Equal("StageLevel01_01", ui.FindItem("Book01").GetTexture().name);
+        // each level's book reads its own record: the third grey with the third level's picture
         Assert.False(ui.FindItem("Book03").IsInteractive());
+        Assert.Equal("BtnLevel03Grey", ui.FindItem("Book03").GetTexture().name);
 
         // the shelf turns to the last three books and back
         Play("click 580 320\nwait");

@@ -16,14 +16,14 @@ public class MiniGameJobTests : EngineTest
         ProductData.Init();
     }
 
-    private static void Click(UiItem item)
+    internal static void Click(UiItem item)
     {
         Rect r = item.GetRenderRectOnScreen();
         Play("click " + (int)(r.x + r.width / 2) + " " + (int)(r.y + r.height / 2));
     }
 
     // the clip last given to the pool's own channel
-    private static string LastClip(string inPool)
+    internal static string LastClip(string inPool)
     {
         SnIChannel channel = SnChannel.FindChannel(inPool, inPool.Replace("_Pool", "") + "Channel");
         return (channel != null && channel.pClip != null) ? channel.pClip.name : null;
@@ -216,6 +216,13 @@ public class MiniGameJobTests : EngineTest
         new GameObject("PfEngagementMgr").AddComponent<EngagementMgr>();
         // the NPC manager holds the NPCs' speech that the global listing names
         JobUi.NpcSpeech(new GameObject("PfNPCManager"), "DlgHops");
+        return HideGame();
+    }
+
+    /// <summary>The town's hide and seek: Hops, the game's star sign and its object with its interfaces, off until
+    /// the player comes to the game.</summary>
+    internal static HopsHideGame HideGame()
+    {
         new GameObject("PfMarker_HopsHideAvatar").transform.position = new Vector3(2f, 0f, -8f);
         GameObject hops = new GameObject("PfHopsK");
         hops.transform.position = new Vector3(3f, 0f, 0f);

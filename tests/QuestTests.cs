@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -7,8 +8,10 @@ using Xunit;
 public class QuestTests : EngineTest
 {
     private const string FRANK = "NPCs.unity3d/PfFranK";
+    private const string HOPS = "NPCs.unity3d/PfHopsK";
 
     private NPCAvatar mFrank;
+    private HopsHideGame mHideGame;
 
     /// <summary>A new game's save data in story mode, as the game menu starts it.</summary>
     private static void NewPlayer()
@@ -40,7 +43,7 @@ public class QuestTests : EngineTest
 
         new GameObject("PfAvatar").AddComponent<AvAvatarController>();
         AvAvatar.Init();
-        AvAvatar.pAvatarCam = new GameObject("PfAvatarCam");
+        AvAvatar.pAvatarCam = new GameObject("PfAvatarCamera");
         AvAvatar.pAvatarCam.AddComponent<CaAvatarCam>();
 
         // the toolbar, with the count that a catch step shows on it
@@ -62,7 +65,7 @@ public class QuestTests : EngineTest
             item.AddComponent<ObCollect>();
             item.active = false;
         }
-        JobUi.NpcSpeech(level, "DlgFran");
+        JobUi.NpcSpeech(level, "DlgFran", "DlgHops");
         level.AddComponent<CoMessageSystem>();
         new GameObject("PfEngagementMgr").AddComponent<EngagementMgr>();
 
@@ -71,6 +74,8 @@ public class QuestTests : EngineTest
         frank.AddComponent<ObClickable>();
         mFrank = frank.AddComponent<NPCAvatar>();
         mFrank._Name = FRANK;
+        // and Hops, whose hide and seek the town holds
+        mHideGame = MiniGameJobTests.HideGame();
 
         level.AddComponent<CoCommonLevel>();
         Assert.True(PlayerLoop.RunUntil(() => TaskManager.pState == TaskManager.State.RUNNING, 60));
@@ -84,7 +89,7 @@ public class QuestTests : EngineTest
     }
 
     [Fact]
-    public void NpcClickedStartsItsQuestAndTheQuestEndsWithRewardAndMessage()
+    public void LevelOnesQuestsArePlayedThroughByMeetingFrankWinningHopssGameDeliveringTheStarAndCatching()
     {
         StartLevel(0);
         Assert.Equal(0, TaskManager.pInstance.pCurrQuestStep);
@@ -99,15 +104,42 @@ public class QuestTests : EngineTest
         Assert.Equal(102u, CurrentTask().mTaskID);
         Assert.True(PlayerLoop.RunUntil(() => EngagementMgr.pEngagementMgr.GetMode() == EngagementMode.NONE, 30));
 
-        // Frank's game won reports the second step's task; the reward of the quest follows
-        Assert.Same(CurrentTask(), TaskManager.CheckForTaskCompletion("NPCGame", FRANK));
-        Assert.Equal(TaskCompletionType.QUEST_STEP_COMPLETED, TaskManager.GiveTaskReward());
-        Assert.Equal(1, AvAvatarStatus.pExperience);
+        // the second step is Hops's game: the player comes to it, Hops hides and is found, and the game reports its win
+        UiGenericDB db = mHideGame._ConfirmDialogBox.GetComponent<UiGenericDB>();
+        mHideGame.gameObject.active = true;
+        Assert.True(PlayerLoop.RunUntil(() => db._Visible, 60));
+        MiniGameJobTests.Click(db.FindItem("YesBtn"));
+        string place = Application.LoadedLevels.Last();
+        GameObject marker = new GameObject("PfMarker_HopsHide" + place.Substring("GrpHopsHide".Length));
+        marker.transform.parent = new GameObject(place).transform;
+        marker.transform.position = new Vector3(30f, 0f, 30f);
+        Assert.True(PlayerLoop.RunUntil(() => GameObject.Find("PfHopsK").transform.position == marker.transform.position, 10));
+        AvAvatar.pObject.transform.position = new Vector3(29f, 0f, 29f);
+        PlayerLoop.RunFrame();
+        Assert.True(CurrentTask().pCompleted);
+
+        // the game left, the step ends: the third step's offer comes from Frank, far off, as a message, and gives
+        // the star it asks for
+        Assert.True(PlayerLoop.RunUntil(() => db._Visible && MiniGameJobTests.LastClip("VO_Pool") == "DlgHopsKHidePlayAgain", 120));
+        MiniGameJobTests.Click(db.FindItem("NoBtn"));
+        Assert.True(PlayerLoop.RunUntil(() => TaskManager.pInstance.pCurrQuestStep == 2, 10));
+        Assert.Equal(103u, CurrentTask().mTaskID);
+        Assert.Equal("DlgFranStarOffer", CoMessageSystem.pCurrentMessage.mDialog.name);
+        Assert.True(InventoryData.FindItem("PfItemGoldStar") >= 0);
+        Assert.Equal(0, AvAvatarStatus.pExperience);
+
+        // the player hands Frank the star: he thanks for it, and the step and the quest end
+        Assert.True(PlayerLoop.RunUntil(() => CoMessageSystem.pCurrentMessage == null, 300));
+        mFrank.gameObject.GetComponent<ObClickable>().OnMouseEnter();
+        mFrank.gameObject.GetComponent<ObClickable>().OnMouseUp();
+        Assert.True(PlayerLoop.RunUntil(() => MiniGameJobTests.LastClip("VO_Pool") == "DlgFranStarThanks", 300));
+        Assert.True(InventoryData.FindItem("PfItemGoldStar") < 0);
+        Assert.True(PlayerLoop.RunUntil(() => AvAvatarStatus.pExperience == 1, 300));
         Assert.Equal(-1, ProductData.pInstance.Step);
         Assert.Equal("DlgFranQuestEnd", TaskManager.pInstance.pQuestEndDlg);
 
-        // Frank, near, speaks the end of the quest to the player
-        Assert.Equal(EngagementMode.CUSTOM_INTRO_VO, EngagementMgr.pEngagementMgr.GetMode());
+        // Frank, in the talk, speaks the end of the quest to the player
+        Assert.True(PlayerLoop.RunUntil(() => MiniGameJobTests.LastClip("VO_Pool") == "DlgFranQuestEnd", 30));
         Assert.True(PlayerLoop.RunUntil(() => TaskManager.pInstance.pQuestEndDlg == "", 30));
 
         // the status popup (the level holds none: data/Resources gives it) shows the level's book at its first quest
@@ -122,7 +154,7 @@ public class QuestTests : EngineTest
         Assert.Equal(201u, CurrentTask().mTaskID);
         Assert.False(popup._Visible);
 
-        // the conversations over, the avatar and the world take input again: the player clicks Frank, whom the second
+        // the talks over, the avatar and the world take input again: the player clicks Frank, whom the second
         // quest's first step is to meet
         Assert.True(PlayerLoop.RunUntil(() => EngagementMgr.pEngagementMgr.GetMode() == EngagementMode.NONE, 300));
         mFrank.gameObject.GetComponent<ObClickable>().OnMouseEnter();
@@ -173,7 +205,7 @@ public class QuestTests : EngineTest
 
         // another type's event, another NPC or another item completes nothing
         Assert.Null(TaskManager.CheckForTaskCompletion("Meet", FRANK, "", ""));
-        Assert.Null(TaskManager.CheckForTaskCompletion("NPCGame", "NPCs.unity3d/PfElenK"));
+        Assert.Null(TaskManager.CheckForTaskCompletion("NPCGame", FRANK));
         Assert.Null(TaskManager.CheckForTaskCompletion("Delivery", "GenericPlant", FRANK));
         Assert.Null(TaskManager.CheckForTaskCompletion("Delivery", "PfItemGoldStar", "NPCs.unity3d/PfCJK"));
         Assert.Null(TaskManager.CheckForTaskCompletion("Build", "GenericDecor", "PfMarker_MyHouse", 2u));
@@ -182,11 +214,11 @@ public class QuestTests : EngineTest
         Assert.Null(TaskManager.CheckForTaskCompletion("Build", "GenericPlant", "PfMarker_MyHouse", 1u));
         Assert.Same(build, TaskManager.CheckForTaskCompletion("Build", "GenericPlant", "PfMarker_MyHouse", 2u));
         Assert.Same(delivery, TaskManager.CheckForTaskCompletion("Delivery", "PfItemGoldStar", FRANK));
-        Assert.Same(game, TaskManager.CheckForTaskCompletion("NPCGame", FRANK));
+        Assert.Same(game, TaskManager.CheckForTaskCompletion("NPCGame", HOPS));
 
         // completed, it is kept in the save and reports no more
         Assert.True(ProductData.TaskComplete(102) && ProductData.TaskComplete(103) && ProductData.TaskComplete(104));
-        Assert.Null(TaskManager.CheckForTaskCompletion("NPCGame", FRANK));
+        Assert.Null(TaskManager.CheckForTaskCompletion("NPCGame", HOPS));
     }
 
     [Fact]
@@ -195,7 +227,7 @@ public class QuestTests : EngineTest
         StartLevel(0);
 
         // the second step's event, while the first step runs, completes nothing
-        Assert.Null(TaskManager.CheckForTaskCompletion("NPCGame", FRANK));
+        Assert.Null(TaskManager.CheckForTaskCompletion("NPCGame", HOPS));
         Assert.Equal(TaskCompletionType.NO_COMPLETION, TaskManager.GiveTaskReward());
         Assert.Equal(0, ProductData.pInstance.Step);
 

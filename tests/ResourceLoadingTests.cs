@@ -78,22 +78,22 @@ public class ResourceLoadingTests : EngineTest
     }
 
     [Fact]
-    public void LevelIndicesOneAndTwoAreSwappedBothWays()
+    public void EachLevelIndexReadsItsOwnLevelThroughTheSwapOfRecordsOneAndTwo()
     {
         try
         {
             CoLevelData.Init();
             PlayerLoop.RunUntil(() => CoLevelData.pIsReady, 10);
 
-            // records hold levels 1..5 in order; index 1 reads record 2 and record 2 is found as index 1
+            // records hold levels 1, 3, 2, 4, 5; index 1 reads record 2 and record 2 is found as index 1
             uint[] read = new uint[5];
             for (int i = 0; i < 5; i++)
             {
                 read[i] = CoLevelData.GetValueByIndex<uint>(CoLevelData.tfQuestLevelKey, i);
             }
-            Assert.Equal(new uint[] { 1, 3, 2, 4, 5 }, read);
-            Assert.Equal(1, CoLevelData.GetRecordIndex(3));
-            Assert.Equal(2, CoLevelData.GetRecordIndex(2));
+            Assert.Equal(new uint[] { 1, 2, 3, 4, 5 }, read);
+            Assert.Equal(2, CoLevelData.GetRecordIndex(3));
+            Assert.Equal(1, CoLevelData.GetRecordIndex(2));
             Assert.Equal(3u, CoLevelData.GetValueByID<uint>(CoLevelData.tfQuestLevelKey, 3));
             Assert.Equal(-1, CoLevelData.GetRecordIndex(9));
         }

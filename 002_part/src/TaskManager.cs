@@ -918,9 +918,9 @@ public class TaskManager
             Start_EndQuestSpeech();
             mStepRewardAnimKey = "";
         }
-        
-        // An engagement past its starting phase is refreshed so it reflects the new step.
-        if (EngagementMgr.pEngagementMgr.GetMode() > EngagementMode.STARTING)
+        // An engagement past its starting phase is refreshed so it reflects the new step. At the
+        // quest's end EndQuest refreshes it, after the end speech that Start_EndQuestSpeech began.
+        else if (EngagementMgr.pEngagementMgr.GetMode() > EngagementMode.STARTING)
         {
             EngagementMgr.pEngagementMgr.SetupData();
         }
