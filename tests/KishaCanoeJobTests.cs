@@ -56,7 +56,6 @@ public class KishaCanoeJobTests : StartupTest
         Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "GameMenu", 300));
         RsResourceManager.DestroyLoadScreen();
         LoadSlot(1, false);
-        GameObject avatar = new GameObject("PfAvatar");
         GameObject canoe = new GameObject("PfCanoe");
         CanoeMovement movement = (CanoeMovement)canoe.AddComponent(typeof(CanoeMovement));
         movement.SmoothMovement = true;
@@ -113,6 +112,9 @@ public class KishaCanoeJobTests : StartupTest
         Assert.True(PlayerLoop.RunUntil(() => movement.Speed > 0f, 600));
         Assert.Equal(5f, movement.Speed);
         Assert.True(rock.renderer.enabled);
+        // the race level holds no avatar: the race makes it from its prefab
+        GameObject avatar = AvAvatar.pObject;
+        Assert.NotNull(avatar.GetComponent(typeof(AvAvatarController)));
         Assert.Same(canoe.transform, avatar.transform.parent);
         Assert.Same(avatar.transform, oar.transform.parent);
         Assert.True(star.active && rock.active && orb.active);

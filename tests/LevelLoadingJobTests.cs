@@ -61,10 +61,15 @@ public class LevelLoadingJobTests : EngineTest
         Assert.Equal("Town", RsResourceManager.pCurrentLevel);
         Assert.Equal("Neighborhood", RsResourceManager.pLastLevel);
         Assert.Equal(new[] { "Neighborhood", "LoadTransition", "Town", "Town_Ext2", "Town_Ext1" }, Application.LoadedLevels.ToArray());
+        // a main level holds no avatar: the loading screen makes it from its prefab, and it is kept from level to level
+        GameObject avatar = AvAvatar.pObject;
+        Assert.Equal("PfAvatar", avatar.name);
+        Assert.NotNull(avatar.GetComponent(typeof(AvAvatarController)));
 
         RsResourceManager.LoadLevel("Beach");
         PlayerLoop.RunUntil(() => Application.loadedLevelName == "Beach" && !WiiLoadingScreen.pActive, 200);
         Assert.Equal("Town", RsResourceManager.pLastLevel);
+        Assert.True(avatar);
         // the transition level unloads the level left, with its parts
         Assert.Equal(new[] { "Town", "Town_Ext1", "Town_Ext2" }, Application.UnloadedLevels.ToArray());
 

@@ -64,10 +64,8 @@ public class PauseMapJobTests : StartupTest
         Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "GameMenu", 300));
         GoToLevel("Neighborhood");
 
-        // the level's avatar, and its common object holding the toolbar and the map, the map off
-        GameObject avatar = new GameObject("PfAvatar");
-        avatar.AddComponent<AvAvatarController>();
-        AvAvatar.Init();
+        // the avatar the loading screen made, and the level's common object holding the toolbar and the map, the map off
+        GameObject avatar = AvAvatar.pObject;
         AvAvatarStatus.Init();
         GameObject level = new GameObject("PfCommonLevel");
         GameObject bar = new GameObject("PfUiToolbar");
@@ -87,8 +85,9 @@ public class PauseMapJobTests : StartupTest
         bar.active = true;
         Assert.False(toolbar.enabled);
         Assert.Same(bar, AvAvatar.pToolbar);
-        // the level's start hands the toolbar over
+        // the level's start hands the toolbar over and shows the avatar
         toolbar.enabled = true;
+        AvAvatar.SetActive(true);
         AvAvatar.pState = AvAvatarState.IDLE;
 
         // each press of a turn button turns the avatar a step: right twice, left once
