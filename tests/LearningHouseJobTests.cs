@@ -136,43 +136,55 @@ public class LearningHouseJobTests : EngineTest
         Assert.True(PlayerLoop.RunUntil(() => !mMenu.pIntroPlaying, 100));
 
         // the right arrow brings the first activity's hat to the middle, where it is picked; its lesson card comes
-        // in at the bunny's tap, and the left arrow takes the hats back
+        // in at the bunny's tap
         Play("click 610 220\nwait 60");
         LhMagicHat hat = MiddleHat();
         Assert.Equal(0, hat.pIdx);
         hat.SendMessage("OnMouseUp");
         Assert.Equal(1, LhStatics.pActivityID);
         mMenu.SendMessage("PlayHatTap");
-        Play("wait 60\nclick 30 220\nwait 60");
 
-        // the middle hat (the second activity) brings its lesson cards in at the bunny's tap
+        // on round past the last hat to connect the dots, the twelfth activity: its one lesson card comes in the middle
+        for (int i = 0; i < 4; i++) Play("wait 60\nclick 610 220");
+        PlayerLoop.RunFrames(60);
         hat = MiddleHat();
-        Assert.Equal(1, hat.pIdx);
+        Assert.Equal(11, hat.pIdx);
         hat.SendMessage("OnMouseUp");
-        Assert.Equal(2, LhStatics.pActivityID);
+        Assert.Equal(12, LhStatics.pActivityID);
         mMenu.SendMessage("PlayHatTap");
         PlayerLoop.RunFrames(60);
         Assert.True(Vector3.Distance(mMenu._CardMarkers[1].transform.position, mCards[1].transform.position) <= 0.1f);
         Assert.Equal(Vector3.one, mCards[1].transform.localScale);
-        Assert.False(mCards[2].active);
+        Assert.False(mCards[0].active || mCards[2].active);
 
-        // the second card: its lesson's content goes to the activity, whose level loads
+        // the card: its lesson's content goes to the activity, whose level loads
         mCards[1].SendMessage("OnMouseUp");
-        Assert.Equal(2, CmLessonData.pActivityID);
-        Assert.Equal(2, CmLessonData.pLessonID);
-        Assert.Equal("DuckyContent.xml", CmLessonData.pContentFile);
-        Assert.Equal("DuckyContentLowItoQ", CmLessonData.pContentTableName);
-        Assert.Equal("ContentLetters.unity3d", CmLessonData.pAssetBundleName);
-        Assert.True(CmLessonData.pIsExposure);
+        Assert.Equal(12, CmLessonData.pActivityID);
+        Assert.Equal(1, CmLessonData.pLessonID);
+        Assert.Equal("ConnectStarsContent.xml", CmLessonData.pContentFile);
+        Assert.Equal("ConnectStarsContent1to10", CmLessonData.pContentTableName);
+        Assert.Equal("ContentNumbers.unity3d", CmLessonData.pAssetBundleName);
+        Assert.False(CmLessonData.pIsExposure);
         Assert.True(CmLessonData.pPlayTutorial);
         Assert.True(CmLessonData.pSetByLessonMenu);
-        Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "CnDucky" && !WiiLoadingScreen.pActive, 300));
+        Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "DtDots" && !WiiLoadingScreen.pActive, 300));
 
-        // the activity masters the lesson and returns; the Learning House's load restarts the console (the game's
-        // statics start afresh, the persistent values stay, the save slot is read back): mastery and the lesson's tutorial are kept, the
-        // lesson's cards come back at once, and the first reward flies out of a present and off along its path
-        CmLessonData.pCurMastered = true;
-        RsResourceManager.LoadLevel("LearningHouse");
+        // the activity's level: the stars taken in order master the lesson, and the done box's button goes back; the
+        // Learning House's load restarts the console (the game's statics start afresh, the persistent values stay, the
+        // save slot is read back): mastery and the lesson's tutorial are kept, the lesson's card comes back at once,
+        // and the first reward flies out of a present and off along its path
+        UiDtDots labels;
+        GameObject bar;
+        LessonActivitiesJobTests.DotsLevel(out labels, out bar);
+        Assert.True(PlayerLoop.RunUntil(() => GameObject.Find("Dot02") != null, 20));
+        PlayerLoop.RunFrames(5);
+        for (int i = 0; i < 3; i++)
+        {
+            GameObject.Find("Dot0" + i).SendMessage("OnMouseUp");
+            PlayerLoop.RunFrames(90);
+        }
+        Assert.True(PlayerLoop.RunUntil(() => LessonActivitiesJobTests.Shown(bar, typeof(UiXsDoneDB)), 2000));
+        Play("click 400 425");
         Assert.True(PlayerLoop.RunUntil(() => Application.Executed.Count > 0, 100));
         byte[] slot = WsWebService.SaveGameSaveData();
         PlayerLoop.Reset();
@@ -183,8 +195,8 @@ public class LearningHouseJobTests : EngineTest
         Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "LearningHouse", 100));
         BuildLevel();
         Assert.True(PlayerLoop.RunUntil(() => GameObject.Find("DecorReward") != null, 100));
-        Assert.True(MasteryData.IsMastered(2, 2));
-        Assert.True(ProductData.TutorialComplete("A2L2"));
+        Assert.True(MasteryData.IsMastered(12, 1));
+        Assert.True(ProductData.TutorialComplete("A12L1"));
         Assert.False(LhStatics.pLaunchedLesson);
         Assert.Equal(1, InventoryData.GetQuantity("DecorSunflower"));
         Assert.Equal(1, PresentData.pInstance.Index);

@@ -82,7 +82,7 @@ public class LessonActivitiesJobTests : EngineTest
         Assert.True(PlayerLoop.RunUntil(() => !SnChannel.FindChannel("VO_Pool", "VOChannel").pIsPlaying, 300));
     }
 
-    private static bool Shown(GameObject appButtons, Type box)
+    internal static bool Shown(GameObject appButtons, Type box)
     {
         return ((UiInterface)appButtons.GetComponent(box))._Visible;
     }
@@ -119,8 +119,9 @@ public class LessonActivitiesJobTests : EngineTest
         return go;
     }
 
-    [Fact]
-    public void ConnectTheDotsTakesTheStarsInOrderAndRevealsThePicture()
+    // the connect-the-dots level's objects: the camera, PfDtMain with its star, line and clips, the stars' labels, the
+    // comet and the shared toolbar
+    internal static DtDotsMain DotsLevel(out UiDtDots uiDots, out GameObject bar)
     {
         GameObject cam = new GameObject("Main Camera");
         cam.AddComponent(typeof(Camera));
@@ -162,7 +163,7 @@ public class LessonActivitiesJobTests : EngineTest
 
         GameObject ui = new GameObject("PfUiDots");
         ui.active = false;
-        UiDtDots uiDots = (UiDtDots)ui.AddComponent(typeof(UiDtDots));
+        uiDots = (UiDtDots)ui.AddComponent(typeof(UiDtDots));
         List<UiItemInfo> labels = new List<UiItemInfo>();
         for (int i = 0; i < 10; i++) labels.Add(Item("TxtDot0" + i, UiItemType.TEXT, 0, 0, 30, 20));
         uiDots._ItemInfo = labels.ToArray();
@@ -170,8 +171,17 @@ public class LessonActivitiesJobTests : EngineTest
         comet.AddComponent(typeof(DtComet));
         comet.AddComponent(typeof(DtFadeObj));
         new GameObject("PfPrtCometSparkle").AddComponent(typeof(EllipsoidParticleEmitter));
-        GameObject bar = AppButtons(main, "");
+        bar = AppButtons(main, "");
         Activate(ui, bar, main);
+        return dots;
+    }
+
+    [Fact]
+    public void ConnectTheDotsTakesTheStarsInOrderAndRevealsThePicture()
+    {
+        UiDtDots uiDots;
+        GameObject bar;
+        DtDotsMain dots = DotsLevel(out uiDots, out bar);
 
         // the stars of set 1 are placed, labelled 1 to 3, and the intro and directions play
         Assert.True(PlayerLoop.RunUntil(() => GameObject.Find("Dot02") != null, 20));
