@@ -52,9 +52,7 @@ public class ContentTests : EngineTest
 
     private static AssetBundle Bundle(string name)
     {
-        WWW www = new WWW("RS_CONTENT/Assets/" + name);
-        PlayerLoop.RunFrame();
-        return www.assetBundle;
+        return JobUi.Bundle("RS_CONTENT/Assets/" + name);
     }
 
     private static Dictionary<string, object> Params(params object[] pairs)

@@ -60,6 +60,14 @@ public static class JobUi
         return clips;
     }
 
+    /// <summary>The bundle at the path under data/, as a level's assets come from it.</summary>
+    public static AssetBundle Bundle(string path)
+    {
+        WWW www = new WWW(path);
+        PlayerLoop.RunFrame();
+        return www.assetBundle;
+    }
+
     /// <summary>A blank placeholder texture with its name.</summary>
     public static Texture2D Tex(string name)
     {

@@ -10,9 +10,8 @@ using static JobUi;
 // on hats and cards (OnMouseUp) and the bunny's hat tap (its Play animation at 1.33 s) are sent here.
 public class LearningHouseJobTests : EngineTest
 {
-    private LhLessonMenu mMenu;
-    private UiLearningHouse mToolbar;
-    private GameObject[] mCards;
+    private static LhLessonMenu sMenu;
+    private static GameObject[] sCards;
 
     public LearningHouseJobTests()
     {
@@ -32,12 +31,11 @@ public class LearningHouseJobTests : EngineTest
     }
 
     // the level's objects, as the LearningHouse level holds them each time it loads
-    private void BuildLevel()
+    private static void BuildLevel()
     {
         GameObject ui = new GameObject("PfLearningHouseUi");
         ui.active = false;
-        mToolbar = ui.AddComponent<UiLearningHouse>();
-        mToolbar._ItemInfo = new[]
+        ui.AddComponent<UiLearningHouse>()._ItemInfo = new[]
         {
             Button("BackBtn", 10, 430), Button("HelpBtn", 590, 430), Button("HatScrollLt", 10, 200),
             Button("HatScrollRt", 590, 200), Button("CardScrollLt", 10, 330), Button("CardScrollRt", 590, 330),
@@ -45,59 +43,59 @@ public class LearningHouseJobTests : EngineTest
 
         GameObject go = new GameObject("PfLearningHouse");
         go.active = false;
-        mMenu = go.AddComponent<LhLessonMenu>();
+        sMenu = go.AddComponent<LhLessonMenu>();
         go.AddComponent<CoIdleManager>();
-        mMenu._MainCamera = new GameObject("Main Camera").AddComponent<Camera>();
-        mMenu._Bunny = new GameObject("PfMagicBunny");
-        mMenu._Bunny.AddComponent<Animation>();
-        mMenu._Bunny.AddComponent<LhMagicBunny>();
-        mMenu._ActIconList = new Texture[] { Tex("IcoActCritter"), Tex("IcoActDucky"), Tex("IcoActCrates") };
-        mMenu._ActVoList = new[] { Clip("VoActCritter"), Clip("VoActDucky"), Clip("VoActCrates") };
-        mMenu._LessonIconList = new Texture[] { Tex("IcoLesNumbers"), Tex("IcoLesLetters"), Tex("IcoLesShapes") };
-        mMenu._HatMarkers = new GameObject[5];
-        for (int i = 0; i < 5; i++) mMenu._HatMarkers[i] = Marker("PfMarker_Hat" + i, -4f + 2f * i, 2f);
-        mMenu._HatNormalTexture = Tex("TxHat");
-        mMenu._HatHighlightTexture = Tex("TxHatHighlight");
-        mCards = new GameObject[3];
-        mMenu._CardMarkers = new GameObject[3];
+        sMenu._MainCamera = new GameObject("Main Camera").AddComponent<Camera>();
+        sMenu._Bunny = new GameObject("PfMagicBunny");
+        sMenu._Bunny.AddComponent<Animation>();
+        sMenu._Bunny.AddComponent<LhMagicBunny>();
+        sMenu._ActIconList = new Texture[] { Tex("IcoActCritter"), Tex("IcoActDucky"), Tex("IcoActCrates") };
+        sMenu._ActVoList = new[] { Clip("VoActCritter"), Clip("VoActDucky"), Clip("VoActCrates") };
+        sMenu._LessonIconList = new Texture[] { Tex("IcoLesNumbers"), Tex("IcoLesLetters"), Tex("IcoLesShapes") };
+        sMenu._HatMarkers = new GameObject[5];
+        for (int i = 0; i < 5; i++) sMenu._HatMarkers[i] = Marker("PfMarker_Hat" + i, -4f + 2f * i, 2f);
+        sMenu._HatNormalTexture = Tex("TxHat");
+        sMenu._HatHighlightTexture = Tex("TxHatHighlight");
+        sCards = new GameObject[3];
+        sMenu._CardMarkers = new GameObject[3];
         for (int i = 0; i < 3; i++)
         {
-            mCards[i] = new GameObject("PfLhCard" + i);
-            mCards[i].active = false;
-            mCards[i].AddComponent<LhMagicCard>();
-            mMenu._CardMarkers[i] = Marker("PfMarker_Card" + i, -3f + 3f * i, -1f);
+            sCards[i] = new GameObject("PfLhCard" + i);
+            sCards[i].active = false;
+            sCards[i].AddComponent<LhMagicCard>();
+            sMenu._CardMarkers[i] = Marker("PfMarker_Card" + i, -3f + 3f * i, -1f);
         }
-        mMenu._CardList = mCards;
-        mMenu._CardMasteredTex = Tex("TxCardMastered");
-        mMenu._CardNormalTex = Tex("TxCard");
+        sMenu._CardList = sCards;
+        sMenu._CardMasteredTex = Tex("TxCardMastered");
+        sMenu._CardNormalTex = Tex("TxCard");
         // the hat prefab (kept off the markers)
         GameObject hat = new GameObject("PfLhHat");
         hat.transform.position = new Vector3(0f, 100f, 0f);
         hat.AddComponent<Animation>();
         hat.AddComponent<LhMagicHat>();
-        mMenu._HatPrefab = hat;
-        mMenu._CardParticles = new GameObject("PfCardBurst");
-        mMenu._CardParticles.AddComponent<ParticleEmitter>();
-        mMenu._PresentParticles = new GameObject("PfPresentBurst");
-        mMenu._PresentParticles.AddComponent<ParticleEmitter>();
+        sMenu._HatPrefab = hat;
+        sMenu._CardParticles = new GameObject("PfCardBurst");
+        sMenu._CardParticles.AddComponent<ParticleEmitter>();
+        sMenu._PresentParticles = new GameObject("PfPresentBurst");
+        sMenu._PresentParticles.AddComponent<ParticleEmitter>();
         GameObject present = new GameObject("PfLhPresent");
         present.active = false;
         present.AddComponent<LhMagicPresent>();
-        mMenu._Presents = new[] { present };
-        mMenu._DiscDecor = new GameObject("PfDecorDisc");
-        mMenu._CenterMarker = Marker("PfMarker_Center", 0f, 0f);
-        mMenu._PresentStartMarker = Marker("PfMarker_PresentStart", 0f, 3f);
-        mMenu._PresentEndMarker = Marker("PfMarker_PresentEnd", 0f, 0f);
-        mMenu._LongIntroVO = new[] { Clip("VoIntro0"), Clip("VoIntro1"), Clip("VoIntro2"), Clip("VoIntro3") };
-        mMenu._ShortIntroVO = Clip("VoIntroShort");
-        mMenu._HelpVOs = new[] { Clip("VoHelp") };
-        mMenu._MasteredVO = Clip("VoMastered");
-        mMenu._NotMasteredVO = Clip("VoNotMastered");
-        mMenu._AllGamesVO = Clip("VoAllGames");
-        mMenu._SndHatSelect = Clip("SfxHat");
-        mMenu._SndCardSelect = Clip("SfxCard");
-        mMenu._SndPresent = Clip("SfxPresent");
-        mMenu._BackgroundMusic = Clip("MusLearningHouse");
+        sMenu._Presents = new[] { present };
+        sMenu._DiscDecor = new GameObject("PfDecorDisc");
+        sMenu._CenterMarker = Marker("PfMarker_Center", 0f, 0f);
+        sMenu._PresentStartMarker = Marker("PfMarker_PresentStart", 0f, 3f);
+        sMenu._PresentEndMarker = Marker("PfMarker_PresentEnd", 0f, 0f);
+        sMenu._LongIntroVO = new[] { Clip("VoIntro0"), Clip("VoIntro1"), Clip("VoIntro2"), Clip("VoIntro3") };
+        sMenu._ShortIntroVO = Clip("VoIntroShort");
+        sMenu._HelpVOs = new[] { Clip("VoHelp") };
+        sMenu._MasteredVO = Clip("VoMastered");
+        sMenu._NotMasteredVO = Clip("VoNotMastered");
+        sMenu._AllGamesVO = Clip("VoAllGames");
+        sMenu._SndHatSelect = Clip("SfxHat");
+        sMenu._SndCardSelect = Clip("SfxCard");
+        sMenu._SndPresent = Clip("SfxPresent");
+        sMenu._BackgroundMusic = Clip("MusLearningHouse");
 
         // the rewards' objects and the path the reward flies off along
         DecorManager decor = new GameObject("PfDecorManager").AddComponent<DecorManager>();
@@ -112,10 +110,10 @@ public class LearningHouseJobTests : EngineTest
 
         go.active = true;
         ui.active = true;
-        foreach (GameObject card in mCards) card.active = true;
+        foreach (GameObject card in sCards) card.active = true;
     }
 
-    private LhMagicHat MiddleHat()
+    private static LhMagicHat MiddleHat()
     {
         foreach (LhMagicHat hat in Object.FindObjectsOfType(typeof(LhMagicHat)))
         {
@@ -124,55 +122,42 @@ public class LearningHouseJobTests : EngineTest
         return null;
     }
 
-    [Fact]
-    public void LessonPickedFromItsHatAndCardLaunchesItsActivityAndItsMasteryOnReturnGivesAReward()
+    // a new player's first visit: the long intro shows the middle hat's cards at the bunny's tap, then hats and cards
+    // take clicks; the right arrow brings the first activity's hat to the middle, where it is picked (its lesson card
+    // comes in at the bunny's tap), and on round past the last hat to connect the dots, the twelfth activity, whose one
+    // lesson card comes in the middle
+    internal static void PickTheDotsHat()
     {
-        // a new player: the long intro shows the middle hat's cards at the bunny's tap, then hats and cards take clicks
         ProductData.Init();
         LevelLoadingJobTests.StartGame("LearningHouse");
         BuildLevel();
         Assert.True(PlayerLoop.RunUntil(() => LhStatics.pActivityIndex == 1, 100));
-        mMenu.SendMessage("PlayHatTap");
-        Assert.True(PlayerLoop.RunUntil(() => !mMenu.pIntroPlaying, 100));
+        sMenu.SendMessage("PlayHatTap");
+        Assert.True(PlayerLoop.RunUntil(() => !sMenu.pIntroPlaying, 100));
 
-        // the right arrow brings the first activity's hat to the middle, where it is picked; its lesson card comes
-        // in at the bunny's tap
         Play("click 610 220\nwait 60");
         LhMagicHat hat = MiddleHat();
         Assert.Equal(0, hat.pIdx);
         hat.SendMessage("OnMouseUp");
         Assert.Equal(1, LhStatics.pActivityID);
-        mMenu.SendMessage("PlayHatTap");
+        sMenu.SendMessage("PlayHatTap");
 
-        // on round past the last hat to connect the dots, the twelfth activity: its one lesson card comes in the middle
         for (int i = 0; i < 4; i++) Play("wait 60\nclick 610 220");
         PlayerLoop.RunFrames(60);
         hat = MiddleHat();
         Assert.Equal(11, hat.pIdx);
         hat.SendMessage("OnMouseUp");
         Assert.Equal(12, LhStatics.pActivityID);
-        mMenu.SendMessage("PlayHatTap");
+        sMenu.SendMessage("PlayHatTap");
         PlayerLoop.RunFrames(60);
-        Assert.True(Vector3.Distance(mMenu._CardMarkers[1].transform.position, mCards[1].transform.position) <= 0.1f);
-        Assert.Equal(Vector3.one, mCards[1].transform.localScale);
-        Assert.False(mCards[0].active || mCards[2].active);
+    }
 
-        // the card: its lesson's content goes to the activity, whose level loads
-        mCards[1].SendMessage("OnMouseUp");
-        Assert.Equal(12, CmLessonData.pActivityID);
-        Assert.Equal(1, CmLessonData.pLessonID);
-        Assert.Equal("ConnectStarsContent.xml", CmLessonData.pContentFile);
-        Assert.Equal("ConnectStarsContent1to10", CmLessonData.pContentTableName);
-        Assert.Equal("ContentNumbers.unity3d", CmLessonData.pAssetBundleName);
-        Assert.False(CmLessonData.pIsExposure);
-        Assert.True(CmLessonData.pPlayTutorial);
-        Assert.True(CmLessonData.pSetByLessonMenu);
+    // the activity's level once it loads: the stars taken in order master the lesson, and the done box's button goes
+    // back; the Learning House's load restarts the console (the game's statics start afresh, the persistent values
+    // stay, the save slot is read back), and the level comes back with the lesson's card and a reward out of a present
+    private static void PlayTheDotsAndComeBack()
+    {
         Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "DtDots" && !WiiLoadingScreen.pActive, 300));
-
-        // the activity's level: the stars taken in order master the lesson, and the done box's button goes back; the
-        // Learning House's load restarts the console (the game's statics start afresh, the persistent values stay, the
-        // save slot is read back): mastery and the lesson's tutorial are kept, the lesson's card comes back at once,
-        // and the first reward flies out of a present and off along its path
         UiDtDots labels;
         GameObject bar;
         LessonActivitiesJobTests.DotsLevel(out labels, out bar);
@@ -195,17 +180,54 @@ public class LearningHouseJobTests : EngineTest
         Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "LearningHouse", 100));
         BuildLevel();
         Assert.True(PlayerLoop.RunUntil(() => GameObject.Find("DecorReward") != null, 100));
+    }
+
+    // the mastered voice over, the bunny taps the hat again for the present, and the reward flies off along its path
+    private static void TakeThePresent()
+    {
+        PlayerLoop.RunFrames(30);
+        sMenu.SendMessage("PlayHatTap");
+        Assert.True(PlayerLoop.RunUntil(() => GameObject.Find("DecorReward") == null, 300));
+    }
+
+    /// <summary>The lesson on the middle card played and mastered, and its reward taken.</summary>
+    internal static void MasterTheMiddleLesson()
+    {
+        sCards[1].SendMessage("OnMouseUp");
+        PlayTheDotsAndComeBack();
+        TakeThePresent();
+    }
+
+    [Fact]
+    public void LessonPickedFromItsHatAndCardLaunchesItsActivityAndItsMasteryOnReturnGivesAReward()
+    {
+        PickTheDotsHat();
+        Assert.True(Vector3.Distance(sMenu._CardMarkers[1].transform.position, sCards[1].transform.position) <= 0.1f);
+        Assert.Equal(Vector3.one, sCards[1].transform.localScale);
+        Assert.False(sCards[0].active || sCards[2].active);
+
+        // the card: its lesson's content goes to the activity, whose level loads
+        sCards[1].SendMessage("OnMouseUp");
+        Assert.Equal(12, CmLessonData.pActivityID);
+        Assert.Equal(1, CmLessonData.pLessonID);
+        Assert.Equal("ConnectStarsContent.xml", CmLessonData.pContentFile);
+        Assert.Equal("ConnectStarsContent1to10", CmLessonData.pContentTableName);
+        Assert.Equal("ContentNumbers.unity3d", CmLessonData.pAssetBundleName);
+        Assert.False(CmLessonData.pIsExposure);
+        Assert.True(CmLessonData.pPlayTutorial);
+        Assert.True(CmLessonData.pSetByLessonMenu);
+
+        // played and mastered: on return the mastery and the lesson's tutorial are kept, the lesson's card comes back
+        // at once, and the first reward is carried
+        PlayTheDotsAndComeBack();
         Assert.True(MasteryData.IsMastered(12, 1));
         Assert.True(ProductData.TutorialComplete("A12L1"));
         Assert.False(LhStatics.pLaunchedLesson);
         Assert.Equal(1, InventoryData.GetQuantity("DecorSunflower"));
         Assert.Equal(1, PresentData.pInstance.Index);
-        // the mastered voice over, the bunny taps the hat again for the present
-        PlayerLoop.RunFrames(30);
-        Assert.True(Vector3.Distance(mMenu._CardMarkers[1].transform.position, mCards[1].transform.position) <= 0.1f);
-        mMenu.SendMessage("PlayHatTap");
-        Assert.True(PlayerLoop.RunUntil(() => GameObject.Find("DecorReward") == null, 300));
-        Assert.False(mMenu.pIntroPlaying);
+        TakeThePresent();
+        Assert.True(Vector3.Distance(sMenu._CardMarkers[1].transform.position, sCards[1].transform.position) <= 0.1f);
+        Assert.False(sMenu.pIntroPlaying);
         Assert.Empty(PlayerLoop.Exceptions);
     }
 }

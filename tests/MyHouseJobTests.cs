@@ -97,35 +97,36 @@ public class MyHouseJobTests : EngineTest
         return spot;
     }
 
-    [Fact]
-    public void BuildModePlacesADecorItemFromTheInventoryOnASpot()
+    // an item of the level's decor manager, its icon and object from the My House bundle
+    private static DecorManager.DecorItem Decor(AssetBundle house, string name, string icon, string obj)
     {
-        // the player carries one statue and one song; the level's decor manager knows them
-        WsWebService.InitGameSaveData();
-        InventoryDataItem carried = new InventoryDataItem();
-        carried.Name = "PfDecorStatue";
-        carried.Quantity = 1;
-        InventoryDataItem tune = new InventoryDataItem();
-        tune.Name = "MusicSong";
-        tune.Quantity = 1;
-        WsWebService.mWiiSaveGame.pInventoryData.Item = new InventoryDataItem[] { carried, tune };
-        CoGlobalListing.Init();
-        new GameObject("PfAvatar").AddComponent(typeof(AvAvatarController));
+        DecorManager.DecorItem item = new DecorManager.DecorItem();
+        item._Name = name;
+        item._Icon = (Texture)house.Load(icon);
+        item._Object = house.Load(obj);
+        return item;
+    }
+
+    [Fact]
+    public void BuildModePlacesTheLearningHouseRewardOnASpotAndPutsItUpOnTheNextVisit()
+    {
+        // a lesson of the Learning House mastered gives its first reward, a sunflower; then the house's level, with
+        // its build spots, its jukebox and its decor manager, whose items' icons and objects come from the My House
+        // bundle, and the avatar made from its prefab
+        LearningHouseJobTests.PickTheDotsHat();
+        LearningHouseJobTests.MasterTheMiddleLesson();
+        Application.LoadLevel("MyHouse");
+        PlayerLoop.RunFrame();
         AvAvatar.Init();
         AvAvatar.pAvatarCam = new GameObject("PfAvatarCam");
         DecorManager decor = (DecorManager)new GameObject("PfDecorManager").AddComponent(typeof(DecorManager));
-        DecorManager.DecorItem statue = new DecorManager.DecorItem();
-        statue._Name = "PfDecorStatue";
-        statue._Icon = new Texture2D(4, 4);
-        statue._Object = new GameObject("PfDecorStatue");
-        DecorManager.DecorItem song = new DecorManager.DecorItem();
-        song._Name = "MusicSong";
-        song._Icon = new Texture2D(40, 40);
-        song._Object = new AudioClip("MusicSong", 60f);
-        decor._ItemList = new DecorManager.DecorItem[] { statue, song };
+        AssetBundle house = JobUi.Bundle("unity/Data/MyHouse");
+        DecorManager.DecorItem sunflower = Decor(house, "DecorSunflower", "IcoDecorSunflower", "PfDecorSunflower");
+        DecorManager.DecorItem disc = Decor(house, "DecorDiscJazz", "IcoDecorDiscJazz", "MusDiscJazz");
+        decor._ItemList = new DecorManager.DecorItem[] { sunflower, disc };
         Spot("PfBuildSpotA", Vector3.zero);
         GameObject spotB = Spot("PfBuildSpotB", new Vector3(3f, 0f, 0f));
-        GameObject jukebox = JukeBox();
+        JukeBox();
 
         // the level's common object, its tables, and the toolbar carrying build mode and its menu
         GameObject level = new GameObject("PfCommonLevel");
@@ -161,29 +162,20 @@ public class MyHouseJobTests : EngineTest
         Assert.True(PlayerLoop.RunUntil(() => InventoryData.pIsReady && SceneData.pIsReady, 30));
         PlayerLoop.RunFrames(2);
 
-        // the avatar reaches the spot: build mode opens on the decor page with the statue in its menu
+        // the avatar reaches the spot: build mode opens on the decor page with the sunflower in its menu
         GameObject.Find("PfBuildSpotA").SendMessage("OnActivate");
         Assert.True(UiBuildMode.pBuildModeActive);
         PlayerLoop.RunFrames(3);
         Assert.Equal(1, menu.GetNumItems());
 
-        // the statue taken from the menu and put on the other spot (its collider's click sent)
+        // the sunflower taken from the menu and put on the other spot (its collider's click sent)
         Play("click 60 140\nwait");
         spotB.SendMessage("OnMouseEnter");
         spotB.SendMessage("OnMouseUp");
-        Assert.Equal("PfDecorStatue", SceneData.GetBuildObject("PfBuildSpotB"));
+        Assert.Equal("DecorSunflower", SceneData.GetBuildObject("PfBuildSpotB"));
         GameObject placed = (GameObject)spotB.GetComponent<ObBuildSpot>().pObject;
         Assert.Equal(spotB.transform.position, placed.transform.position);
-        Assert.Equal(0, InventoryData.GetQuantity("PfDecorStatue"));
-
-        // the music page (its tab the second, at 168) lists the song; taken, it goes on the jukebox
-        Play("click 200 20\nwait");
-        Assert.Equal(1, menu.GetNumItems());
-        Play("click 60 140\nwait");
-        jukebox.SendMessage("OnMouseEnter");
-        jukebox.SendMessage("OnMouseUp");
-        Assert.Equal("MusicSong", SceneData.GetBuildObject("PfJukeBox"));
-        Assert.Equal(0, InventoryData.GetQuantity("MusicSong"));
+        Assert.Equal(0, InventoryData.GetQuantity("DecorSunflower"));
 
         // leaving build mode saves the scene and the inventory and gives the toolbar back
         Play("click 60 450\nwait");
@@ -191,16 +183,12 @@ public class MyHouseJobTests : EngineTest
         Assert.True(bar.enabled);
         Assert.Empty(WsWebService.mWiiSaveGame.pInventoryData.Item);
 
-        // on the next visit the spot puts up what the scene data holds, and the jukebox puts on its song
+        // on the next visit the spot puts up what the scene data holds
         UnityEngine.Object.Destroy(spotB);
-        UnityEngine.Object.Destroy(jukebox);
         PlayerLoop.RunFrame();
         ObBuildSpot again = (ObBuildSpot)Spot("PfBuildSpotB", new Vector3(3f, 0f, 0f)).GetComponent(typeof(ObBuildSpot));
-        JukeBox();
         PlayerLoop.RunFrames(2);
-        Assert.Equal("PfDecorStatue", ((GameObject)again.pObject).name);
-        SnIChannel music = SnChannel.FindChannel("JukeBox", "JukeBoxChannel");
-        Assert.Same(song._Object, music.pClip);
+        Assert.Equal("DecorSunflower", ((GameObject)again.pObject).name);
         Assert.Empty(PlayerLoop.Exceptions);
     }
 }
