@@ -60,7 +60,10 @@ public static class Program
         frameUpdate._WindowRect = new Rect(120f, 140f, 400f, 200f);
         frameUpdate._Banner = blank;
 
-        go.AddComponent<UiStartup>()._SplashTime = 2f;
+        // the splash interface is off in the level: ProductStartup turns it on for a fresh start, not after a restart
+        UiStartup splash = go.AddComponent<UiStartup>();
+        splash._SplashTime = 2f;
+        splash.enabled = false;
         go.AddComponent<ProductStartup>();
         go.active = true;
 

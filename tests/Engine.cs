@@ -83,6 +83,15 @@ public abstract class EngineTest : IDisposable
         }
     }
 
+    /// <summary>The console restarting the game, as Application.Execute asks: a fresh engine and the game's statics
+    /// afresh, the console's storage and the persistent values kept, and the start run again.</summary>
+    protected static void Restart()
+    {
+        PlayerLoop.Reset();
+        FreshStatics();
+        Program.CreateStartupObject();
+    }
+
     /// <summary>Feeds the input script and runs the frames it covers.</summary>
     protected static void Play(string script)
     {

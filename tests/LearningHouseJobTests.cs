@@ -1,4 +1,3 @@
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 using static JobUi;
@@ -8,15 +7,10 @@ using static JobUi;
 // manager and the decor's spline; activities, lessons and rewards from data/ (TbLearningActivities.xml and
 // TbLGLessons.xml in RS_CONTENT, RS_DATA/TbRewards.xml). Stand-in physics and animation send nothing, so the clicks
 // on hats and cards (OnMouseUp) and the bunny's hat tap (its Play animation at 1.33 s) are sent here.
-public class LearningHouseJobTests : EngineTest
+public class LearningHouseJobTests : StartupTest
 {
     private static LhLessonMenu sMenu;
     private static GameObject[] sCards;
-
-    public LearningHouseJobTests()
-    {
-        WsWebService.InitGameSaveData();
-    }
 
     private static GameObject Marker(string inName, float inX, float inY)
     {
@@ -103,7 +97,10 @@ public class LearningHouseJobTests : EngineTest
         sunflower._Name = "DecorSunflower";
         sunflower._Object = new GameObject("PfDecorSunflower");
         sunflower._Sound = Clip("VoSunflower");
-        decor._ItemList = new[] { sunflower };
+        DecorManager.DecorItem disc = new DecorManager.DecorItem();
+        disc._Name = "DecorDiscJazz";
+        disc._Sound = Clip("VoDiscJazz");
+        decor._ItemList = new[] { sunflower, disc };
         GameObject spline = new GameObject("PfLhDecorSpline");
         Marker("PfLhDecorSpline0", 0f, 0f).transform.parent = spline.transform;
         Marker("PfLhDecorSpline1", 3f, -3f).transform.parent = spline.transform;
@@ -128,9 +125,16 @@ public class LearningHouseJobTests : EngineTest
     // lesson card comes in the middle
     internal static void PickTheDotsHat()
     {
-        ProductData.Init();
-        LevelLoadingJobTests.StartGame("LearningHouse");
-        BuildLevel();
+        // the player of the first slot goes to the Learning House, whose load restarts the console
+        StartGame();
+        Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "GameMenu", 300));
+        LoadSlot(1, false);
+        WiiFrameUpdate.pGameMode = GameMode.Story;
+        // the menu's start takes the loading screen down
+        RsResourceManager.DestroyLoadScreen();
+        Assert.True(PlayerLoop.RunUntil(() => !WiiLoadingScreen.pActive, 300));
+        RsResourceManager.LoadLevel("LearningHouse");
+        ComeBackAfterTheRestart();
         Assert.True(PlayerLoop.RunUntil(() => LhStatics.pActivityIndex == 1, 100));
         sMenu.SendMessage("PlayHatTap");
         Assert.True(PlayerLoop.RunUntil(() => !sMenu.pIntroPlaying, 100));
@@ -157,7 +161,7 @@ public class LearningHouseJobTests : EngineTest
     // stay, the save slot is read back), and the level comes back with the lesson's card and a reward out of a present
     private static void PlayTheDotsAndComeBack()
     {
-        Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "DtDots" && !WiiLoadingScreen.pActive, 300));
+        Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "DtDots", 300));
         UiDtDots labels;
         GameObject bar;
         LessonActivitiesJobTests.DotsLevel(out labels, out bar);
@@ -170,16 +174,17 @@ public class LearningHouseJobTests : EngineTest
         }
         Assert.True(PlayerLoop.RunUntil(() => LessonActivitiesJobTests.Shown(bar, typeof(UiXsDoneDB)), 2000));
         Play("click 400 425");
-        Assert.True(PlayerLoop.RunUntil(() => Application.Executed.Count > 0, 100));
-        byte[] slot = WsWebService.SaveGameSaveData();
-        PlayerLoop.Reset();
-        typeof(EngineTest).GetMethod("FreshStatics", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
-        Assert.True(WsWebService.LoadGameSaveData(slot));
-        LevelLoadingJobTests.StartGame("Startup");
-        Assert.True(RsResourceManager.ProcessReset());
-        Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "LearningHouse", 100));
-        BuildLevel();
+        ComeBackAfterTheRestart();
         Assert.True(PlayerLoop.RunUntil(() => GameObject.Find("DecorReward") != null, 100));
+    }
+
+    // the load of the Learning House restarts the console: the start reloads the player's slot and loads the level
+    private static void ComeBackAfterTheRestart()
+    {
+        Assert.True(PlayerLoop.RunUntil(() => Application.Executed.Count > 0, 100));
+        Restart();
+        Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "LearningHouse", 300));
+        BuildLevel();
     }
 
     // the mastered voice over, the bunny taps the hat again for the present, and the reward flies off along its path
@@ -228,6 +233,12 @@ public class LearningHouseJobTests : EngineTest
         TakeThePresent();
         Assert.True(Vector3.Distance(sMenu._CardMarkers[1].transform.position, sCards[1].transform.position) <= 0.1f);
         Assert.False(sMenu.pIntroPlaying);
+
+        // the game saved the mastery in the player's slot: read back from the console's storage, the slot holds it
+        Assert.True(PlayerLoop.RunUntil(() => WiiFrameUpdate.pLastSaveComplete, 60));
+        LoadSlot(1, true);
+        MasteryData.Init();
+        Assert.True(MasteryData.IsMastered(12, 1));
         Assert.Empty(PlayerLoop.Exceptions);
     }
 }

@@ -108,15 +108,18 @@ public class MyHouseJobTests : EngineTest
     }
 
     [Fact]
-    public void BuildModePlacesTheLearningHouseRewardOnASpotAndPutsItUpOnTheNextVisit()
+    public void BuildModePlacesTheLearningHouseRewardsOnASpotAndTheJukeBoxAndPutsThemUpOnTheNextVisit()
     {
-        // a lesson of the Learning House mastered gives its first reward, a sunflower; then the house's level, with
-        // its build spots, its jukebox and its decor manager, whose items' icons and objects come from the My House
-        // bundle, and the avatar made from its prefab
+        // a lesson of the Learning House mastered gives its first reward, a sunflower, and mastered again the next, a
+        // jazz disc; then the house's level, with its build spots, its jukebox and its decor manager, whose items'
+        // icons and objects come from the My House bundle, and the avatar made from its prefab, as the neighborhood the
+        // player comes through makes it
         LearningHouseJobTests.PickTheDotsHat();
         LearningHouseJobTests.MasterTheMiddleLesson();
-        Application.LoadLevel("MyHouse");
-        PlayerLoop.RunFrame();
+        LearningHouseJobTests.MasterTheMiddleLesson();
+        Assert.Equal(1, InventoryData.GetQuantity("DecorDiscJazz"));
+        RsResourceManager.LoadLevel("MyHouse");
+        Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "MyHouse", 300));
         AvAvatar.Init();
         AvAvatar.pAvatarCam = new GameObject("PfAvatarCam");
         DecorManager decor = (DecorManager)new GameObject("PfDecorManager").AddComponent(typeof(DecorManager));
@@ -126,7 +129,7 @@ public class MyHouseJobTests : EngineTest
         decor._ItemList = new DecorManager.DecorItem[] { sunflower, disc };
         Spot("PfBuildSpotA", Vector3.zero);
         GameObject spotB = Spot("PfBuildSpotB", new Vector3(3f, 0f, 0f));
-        JukeBox();
+        GameObject jukebox = JukeBox();
 
         // the level's common object, its tables, and the toolbar carrying build mode and its menu
         GameObject level = new GameObject("PfCommonLevel");
@@ -177,18 +180,30 @@ public class MyHouseJobTests : EngineTest
         Assert.Equal(spotB.transform.position, placed.transform.position);
         Assert.Equal(0, InventoryData.GetQuantity("DecorSunflower"));
 
+        // the music page (its tab the second, at 168) lists the disc; taken, it goes on the jukebox
+        Play("click 200 20\nwait");
+        Assert.Equal(1, menu.GetNumItems());
+        Play("click 60 140\nwait");
+        jukebox.SendMessage("OnMouseEnter");
+        jukebox.SendMessage("OnMouseUp");
+        Assert.Equal("DecorDiscJazz", SceneData.GetBuildObject("PfJukeBox"));
+        Assert.Equal(0, InventoryData.GetQuantity("DecorDiscJazz"));
+
         // leaving build mode saves the scene and the inventory and gives the toolbar back
         Play("click 60 450\nwait");
         Assert.False(UiBuildMode.pBuildModeActive);
         Assert.True(bar.enabled);
         Assert.Empty(WsWebService.mWiiSaveGame.pInventoryData.Item);
 
-        // on the next visit the spot puts up what the scene data holds
+        // on the next visit the spot puts up what the scene data holds, and the jukebox puts on its disc
         UnityEngine.Object.Destroy(spotB);
+        UnityEngine.Object.Destroy(jukebox);
         PlayerLoop.RunFrame();
         ObBuildSpot again = (ObBuildSpot)Spot("PfBuildSpotB", new Vector3(3f, 0f, 0f)).GetComponent(typeof(ObBuildSpot));
+        JukeBox();
         PlayerLoop.RunFrames(2);
         Assert.Equal("DecorSunflower", ((GameObject)again.pObject).name);
+        Assert.Same(disc._Object, SnChannel.FindChannel("JukeBox", "JukeBoxChannel").pClip);
         Assert.Empty(PlayerLoop.Exceptions);
     }
 }
