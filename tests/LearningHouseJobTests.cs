@@ -130,9 +130,7 @@ public class LearningHouseJobTests : StartupTest
         Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "GameMenu", 300));
         LoadSlot(1, false);
         WiiFrameUpdate.pGameMode = GameMode.Story;
-        // the menu's start takes the loading screen down
-        RsResourceManager.DestroyLoadScreen();
-        Assert.True(PlayerLoop.RunUntil(() => !WiiLoadingScreen.pActive, 300));
+        LevelStarted();
         RsResourceManager.LoadLevel("LearningHouse");
         ComeBackAfterTheRestart();
         Assert.True(PlayerLoop.RunUntil(() => LhStatics.pActivityIndex == 1, 100));

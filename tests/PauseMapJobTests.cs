@@ -5,15 +5,13 @@ using Xunit;
 // the avatar and whose map travels to another level, where the world takes clicks again.
 public class PauseMapJobTests : StartupTest
 {
-    // from the level shown to another, its start taking the loading screen down as a level's start does
+    // from the level shown to another, which starts
     private static void GoToLevel(string inLevel)
     {
-        RsResourceManager.DestroyLoadScreen();
-        Assert.True(PlayerLoop.RunUntil(() => !WiiLoadingScreen.pActive, 300));
+        LevelStarted();
         RsResourceManager.LoadLevel(inLevel);
         Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == inLevel, 300));
-        RsResourceManager.DestroyLoadScreen();
-        Assert.True(PlayerLoop.RunUntil(() => !WiiLoadingScreen.pActive, 300));
+        LevelStarted();
     }
 
     [Fact]

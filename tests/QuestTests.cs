@@ -83,6 +83,14 @@ public class QuestTests : EngineTest
         AvAvatar.pState = AvAvatarState.IDLE;
     }
 
+    // the pointer over Frank and the click released there (stand-in picking sends nothing)
+    private void ClickFrank()
+    {
+        ObClickable clickable = mFrank.gameObject.GetComponent<ObClickable>();
+        clickable.OnMouseEnter();
+        clickable.OnMouseUp();
+    }
+
     private Task CurrentTask()
     {
         return TaskManager.pInstance.pTaskList.First.Value;
@@ -96,8 +104,7 @@ public class QuestTests : EngineTest
         Assert.Equal(101u, CurrentTask().mTaskID);
 
         // the player clicks Frank: the avatar walks to him, and meeting him completes the first step
-        mFrank.gameObject.GetComponent<ObClickable>().OnMouseEnter();
-        mFrank.gameObject.GetComponent<ObClickable>().OnMouseUp();
+        ClickFrank();
         Assert.True(PlayerLoop.RunUntil(() => EngagementMgr.pEngagementMgr.GetMode() == EngagementMode.NORMAL, 200));
         Assert.True(PlayerLoop.RunUntil(() => TaskManager.pInstance.pCurrQuestStep == 1, 30));
         Assert.True(ProductData.TaskComplete(101));
@@ -130,8 +137,7 @@ public class QuestTests : EngineTest
 
         // the player hands Frank the star: he thanks for it, and the step and the quest end
         Assert.True(PlayerLoop.RunUntil(() => CoMessageSystem.pCurrentMessage == null, 300));
-        mFrank.gameObject.GetComponent<ObClickable>().OnMouseEnter();
-        mFrank.gameObject.GetComponent<ObClickable>().OnMouseUp();
+        ClickFrank();
         Assert.True(PlayerLoop.RunUntil(() => MiniGameJobTests.LastClip("VO_Pool") == "DlgFranStarThanks", 300));
         Assert.True(InventoryData.FindItem("PfItemGoldStar") < 0);
         Assert.True(PlayerLoop.RunUntil(() => AvAvatarStatus.pExperience == 1, 300));
@@ -157,8 +163,7 @@ public class QuestTests : EngineTest
         // the talks over, the avatar and the world take input again: the player clicks Frank, whom the second
         // quest's first step is to meet
         Assert.True(PlayerLoop.RunUntil(() => EngagementMgr.pEngagementMgr.GetMode() == EngagementMode.NONE, 300));
-        mFrank.gameObject.GetComponent<ObClickable>().OnMouseEnter();
-        mFrank.gameObject.GetComponent<ObClickable>().OnMouseUp();
+        ClickFrank();
         Assert.True(PlayerLoop.RunUntil(() => TaskManager.pInstance.pCurrQuestStep == 1, 300));
         Assert.Equal(202u, CurrentTask().mTaskID);
 

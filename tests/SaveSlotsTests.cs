@@ -23,6 +23,13 @@ public abstract class StartupTest : EngineTest
         Assert.Equal(WiiState.READY, WiiFrameUpdate.pWiiState);
     }
 
+    /// <summary>The level shown starts: its start takes the loading screen down, as a level's start does.</summary>
+    protected static void LevelStarted()
+    {
+        RsResourceManager.DestroyLoadScreen();
+        Assert.True(PlayerLoop.RunUntil(() => !WiiLoadingScreen.pActive, 300));
+    }
+
     protected string Slot(int inSlot)
     {
         return Path.Combine(mSaveFolder, "S" + inSlot + "data.bin");
