@@ -49,20 +49,10 @@ public class BackpackJobTests : EngineTest
         engagement.GetDefaultDialogs();
 
         // the backpack on the level's interface object, closed
-        UiItemInfo quantity = JobUi.Item("QuantityTemplate", UiItemType.TEXT, 0, 0, 64, 20);
-        quantity._Skin = new GUISkin();
-        quantity._NotInteractive = true;
-        UiBackpack backpack = JobUi.Add<UiBackpack>("PfUiToolbar",
-            JobUi.Button("BtnBpClose", 560, 20), JobUi.Button("BtnBpDecor", 20, 80), JobUi.Button("BtnBpGift", 20, 140),
-            JobUi.Button("BtnBpMusic", 20, 200), JobUi.Button("BtnBpHelp", 20, 260),
-            quantity);
-        UiBackpackMenu menu = (UiBackpackMenu)backpack.gameObject.AddComponent(typeof(UiBackpackMenu));
-        menu._ParentInterfaceName = "UiBackpack";
-        menu._ScrollPrevBtnName = "";
-        menu._ScrollNextBtnName = "";
-        menu._MenuRect = new Rect(150, 80, 384, 256);
-        menu._ItemRect = new Rect(0, 0, 64, 64);
-        menu._NumRowOrCol = 6;
+        GameObject toolbar = new GameObject("PfUiToolbar");
+        toolbar.active = false;
+        UiBackpackMenu menu = JobUi.Backpack(toolbar);
+        UiBackpack backpack = (UiBackpack)toolbar.GetComponent(typeof(UiBackpack));
         JobUi.Wake(backpack, false);
         PlayerLoop.RunFrame();
 

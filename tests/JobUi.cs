@@ -36,6 +36,30 @@ public static class JobUi
         return ui;
     }
 
+    /// <summary>The backpack (UiBackpack, its page buttons, UiBackpackMenu) added, switched off, to the level's interface
+    /// object before it wakes.</summary>
+    public static UiBackpackMenu Backpack(GameObject go)
+    {
+        UiItemInfo quantity = Item("QuantityTemplate", UiItemType.TEXT, 0, 0, 64, 20);
+        quantity._Skin = new GUISkin();
+        quantity._NotInteractive = true;
+        UiBackpack backpack = go.AddComponent<UiBackpack>();
+        backpack._ItemInfo = new[]
+        {
+            Button("BtnBpClose", 560, 20), Button("BtnBpDecor", 20, 80), Button("BtnBpGift", 20, 140),
+            Button("BtnBpMusic", 20, 200), Button("BtnBpHelp", 20, 260), quantity,
+        };
+        backpack.enabled = false;
+        UiBackpackMenu menu = go.AddComponent<UiBackpackMenu>();
+        menu._ParentInterfaceName = "UiBackpack";
+        menu._ScrollPrevBtnName = "";
+        menu._ScrollNextBtnName = "";
+        menu._MenuRect = new Rect(150, 80, 384, 256);
+        menu._ItemRect = new Rect(0, 0, 64, 64);
+        menu._NumRowOrCol = 6;
+        return menu;
+    }
+
     /// <summary>A placeholder clip with its name and no length (a sound of it is done on the next frame).</summary>
     public static AudioClip Clip(string name)
     {

@@ -11,6 +11,7 @@ public class LearningHouseJobTests : StartupTest
 {
     private static LhLessonMenu sMenu;
     private static GameObject[] sCards;
+    private static UiBackpackMenu sBackpack;
 
     private static GameObject Marker(string inName, float inX, float inY)
     {
@@ -33,7 +34,10 @@ public class LearningHouseJobTests : StartupTest
         {
             Button("BackBtn", 10, 430), Button("HelpBtn", 590, 430), Button("HatScrollLt", 10, 200),
             Button("HatScrollRt", 590, 200), Button("CardScrollLt", 10, 330), Button("CardScrollRt", 590, 330),
+            Button("InventoryBtn", 300, 430),
         };
+        sBackpack = Backpack(ui);
+        Wake(Add<UiCursorManager>("PfUiCursorManager", Item("Loading", UiItemType.ITEM, 0, 0, 64, 64)), true);
 
         GameObject go = new GameObject("PfLearningHouse");
         go.active = false;
@@ -231,6 +235,15 @@ public class LearningHouseJobTests : StartupTest
         TakeThePresent();
         Assert.True(Vector3.Distance(sMenu._CardMarkers[1].transform.position, sCards[1].transform.position) <= 0.1f);
         Assert.False(sMenu.pIntroPlaying);
+
+        // the inventory button opens the backpack on its decor page, which shows the reward; its close button gives the
+        // clicks back to the Learning House, whose hat arrow turns the hats again
+        int middle = MiddleHat().pIdx;
+        Play("click 320 450\nwait 2");
+        Assert.Equal(1, sBackpack.GetNumItems());
+        Assert.Equal("DecorSunflower", ((InventoryItemData)sBackpack.FindItemAt(0).GetUserData())._PrefabFullName);
+        Play("click 610 40\nwait 2\nclick 610 220\nwait 60");
+        Assert.NotEqual(middle, MiddleHat().pIdx);
 
         // the game saved the mastery in the player's slot: read back from the console's storage, the slot holds it
         Assert.True(PlayerLoop.RunUntil(() => WiiFrameUpdate.pLastSaveComplete, 60));

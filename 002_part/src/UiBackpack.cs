@@ -82,7 +82,13 @@ public class UiBackpack : UiInterface
 
 			enabled = false;
 
+			// Input goes back to the interface that opened the backpack: the level's toolbar, or in the
+			// Learning House its own interface.
 			UiInterface toolbar = (UiInterface)GetComponent("UiToolbar");
+			if (toolbar == null)
+			{
+				toolbar = (UiInterface)GetComponent("UiLearningHouse");
+			}
 			toolbar.enabled = true;
 			AvAvatar.pState = AvAvatarState.IDLE;
 			ObClickable.pGlobalActive = true;
