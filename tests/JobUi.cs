@@ -69,12 +69,13 @@ public static class JobUi
     }
 
     /// <summary>The level's NPC manager added to the object, holding the greeting, thank-you and refuse clips of the
-    /// NPCs whose lines the global listing names with the prefixes (e.g. "DlgFran").</summary>
+    /// NPCs whose lines the global listing names with the prefixes (e.g. "DlgFran"), each a spoken line of 10 frames.</summary>
     public static NPCManager NpcSpeech(GameObject go, params string[] prefixes)
     {
         NPCManager npcs = go.AddComponent<NPCManager>();
         npcs._NPCInfo = new NPCManager.Info[0];
-        npcs._NPCAudio = prefixes.SelectMany(p => new[] { Clip(p + "Greet"), Clip(p + "ThankYou"), Clip(p + "Refuse") }).ToArray();
+        npcs._NPCAudio = prefixes.SelectMany(p => new[] { p + "Greet", p + "ThankYou", p + "Refuse" })
+            .Select(n => new AudioClip(n, 10 * PlayerLoop.FrameStep)).ToArray();
         return npcs;
     }
 

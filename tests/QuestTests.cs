@@ -54,6 +54,13 @@ public class QuestTests : EngineTest
         count._Visible = false;
         UiToolbar toolbar = JobUi.Add<UiToolbar>("PfUiToolbar", countBkg, count);
         toolbar.transform.parent = level.transform;
+        // its backpack, with the star's icon from the decor manager and the cursor manager's loading item
+        JobUi.Backpack(toolbar.gameObject);
+        DecorManager.DecorItem star = new DecorManager.DecorItem();
+        star._Name = "PfItemGoldStar";
+        star._Icon = JobUi.Tex("IcoGoldStar");
+        new GameObject("PfDecorManager").AddComponent<DecorManager>()._ItemList = new[] { star };
+        JobUi.Wake(JobUi.Add<UiCursorManager>("PfUiCursorManager", JobUi.Item("Loading", UiItemType.ITEM, 0, 0, 64, 64)), true);
         JobUi.Wake(toolbar, true);
         // Frank's group of things to catch, hidden until its quest step
         GameObject group = new GameObject("GrpFranCatch");
@@ -69,8 +76,9 @@ public class QuestTests : EngineTest
         level.AddComponent<CoMessageSystem>();
         new GameObject("PfEngagementMgr").AddComponent<EngagementMgr>();
 
+        // Frank, near where the player comes back from Hops's game
         GameObject frank = new GameObject("PfFranK");
-        frank.transform.position = new Vector3(20f, 0f, 0f);
+        frank.transform.position = new Vector3(3f, 0f, -7f);
         frank.AddComponent<ObClickable>();
         mFrank = frank.AddComponent<NPCAvatar>();
         mFrank._Name = FRANK;
@@ -125,19 +133,23 @@ public class QuestTests : EngineTest
         PlayerLoop.RunFrame();
         Assert.True(CurrentTask().pCompleted);
 
-        // the game left, the step ends: the third step's offer comes from Frank, far off, as a message, and gives
-        // the star it asks for
+        // the game left, the step ends: Frank, near the player, offers the third step in person and gives the star it
+        // asks for; the talk waits for it, and the toolbar's backpack opens on its gift page
         Assert.True(PlayerLoop.RunUntil(() => db._Visible && MiniGameJobTests.LastClip("VO_Pool") == "DlgHopsKHidePlayAgain", 120));
         MiniGameJobTests.Click(db.FindItem("NoBtn"));
         Assert.True(PlayerLoop.RunUntil(() => TaskManager.pInstance.pCurrQuestStep == 2, 10));
         Assert.Equal(103u, CurrentTask().mTaskID);
-        Assert.Equal("DlgFranStarOffer", CoMessageSystem.pCurrentMessage.mDialog.name);
+        Assert.True(PlayerLoop.RunUntil(() => MiniGameJobTests.LastClip("VO_Pool") == "DlgFranStarOffer", 30));
+        UiBackpack backpack = AvAvatar.pToolbar.GetComponent<UiBackpack>();
+        Assert.True(PlayerLoop.RunUntil(() => backpack.enabled, 100));
         Assert.True(InventoryData.FindItem("PfItemGoldStar") >= 0);
         Assert.Equal(0, AvAvatarStatus.pExperience);
 
         // the player hands Frank the star: he thanks for it, and the step and the quest end
-        Assert.True(PlayerLoop.RunUntil(() => CoMessageSystem.pCurrentMessage == null, 300));
-        ClickFrank();
+        UiBackpackMenu menu = backpack.GetComponent<UiBackpackMenu>();
+        PlayerLoop.RunFrames(2);
+        Rect at = menu.GetMenuItemRect(0);
+        Play("click " + (int)(at.x + at.width / 2) + " " + (int)(at.y + at.height / 2));
         Assert.True(PlayerLoop.RunUntil(() => MiniGameJobTests.LastClip("VO_Pool") == "DlgFranStarThanks", 300));
         Assert.True(InventoryData.FindItem("PfItemGoldStar") < 0);
         Assert.True(PlayerLoop.RunUntil(() => AvAvatarStatus.pExperience == 1, 300));

@@ -920,10 +920,19 @@ public class EngagementMgr: MonoBehaviour
 		else if (!mbNpcIsObjectOfDeliveryTask)
 		{
 			EndEngagement();
+			return;
 		}
 		else
 		{
 			Debug.Log( "@@@@ Engagement not ended, mbNpcIsObjectOfDeliveryTask is set: " + mbNpcIsObjectOfDeliveryTask);
+		}
+		// The talk waits for a gift: the toolbar's backpack opens on its gift page, where the item is
+		// handed to the NPC, and its close button ends the talk.
+		if (AvAvatar.pToolbar != null)
+		{
+			UiBackpack backpack = (UiBackpack)AvAvatar.pToolbar.GetComponent("UiBackpack");
+			backpack.pDeliveryMode = true;
+			backpack.enabled = true;
 		}
 
 	}

@@ -17,12 +17,15 @@ public enum SnEventType : uint
     ENTER = STARTED,
 
     /// <summary>
-    /// A clip was cut off: another clip took its channel before it ended.
+    /// A clip was cut off: another clip took its channel before it ended. EngagementMgr reads it as
+    /// the stop of an NPC's line (CHANNEL_ACTION_STOP), apart from a line that played out
+    /// (CHANNEL_ACTION_COMPLETE).
     /// </summary>
     INTERRUPTED = 2,
     INTERRUPT = INTERRUPTED,
     CHAN_INTERRUPT = INTERRUPTED,
     ABORTED = INTERRUPTED,
+    CHANNEL_ACTION_STOP = INTERRUPTED,
 
     /// <summary>
     /// A clip has played to its end (each clip of a queue in turn).
@@ -41,7 +44,6 @@ public enum SnEventType : uint
     Stopped = STOPPED,
     MANUALLY_STOPPED = STOPPED,
     CHAN_STOP = STOPPED,
-    CHANNEL_ACTION_STOP = STOPPED,
     PlaybackStopped = STOPPED,
     COMPLETE = STOPPED,
     Completed = STOPPED,
