@@ -41,21 +41,20 @@ public class AvatarCreatorJobTests : StartupTest
             AvPartAssets.GetPartData(n)._Variations.Count(v => v.pGeometry != null && v.pGeometry.All(g => g._Prefab != null))));
         Assert.All(AvPart.mSharedStyleNames, n => Assert.Equal(2, AvPartAssets.GetSharedStyle(n)._Styles.Length));
 
-        // the AvatarCreator level
-        GameObject avatar = new GameObject(AvAvatar.AVATAR_NAME);
-        AvAvatarProperties props = (AvAvatarProperties)avatar.AddComponent(typeof(AvAvatarProperties));
+        // the AvatarCreator level: it edits the player's avatar
         GameObject creatorObj = new GameObject("PfAvatarCreator");
         creatorObj.active = false;
         AvAvatarCreator creator = (AvAvatarCreator)creatorObj.AddComponent(typeof(AvAvatarCreator));
         creator._AvatarStartMarker = new GameObject("PfAvatarStartMarker").transform;
         creatorObj.active = true;
+        GameObject avatar = AvAvatar.pObject;
         UiAVCreator ui = JobUi.Add<UiAVCreator>("PfUiAVCreator",
             JobUi.Button("BtnAmHair", 20, 20), JobUi.Button("BtnAmStyle", 20, 80), JobUi.Button("BtnAmHat", 20, 140),
-            JobUi.Button("BtnAmTop", 20, 200), JobUi.Button("BtnAmSkin", 20, 260), JobUi.Button("BackBtn", 20, 420));
+            JobUi.Button("BtnAmLegs", 20, 200), JobUi.Button("BtnAmSkin", 20, 260), JobUi.Button("BackBtn", 20, 420));
         Menu<UiAVMenuHair>(ui.gameObject, "BtnAmHair", new Rect(400, 50, 200, 100));
         UiAVMenuStyle styles = Menu<UiAVMenuStyle>(ui.gameObject, "BtnAmStyle", new Rect(400, 250, 200, 100));
         Menu<UiAVMenuHats>(ui.gameObject, "BtnAmHat", new Rect(150, 50, 200, 100));
-        Menu<UiAVMenuTops>(ui.gameObject, "BtnAmTop", new Rect(150, 150, 200, 100));
+        Menu<UiAVMenuLegs>(ui.gameObject, "BtnAmLegs", new Rect(150, 150, 200, 100));
         Menu<UiAVMenuSkin>(ui.gameObject, "BtnAmSkin", new Rect(150, 250, 200, 100));
         JobUi.Wake(ui, true);
         PlayerLoop.RunFrames(2);
@@ -69,13 +68,13 @@ public class AvatarCreatorJobTests : StartupTest
         Assert.Equal(2, styles.GetNumItems());
         Assert.Equal("HairBlack", avatar.transform.Find("Hair").renderer.material.mainTexture.name);
 
-        // the second hat, the second top and the second (dark) skin, then back
+        // the second hat, the second legs (with the root joint) and the second (dark) skin, then back
         Play("click 70 160\nwait\nclick 300 100\nwait");
         Assert.NotNull(avatar.transform.Find("Hat"));
         Play("click 70 220\nwait\nclick 300 200\nwait");
-        Assert.NotNull(avatar.transform.Find("Top"));
+        Assert.NotNull(avatar.transform.Find("Legs/Root_J"));
         Play("click 70 280\nwait\nclick 300 300\nwait");
-        Assert.Equal("SkinDark", props._DefaultSkin.name);
+        Assert.Equal("SkinDark", avatar.GetComponent<AvAvatarProperties>()._DefaultSkin.name);
         Play("click 70 440\nwait");
         Assert.Equal("CutScene_Opening", creator._ExitToScene);
 
@@ -86,7 +85,7 @@ public class AvatarCreatorJobTests : StartupTest
         Assert.Equal(new[] { "AvParts.unity3d/PfHair02" }, SavedPart("Hair").Geometries);
         Assert.Equal(new[] { "AvParts.unity3d/HairBlack" }, SavedPart("Hair").Textures);
         Assert.Equal(new[] { "AvParts.unity3d/PfHat02" }, SavedPart("Hat").Geometries);
-        Assert.Equal(new[] { "AvParts.unity3d/PfTop02" }, SavedPart("Top").Geometries);
+        Assert.Equal(new[] { "AvParts.unity3d/PfLegs02" }, SavedPart("Legs").Geometries);
         Assert.Equal(new[] { "AvParts.unity3d/SkinDark" }, SavedPart("Skin").Textures);
         Assert.Empty(PlayerLoop.Exceptions);
     }

@@ -36,6 +36,13 @@ public class CutSceneJobTests : EngineTest
         return key;
     }
 
+    private static CsCutSceneTime AnimKey(float inTime, string inName)
+    {
+        CsCutSceneTime key = Key(inTime, CsCutSceneAction.ON);
+        key._Animation._Name = inName;
+        return key;
+    }
+
     [Fact]
     public void CutScenePlaysItsActorsToTheEndAndLoadsTheNextLevel()
     {
@@ -52,9 +59,10 @@ public class CutSceneJobTests : EngineTest
         GameObject lamp = new GameObject("PfCsLamp");
         lamp.AddComponent<Light>().intensity = 0f;
         SceneListener listener = new GameObject("PfCsListener").AddComponent<SceneListener>();
+        AvAvatar.Init();
 
         // the boat sails from 0 to 10 in two seconds; the scene camera is on for the first second; the lamp
-        // brightens over the whole scene (found by name)
+        // brightens over the whole scene (found by name); the avatar (found by name) waves, then cheers after a second
         CsCutSceneActor sail = new CsCutSceneActor();
         sail._Actor = boat;
         sail._Times = new[] { MoveKey(0f, Vector3.zero), MoveKey(2f, new Vector3(10f, 0f, 0f)) };
@@ -70,11 +78,14 @@ public class CutSceneJobTests : EngineTest
         bright._LightSettings._UseIntensity = true;
         bright._LightSettings._Intensity = 1f;
         light._Times = new[] { dark, bright };
+        CsCutSceneActor avatar = new CsCutSceneActor();
+        avatar._ActorName = AvAvatar.AVATAR_NAME;
+        avatar._Times = new[] { AnimKey(0f, "Wave"), AnimKey(1f, "Cheer") };
 
         GameObject go = new GameObject("PfCutSceneIntro");
         go.active = false;
         CsCutScene scene = go.AddComponent<CsCutScene>();
-        scene._Actors = new[] { sail, cam, light };
+        scene._Actors = new[] { sail, cam, light, avatar };
         scene._MessageObject = listener.gameObject;
         scene._OldCamera = oldCam;
         scene._NextLevelName = "Beach";
@@ -85,9 +96,11 @@ public class CutSceneJobTests : EngineTest
         Assert.Equal("START PfCutSceneIntro", listener.mHeard[0]);
         Assert.True(sceneCam.active);
         Assert.False(oldCam.active);
+        Assert.True(AvAvatar.pAnimation.IsPlaying("Wave"));
 
-        // half way: the boat half way, the lamp half lit, the scene camera off again
+        // half way: the boat half way, the lamp half lit, the scene camera off again, the avatar cheering
         PlayerLoop.RunUntil(() => scene._CurTime >= 1.05f, 60);
+        Assert.True(AvAvatar.pAnimation.IsPlaying("Cheer"));
         Assert.InRange(boat.transform.position.x, 4.5f, 6f);
         Assert.InRange(lamp.light.intensity, 0.45f, 0.6f);
         Assert.False(sceneCam.active);
@@ -97,8 +110,8 @@ public class CutSceneJobTests : EngineTest
         Assert.True(PlayerLoop.RunUntil(() => !go.active, 100));
         Assert.Equal(10f, boat.transform.position.x, 3);
         Assert.Equal(1f, lamp.light.intensity, 3);
-        Assert.Equal(new[] { "START PfCutSceneIntro", "ACTOR_END PfCsCamera", "ACTOR_END PfCsBoat", "ACTOR_END PfCsLamp", "END PfCutSceneIntro" },
-                     listener.mHeard.ToArray());
+        Assert.Equal(new[] { "START PfCutSceneIntro", "ACTOR_END PfCsCamera", "ACTOR_END PfAvatar", "ACTOR_END PfCsBoat",
+                             "ACTOR_END PfCsLamp", "END PfCutSceneIntro" }, listener.mHeard.ToArray());
         Assert.Equal("PfMarker_BeachStart", AvAvatar.pStartLocation);
         Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "Beach" && !WiiLoadingScreen.pActive, 300));
         Assert.Equal("Beach", RsResourceManager.pCurrentLevel);

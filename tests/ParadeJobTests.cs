@@ -135,13 +135,8 @@ public class ParadeJobTests : EngineTest
     [Fact]
     public void TruckParadeRidesOntoItsLoopWithTheGasHeldOrbitsItsCameraAndStopsWhereItStarted()
     {
-        GameObject avatar = new GameObject("PfAvatar");
-        GameObject legs = new GameObject("Legs");
-        legs.transform.parent = avatar.transform;
-        GameObject root = new GameObject("Root_J");
-        root.transform.parent = legs.transform;
-        root.transform.localPosition = new Vector3(0, 0.8f, 0);
         AvAvatar.Init();
+        GameObject avatar = AvAvatar.pObject;
         GameObject exit = new GameObject("PfMarker_TruckExit");
         exit.transform.position = new Vector3(-5, 0, 0);
 
@@ -175,11 +170,12 @@ public class ParadeJobTests : EngineTest
         manager._TruckJointTransform = joint;
         manager._AvatarToTruckJointOffset = new Vector3(0, 0.2f, 0);
 
-        // the truck is clicked: the ride begins with the avatar in the truck, its root bone on the seat
+        // the truck is clicked: the ride begins with the avatar in the truck, its root bone on the seat, waving
         managerObj.active = true;
         Assert.True(ride.enabled);
         Assert.Same(joint, avatar.transform.parent);
-        Assert.Equal(new Vector3(0, -1f, 0), avatar.transform.localPosition);
+        Assert.Equal(new Vector3(0, -0.2f, 0), avatar.transform.localPosition);
+        Assert.True(avatar.animation.IsPlaying("ParadeWave"));
         Assert.True(cams[0].active);
 
         // the gas held takes it along the entry and onto the loop, where it keeps going round

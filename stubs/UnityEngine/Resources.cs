@@ -1,6 +1,6 @@
 // Stand-in for the engine: Resources, loading from data/Resources/ (text and binary files as TextAsset, images as a
 // blank Texture2D, sounds as AudioClip, a .prefab file as an inactive GameObject template
-// carrying the components its lines name, with the inspector values its lines set).
+// carrying the components its lines name, with the inspector values and child objects its lines set).
 using System;
 using System.Globalization;
 using System.IO;
@@ -76,7 +76,8 @@ namespace UnityEngine
         // a prefab stands as an inactive object, kept across levels like an asset. Each line of its file names a
         // script (or engine component) the object carries, or sets an inspector value of one as the prefab holds it:
         // "Script.field = value", the field found by a path through nested fields and array elements
-        // ("UiGenericDB._ItemInfo[0]._Pos = 200 250"; an array grows to hold the index)
+        // ("UiGenericDB._ItemInfo[0]._Pos = 200 250"; an array grows to hold the index), or adds a child object by its
+        // path below the object, its parent named before it: "child Legs/Root_J"
         private static GameObject Prefab(string file, string name)
         {
             GameObject go = new GameObject(name);
@@ -87,6 +88,16 @@ namespace UnityEngine
             {
                 string text = line.Trim();
                 if (text.Length == 0 || text.StartsWith("#", StringComparison.Ordinal)) continue;
+                if (text.StartsWith("child ", StringComparison.Ordinal))
+                {
+                    string childPath = text.Substring(6).Trim();
+                    int slash = childPath.LastIndexOf('/');
+                    GameObject child = new GameObject(childPath.Substring(slash + 1));
+                    child.active = false;
+                    child.mPrefab = true;
+                    child.transform.parent = slash < 0 ? go.transform : go.transform.Find(childPath.Substring(0, slash));
+                    continue;
+                }
                 int equals = text.IndexOf('=');
                 if (equals < 0)
                 {
