@@ -31,8 +31,8 @@ public class DataTests : EngineTest
         // a nested UtData answers with its first container when none is given
         UtData parameters = data.GetValue<UtData>(levels, "tsQuestLevelParams", 1);
         Assert.True(parameters.HasKey(null, "tfExp"));
-        Assert.Equal(0, (int)parameters.GetValue<uint>(null, "tfExp", 0));
-        Assert.Equal(0, data.GetValue<UtData>(levels, "tsQuest", 1).GetRecordCount());
+        Assert.Equal(1, (int)parameters.GetValue<uint>(null, "tfExp", 0));
+        Assert.Equal(1, data.GetValue<UtData>(levels, "tsQuest", 1).GetRecordCount());
 
         // a record cursor: ++ moves on, the indexer gives the stored value as it is
         List<object> ids = new List<object>();

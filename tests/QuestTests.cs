@@ -3,14 +3,16 @@ using UnityEngine;
 using Xunit;
 
 // Job 11: quests, NPC engagement and messages (TaskManager, Task, EngagementMgr, CoMessageSystem), run by a
-// level's CoCommonLevel over the quest data of data/ (LevelData.bin, tsGlobalListing.bin, TaskData1-1.bin and 1-2, the XM01 and XM02
-// dialog bundles), with the status popup and the catch task of data/Resources (PfUiBookPopUp, PfCatchTask).
-public class QuestTests : EngineTest
+// level's CoCommonLevel over the quest data of data/ (LevelData.bin, tsGlobalListing.bin, TaskData1-1.bin and 1-2, the
+// TaskData files of levels 2 to 5, the XM01, XM02 and X2M01 to X5M01 dialog bundles), with the status popup and the
+// catch task of data/Resources (PfUiBookPopUp, PfCatchTask).
+public class QuestTests : StartupTest
 {
     private const string FRANK = "NPCs.unity3d/PfFranK";
     private const string HOPS = "NPCs.unity3d/PfHopsK";
+    private const string KISHA = "NPCs.unity3d/PfKishK";
 
-    private NPCAvatar mFrank;
+    private NPCAvatar mNpc;
     private HopsHideGame mHideGame;
 
     /// <summary>A new game's save data in story mode, as the game menu starts it.</summary>
@@ -43,18 +45,7 @@ public class QuestTests : EngineTest
 
         new GameObject("PfAvatar").AddComponent<AvAvatarController>();
         AvAvatar.Init();
-        AvAvatar.pAvatarCam = new GameObject("PfAvatarCamera");
-        AvAvatar.pAvatarCam.AddComponent<CaAvatarCam>();
-
-        // the toolbar, with the count that a catch step shows on it
-        GameObject level = new GameObject("PfCommonLevel");
-        UiItemInfo countBkg = JobUi.Item("BkgCatchCount", UiItemType.ITEM, 560, 20, 60, 60);
-        UiItemInfo count = JobUi.Item("TxtCatchCount", UiItemType.TEXT, 570, 35, 40, 30);
-        countBkg._Visible = false;
-        count._Visible = false;
-        UiToolbar toolbar = JobUi.Add<UiToolbar>("PfUiToolbar", countBkg, count);
-        toolbar.transform.parent = level.transform;
-        JobUi.Wake(toolbar, true);
+        GameObject level = Level(FRANK, "DlgFran", "DlgHops");
         // Frank's group of things to catch, hidden until its quest step
         GameObject group = new GameObject("GrpFranCatch");
         for (int i = 0; i < 3; i++)
@@ -65,15 +56,6 @@ public class QuestTests : EngineTest
             item.AddComponent<ObCollect>();
             item.active = false;
         }
-        JobUi.NpcSpeech(level, "DlgFran", "DlgHops");
-        level.AddComponent<CoMessageSystem>();
-        new GameObject("PfEngagementMgr").AddComponent<EngagementMgr>();
-
-        GameObject frank = new GameObject("PfFranK");
-        frank.transform.position = new Vector3(20f, 0f, 0f);
-        frank.AddComponent<ObClickable>();
-        mFrank = frank.AddComponent<NPCAvatar>();
-        mFrank._Name = FRANK;
         // and Hops, whose hide and seek the town holds
         mHideGame = MiniGameJobTests.HideGame();
 
@@ -83,10 +65,65 @@ public class QuestTests : EngineTest
         AvAvatar.pState = AvAvatarState.IDLE;
     }
 
-    // the pointer over Frank and the click released there (stand-in picking sends nothing)
-    private void ClickFrank()
+    /// <summary>A level's common object as its scene holds it: the avatar's camera, the toolbar with the count that
+    /// a catch step shows on it, the NPCs' speech, messages and engagements, and the NPC inNpc.</summary>
+    private GameObject Level(string inNpc, params string[] inSpeech)
     {
-        ObClickable clickable = mFrank.gameObject.GetComponent<ObClickable>();
+        AvAvatar.pAvatarCam = new GameObject("PfAvatarCamera");
+        AvAvatar.pAvatarCam.AddComponent<CaAvatarCam>();
+        GameObject level = new GameObject("PfCommonLevel");
+        UiItemInfo countBkg = JobUi.Item("BkgCatchCount", UiItemType.ITEM, 560, 20, 60, 60);
+        UiItemInfo count = JobUi.Item("TxtCatchCount", UiItemType.TEXT, 570, 35, 40, 30);
+        countBkg._Visible = false;
+        count._Visible = false;
+        UiToolbar toolbar = JobUi.Add<UiToolbar>("PfUiToolbar", countBkg, count);
+        toolbar.transform.parent = level.transform;
+        JobUi.Wake(toolbar, true);
+        JobUi.NpcSpeech(level, inSpeech);
+        level.AddComponent<CoMessageSystem>();
+        new GameObject("PfEngagementMgr").AddComponent<EngagementMgr>();
+
+        GameObject npc = new GameObject(inNpc.Substring("NPCs.unity3d/".Length));
+        npc.transform.position = new Vector3(20f, 0f, 0f);
+        npc.AddComponent<ObClickable>();
+        mNpc = npc.AddComponent<NPCAvatar>();
+        mNpc._Name = inNpc;
+        return level;
+    }
+
+    /// <summary>The game started to its menu, and the first slot's player loaded there.</summary>
+    private static void LoadFirstSlot()
+    {
+        Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == "GameMenu", 300));
+        LoadSlot(1, false);
+    }
+
+    /// <summary>The game started, and the first slot's player at level index inLevel, as the map test makes one.</summary>
+    private static void PlayerAtLevel(int inLevel)
+    {
+        StartGame();
+        LoadFirstSlot();
+        ProductData.pInstance.Level = inLevel;
+    }
+
+    /// <summary>The story goes on in inLevel, holding the NPC inNpc: the level starts, and the player clicks the NPC,
+    /// whom its quest's step is to meet.</summary>
+    private void MeetInLevel(string inLevel, string inNpc, string inSpeech)
+    {
+        WiiFrameUpdate.pGameMode = GameMode.Story;
+        LevelStarted();
+        RsResourceManager.LoadLevel(inLevel);
+        Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == inLevel, 300));
+        Level(inNpc, inSpeech).AddComponent<CoCommonLevel>();
+        Assert.True(PlayerLoop.RunUntil(() => AvAvatar.pState == AvAvatarState.FREE && !WiiLoadingScreen.pActive, 300));
+        Assert.Equal("Meet", CurrentTask().mType);
+        ClickNpc();
+    }
+
+    // the pointer over the NPC and the click released there (stand-in picking sends nothing)
+    private void ClickNpc()
+    {
+        ObClickable clickable = mNpc.gameObject.GetComponent<ObClickable>();
         clickable.OnMouseEnter();
         clickable.OnMouseUp();
     }
@@ -104,7 +141,7 @@ public class QuestTests : EngineTest
         Assert.Equal(101u, CurrentTask().mTaskID);
 
         // the player clicks Frank: the avatar walks to him, and meeting him completes the first step
-        ClickFrank();
+        ClickNpc();
         Assert.True(PlayerLoop.RunUntil(() => EngagementMgr.pEngagementMgr.GetMode() == EngagementMode.NORMAL, 200));
         Assert.True(PlayerLoop.RunUntil(() => TaskManager.pInstance.pCurrQuestStep == 1, 30));
         Assert.True(ProductData.TaskComplete(101));
@@ -137,7 +174,7 @@ public class QuestTests : EngineTest
 
         // the player hands Frank the star: he thanks for it, and the step and the quest end
         Assert.True(PlayerLoop.RunUntil(() => CoMessageSystem.pCurrentMessage == null, 300));
-        ClickFrank();
+        ClickNpc();
         Assert.True(PlayerLoop.RunUntil(() => MiniGameJobTests.LastClip("VO_Pool") == "DlgFranStarThanks", 300));
         Assert.True(InventoryData.FindItem("PfItemGoldStar") < 0);
         Assert.True(PlayerLoop.RunUntil(() => AvAvatarStatus.pExperience == 1, 300));
@@ -163,7 +200,7 @@ public class QuestTests : EngineTest
         // the talks over, the avatar and the world take input again: the player clicks Frank, whom the second
         // quest's first step is to meet
         Assert.True(PlayerLoop.RunUntil(() => EngagementMgr.pEngagementMgr.GetMode() == EngagementMode.NONE, 300));
-        ClickFrank();
+        ClickNpc();
         Assert.True(PlayerLoop.RunUntil(() => TaskManager.pInstance.pCurrQuestStep == 1, 300));
         Assert.Equal(202u, CurrentTask().mTaskID);
 
@@ -188,6 +225,39 @@ public class QuestTests : EngineTest
         PlayerLoop.RunFrame();
         Assert.Null(GameObject.Find("PfCatchTask"));
         Assert.False(count.IsVisible());
+        Assert.Empty(PlayerLoop.Exceptions);
+    }
+
+    [Fact]
+    public void APlayerSavedAtLevelTwoIsContinuedAfterARestartAndPlaysLevelTwosQuestToLevelThree()
+    {
+        // the first slot's player at level 2, saved; the console restarted, and the slot continued in story mode
+        PlayerAtLevel(1);
+        ForceSave();
+        Restart();
+        LoadFirstSlot();
+        int pets = ProductData.pInstance.UnlockedPets;
+
+        // its last scene starts with level 2's quest, and meeting Frank there ends it
+        MeetInLevel(ProductData.pInstance.LastScene, FRANK, "DlgFran");
+        Assert.True(PlayerLoop.RunUntil(() => MiniGameJobTests.LastClip("VO_Pool") == "DlgFranLevel2Meet", 300));
+        Assert.True(PlayerLoop.RunUntil(() => AvAvatarStatus.pLevel == 2, 600));
+        Assert.Equal(pets + 1, ProductData.pInstance.UnlockedPets);
+
+        // level 3's quest is offered by Hops, whose game it is
+        Assert.True(PlayerLoop.RunUntil(() => TaskManager.pInstance.pTaskList.Count > 0, 300));
+        Assert.Equal(3101u, CurrentTask().mTaskID);
+        Assert.Empty(PlayerLoop.Exceptions);
+    }
+
+    [Fact]
+    public void LevelFivesLastQuestCompletesThePlayThrough()
+    {
+        // the first slot's player at level 5 goes to the jungle, where Kisha is to be met
+        PlayerAtLevel(4);
+        MeetInLevel("Jungle", KISHA, "DlgKish");
+        Assert.True(PlayerLoop.RunUntil(() => ProductData.pInstance.PlayThrough == 1, 600));
+        Assert.Equal(0, ProductData.pInstance.Level);
         Assert.Empty(PlayerLoop.Exceptions);
     }
 
@@ -254,13 +324,14 @@ public class QuestTests : EngineTest
         Assert.True(PlayerLoop.RunUntil(() => TaskManager.pInstance.pTaskList.Count > 0, 30));
         Assert.Equal(201u, CurrentTask().mTaskID);
 
-        // both done: the level has no more quests and the player goes on to the next level
+        // both done: the level has no more quests and the player goes on to the next level, no further, whose quest
+        // begins
         PlayerLoop.Reset();
         StartLevel(2);
-        Assert.False(TaskManager.pInstance.IsQuestActive());
-        Assert.Empty(TaskManager.pInstance.pTaskList);
         Assert.Equal(1, AvAvatarStatus.pLevel);
         Assert.Equal(0, AvAvatarStatus.pExperience);
+        Assert.True(PlayerLoop.RunUntil(() => TaskManager.pInstance.pTaskList.Count > 0, 30));
+        Assert.Equal(2101u, CurrentTask().mTaskID);
         Assert.Empty(PlayerLoop.Exceptions);
     }
 }

@@ -67,7 +67,7 @@ public class ResourceLoadingTests : EngineTest
             Assert.True(CoLevelData.pIsReady);
             Assert.True(CoGlobalListing.pIsReady);
             Assert.Equal(5, CoLevelData.GetRecordCount());
-            Assert.Equal(6, CoGlobalListing.GetRecordCount());
+            Assert.Equal(7, CoGlobalListing.GetRecordCount());
             Assert.Equal("GenericPlant", CoGlobalListing.GetValueByObjectNsName<string>(CoGlobalListing.tfUniqueNameKey, "GenericPlant"));
         }
         finally

@@ -129,8 +129,8 @@ public class AvAvatarStatus
 		{
 			return AS_ERROR_NOT_ALLOWED;
 		}
-		// Levels above the record count are refused; equal to the count is accepted.
-		if(inLevel > CoLevelData.GetRecordCount())
+		// Levels past the last record are refused.
+		if(inLevel >= CoLevelData.GetRecordCount())
 		{
 			return AS_ERROR_MAX_LEVEL;
 		}
