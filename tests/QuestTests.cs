@@ -9,10 +9,10 @@ using Xunit;
 public class QuestTests : StartupTest
 {
     private const string FRANK = "NPCs.unity3d/PfFranK";
-    private const string HOPS = "NPCs.unity3d/PfHopsK";
+    internal const string HOPS = "NPCs.unity3d/PfHopsK";
     private const string KISHA = "NPCs.unity3d/PfKishK";
 
-    private NPCAvatar mNpc;
+    private static NPCAvatar sNpc;
     private HopsHideGame mHideGame;
 
     /// <summary>A new game's save data in story mode, as the game menu starts it.</summary>
@@ -45,7 +45,8 @@ public class QuestTests : StartupTest
 
         new GameObject("PfAvatar").AddComponent<AvAvatarController>();
         AvAvatar.Init();
-        GameObject level = Level(FRANK, "DlgFran", "DlgHops");
+        // Frank, near where the player comes back from Hops's game
+        GameObject level = Level(FRANK, new Vector3(3f, 0f, -7f), "DlgFran", "DlgHops");
         // Frank's group of things to catch, hidden until its quest step
         GameObject group = new GameObject("GrpFranCatch");
         for (int i = 0; i < 3; i++)
@@ -66,8 +67,8 @@ public class QuestTests : StartupTest
     }
 
     /// <summary>A level's common object as its scene holds it: the avatar's camera, the toolbar with the count that
-    /// a catch step shows on it and its backpack, the NPCs' speech, messages and engagements, and the NPC inNpc.</summary>
-    private GameObject Level(string inNpc, params string[] inSpeech)
+    /// a catch step shows on it and its backpack, the NPCs' speech, messages and engagements, and the NPC inNpc at inAt.</summary>
+    private static GameObject Level(string inNpc, Vector3 inAt, params string[] inSpeech)
     {
         AvAvatar.pAvatarCam = new GameObject("PfAvatarCamera");
         AvAvatar.pAvatarCam.AddComponent<CaAvatarCam>();
@@ -90,12 +91,11 @@ public class QuestTests : StartupTest
         level.AddComponent<CoMessageSystem>();
         new GameObject("PfEngagementMgr").AddComponent<EngagementMgr>();
 
-        // the NPC, in the town near where the player comes back from Hops's game
         GameObject npc = new GameObject(inNpc.Substring("NPCs.unity3d/".Length));
-        npc.transform.position = new Vector3(3f, 0f, -7f);
+        npc.transform.position = inAt;
         npc.AddComponent<ObClickable>();
-        mNpc = npc.AddComponent<NPCAvatar>();
-        mNpc._Name = inNpc;
+        sNpc = npc.AddComponent<NPCAvatar>();
+        sNpc._Name = inNpc;
         return level;
     }
 
@@ -107,36 +107,42 @@ public class QuestTests : StartupTest
     }
 
     /// <summary>The game started, and the first slot's player at level index inLevel, as the map test makes one.</summary>
-    private static void PlayerAtLevel(int inLevel)
+    internal static void PlayerAtLevel(int inLevel)
     {
         StartGame();
         LoadFirstSlot();
         ProductData.pInstance.Level = inLevel;
     }
 
-    /// <summary>The story goes on in inLevel, holding the NPC inNpc: the level starts, and the player clicks the NPC,
-    /// whom its quest's step is to meet.</summary>
-    private void MeetInLevel(string inLevel, string inNpc, string inSpeech)
+    /// <summary>The story goes on in inLevel, holding the NPC inNpc at inAt: the level starts.</summary>
+    internal static void StartInLevel(string inLevel, string inNpc, Vector3 inAt, string inSpeech)
     {
         WiiFrameUpdate.pGameMode = GameMode.Story;
         LevelStarted();
         RsResourceManager.LoadLevel(inLevel);
         Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == inLevel, 300));
-        Level(inNpc, inSpeech).AddComponent<CoCommonLevel>();
+        Level(inNpc, inAt, inSpeech).AddComponent<CoCommonLevel>();
         Assert.True(PlayerLoop.RunUntil(() => AvAvatar.pState == AvAvatarState.FREE && !WiiLoadingScreen.pActive, 300));
+    }
+
+    /// <summary>The story goes on in inLevel, and the player clicks its NPC inNpc, whom its quest's step is to
+    /// meet.</summary>
+    private void MeetInLevel(string inLevel, string inNpc, string inSpeech)
+    {
+        StartInLevel(inLevel, inNpc, new Vector3(20f, 0f, 0f), inSpeech);
         Assert.Equal("Meet", CurrentTask().mType);
         ClickNpc();
     }
 
     // the pointer over the NPC and the click released there (stand-in picking sends nothing)
-    private void ClickNpc()
+    internal static void ClickNpc()
     {
-        ObClickable clickable = mNpc.gameObject.GetComponent<ObClickable>();
+        ObClickable clickable = sNpc.gameObject.GetComponent<ObClickable>();
         clickable.OnMouseEnter();
         clickable.OnMouseUp();
     }
 
-    private Task CurrentTask()
+    private static Task CurrentTask()
     {
         return TaskManager.pInstance.pTaskList.First.Value;
     }
