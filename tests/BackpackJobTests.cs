@@ -27,8 +27,7 @@ public class BackpackJobTests : StartupTest
         Assert.Equal("IcoGoldStar", menu.FindItemAt(0).GetTexture().name);
 
         // the star offered to Hops: no task asks him for it, so he refuses it and the player keeps it
-        Rect at = menu.GetMenuItemRect(0);
-        Play("click " + (int)(at.x + at.width / 2) + " " + (int)(at.y + at.height / 2));
+        MiniGameJobTests.Click(menu.GetMenuItemRect(0));
         Assert.Equal("DlgHopsRefuse", MiniGameJobTests.LastClip("VO_Pool"));
         Assert.True(InventoryData.FindItem("PfItemGoldStar") >= 0);
         Assert.True(backpack.enabled);

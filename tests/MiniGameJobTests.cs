@@ -18,7 +18,12 @@ public class MiniGameJobTests : EngineTest
 
     internal static void Click(UiItem item)
     {
-        Rect r = item.GetRenderRectOnScreen();
+        Click(item.GetRenderRectOnScreen());
+    }
+
+    // a click at the middle of the screen rect
+    internal static void Click(Rect r)
+    {
         Play("click " + (int)(r.x + r.width / 2) + " " + (int)(r.y + r.height / 2));
     }
 

@@ -135,7 +135,7 @@ public class QuestTests : StartupTest
     }
 
     // the pointer over the NPC and the click released there (stand-in picking sends nothing)
-    internal static void ClickNpc()
+    private static void ClickNpc()
     {
         ObClickable clickable = sNpc.gameObject.GetComponent<ObClickable>();
         clickable.OnMouseEnter();
@@ -191,8 +191,7 @@ public class QuestTests : StartupTest
         // the player hands Frank the star: he thanks for it, and the step and the quest end
         UiBackpackMenu menu = backpack.GetComponent<UiBackpackMenu>();
         PlayerLoop.RunFrames(2);
-        Rect at = menu.GetMenuItemRect(0);
-        Play("click " + (int)(at.x + at.width / 2) + " " + (int)(at.y + at.height / 2));
+        MiniGameJobTests.Click(menu.GetMenuItemRect(0));
         Assert.True(PlayerLoop.RunUntil(() => MiniGameJobTests.LastClip("VO_Pool") == "DlgFranStarThanks", 300));
         Assert.True(InventoryData.FindItem("PfItemGoldStar") < 0);
         Assert.True(PlayerLoop.RunUntil(() => AvAvatarStatus.pExperience == 1, 300));
