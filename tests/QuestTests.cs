@@ -2,14 +2,15 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Job 11: quests, NPC engagement and messages (TaskManager, Task, EngagementMgr, CoMessageSystem), run by a
+// Job 11: quests, NPC engagement and messages (TaskManager, Task, EngagementMgr, CoMessageSystem), and job 9, the
+// backpack (UiBackpack, UiBackpackMenu) that a talk opens for a gift, run by a
 // level's CoCommonLevel over the quest data of data/ (LevelData.bin, tsGlobalListing.bin, TaskData1-1.bin and 1-2, the
 // TaskData files of levels 2 to 5, the XM01, XM02 and X2M01 to X5M01 dialog bundles), with the status popup and the
 // catch task of data/Resources (PfUiBookPopUp, PfCatchTask).
 public class QuestTests : StartupTest
 {
     private const string FRANK = "NPCs.unity3d/PfFranK";
-    internal const string HOPS = "NPCs.unity3d/PfHopsK";
+    private const string HOPS = "NPCs.unity3d/PfHopsK";
     private const string KISHA = "NPCs.unity3d/PfKishK";
 
     private static NPCAvatar sNpc;
@@ -107,29 +108,23 @@ public class QuestTests : StartupTest
     }
 
     /// <summary>The game started, and the first slot's player at level index inLevel, as the map test makes one.</summary>
-    internal static void PlayerAtLevel(int inLevel)
+    private static void PlayerAtLevel(int inLevel)
     {
         StartGame();
         LoadFirstSlot();
         ProductData.pInstance.Level = inLevel;
     }
 
-    /// <summary>The story goes on in inLevel, holding the NPC inNpc at inAt: the level starts.</summary>
-    internal static void StartInLevel(string inLevel, string inNpc, Vector3 inAt, string inSpeech)
+    /// <summary>The story goes on in inLevel, holding the NPC inNpc: the level starts, and the player clicks the NPC,
+    /// whom its quest's step is to meet.</summary>
+    private void MeetInLevel(string inLevel, string inNpc, string inSpeech)
     {
         WiiFrameUpdate.pGameMode = GameMode.Story;
         LevelStarted();
         RsResourceManager.LoadLevel(inLevel);
         Assert.True(PlayerLoop.RunUntil(() => Application.loadedLevelName == inLevel, 300));
-        Level(inNpc, inAt, inSpeech).AddComponent<CoCommonLevel>();
+        Level(inNpc, new Vector3(20f, 0f, 0f), inSpeech).AddComponent<CoCommonLevel>();
         Assert.True(PlayerLoop.RunUntil(() => AvAvatar.pState == AvAvatarState.FREE && !WiiLoadingScreen.pActive, 300));
-    }
-
-    /// <summary>The story goes on in inLevel, and the player clicks its NPC inNpc, whom its quest's step is to
-    /// meet.</summary>
-    private void MeetInLevel(string inLevel, string inNpc, string inSpeech)
-    {
-        StartInLevel(inLevel, inNpc, new Vector3(20f, 0f, 0f), inSpeech);
         Assert.Equal("Meet", CurrentTask().mType);
         ClickNpc();
     }
@@ -261,9 +256,13 @@ public class QuestTests : StartupTest
         Assert.True(PlayerLoop.RunUntil(() => AvAvatarStatus.pLevel == 2, 600));
         Assert.Equal(pets + 1, ProductData.pInstance.UnlockedPets);
 
-        // level 3's quest is offered by Hops, whose game it is
+        // level 3's quest is offered by Hops, whose game it is: he is not in the neighborhood, so his offer is heard
+        // as a message, and it gives the player nothing
         Assert.True(PlayerLoop.RunUntil(() => TaskManager.pInstance.pTaskList.Count > 0, 300));
         Assert.Equal(3101u, CurrentTask().mTaskID);
+        Assert.True(PlayerLoop.RunUntil(() => CoMessageSystem.pCurrentMessage != null
+            && CoMessageSystem.pCurrentMessage.mDialog.name == "DlgHopsLevel3Offer", 300));
+        Assert.True(InventoryData.FindItem("PfItemGoldStar") < 0);
         Assert.Empty(PlayerLoop.Exceptions);
     }
 
@@ -275,6 +274,8 @@ public class QuestTests : StartupTest
         MeetInLevel("Jungle", KISHA, "DlgKish");
         Assert.True(PlayerLoop.RunUntil(() => ProductData.pInstance.PlayThrough == 1, 600));
         Assert.Equal(0, ProductData.pInstance.Level);
+        // the experience the first level needs: its tfExp, one a quest
+        Assert.Equal(2, AvAvatarStatus.pExperienceNeeded);
         Assert.Empty(PlayerLoop.Exceptions);
     }
 

@@ -25,6 +25,7 @@ public class AvAvatarStatus
 	private static bool				mInitialized;
 	private static int				mMode;
 	private static int				mExperienceNeeded = -1;
+	private static int				mExperienceNeededLevel = -1;
 
 	/// <summary>
 	/// Needs both the level data and the downloaded bundle before pictures can be loaded.
@@ -82,9 +83,11 @@ public class AvAvatarStatus
 		get 
 		{ 
 			// -1 marks the cached value as not yet read; it stays -1 while not ready or when the
-			// params data is null.
-			if (pIsReady && mExperienceNeeded == -1)
+			// params data is null. It is read again for a level set without the pLevel setter (a
+			// completed play through).
+			if (pIsReady && (mExperienceNeeded == -1 || mExperienceNeededLevel != pLevel))
 			{
+				mExperienceNeededLevel = pLevel;
 				UtData levelQuestParamsData = CoLevelData.pQuestLevelParamsData;
 				if (levelQuestParamsData != null)
 				{
