@@ -87,6 +87,7 @@ public class AvAvatarStatus
 			// completed play through).
 			if (pIsReady && (mExperienceNeeded == -1 || mExperienceNeededLevel != pLevel))
 			{
+				mExperienceNeeded = -1;
 				mExperienceNeededLevel = pLevel;
 				UtData levelQuestParamsData = CoLevelData.pQuestLevelParamsData;
 				if (levelQuestParamsData != null)
