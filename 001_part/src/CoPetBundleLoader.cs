@@ -15,6 +15,8 @@ public class CoPetBundleLoader : CoBundleLoader
     [System.NonSerialized]
     public static Dictionary<string, UtTable> mTableParser;
 
+    private string mPendingXmlName;
+
     public override void OnMainTableLoadingEvent(string inURL, RsResourceLoadEvent inEvent, float inProgress, object inObject)
     {
         base.OnMainTableLoadingEvent(inURL, inEvent, inProgress, inObject);
@@ -23,6 +25,7 @@ public class CoPetBundleLoader : CoBundleLoader
             // Copied after the base handler runs, so the cache holds whatever the base left in
             // _TableParser.
             mTableParser = _TableParser;
+            mLoadedXmlName = mPendingXmlName;
         }
         else if (inEvent == RsResourceLoadEvent.ERROR)
         {
@@ -47,8 +50,8 @@ public class CoPetBundleLoader : CoBundleLoader
         }
         else
         {
-            // Recorded when loading starts, not when it completes.
-            mLoadedXmlName = xmlName;
+            // Recorded for the cache only when loading completes.
+            mPendingXmlName = xmlName;
             base.LoadMainTable(xmlName, tName);
         }
     }
