@@ -66,12 +66,14 @@ public class RsResourceEventHandler
 		}
 
 		// Nodes of inSecond are linked in, not copied, so its chain is relinked too.
-		for(RsResourceEventHandler next = inSecond; next != null; next = next.mNext)
+		for(RsResourceEventHandler next = inSecond, following = null; next != null; next = following)
 		{
+			following = next.mNext;
 			if(!inFirst.Contains(next))
 			{
 				endOfFirst.mNext = next;
 				endOfFirst = endOfFirst.mNext;
+				endOfFirst.mNext = null;
 			}
 		}
 
