@@ -10,6 +10,7 @@ public class UiMovie : UiItem
     protected string mMovieName = "";
     protected string mLoadedMovieName = "";
     protected bool mOffscreen;
+    protected bool mPaused;
 
     public UiMovie(UiItemInfoC uidata)
     {
@@ -114,7 +115,7 @@ public class UiMovie : UiItem
                         OnMovieEvent(UiMovieEventType.START);
                     }
                 }
-                else if (!mMovieTexture.isPlaying)
+                else if (!mMovieTexture.isPlaying && !mPaused)
                 {
                     mMovieTexture.Stop();
                     mInterface.audio.Stop();
@@ -141,7 +142,14 @@ public class UiMovie : UiItem
 
     public void Play()
     {
+        // Playing the paused movie again resumes it where it was paused.
+        if (mPaused && mLoadedMovieName == mMovieName)
+        {
+            Pause(false);
+            return;
+        }
         mIsPlaying = false;
+        mPaused = false;
         mStartPlaying = true;
         // Asking again for the movie already requested skips the reload and reuses the cached
         // texture; the flags above are still reset so it restarts from the ready check.
@@ -167,7 +175,22 @@ public class UiMovie : UiItem
 
     public void Pause(bool t)
     {
-        mMovieTexture.Pause();
+        // Only a playing movie pauses; its sound pauses with it, and resuming starts both again.
+        if (mMovieTexture == null || !mIsPlaying)
+            return;
+        mPaused = t;
+        if (t)
+        {
+            mMovieTexture.Pause();
+            mInterface.audio.Pause();
+            OnMovieEvent(UiMovieEventType.PAUSE);
+        }
+        else
+        {
+            mMovieTexture.Play();
+            mInterface.audio.Play();
+            OnMovieEvent(UiMovieEventType.START);
+        }
     }
 
     public void Stop()
@@ -177,6 +200,8 @@ public class UiMovie : UiItem
             mMovieTexture.Stop();
             mInterface.audio.Stop();
         }
+        mIsPlaying = false;
+        mPaused = false;
         OnMovieEvent(UiMovieEventType.STOP);
     }
 

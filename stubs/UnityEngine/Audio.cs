@@ -87,6 +87,12 @@ namespace UnityEngine
         {
             mPlaying = false;
         }
+
+        // silent until Play starts it again
+        public void Pause()
+        {
+            mPlaying = false;
+        }
     }
 
     public sealed class AudioListener : Behaviour
