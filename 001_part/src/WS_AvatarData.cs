@@ -338,7 +338,7 @@ public class InventoryData
 	public static string GetIcon( string itemName )
 	{
 		UtData valData = CoGlobalListing.GetValueByObjectNsName<UtData>( "tsInventory", itemName );
-		string icon = valData.GetValue<string>( null, "tfInvIcon", 0 );
+		string icon = (valData != null)? valData.GetValue<string>( null, "tfInvIcon", 0 ) : null;
 		// When the listing has no icon name, the item name itself is used as the icon.
 		return (icon != null)? icon : itemName;
 	}
