@@ -224,15 +224,20 @@ public class WiiBundleData
 	
 	public UInt16 FindIndexFromPath( string inBundlePath )
 	{
+		int		bestMatch = -1;
 		for( int i=0; i<mEntryList.Length; ++i )
 		{
-			// Substring match: the first entry in list order whose name appears anywhere in the
-			// path wins.
+			// Substring match: the entry with the longest name that appears anywhere in the
+			// path wins; on equal length the first in list order wins.
 			if( mEntryList[i] != null && inBundlePath.Contains( mEntryList[i].Name ) )
 			{
-				return mEntryList[i].Index;
+				if( bestMatch < 0 || mEntryList[i].Name.Length > mEntryList[bestMatch].Name.Length )
+					bestMatch = i;
 			}
 		}
+		
+		if( bestMatch >= 0 )
+			return mEntryList[bestMatch].Index;
 		
 		// 0 means no entry matched; assigned indices start at 101.
 		return 0;
