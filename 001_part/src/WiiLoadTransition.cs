@@ -38,7 +38,7 @@ Debug.Log("TRANSITION FROM: " + mLastLevel + ", TO: " + mNextLevel);
 	// Update is called once per frame
 	void Update ()
 	{
-		if (!WiiLoadingScreen.pTransitionPhaseComplete)
+		if (WiiLoadingScreen.pActive && !WiiLoadingScreen.pTransitionPhaseComplete)
 			return;
 		
 		if (mWaitForButton)
