@@ -74,10 +74,11 @@ public class WiiLoadingScreen : MonoBehaviour
 
   private void Awake()
   {
-    // A second copy only logs and is not registered, so Create keeps using the first one.
+    // A second copy logs, is not registered and is destroyed, so Create keeps using the first one.
     if(mInstance != null)
     {
       Debug.LogError("ERROR: There is more than one instance of the loading screen!!");
+      Destroy(gameObject);
       return;
     }
 
@@ -362,6 +363,9 @@ public class WiiLoadingScreen : MonoBehaviour
     mInstance.mStartTime = 0.0f;
     mInstance.mEndTime = 0.0f;
     mInstance.mImageTexture = -1;
+    // Starting past FADE_IN_TEXTURE skips the phase that picks an image, so pick one here.
+    if(inStartPhase > Phase.FADE_IN_TEXTURE)
+      mInstance.mImageTexture = UnityEngine.Random.Range(0, mInstance._ImageTextures.Length);
     mInstance.mMarkForFadeOut = false;
 
     mInstance.mTransitionLevel = inTransitionLevel;
