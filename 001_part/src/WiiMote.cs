@@ -197,7 +197,7 @@ public class WiiMote
 
 	// Returns if there was an error in the connection of one of the controllers.
 	public static uint GetWiiContollersStatus() {
-		// Each flag ORs in i*256 plus a code from 1 to 5. Codes: 1 low battery, 2 sound buffer
+		// The last flag found sets i*256 plus a code from 1 to 5. Codes: 1 low battery, 2 sound buffer
 		// near empty, 3 disconnected, 4 communication error, 5 slow data.
 		uint contstat = 0;
 		for (uint i = 0; i < mNbControllers; i++) {
@@ -208,22 +208,22 @@ public class WiiMote
 				if ((mPadInfo[(int)i].result == 0) && (mPadInfo[(int)i].asyncResult == 0)) {
 					// Check low Battery
 					if (mPadInfo[(int)i].lowBattery)
-						contstat |= i*256+1;
+						contstat = i*256+1;
 					//Check sound buffer near empty
 					if (mPadInfo[(int)i].soundBufferNearEmpty)
-						contstat |= i*256+2;
+						contstat = i*256+2;
 				}
 			}
 			// This uses mRemote as filled by the last GetWiiRemoteInput call.
 			if (mRemote[(int)i].error != WiiErrorStatus.noError) {
 				if ((int)mRemote[(int)i].error == (int)WiiErrorStatus.controllerDisconnected)
-					contstat |= i*256+3;
+					contstat = i*256+3;
 				//Check if error in communication with the remote
 				if ((int)mRemote[(int)i].error == (int)WiiErrorStatus.communicationError) 
-					contstat |= i*256+4;
+					contstat = i*256+4;
 				//Check if data reception too slow
 				if ((int)mRemote[(int)i].error == (int)WiiErrorStatus.dataReceptionError) 
-					contstat |= i*256+5;
+					contstat = i*256+5;
 			}
 		}
         return (contstat);
