@@ -289,8 +289,8 @@ public class mpPath
 
     /// <summary>
     /// Generation markers for Status in mCalcGrid. Each search adds 2 to both, so statuses from
-    /// earlier searches never need clearing. Open stays odd and close stays even, so the two never
-    /// collide. Byte addition wraps, so each value recurs every 128 searches.
+    /// earlier searches rarely need clearing. Open stays odd and close stays even, so the two never
+    /// collide. Before the markers would wrap, all statuses are cleared and the markers restart.
     /// </summary>
     private static byte mOpenNodeValue = 1;
     private static byte mCloseNodeValue = 2;
@@ -610,6 +610,13 @@ public class mpPath
         mFound = false;
         mStop = false;
         mCloseNodeCounter = 0;
+        if (mCloseNodeValue >= 254)
+        {
+            if (mCalcGrid != null)
+                for (int i = 0; i < mCalcGrid.Length; i++) mCalcGrid[i].Status = 0;
+            mOpenNodeValue = 1;
+            mCloseNodeValue = 2;
+        }
         mOpenNodeValue += 2;
         mCloseNodeValue += 2;
         if ( mOpen != null ) mOpen.Clear ( ) ;
