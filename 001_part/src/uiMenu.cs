@@ -579,7 +579,7 @@ public class UiMenu : UiInterface{
 			int numitems = GetNumItems();
 			// If the removal left the top row empty, the menu scrolls back one step.
 			if(topidx>=numitems){
-				Scroll(-1.0f);			
+				Scroll(1.0f);			
 			}
 		}
 		return ret;
