@@ -184,7 +184,8 @@ public class UiMoviePlayer : UiInterface{
 			SetCurMovie(mSelectedIdx-1);	
 		}
 		else if (item == mPlayBtn){
-			Play(mInMovieList[mSelectedIdx]._Name);
+			if(mInMovieList != null && mSelectedIdx >= 0 && mSelectedIdx < mNumMovies)
+				Play(mInMovieList[mSelectedIdx]._Name);
 		}else if (item == mStopBtn){
 			mMovieItem.Stop ();
 		}else if (item == mPauseBtn){
