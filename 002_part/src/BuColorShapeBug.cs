@@ -166,7 +166,8 @@ public class BuColorShapeBug
 			mObject.transform.rotation = Quaternion.Euler(0, bugRotation, 0);
 			mObject.transform.Translate(-mBugSpeed * (float)Math.Sin(bugRotation * mPiDiv),
 											0, 
-											-mBugSpeed * (float)Math.Cos(bugRotation *mPiDiv));
+											-mBugSpeed * (float)Math.Cos(bugRotation *mPiDiv),
+											Space.World);
 		}
 	}
 }
