@@ -28,7 +28,7 @@ public class CaCameraStats : MonoBehaviour
         }
         else
         {
-            forward = transform.TransformDirection(transform.forward);
+            forward = transform.forward;
         }
 
         text = string.Format("At: {0:F3}, {1:F3}, {2:F3}", forward.x, forward.y, forward.z);
@@ -42,7 +42,7 @@ public class CaCameraStats : MonoBehaviour
         }
         else
         {
-            up = transform.TransformDirection(transform.up);
+            up = transform.up;
         }
 
         text = string.Format("Up: {0:F3}, {1:F3}, {2:F3}", up.x, up.y, up.z);
