@@ -155,7 +155,7 @@ public partial class CanoeController : MonoBehaviour
         {
             AttachToSpline( mRapidGroupNum++, mtsKishTerrain.tfBaseSpeed );
         }
-        else if ( msplineObj != null && msplineObj.mEndReached && mRapidGroupNum == mtsKishTerrain.tfSpline.Count )
+        else if ( !mGameComplete && msplineObj != null && msplineObj.mEndReached && mRapidGroupNum == mtsKishTerrain.tfSpline.Count )
         {
             GameComplete();
         }
