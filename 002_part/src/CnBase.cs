@@ -316,9 +316,14 @@ public class CnBase : MonoBehaviour
         }
         else if (sndEvent.mType == SnEventType.STOPPED)
         {
+            if (mIntro && (sndEvent.mClip == _LongIntroVO || sndEvent.mClip == _ShortIntroVO))
+            {
+                mIntro = false;
+                PlayQuestion();
+            }
             // A stopped prompt also ends the prompt, so the speaker button is re-enabled even when
             // playback is cut short.
-            if (sndEvent.mClip == mPromptVo[mPromptVo.Length - 1])
+            else if (sndEvent.mClip == mPromptVo[mPromptVo.Length - 1])
             {
                 PromptDone();
             }
@@ -364,8 +369,8 @@ public class CnBase : MonoBehaviour
         if (Input.GetKeyDown(KeyCode.Space))
         {
             Debug.Log("space key was pressed");
-            // Stopping the VO pool during the intro raises a STOPPED event, not COMPLETE, so the
-            // intro handlers above do not run for it.
+            // Stopping the VO pool during the intro raises a STOPPED event, not COMPLETE, which
+            // OnSnEvent treats as the end of the intro.
             if ( mIntro )
             {
                 SnChannel.StopPool("VO_Pool");
