@@ -111,6 +111,15 @@ public class CnBaseItemBehavior : MonoBehaviour
 
                     mCnBase.SendMessage("OnItemReveal", _ID);
                 }
+                else
+                {
+                    animation["Reveal"].time = 0;
+
+                    Debug.Log("got FlipBackEnd " + gameObject.name);
+                    mFlipping = false;
+                    pNumOpen --;
+                    mCnBase.SendMessage("OnItemHide", _ID);
+                }
             }
         }
 
