@@ -190,6 +190,18 @@ public class CoMessageSystem : MonoBehaviour
 			else
 			{
 				Debug.LogError("MESSAGE SYSTEM: DIALOG IS NULL FOR CHAR: "+mCharType);
+				
+				// nothing will play, so no sound event will end this message: move on to the next one
+				if (mMessage == this)
+				{
+					mMessage = null;
+					if (mMessageQueue.Count > 0)
+					{
+						mMessage = mMessageQueue[0];
+						mMessageQueue.RemoveAt(0);
+						mMessage.Play();
+					}
+				}
 			}
 		}
 		
