@@ -130,7 +130,7 @@ public class CsCutSceneTime
 				Debug.LogWarning("Starting cuscene iis null for actor "+actor._Actor.name);
 					
 			// ON makes this camera actor the cutscene camera, and OFF clears it.
-			if (_Action == CsCutSceneAction.ON)
+			else if (_Action == CsCutSceneAction.ON)
 			{
 				actor.mCutScene.SetCamera(actor._Actor);			// set camera
 			}
