@@ -165,9 +165,8 @@ public class DtDotsMain : MonoBehaviour {
 		// for "...012".
 		mContentTable = mMasterTables[mPuzRootName + "0" + mCurSet]; // get coord set table
 		int totalItems = mContentTable.GetValue<int>(mContentTable.GetFieldIndex("tfTotalItems"), 0);
-		// mSetLength keeps the table count even when more than ten stars are listed; the cap below
-		// limits only the stars placed.
-		mSetLength = totalItems;
+		// mSetLength is capped at ten, the number of stars that can be placed.
+		mSetLength = Mathf.Min( totalItems, 10 );
 
 		int XColIndex = mContentTable.GetFieldIndex ("tfDotX");
 		int YColIndex = mContentTable.GetFieldIndex ("tfDotY");
@@ -186,10 +185,12 @@ public class DtDotsMain : MonoBehaviour {
 		for( int i = 0; i < totalItems; i ++ ) {
 			float xRow = mContentTable.GetValue<int> ( XColIndex, i );
 			float yRow = mContentTable.GetValue<int> ( YColIndex, i );
-			float x = ( xRow + origin.x );											// coords are relative to upper left corner
-			float y = Screen.height + yRow - origin.y;
+			float x = xRow;															// coords are relative to upper left corner
+			float y = yRow;
 			x *= scaledWidth;														// scale for host/client/phone resolution
 			y *= scaledHeight;
+			x += origin.x;
+			y = Screen.height + y - origin.y;
 
 			Vector3 newPos = new Vector3(x, y, _MainCamera.transform.position.z - 1);
 			Vector3 starPos = _MainCamera.ScreenToWorldPoint( newPos );
