@@ -316,7 +316,7 @@ public class EngagementMgr: MonoBehaviour
 						mItemToPlayerID = d.mSubData.GetValue<string>(null, "tfToPlayerItem", d.mRecordIdx);
 					}
 					string tsDialogNsName = d.mSubData.GetValue<string>(null, TaskManager.tfDialogNsNameArrayKey[0], d.mRecordIdx);
-					if (tsDialogNsName.Length == 0)
+					if (tsDialogNsName == null || tsDialogNsName.Length == 0)
 					{
 						dataList.Remove(d);
 					}
@@ -416,9 +416,9 @@ public class EngagementMgr: MonoBehaviour
 			{
 				int recCount = NPCdata.GetRecordCount(null);
 				int NPCRecord = NPCdata.FindRecord<string>(null, 0, "tfObjectNsName", mNPC_Obj.GetName());
-				// FindRecord returns -1 when nothing matches, which also passes this check; only
-				// an index at or past the record count is rejected.
-				if (NPCRecord < recCount)
+				// FindRecord returns -1 when nothing matches; that and any index at or past the
+				// record count are rejected.
+				if (NPCRecord != -1 && NPCRecord < recCount)
 				{
 					string tsDlgOfferNsName = NPCdata.GetValue<string>(null, "tfDialogNsName", NPCRecord);
 					if (tsDlgOfferNsName != null)
@@ -573,7 +573,7 @@ public class EngagementMgr: MonoBehaviour
 				{
 					PlayHint();
 				}
-				else
+				else if (mDlgGreetingID != null)
 				{
 					PlayNpcVO(mDlgGreetingID, true, true);
 					// The greeting is cleared once it has started, so the end event of the
@@ -583,6 +583,10 @@ public class EngagementMgr: MonoBehaviour
 					{
 						mDlgGreetingID = null;
 					}
+				}
+				else if (!mbHaveAllObjects)
+				{
+					EndEngagement();
 				}
 				if (mbHaveAllObjects)
 				{
@@ -606,9 +610,13 @@ public class EngagementMgr: MonoBehaviour
 			{
 				HandleTaskCompletion();
 			}
-			else
+			else if (mDlgGreetingID != null)
 			{
 				PlayNpcVO(mDlgGreetingID, true, false);
+			}
+			else
+			{
+				EndEngagement();
 			}			
 			break;
 		case EngagementMode.CUSTOM_INTRO_VO:
@@ -851,7 +859,7 @@ public class EngagementMgr: MonoBehaviour
 			TaskManager.pInstance.pQuestStepAlreadyActive = true;	// only do it once
 			UtData QStepdata = TaskManager.pInstance.pQuestDataRec.GetValue<UtData>("tsQuestStep");
 	
-			UtData Itemdata = QStepdata.GetValue<UtData>(null, "tsQuestStepPlayerItem", TaskManager.pInstance.pCurrQuestStep);
+			UtData Itemdata = (QStepdata != null)? QStepdata.GetValue<UtData>(null, "tsQuestStepPlayerItem", TaskManager.pInstance.pCurrQuestStep): null;
 			if (Itemdata != null)
 			{
 				int count = Itemdata.GetRecordCount(null);
