@@ -12,6 +12,8 @@ public class GridCamera: MonoBehaviour
 	
 	public float _endTime;
 	
+	private float mStartTime;
+	
 	void Start () 
 	{
 	}
@@ -32,16 +34,18 @@ public class GridCamera: MonoBehaviour
 	{
 		_finalOffset = pos;
 		ctime *= 1000; // convert to msec
-		_endTime = (Time.time * 1000) + ctime;
+		mStartTime = Time.time * 1000;
+		_endTime = mStartTime + ctime;
 		Debug.Log ("Set Camera _endTime = " + _endTime.ToString());
 	}
 	
 	/// <summary>
-	/// Ease step: moves the offset by the fraction of now over end time, both in milliseconds.
+	/// Ease step: moves the offset by the fraction of elapsed time over the move duration, both in milliseconds.
 	/// </summary>
 	private void MoveCamera()
 	{
-		float track = (float)(Time.time * 1000) / _endTime;
+		float duration = _endTime - mStartTime;
+		float track = duration > 0 ? ((float)(Time.time * 1000) - mStartTime) / duration : 1f;
 		_workingOffset = _finalOffset - _currentOffset;
 		// Snaps to the target offset once past 95%, since the fractional step only closes in on
 		// it.
