@@ -313,7 +313,23 @@ public class MiniGameJobTests : EngineTest
         Assert.Equal(1, SceneData.GetGoldStars("HopsHide"));
         Assert.Equal("DlgHopsKHideWin", LastClip("VO_Pool"));
 
-        // then he asks to play again; no ends the game, Hops back where he stood and the avatar at the game's marker
+        // then he asks to play again; yes: he hides again, at a new place or the same one, and is found again
+        Assert.True(PlayerLoop.RunUntil(() => db._Visible && LastClip("VO_Pool") == "DlgHopsKHidePlayAgain", 120));
+        Click(db.FindItem("YesBtn"));
+        string again = Application.LoadedLevels.Last();
+        if (GameObject.Find(again) == null)
+        {
+            GameObject next = new GameObject("PfMarker_HopsHide" + again.Substring("GrpHopsHide".Length));
+            next.transform.parent = new GameObject(again).transform;
+            next.transform.position = new Vector3(-30f, 0f, 30f);
+        }
+        Transform hidden = GameObject.Find("PfMarker_HopsHide" + again.Substring("GrpHopsHide".Length)).transform;
+        Assert.True(PlayerLoop.RunUntil(() => hops.transform.position == hidden.position, 10));
+        avatar.transform.position = hidden.position - new Vector3(2f, 0f, 2f);
+        PlayerLoop.RunFrame();
+        Assert.Equal(2, SceneData.GetGoldStars("HopsHide"));
+
+        // no ends the game, Hops back where he stood and the avatar at the game's marker
         Assert.True(PlayerLoop.RunUntil(() => db._Visible && LastClip("VO_Pool") == "DlgHopsKHidePlayAgain", 120));
         Click(db.FindItem("NoBtn"));
         PlayerLoop.RunFrame();
@@ -322,7 +338,7 @@ public class MiniGameJobTests : EngineTest
         Assert.Equal(new Vector3(3f, 0f, 0f), hops.transform.position);
         Assert.Equal(new Vector3(2f, 0f, -8f), avatar.transform.position);
         Assert.Equal(AvAvatarState.IDLE, AvAvatar.pState);
-        Assert.Contains(place, Application.UnloadedLevels);
+        Assert.Contains(again, Application.UnloadedLevels);
         Assert.Empty(PlayerLoop.Exceptions);
     }
 

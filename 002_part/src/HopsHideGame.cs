@@ -268,21 +268,21 @@ public class HopsHideGame : MonoBehaviour
 		mHintList = mContentTable.GetArray<string>(mContentTable.GetFieldIndex("tfHints"), 0);		
 		
 		// Go seek
-		mHopsCreated = false;
-		
 		// An existing Hops NPC is borrowed and later moved back; one created here is destroyed on
 		// exit.
-		if (mHops == null)
+		if (mHops == null) {
+			mHopsCreated = false;
 			mHops = NPCManager.FindNPC("PfHopsK");
 		
-		if (mHops == null){
-			mHopsCreated = true;
-			mHops = NPCManager.AddNPC("PfHopsK", mTargetMarker.transform.position, mTargetMarker.transform.eulerAngles);						
-		}
+			if (mHops == null){
+				mHopsCreated = true;
+				mHops = NPCManager.AddNPC("PfHopsK", mTargetMarker.transform.position, mTargetMarker.transform.eulerAngles);						
+			}
 		
-		// Original position and euler
-		mHopsOrigPos = mHops.transform.position;
-		mHopsOrigEuler = mHops.transform.eulerAngles;		
+			// Original position and euler
+			mHopsOrigPos = mHops.transform.position;
+			mHopsOrigEuler = mHops.transform.eulerAngles;		
+		}
 		
 		mHops.transform.position = mTargetMarker.transform.position;
 		mHops.transform.eulerAngles = mTargetMarker.transform.eulerAngles;
