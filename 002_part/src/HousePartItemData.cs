@@ -50,7 +50,7 @@ public class HousePartItemData : CoBundleItemData
 			{
 				_IconTexture = kItem._Icon;
 				// _Object must be a GameObject, otherwise this cast throws.
-				_Object = ( ( GameObject )kItem._Object ).transform;
+				_Object = kItem._Object != null ? ( ( GameObject )kItem._Object ).transform : null;
 				_Dlg = null;
 			}
 			else
