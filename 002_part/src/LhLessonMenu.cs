@@ -839,6 +839,10 @@ public class LhLessonMenu : MonoBehaviour
             }
             else
             {
+                if (!bForce)
+                {
+                    LhStatics.pCurLessonScrollIdx = 0;
+                }
                 for (int i = 0; i < 3; i++)
                 {
                     _CardList[i].active = true;
