@@ -47,6 +47,7 @@ public class ObAvatarGate : MonoBehaviour {
 				{
 					// Play opening animation
 					animation["Open"].speed = 1.0f;
+					animation["Open"].wrapMode = WrapMode.ClampForever;
 					mState = GateState.OPENING;
 				}
 				else if (mState == GateState.OPENING)
