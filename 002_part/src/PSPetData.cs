@@ -29,7 +29,8 @@ public class PSPetData
         if (_TexResName.Length > 1)
         {
           	subParts = _TexResName.Split('/');
-            _Texture = CoBundleLoader.LoadTexture(CoBundleLoader.FindBundle(subParts[0] + "/" + subParts[1]), subParts[2]);
+            if (subParts.Length == 3)
+                _Texture = CoBundleLoader.LoadTexture(CoBundleLoader.FindBundle(subParts[0] + "/" + subParts[1]), subParts[2]);
         }
     }
     public void LoadHatResource()
