@@ -560,8 +560,11 @@ public class PierreFluteManager : MonoBehaviour
 			Debug.Log ("Wrong bucket clicked");
 		}
 		
-		// A bucket clicked mid-lift replaces the current bucket. Clicked buckets turn inactive,
+		// A bucket clicked mid-lift or after the prize is found is ignored. Clicked buckets turn inactive,
 		// which keeps the same bucket from being clicked again.
+		if(mClickedBucketState != ClickedBucketState.None || !mbGameActive)
+			return;
+		
 		mClickedBucketObj = obj;
 		
 		LiftBucket();
