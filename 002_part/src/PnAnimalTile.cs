@@ -76,6 +76,11 @@ public class PnAnimalTile
 		mbActivated 		= false;
 		// The hide timer keeps running, so a revealed tile still returns to hidden.
 		mIndicatorTimerActive 	= false;
+		if (mRevealTimerActive)
+		{
+			// The tile will not move, so return the content texture drawn for this reveal now.
+			mGameApp.ReleaseContentTexture( mTileContentItem.GetTexture() );
+		}
 		mRevealTimerActive	 	= false;
 	}
 	
