@@ -26,15 +26,18 @@ public class RockCollect : MonoBehaviour
 				mCompInstance.enabled = false;
 			}
 			
-            // _MessageObject is set to null by Restart and OnExit in CanoeController, and this
-            // line dereferences it.
-            CanoeController mCanoeController = ( CanoeController )_MessageObject.GetComponent( "CanoeController" );
+            // _MessageObject is set to null by Restart and OnExit in CanoeController, so it is
+            // checked before use.
+            CanoeController mCanoeController = ( _MessageObject != null ) ? ( CanoeController )_MessageObject.GetComponent( "CanoeController" ) : null;
             animation.Play();
 			animation.wrapMode = WrapMode.Loop;
 			mKishaAnimation.animation.Play();
 			mKishaAnimation.animation.wrapMode = WrapMode.Loop;
 			AvAvatar.PlayAnim("Row", WrapMode.Loop);
-            mCanoeController.mRestartSpline = true;
+            if ( mCanoeController != null )
+            {
+                mCanoeController.mRestartSpline = true;
+            }
 		}
 	}
 	
