@@ -239,9 +239,9 @@ public class StStoryBookAnimation : MonoBehaviour {
                     }
                 }
             }
-            else if(animation[mAnimName].speed > 0)
-            {//done turning page forward
-                Debug.Log("Done turning page forward");
+            else if(animation[mAnimName].speed != 0)
+            {//done turning page forward or back
+                Debug.Log("Done turning page");
                 mTurningPage = false;
                 PlayPageVO();
                 if(mPageNum != 0)
