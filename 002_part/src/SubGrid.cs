@@ -247,7 +247,11 @@ public partial class SubGrid {
 			}
 		}
 		else {
+			int basex = sizex;
+			int basey = sizey;
 			while (cnt<count) {
+				sizex = basex;
+				sizey = basey;
 				if (runcnt >= 100) {
 					break;
 				}
@@ -260,8 +264,8 @@ public partial class SubGrid {
 				int wallside = -1;
 				if (wallside == -1 && x < _startGridX) {
 					wallside=1;
-					// The swap happens on every try, so the footprint flips between attempts, not
-					// only for the piece that is placed.
+					// Each try starts from the table sizes, so only this try's side decides the
+					// footprint.
 					int tmp = sizex;
 					sizex = sizey;
 					sizey = tmp;
