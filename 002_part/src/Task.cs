@@ -623,10 +623,19 @@ public Task CheckForCompletion(bool ignoreActiveState, string taskType, object v
             {
                 if (value1.Equals(goal1))
                 {
-                    // value3 must be a boxed uint or this cast throws. A reported count below the
+                    // value3 may be a boxed uint or its text form. A reported count below the
                     // needed quantity makes the goal the quantity, so it will not match until
                     // enough are made.
-                    if (objItemQty > (uint)value3)
+                    uint reportedQty = 0;
+                    if (value3 is uint)
+                    {
+                        reportedQty = (uint)value3;
+                    }
+                    else
+                    {
+                        uint.TryParse(value3.ToString(), out reportedQty);
+                    }
+                    if (objItemQty > reportedQty)
                     {
                         goal3 = objItemQty;
                     }
