@@ -698,6 +698,7 @@ public class UiBuMain : UiInterface
 		else
 		{
 			newNoteIcon = (GameObject)UnityEngine.Object.Instantiate(_NoteList[shapeIndex], pos, Quaternion.identity);
+			newNoteIcon.name = newNoteIcon.name+colorIndex;
 			string nameSuffix = "/"+newNoteIcon.name+"/MainRoot";
 			GameObject bodyObj = GameObject.Find(nameSuffix);
 			bodyObj.renderer.materials[0].SetTexture("_MainTex", _BugColors[colorIndex]);
