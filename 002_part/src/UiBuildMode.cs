@@ -301,6 +301,7 @@ public class UiBuildMode : UiInterface
 		}
 		mCurrentItem = inButton;
 		mCurrentItem.Disable();
+		mHelpIndex = 0;
 	
 		switch (inButton.GetName()) {
 		case "BtnBmDecor":
@@ -498,13 +499,18 @@ public class UiBuildMode : UiInterface
 		} else if(mDragObject.GetType().Equals(typeof(UiItem))) {
 			UiItem uiobj = (UiItem) mDragObject;
 			if (mCurrentItem.GetName() == "BtnBmMusic") {		// Place Jukebox
-				// This cast throws if the spot holds a GameObject, so the music page assumes its
-				// spots only ever hold item names.
-				string oldMusic = (string)data.pObject;
+				// A spot may hold an item name or a placed GameObject; a GameObject is returned to
+				// inventory once the music is placed.
+				string oldMusic = data.pObject as string;
+				GameObject oldObj = data.pObject as GameObject;
 			
 				SceneData.AddBuildSpot(go.name, uiobj.GetName());
 				data.pObject = uiobj.GetName();
 				RemoveItem(uiobj);
+				if(oldObj != null) {
+					mDragObject = oldObj;
+					DeleteDragObject(true, 0);
+				}
 				if(oldMusic != null) {
 					int i=InventoryData.FindItem(oldMusic);
 					//Remove first to set correct quantity
@@ -621,8 +627,7 @@ public class UiBuildMode : UiInterface
 		switch (mCurrentItem.GetName()) {
 		case "BtnBmDecor":
 			// Each press plays the next clip and wraps to the first; the index is shared by both
-			// pages and reset only on Enable, so after a page switch it may exceed the other
-			// array.
+			// pages and reset whenever a page is set.
 			snd = _SndHelpDecor[mHelpIndex];
 			mHelpIndex = (mHelpIndex + 1)%_SndHelpDecor.Length;
 			break;
