@@ -263,9 +263,14 @@ public class LessonActivitiesJobTests : EngineTest
                 string answer = cloud.FindChildItemAt(0).GetName();
                 bool first = answer.EndsWith(crates.FindItem("BtnCrBasket1").FindChildItemAt(0).GetTexture().name.Substring(5));
                 bool wrong = round == 0 && i == 1;
+                UiItem basket = crates.FindItem(first != wrong ? "BtnCrBasket1" : "BtnCrBasket2");
                 Click(cloud);
-                DropOn(crates.FindItem(first != wrong ? "BtnCrBasket1" : "BtnCrBasket2"));
+                // the second round's shapes are dropped at once, before the basket under them is named: the basket
+                // they are dropped in shows whether they were right all the same
+                if (round == 0) DropOn(basket);
+                else Play("pointer 630 5\npress A\nwait 1\npointer " + At(basket) + "\nwait 1\nrelease A\nwait 1");
                 Assert.Equal(wrong ? "VoCrLose" : "VoCrWin", VoPlaying().TrimEnd('0', '1'));
+                Assert.Equal(wrong ? "BasketWrong" : "BasketRight", basket.GetTexture().name);
                 Assert.False(cloud.IsVisible());
                 VoDone();
             }

@@ -860,6 +860,9 @@ public class UiCrMain : UiInterface
 							case "BtnCrBasket1":
 							case "BtnCrBasket2":
 								
+								StopHighlight();
+								mHighlightItem = currRoll;
+								
 								if(expectedDropItemName == currRollName)
 								{
 									CheckAnswer(true);
