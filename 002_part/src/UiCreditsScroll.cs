@@ -63,11 +63,11 @@ public class UiCreditsScroll : UiInterface {
 				int bold = mCreditsTable.GetValue <int>(mCreditsTable.GetFieldIndex("tfBold"), i);
 				int ul = mCreditsTable.GetValue <int>(mCreditsTable.GetFieldIndex("tfUnderLine"), i);
 				
-				// Underline alone selects the bold skin; bold alone falls through to plain.
+				// Bold alone selects the bold skin; underline alone falls through to plain.
 				if (bold == 1 && ul == 1)
 				{
 					sk = _BoldUnderlineTextSkin;
-				}else if( ul == 1)
+				}else if( bold == 1)
 				{
 					sk = _BoldTextSkin;
 				}else
