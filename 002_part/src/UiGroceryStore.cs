@@ -72,9 +72,12 @@ public class UiGroceryStore : UiInterface
 
         break;
       case RsResourceLoadEvent.ERROR:
-        // On error the inspector-set questions are used, but mLevel stays -1 from LoadStatus, so
-        // Update does not build a ticket.
+        // On error the inspector-set questions are used; mLevel is set here so Update builds a
+        // ticket from them.
         mNeedTicket = true;
+        RsResourceManager.DestroyLoadScreen();
+        SetVisibility(true);
+        mLevel = mCompletedRounds / _StarsPerLevel;
         Debug.LogWarning("Using default grocery question table.");
         break;
     }
