@@ -228,6 +228,12 @@ public class ActivityRoundJobTests : EngineTest, IDisposable
             // the question's three items wait in the bottom row, the labels name the ends
             Assert.True(PlayerLoop.RunUntil(() => lb._Visible && lb.FindItem(fruit[0]) != null && lb.FindItem(fruit[0]) != last, 60));
             Assert.Equal("Smallest", ((UiText)lb.FindItem("LeftLabel")).GetText());
+            // the pointer held on an item says its name, wherever the row has dealt it
+            foreach (string item in fruit)
+            {
+                Play("pointer " + Centre(lb.FindItem(item).GetRenderRectOnScreen()) + "\nwait 40");
+                Assert.Equal(item.Replace("Ico", "Vo"), MiniGameJobTests.LastClip("VO_Pool"));
+            }
             if (q == 0)
             {
                 // backwards: the two wrong ones come out again

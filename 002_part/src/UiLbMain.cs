@@ -319,7 +319,7 @@ public class UiLbMain : UiInterface
 		{
 			Debug.Log("content[i]: " + randomizedItemNames[i]);
 			mBottomRowItems[i] = AddButton( FindItemTexture(randomizedItemNames[i]), mBottomRowPositions[i].x, mBottomRowPositions[i].y, 50);
-			string VOName = mContentTable.GetValue<string> (mContentTable.GetFieldIndex("tfVo"+(i+1)), mContentIndex);
+			string VOName = mContentTable.GetValue<string> (mContentTable.GetFieldIndex("tfVo"+(Array.IndexOf(mCurrentContent, randomizedItemNames[i])+1)), mContentIndex);
 			mBottomRowItems[i].SetToolTipSound(FindItemVO(VOName));
 		}
 
