@@ -350,9 +350,9 @@ public class UiSqMain : UiInterface
 		//Load in the Destination and Source slots with the sequence objects
 		for (int i = 0; i < mSequence.pSeq.Count; i++)
 		{
-			// Each PICKUP item gets a source tile and leaves an empty destination slot. Other
-			// items fill their destination slot directly, so destination and sequence indexes stay
-			// aligned.
+			// Each item the player places gets a source tile and leaves an empty destination slot.
+			// DISPLAYED items fill their destination slot directly, so destination and sequence
+			// indexes stay aligned.
 			CmSeqItem item = mSequence.pSeq[i];
 			
 			sequenceAudio = item.pVo["Host"];
@@ -361,7 +361,7 @@ public class UiSqMain : UiInterface
 			
 			// Source tiles are packed in order of appearance, so a source index is not a sequence
 			// index; mSrcItems maps between them.
-			if (item.pDisplayType == CmSeqItem.slotType.PICKUP)
+			if (item.pDisplayType != CmSeqItem.slotType.DISPLAYED)
 			{
 				mSrcItems[srcSlotsUsed] = i;
 				mSrcTexts[srcSlotsUsed].SetText(item.pText[0]);
@@ -372,7 +372,7 @@ public class UiSqMain : UiInterface
 				mDestSlots[destSlotsUsed].SetTexture(_SlotStill);
 				
 			}
-			else //pDisplayType == CmSeqItem.slotType.NORMAL or CmSeqItem.slotType.LABELED
+			else //pDisplayType == CmSeqItem.slotType.DISPLAYED
 			{
 				mDestItems[destSlotsUsed] = i;
 				mDestTexts[destSlotsUsed].SetText(item.pText[0]);
