@@ -15,6 +15,7 @@ public class UiStartup : UiInterface
     
     private void Start()
     {
+        base.Start();
         mbBeforeMoviePlaying = true;
     }
     
