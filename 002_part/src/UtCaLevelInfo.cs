@@ -276,11 +276,14 @@ public class UtCaLevelInfo
         // close together can repeat the same sequence.
         System.Random rand = new System.Random();
         int randomIndex = 0;
+        int audioIndex = 0;
         int j = 0;
         
         // Picks are drawn from a clone, so removing picked entries never changes mHoverflyTexture
         // between rounds.
         ArrayList textures = (ArrayList)mHoverflyTexture.Clone();
+        mCorrectColors = new ArrayList();
+        mIncorrectColors = new ArrayList();
         
  
         for (j = 0; j < mNumCorrectColors; j++)
@@ -289,16 +292,16 @@ public class UtCaLevelInfo
             // no texture is picked twice. This needs mNumCorrectColors plus mNumInCorrectColors to
             // be no more than mTotalTextures, or Next throws once the bound goes below zero.
             randomIndex = rand.Next(0, mTotalTextures - j);
-            // Picks are appended to the stored lists, which are never cleared here. A second call
-            // adds to the earlier round's colours and returns the same list objects.
+            // Picks are added to fresh lists made at the start of each call.
             mCorrectColors.Add( (string)textures[randomIndex]);
+            audioIndex = mHoverflyTexture.IndexOf(textures[randomIndex]);
             textures.RemoveAt(randomIndex);
         }
 
         // Takes the audio at the index of the last correct pick, so the two lists must be in the
-        // same row order. That index is relative to the shrunken texture list, not the original
-        // row. With zero correct colours, the index stays 0.
-        mCorrectAudio = (string)mHoverflyAudio[randomIndex];
+        // same row order. That index is the pick's row in the original texture list. With zero
+        // correct colours, the index stays 0.
+        mCorrectAudio = (string)mHoverflyAudio[audioIndex];
 
         for (int i = 0; i < mNumInCorrectColors; i++, j++)
         {
