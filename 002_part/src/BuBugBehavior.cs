@@ -311,11 +311,12 @@ public class BuBugBehavior : MonoBehaviour
 			
 			if(!mDragging)
 			{
-				// The bug moves opposite to its sin/cos heading, in local space, along the current
-				// rotation.
+				// The bug moves opposite to its sin/cos heading, in world space, so the step follows
+				// the heading once only.
 				gameObject.transform.Translate(-mBugSpeed * (float)Math.Sin(bugRotation * mPiDiv),
 											0, 
-											-mBugSpeed * (float)Math.Cos(bugRotation * mPiDiv));
+											-mBugSpeed * (float)Math.Cos(bugRotation * mPiDiv),
+											Space.World);
 			}
 		}
 	}
