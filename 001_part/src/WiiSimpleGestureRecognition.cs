@@ -326,7 +326,7 @@ public class WiiSimpleGestureRecognition : MonoBehaviour
 			mLocalWeightedAverageAcc += deltaAcceleration.magnitude * deltaAcceleration;
 		}
 		
-		// Transform local weighted average Quaternion3 to the world XYZ axes.
+		// Transform local weighted average Vector3 to the world XYZ axes.
 		Matrix4x4 toWorldMatrix = Matrix4x4.TRS(Vector3.zero, Quaternion.FromToRotation(mGravity, -Vector3.up), Vector3.one);
 		mWorldWeightedAverageAcc = toWorldMatrix.MultiplyVector(mLocalWeightedAverageAcc);
 
@@ -420,14 +420,14 @@ public class WiiSimpleGestureRecognition : MonoBehaviour
 			{
 				// -- Compare each sample to find the max and minimum, both radial and axially --
 				// Axial vector along X-axis
-				Vector3 axisRadAccVector = Vector3.Scale(inAxis, mFilteredAccBuffer[i]);
+				Vector3 axialAccVector = Vector3.Scale(inAxis, mFilteredAccBuffer[i]);
 				// Radial vector is the difference
-				Vector3 axisAxialAccVector = mFilteredAccBuffer[i] - axisRadAccVector;
+				Vector3 radialAccVector = mFilteredAccBuffer[i] - axialAccVector;
 				
 				// Find magnitudes of vectors and compare with previous maximums
 				
 				// Maximum comparison on radial axis
-				float radAccMagnitude = axisAxialAccVector.magnitude;
+				float radAccMagnitude = radialAccVector.magnitude;
 				if( radAccMagnitude > localMaxRadialMagnitude )
 				{
 					localMaxRadialMagnitude = radAccMagnitude;
@@ -440,30 +440,30 @@ public class WiiSimpleGestureRecognition : MonoBehaviour
 				}
 				
 				// Maximum and Minimum comparison on axial axis (Note: must use the signed scalar, because the axial vector must point along the axis)
-				float radAccMagnitudeScalar = 0.0f;
+				float axialAccScalar = 0.0f;
 				// With a unit axis only one component is nonzero, giving the signed projection,
 				// e.g. -0.8 for a backward push on z.
-				if(axisRadAccVector.x != 0.0f)
+				if(axialAccVector.x != 0.0f)
 				{
-					radAccMagnitudeScalar = axisRadAccVector.x;
+					axialAccScalar = axialAccVector.x;
 				}
-				else if(axisRadAccVector.y != 0.0f)
+				else if(axialAccVector.y != 0.0f)
 				{
-					radAccMagnitudeScalar = axisRadAccVector.y;
+					axialAccScalar = axialAccVector.y;
 				}
-				if(axisRadAccVector.z != 0.0f)
+				if(axialAccVector.z != 0.0f)
 				{
-					radAccMagnitudeScalar = axisRadAccVector.z;
-				}
-				
-				if( radAccMagnitudeScalar > localMaxAxialMagnitude )
-				{
-					localMaxAxialMagnitude = radAccMagnitudeScalar;
+					axialAccScalar = axialAccVector.z;
 				}
 				
-				if( radAccMagnitudeScalar < localMinAxialMagnitude )
+				if( axialAccScalar > localMaxAxialMagnitude )
 				{
-					localMinAxialMagnitude = radAccMagnitudeScalar;
+					localMaxAxialMagnitude = axialAccScalar;
+				}
+				
+				if( axialAccScalar < localMinAxialMagnitude )
+				{
+					localMinAxialMagnitude = axialAccScalar;
 				}
 			}
  
