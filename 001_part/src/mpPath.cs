@@ -391,17 +391,16 @@ public class mpPath
     /// </summary>
     public static bool GetMapStamp(Vector3 _position)
     {
-        int stmp = GetWorldToGridPosition ( _position ) ;
+        int cellIndex = GetWorldToGridPosition ( _position ) ;
 
                                 
-                // These locals shadow the static end fields, so GetPath's end cell is left alone.
-                // mMx and mMz are still overwritten.
-                UInt16 mEndLocationX = ( UInt16 )( stmp % mGridX) ;
-                UInt16 mEndLocationZ = (UInt16 )( stmp / mGridX) ;
+                // GetPath's end cell is left alone; mMx and mMz are overwritten.
+                UInt16 cellX = ( UInt16 )( cellIndex % mGridX) ;
+                UInt16 cellZ = (UInt16 )( cellIndex / mGridX) ;
 
-        if (  mEndLocationX < 0 || mEndLocationX >= mGridX ||
-            mEndLocationZ < 0 || mEndLocationZ >= mGridZ ) return false;
-        if (mGrid[mEndLocationX, mEndLocationZ] == 0) return false;
+        if (  cellX < 0 || cellX >= mGridX ||
+            cellZ < 0 || cellZ >= mGridZ ) return false;
+        if (mGrid[cellX, cellZ] == 0) return false;
 
         return true;
 
@@ -421,8 +420,8 @@ public class mpPath
         {
             for (int i = 0; i < 3; i++)
             {
-                int mFlagTemp = flags & (1 << (j * 3 + i));
-                if (mFlagTemp != 0)
+                int flag = flags & (1 << (j * 3 + i));
+                if (flag != 0)
                 {
                     // Sets each flagged cell to 255, whatever cost it held before stamping.
                     mGrid[x + offsets[i], y + offsets[j]] = 255;
@@ -518,7 +517,7 @@ public class mpPath
 
         mGrid = new byte[mGridX, mGridZ];
 
-        byte[] mLineArray = new byte[mGridX];
+        byte[] line = new byte[mGridX];
 
         // A zero cell size makes these infinite and leaves pIsMapValid false.
         mInvGridSize = 1.0f / mGridSize;
@@ -527,11 +526,11 @@ public class mpPath
 
         for (int y = 0; y < mGridZ; y++)
         {
-            mLineArray = r.ReadBytes(mGridX);
+            line = r.ReadBytes(mGridX);
 
             for (int x = 0; x < mGridX; x++)
             {
-                mGrid[x, y] = mLineArray[x];
+                mGrid[x, y] = line[x];
             }
         }
 
@@ -571,29 +570,29 @@ public class mpPath
 
         // The sentinel is above any real count, which forces at least one pass. Passes repeat
         // until one removes nothing. Paths of two nodes or fewer are not smoothed.
-        Int32 mSmoothCount = 100000;
-        while (_pathList.Count > 2 && mSmoothCount != _pathList.Count)
+        Int32 lastCount = 100000;
+        while (_pathList.Count > 2 && lastCount != _pathList.Count)
         {
-            mSmoothCount = _pathList.Count;
+            lastCount = _pathList.Count;
             _pathList = SmoothPath(_pathList);
         }
 
-        Vector3 mTempNode = start;
-        lTempList.Add(mTempNode);
+        Vector3 point = start;
+        lTempList.Add(point);
         for ( int i = 1; i < _pathList.Count - 1 ; i++ )
         {
             PathFinderNode pf = _pathList[i];
 
-            mTempNode.x = pf.X * mGridSize + mHalfGridSize + mMinX ;
-            mTempNode.z = _pathList[i].Z * mGridSize + mHalfGridSize + mMinZ ;
+            point.x = pf.X * mGridSize + mHalfGridSize + mMinX ;
+            point.z = _pathList[i].Z * mGridSize + mHalfGridSize + mMinZ ;
 
 
-            lTempList.Add(mTempNode);
+            lTempList.Add(point);
         }
-        mTempNode.x = end.x;
-        mTempNode.z = end.z;
+        point.x = end.x;
+        point.z = end.z;
 
-        lTempList.Add(mTempNode);
+        lTempList.Add(point);
 
         return lTempList;
     }
@@ -638,17 +637,17 @@ public class mpPath
         // runs against a blocked end that is never entered, and returns null.
         if (mGrid[mEndLocationX, mEndLocationZ] == 0)
         {
-            foreach (Camera mCamera in Camera.allCameras)
+            foreach (Camera camera in Camera.allCameras)
             {
-                if (mCamera.enabled)
+                if (camera.enabled)
                 {
                     UInt16 cameraX;
                     UInt16 cameraZ;
 
-                    Vector3 cameraPos = mCamera.transform.position;
+                    Vector3 cameraPos = camera.transform.position;
 
                     cameraX = ( UInt16 )( ( cameraPos.x - mMinX  ) / mGridSize );
-                    cameraZ = (UInt16)((mCamera.transform.position.z - mMinZ ) / mGridSize);
+                    cameraZ = (UInt16)((camera.transform.position.z - mMinZ ) / mGridSize);
 
                     if (GetFirstOpenGrid(cameraX, cameraZ, ref mEndLocationX, ref mEndLocationZ))
                     {
@@ -735,13 +734,13 @@ public class mpPath
                 mCalcGrid[mNewLocation].PZ = mLocationZ;
                 mCalcGrid[mNewLocation].G = mNewG;
 
-                Vector3 mDistance = new Vector3(Mathf.Abs(mEndLocationX - mNewLocationX),
+                Vector3 distance = new Vector3(Mathf.Abs(mEndLocationX - mNewLocationX),
                                     Mathf.Abs(mEndLocationZ - mNewLocationZ));
 
                 //Nodes filtering
-                Int32 diagonal = (Int32)(Mathf.Abs(mDistance.x - mDistance.y));
-                Int32 straight = (Int32)(Mathf.Abs(((mDistance.x + mDistance.y) - diagonal) * 0.5f));
-                mH = (System.Int32)(mHEstimate * ((straight + diagonal) + mDistance.x + mDistance.y));
+                Int32 diagonal = (Int32)(Mathf.Abs(distance.x - distance.y));
+                Int32 straight = (Int32)(Mathf.Abs(((distance.x + distance.y) - diagonal) * 0.5f));
+                mH = (System.Int32)(mHEstimate * ((straight + diagonal) + distance.x + distance.y));
 
                 //Tie breaker
                 if (mTieBreaker)
@@ -751,21 +750,21 @@ public class mpPath
                     Int32 dx2 = (Int32)(start.x - mEndLocationX);
                     Int32 dz2 = (Int32)(start.y - mEndLocationZ);
 
-                    Int32 mTieBreaker1;
+                    Int32 tieBreak;
 
                     try
                     {
-                        mTieBreaker1 = Mathf.Abs((Int32)(dx1 * dz2 - dx2 * dz1));
+                        tieBreak = Mathf.Abs((Int32)(dx1 * dz2 - dx2 * dz1));
                     }
                     catch (Exception)
                     {
                         // Any failure computing the product falls back to no tie-break.
-                        mTieBreaker1 = 0;
+                        tieBreak = 0;
                     }
 
                     // Scaled by 0.001 and truncated, so the product changes H only from 1000
                     // upward. For example, a product of 2500 with mH 14 gives (int)16.5 = 16.
-                    mH = (Int32)(mH + mTieBreaker1 * 0.001);
+                    mH = (Int32)(mH + tieBreak * 0.001);
                 }
 
                 mCalcGrid[mNewLocation].F = mNewG + mH;
@@ -855,7 +854,7 @@ public class mpPath
                 removed = true;
                 while (removed && j < pathNodes.Count)
                 {
-                    removed = RemoveUnneededNodes(pathNodes[i], pathNodes[j]);
+                    removed = IsStraightLineWalkable(pathNodes[i], pathNodes[j]);
 
                     if (removed)
                     {
@@ -964,9 +963,9 @@ public class mpPath
 
 
     /// <summary>
-    /// Walk between the 2 nodes and if theresome blocked grid then remove the in between nodes
+    /// Walk between the 2 nodes; when no grid cell on the way is blocked, the nodes in between can be removed
     /// </summary>
-    private static bool RemoveUnneededNodes(PathFinderNode n1, PathFinderNode n2)
+    private static bool IsStraightLineWalkable(PathFinderNode n1, PathFinderNode n2)
     {
         // True when every cell sampled on the straight line between the two cell centres is
         // walkable. The walk ends early on reaching n2's cell, and n1's own cell is not checked.
