@@ -45,14 +45,14 @@ public class BundleCollection : MonoBehaviour{
 			if(inst._BundleObjects!=null){
 				// The match is a case-insensitive substring test, and the first bundle in array
 				// order wins. A short path can match several bundles; a null path throws.
-				string b_no_ext = inPath.ToLowerInvariant();
+				string searchPath = inPath.ToLowerInvariant();
 				foreach(GameObject obj in inst._BundleObjects){
 					if(obj!=null){
 						PseudoBundle bundle = (PseudoBundle)obj.GetComponent(typeof(PseudoBundle));
 						if(bundle!=null){
 							if(bundle._BundlePath!=null){
-								string a_no_ext = bundle._BundlePath.ToLowerInvariant();
-								if(a_no_ext.Contains(b_no_ext)){
+								string bundlePath = bundle._BundlePath.ToLowerInvariant();
+								if(bundlePath.Contains(searchPath)){
 									return bundle;
 								}
 							}

@@ -608,8 +608,8 @@ public class WiiFrameUpdate : MonoBehaviour
                 for (int i = 0; i < 4; i++)
                 {
                     // check each controller
-                    long chkControllerType = (((cStatus & (0xff << (i * 8)))) >> i * 8);
-                    switch (chkControllerType)
+                    long controllerCode = (((cStatus & (0xff << (i * 8)))) >> i * 8);
+                    switch (controllerCode)
                     {
                         case 1:
                             {

@@ -96,7 +96,7 @@ public class WiiMote
 
     private static void WiiMoteProcessBuffer() {
         float f1;
-        Vector3 v3 = new Vector3();
+        Vector3 accDelta = new Vector3();
 
         // Walks the buffer backwards, from index _WiiGestureCounter down to 1.
         for (int i = 0; i < _WiiGestureCounter; i++) {
@@ -104,19 +104,19 @@ public class WiiMote
             mNewAcc = _WiiMoteBuffer[_WiiGestureCounter - i].acceleration;
             // normalize values so , they are not too small
             if ((mNewAcc.x < -ACC_MAX) || (mNewAcc.x > ACC_MAX))
-                mNewAcc.x = (v3.x *= ACC_DAMP) + mLastAcc.x;
-            else v3.x = mNewAcc.x - mLastAcc.x;
+                mNewAcc.x = (accDelta.x *= ACC_DAMP) + mLastAcc.x;
+            else accDelta.x = mNewAcc.x - mLastAcc.x;
 
             // As for x, a reading beyond ±ACC_MAX is replaced by the last value plus the previous
             // delta times ACC_DAMP. For example, a delta of 0.5 becomes 0.3. In range, the delta
             // is recomputed.
             if ((mNewAcc.y < -ACC_MAX) || (mNewAcc.y > ACC_MAX))
-                mNewAcc.y = (v3.y *= ACC_DAMP) + mLastAcc.y;
-            else v3.y = mNewAcc.y - mLastAcc.y;
+                mNewAcc.y = (accDelta.y *= ACC_DAMP) + mLastAcc.y;
+            else accDelta.y = mNewAcc.y - mLastAcc.y;
 
             if ((mNewAcc.z < -ACC_MAX) || (mNewAcc.z > ACC_MAX))
-                mNewAcc.z = (v3.z *= ACC_DAMP) + mLastAcc.z;
-            else v3.z = mNewAcc.z - mLastAcc.z;
+                mNewAcc.z = (accDelta.z *= ACC_DAMP) + mLastAcc.z;
+            else accDelta.z = mNewAcc.z - mLastAcc.z;
 
             // Stored after substitution, so the next delta is taken from the replaced value.
             mLastAcc = mNewAcc;
@@ -125,14 +125,14 @@ public class WiiMote
             mDirVector.y *= DIR_VEC_DAMP;
             mDirVector.z *= DIR_VEC_DAMP;
             // The direction is reduced if movement happens in z-direction
-            f1 = v3.z;
+            f1 = accDelta.z;
             if (f1 < 0) f1 = -f1;
             // The weight is 1 - dz². A dz of 0.5 gives 0.75, and |dz| >= 1 adds nothing to x and
             // y.
             f1 = 1 - f1 * f1;
             if (f1 > 0) {
-                mDirVector.x += f1 * v3.x;
-                mDirVector.y += f1 * v3.y;
+                mDirVector.x += f1 * accDelta.x;
+                mDirVector.y += f1 * accDelta.y;
             }
             // z is held at 0, so the direction lies in the x/y plane only.
             mDirVector.z = 0.0f;
