@@ -160,8 +160,8 @@ public class AvAvatarStatus
 
 			// The current experience is passed as the quest index, so the picture shows progress
 			// through the current level.
-			int nextXP = pExperience;
-			int nextLevel = pLevel;
+			int curXP = pExperience;
+			int curLevel = pLevel;
 
 			// The image item is created under the background once, then only its texture is
 			// swapped on later calls; with no background item nothing is drawn.
@@ -171,7 +171,7 @@ public class AvAvatarStatus
 				UiItem bkg = mStatusUI.FindItem(AS_STATUS_UI_BKG);
 				if(bkg != null)
 				{
-					statusImage = new UiItem(GetStatusImage(nextLevel, nextXP), 0.0f, 0.0f, 0);
+					statusImage = new UiItem(GetStatusImage(curLevel, curXP), 0.0f, 0.0f, 0);
 					statusImage.SetName(AS_STATUS_UI_ITEM);
 
 					statusImage.SetCenterReg(true);
@@ -182,7 +182,7 @@ public class AvAvatarStatus
 			}
 			else
 			{
-				statusImage.SetTexture(GetStatusImage(nextLevel, nextXP));
+				statusImage.SetTexture(GetStatusImage(curLevel, curXP));
 			}
 
 			mStatusUI.SetVisibility(true);

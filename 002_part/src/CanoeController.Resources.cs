@@ -19,8 +19,8 @@ public partial class CanoeController
 
         for ( int i = 0; i < mtsKishTerrain.tnGPMKishaRapids.Count; i++ )
         {
-            mVal = "Race0" + mLevel.ToString() + "/" + mtsKishTerrain.tnGPMKishaRapids[ i ].ToString();
-            mRapidGroup = GameObject.Find( mVal );
+            mRapidGroupPath = "Race0" + mLevel.ToString() + "/" + mtsKishTerrain.tnGPMKishaRapids[ i ].ToString();
+            mRapidGroup = GameObject.Find( mRapidGroupPath );
             // Restart leaves the group's children off; they come back on here, before their
             // components are looked for.
             mRapidGroup.SetActiveRecursively( true );

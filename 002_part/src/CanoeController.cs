@@ -75,7 +75,7 @@ public partial class CanoeController : MonoBehaviour
     /// general stats shown on the UI
     private int mRocksCollected;
     private int mHelpCount;
-    private string mVal;
+    private string mRapidGroupPath;
     private UiKishaCanoe mUiobjComp;
     private int mMeterCount;
     private int mTikiScore;
@@ -320,8 +320,8 @@ public partial class CanoeController : MonoBehaviour
         // in a second pass below.
         while ( mRapidGroupNum < mtsKishTerrain.tnGPMKishaRapids.Count )
         {
-            mVal = "Race0" + mLevel.ToString() + "/" + mtsKishTerrain.tnGPMKishaRapids[ mRapidGroupNum ].ToString();
-            mRapidGroup = GameObject.Find( mVal );
+            mRapidGroupPath = "Race0" + mLevel.ToString() + "/" + mtsKishTerrain.tnGPMKishaRapids[ mRapidGroupNum ].ToString();
+            mRapidGroup = GameObject.Find( mRapidGroupPath );
             Component[] mObCollectArr = mRapidGroup.GetComponentsInChildren( typeof( ObCollect ) );
             ObCollect mObCollectInstance;
             Component mObCollect;
@@ -348,8 +348,8 @@ public partial class CanoeController : MonoBehaviour
         mRapidGroupNum = 0;
         while ( mRapidGroupNum < mtsKishTerrain.tnGPMKishaRapids.Count )
         {
-            mVal = "Race0" + mLevel.ToString() + "/" + mtsKishTerrain.tnGPMKishaRapids[ mRapidGroupNum ].ToString();
-            mRapidGroup = GameObject.Find( mVal );
+            mRapidGroupPath = "Race0" + mLevel.ToString() + "/" + mtsKishTerrain.tnGPMKishaRapids[ mRapidGroupNum ].ToString();
+            mRapidGroup = GameObject.Find( mRapidGroupPath );
             // Deactivating the whole group and then activating only the root leaves its children
             // inactive after restart.
             mRapidGroup.SetActiveRecursively( false );
@@ -445,8 +445,8 @@ public partial class CanoeController : MonoBehaviour
         mRapidGroupNum = 0;
         while ( mRapidGroupNum < mtsKishTerrain.tnGPMKishaRapids.Count )
         {
-            mVal = "Race0" + mLevel.ToString() + "/" + mtsKishTerrain.tnGPMKishaRapids[ mRapidGroupNum ].ToString();
-            mRapidGroup = GameObject.Find( mVal );
+            mRapidGroupPath = "Race0" + mLevel.ToString() + "/" + mtsKishTerrain.tnGPMKishaRapids[ mRapidGroupNum ].ToString();
+            mRapidGroup = GameObject.Find( mRapidGroupPath );
             Component[] mObCollectArr = mRapidGroup.GetComponentsInChildren( typeof( ObCollect ) );
             ObCollect mObCollectInstance;
             Component mObCollect;

@@ -276,7 +276,7 @@ public class CatchGame : MonoBehaviour
 
         mUtCaLevelInfo.GetRandomTextures(out correcttexture, out incorrecttextures);      // randomized hoverfly types
 
-        int random = 0;           //random container used for searching corrected textures randomly
+        int textureIdx = 0;
 
         //setting the corrtect array list 
         int arr_counter = 0;
@@ -288,18 +288,18 @@ public class CatchGame : MonoBehaviour
         }
 
         arr_counter = 0;
-        random = 0;
+        textureIdx = 0;
         // Cycles through the incorrect textures and wraps to the start. Five slots from textures A
         // and B give A, B, A, B, A. A wrap pass fills no slot.
         while (numIncorrectFlys != 0)
         {
-            if (random >= incorrecttextures.Count)
+            if (textureIdx >= incorrecttextures.Count)
             {
-                random = 0;
+                textureIdx = 0;
             }
             else
             {
-                incorrecttexturearray[arr_counter] = (string)incorrecttextures[random++];
+                incorrecttexturearray[arr_counter] = (string)incorrecttextures[textureIdx++];
                 numIncorrectFlys--;
                 arr_counter++;
             }

@@ -46,7 +46,7 @@ public class CnBase : MonoBehaviour
     protected bool mFoundMatch;                                  //a boolean that's turned on when we find a match
     protected CmInterface mCM;                              //the content manager we use to manage our content
     protected CmMCOneToOne mContent;         //the structured object that contains our content
-    protected List<CmPairItem> tempList;    //contains the items that we're actually going to be showing this round
+    protected List<CmPairItem> mRoundItems;    //contains the items that we're actually going to be showing this round
     protected RsBundle mAssets;                             //pointer to our assets (textures, audio, prefabs)
     protected List<string> mPromptVoNames;  //list of the names of the vo objects used for this contents prompt
     protected AudioClip[] mPromptVo;                              //list of the vo objects used for this contents prompt
@@ -195,25 +195,25 @@ public class CnBase : MonoBehaviour
         //build a structured array that only contains the items for this round
         //note: this does not randomize the order that the songs are presented within this round.
         //      we use a different method to do that later.
-        tempList = new List<CmPairItem>();
+        mRoundItems = new List<CmPairItem>();
         // Each pair adds both halves, so the list holds two entries sharing a pair ID per pair.
         for (int i = 0; i < mContent.pPairList.Length; ++i)
         {
             CmPairItem matchItem = mContent.pPairList[i].pMatchContent;
             CmPairItem altMatchItem = mContent.pPairList[i].pAnswer;
-            tempList.Add(matchItem);
-            tempList.Add(altMatchItem);
+            mRoundItems.Add(matchItem);
+            mRoundItems.Add(altMatchItem);
         }
 
         //now randomize our pixture indices
-        tempList.Sort(RandomCompare);
+        mRoundItems.Sort(RandomCompare);
 
         SetUpItems();
     }
     //called by ContentFileReady which is a result of the CM interface
     public virtual void SetUpItems()
     {
-        // counter advances only for non-null slots, so tempList is consumed in order while the
+        // counter advances only for non-null slots, so mRoundItems is consumed in order while the
         // empty centre is skipped; more slots than list entries would run past its end.
         int counter = 0;
         for (int iii = 0; iii < _ItemList.Length; iii++)
@@ -233,11 +233,11 @@ public class CnBase : MonoBehaviour
                 string voName;
                 Texture puzzleTexture;
                 AudioClip vo;
-                puzzleTextureName = ((Dictionary<string, string>)tempList[counter].pImage)["85x85"];
-                voName = ((List<string>)((Dictionary<string, CmStringList>) tempList[counter].pVo)["Host"])[0];
+                puzzleTextureName = ((Dictionary<string, string>)mRoundItems[counter].pImage)["85x85"];
+                voName = ((List<string>)((Dictionary<string, CmStringList>) mRoundItems[counter].pVo)["Host"])[0];
                 puzzleTexture = ( Texture ) mAssets.Load(puzzleTextureName);
                 vo = (AudioClip)mAssets.Load(voName);
-                itemBehavior.AddContent(tempList[counter], puzzleTexture, vo);
+                itemBehavior.AddContent(mRoundItems[counter], puzzleTexture, vo);
                 itemBehavior.AddSFX(_SndRollover, _SndFlip, _SndExitScreen);
                 counter++;
             }

@@ -202,10 +202,10 @@ public class EngagementMgr: MonoBehaviour
 			UtData data = task.mTaskRecord.GetValue<UtData>("tsNPC");
 			if (data != null)
 			{
-				int count = data.FindRecord<string>(null, 0, "tfObjectNsName", mNPC_Obj.GetName());
-				if ( count != -1)
+				int recIdx = data.FindRecord<string>(null, 0, "tfObjectNsName", mNPC_Obj.GetName());
+				if ( recIdx != -1)
 				{
-					mItemToPlayerID = (data.GetValue<string>(null, "tfToPlayerItem", count));
+					mItemToPlayerID = (data.GetValue<string>(null, "tfToPlayerItem", recIdx));
 				}
 			}
 			mIntroNpcVO = task.mObjectiveNpcVO;

@@ -16,7 +16,7 @@ public class FishScript : MonoBehaviour {
   /// <summary>
   /// Degrees per percent: 100% of the climb gives 360, one full flip.
   /// </summary>
-  private const float mfFourPi = 3.6f;
+  private const float mfDegreesPerPercent = 3.6f;
 
   public string _RightColor;
   public string _FishColor;
@@ -187,10 +187,10 @@ public class FishScript : MonoBehaviour {
       {
         mfNetPercent = mfCumPercent;
         mPrevRotation = 0.0f;
-        mCurrentRotation = mfCumPercent * mfFourPi;
+        mCurrentRotation = mfCumPercent * mfDegreesPerPercent;
       }
 
-      mCalculatedRotation = mfCumPercent * mfFourPi;
+      mCalculatedRotation = mfCumPercent * mfDegreesPerPercent;
       // Rotates only by the change since last frame so the total tracks height.
       mCurrentRotation = mCalculatedRotation - mPrevRotation;
 
@@ -249,10 +249,10 @@ public class FishScript : MonoBehaviour {
       {
         mfNetPercentDown = mfCumPercentDown;
         mPrevRotationDown = 0.0f;
-        mCurrentRotationDown = mfCumPercentDown * mfFourPi;
+        mCurrentRotationDown = mfCumPercentDown * mfDegreesPerPercent;
       }
 
-      mCalculatedRotationDown = mfCumPercentDown * mfFourPi;
+      mCalculatedRotationDown = mfCumPercentDown * mfDegreesPerPercent;
       mCurrentRotationDown = mCalculatedRotationDown - mPrevRotationDown;
 
       if (mCalculatedRotationDown <= 360.0f)

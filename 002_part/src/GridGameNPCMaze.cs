@@ -521,7 +521,7 @@ public class Maze
     {
         visited[y * width + x] = true;
         int index = y * width + x;
-        int timeh = 0;
+        int draws = 0;
 
         // A random direction may be blocked; the loop keeps drawing until no unvisited neighbour
         // is left, or until the cap below stops it.
@@ -578,10 +578,10 @@ public class Maze
                     }
                     break;
             }
-            timeh++;
+            draws++;
             // This caps the draws at 257 per cell. Four directions with a 1-in-4 chance each make
             // the cap very unlikely to be reached before all neighbours are taken.
-            if (timeh > 256)
+            if (draws > 256)
             {
                 //something wrong
                 break;

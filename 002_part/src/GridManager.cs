@@ -286,12 +286,12 @@ public class GridManager : MonoBehaviour
             {
                 newObject = (GameObject)Instantiate(newObject);
                 // Turn off all renderers
-                Component[] renderers = newObject.GetComponentsInChildren(typeof(MeshFilter));
-                int l = renderers.Length;
+                Component[] meshFilters = newObject.GetComponentsInChildren(typeof(MeshFilter));
+                int l = meshFilters.Length;
                 for (int j = 0; j < l; j++)
                 {
-                    MeshFilter renderer = (MeshFilter)renderers[j];
-                    renderer.renderer.enabled = false;
+                    MeshFilter meshFilter = (MeshFilter)meshFilters[j];
+                    meshFilter.renderer.enabled = false;
                 }
             }
         }
@@ -871,7 +871,7 @@ public class GridManager : MonoBehaviour
     private bool MoveAvatar(ref GridPlayer gridavatar, int gridoffx, int gridoffy,  bool keypress)
     {
         // we're assuming you see nothing, presumed east
-        int rotateMul = 180;
+        int yawDegrees = 180;
 
         bool gototransition = false;
         uint period = 300;
@@ -974,15 +974,15 @@ public class GridManager : MonoBehaviour
         // Setup the right forward vector for rotations
         if (gridoffx < 0)
         {
-            rotateMul = 90;
+            yawDegrees = 90;
         }
         else if (gridoffx > 0)
         {
-            rotateMul = 270;
+            yawDegrees = 270;
         }
         else if (gridoffy > 0)
         {
-            rotateMul = 0;
+            yawDegrees = 0;
         }
 
         // FOR TRANSITION BIT
@@ -1020,9 +1020,9 @@ public class GridManager : MonoBehaviour
         int rotation = (int)gridavatar._avatar.transform.eulerAngles.y;
         // Facing is set from a fixed yaw per direction: 90 for -X, 270 for +X, 0 for +Y and 180
         // otherwise.
-        if (rotateMul != rotation)
+        if (yawDegrees != rotation)
         {
-            gridavatar._avatar.transform.localEulerAngles = Vector3.up * rotateMul;
+            gridavatar._avatar.transform.localEulerAngles = Vector3.up * yawDegrees;
         }
 
         _lastMoveTime = Time.time * 1000.0f;
@@ -1430,23 +1430,23 @@ public class GridManager : MonoBehaviour
         return mesh.mesh.bounds.size.x;
     }
 
-    public void DoCreateSub(int gametype, ref SubGrid mSubGrid, GridManager gm)
+    public void DoCreateSub(int gametype, ref SubGrid ioSubGrid, GridManager gm)
     {
         switch (gametype)
         {
             case 1:
             case 2:
-                mSubGrid = new GridGamePattern();
-                mSubGrid.mGridManager = gm;
+                ioSubGrid = new GridGamePattern();
+                ioSubGrid.mGridManager = gm;
                 break;
             case 3:
-                mSubGrid = new GridGameFollowPattern();
-                mSubGrid.mGridManager = gm;
+                ioSubGrid = new GridGameFollowPattern();
+                ioSubGrid.mGridManager = gm;
                 break;
             case 9: // Both pierre / rack-jaw style and follow-the-leader-moth-style maze games
-                mSubGrid = new GridGameNPCMaze();
-                mSubGrid.mGridManager = gm;
-                ((GridGameNPCMaze)mSubGrid)._mazeGameType = 1;
+                ioSubGrid = new GridGameNPCMaze();
+                ioSubGrid.mGridManager = gm;
+                ((GridGameNPCMaze)ioSubGrid)._mazeGameType = 1;
                 break;
             case 11:
                 break;
@@ -1458,7 +1458,7 @@ public class GridManager : MonoBehaviour
         // appended at the tail and starts at its predecessor's end node.
         if (_head == null)
         {
-            _head = mSubGrid;
+            _head = ioSubGrid;
             GridNode startnode = mMainStartNode;
             _head._startNode = startnode;
             mLastStartNode = startnode;
@@ -1472,11 +1472,11 @@ public class GridManager : MonoBehaviour
                 temp = temp._next;
             }
 
-            temp._next = mSubGrid;
+            temp._next = ioSubGrid;
             GridNode startnode = temp._endNode;
             temp._next._startNode = startnode;
             mLastStartNode = startnode;
-            mSubGrid = temp._next;
+            ioSubGrid = temp._next;
         }
     }
 }

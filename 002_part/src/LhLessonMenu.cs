@@ -403,7 +403,7 @@ public class LhLessonMenu : MonoBehaviour
 		// Field indices are looked up by column name, so renaming a column in TbRewards breaks
 		// every lookup below.
 		int nTFUnlockType = LhStatics.pRewardsTable.GetFieldIndex("tfType");
-		int nTFUnlock = LhStatics.pRewardsTable.GetFieldIndex("tfRewardItems");
+		int nTFRewardItems = LhStatics.pRewardsTable.GetFieldIndex("tfRewardItems");
 		int nTFVO = LhStatics.pRewardsTable.GetFieldIndex("tfDialog");
 		int nTFUnlockVal = LhStatics.pRewardsTable.GetFieldIndex("tfUnlock");
 		int nTFScale = LhStatics.pRewardsTable.GetFieldIndex("tfScale");
@@ -417,7 +417,7 @@ public class LhLessonMenu : MonoBehaviour
 		if(pTaskReward != "" && pTaskReward != null)
 		{
 			mDecorName = pTaskReward;
-			int nItem = LhStatics.pRewardsTable.FindRecord(0, nTFUnlock, pTaskReward);
+			int nItem = LhStatics.pRewardsTable.FindRecord(0, nTFRewardItems, pTaskReward);
 			if(nItem != -1)
 			{
 				findNextDecor = false;
@@ -443,7 +443,7 @@ public class LhLessonMenu : MonoBehaviour
 			}
             UiConsole.WriteLine("Get item at index " + LhStatics.pRewardIndex);
 			nUnlockType = LhStatics.pRewardsTable.GetValue<int>(nTFUnlockType, LhStatics.pRewardIndex);
-			mDecorName = LhStatics.pRewardsTable.GetValue<string>(nTFUnlock, LhStatics.pRewardIndex);
+			mDecorName = LhStatics.pRewardsTable.GetValue<string>(nTFRewardItems, LhStatics.pRewardIndex);
 			mDecorVoName = LhStatics.pRewardsTable.GetValue<string>(nTFVO, LhStatics.pRewardIndex);
 			mDecorScale = LhStatics.pRewardsTable.GetValue<float>(nTFScale, LhStatics.pRewardIndex);
 
@@ -1044,29 +1044,29 @@ public class LhLessonMenu : MonoBehaviour
         // determine next scene to run
 		#region LIST OF EXISTING GAMES
 
-		List<string> imFamiliar = new List<string>();
-		imFamiliar.Add("CnDucky");
-		imFamiliar.Add("CnKite");
-		imFamiliar.Add("CnLadyBug");
-		imFamiliar.Add("LbLunchbox");
-		imFamiliar.Add("SbSoundbox");
-		imFamiliar.Add("PnBunny");
-		imFamiliar.Add("PnCow");
-		imFamiliar.Add("PnMonkey");
-		imFamiliar.Add("SrStoryRetell");
-		imFamiliar.Add("JgJigsaw");
-		imFamiliar.Add("DtDots");
-		imFamiliar.Add("BuBug");
-		imFamiliar.Add("CrCrates");
-		imFamiliar.Add("CpCritter");
-		imFamiliar.Add("PtToy");
-		imFamiliar.Add("SqChest");
+		List<string> knownScenes = new List<string>();
+		knownScenes.Add("CnDucky");
+		knownScenes.Add("CnKite");
+		knownScenes.Add("CnLadyBug");
+		knownScenes.Add("LbLunchbox");
+		knownScenes.Add("SbSoundbox");
+		knownScenes.Add("PnBunny");
+		knownScenes.Add("PnCow");
+		knownScenes.Add("PnMonkey");
+		knownScenes.Add("SrStoryRetell");
+		knownScenes.Add("JgJigsaw");
+		knownScenes.Add("DtDots");
+		knownScenes.Add("BuBug");
+		knownScenes.Add("CrCrates");
+		knownScenes.Add("CpCritter");
+		knownScenes.Add("PtToy");
+		knownScenes.Add("SqChest");
 
 		#endregion
 
 		// Only scenes in this list are loaded. Picking a card for any other scene leaves the menu
 		// as it was after the select sound, with the hat scroll buttons disabled.
-		if (imFamiliar.IndexOf(LhStatics.pSceneName) != -1)
+		if (knownScenes.IndexOf(LhStatics.pSceneName) != -1)
 		{
             mIdleMgr.StopIdles();
 
@@ -1276,16 +1276,15 @@ public class LhLessonMenu : MonoBehaviour
     public void SetUpMasteryStatus()
     {
         LhStatics.pMasteryStatus = new LhActivityStatus();
-        int numLessons, lessonID;
+        int activityID, lessonID;
 
         int tfActivityID = LhStatics.pActivityTable.GetFieldIndex("tfActivityID");
 
         for (int i = 0; i < mNumActivities; i++)
         {
-            // Despite its name, numLessons holds the activity ID here. Mastery status is keyed by
-            // activity ID, then by lesson ID, never by table row index.
-            numLessons = LhStatics.pActivityTable.GetValue<int>(tfActivityID, i);
-            LhStatics.pMasteryStatus[numLessons] = new LhLessonStatus();
+            // Mastery status is keyed by activity ID, then by lesson ID, never by table row index.
+            activityID = LhStatics.pActivityTable.GetValue<int>(tfActivityID, i);
+            LhStatics.pMasteryStatus[activityID] = new LhLessonStatus();
 
             int tfLessonTable = LhStatics.pActivityTable.GetFieldIndex("tfLessonTable");
             string lessonTableName = LhStatics.pActivityTable.GetValue<string>(tfLessonTable, i);
@@ -1301,7 +1300,7 @@ public class LhLessonMenu : MonoBehaviour
                 for (int j = 0; j < numLessonsPerActivity; j++)
                 {
                     lessonID = lessonTable.GetValue<int>(tfLessonID, j);
-                    LhStatics.pMasteryStatus[numLessons][lessonID] = false;
+                    LhStatics.pMasteryStatus[activityID][lessonID] = false;
                 }
             }
             else
