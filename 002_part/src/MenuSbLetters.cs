@@ -53,26 +53,26 @@ public class MenuSbLetters : UiMenu
 	{
 	  // Tiles per row and per column are how many item rects fit in the menu rect, rounded down.
 	  int horCount= (int) (_MenuRect.width/_ItemRect.width);
-	  int venCount= (int) (_MenuRect.height/_ItemRect.height);
-	  int botRow=iLetterIndex/horCount;
-	  int botColumn=iLetterIndex%horCount;
+	  int rowCount= (int) (_MenuRect.height/_ItemRect.height);
+	  int row=iLetterIndex/horCount;
+	  int column=iLetterIndex%horCount;
 	  
 	  Vector2 pos = new Vector2(_MenuRect.left, _MenuRect.top);
-	  pos.x+=botColumn*_ItemRect.width;
-	  pos.y+=botRow*_ItemRect.height;
+	  pos.x+=column*_ItemRect.width;
+	  pos.y+=row*_ItemRect.height;
 	  
 	  // Shifts left by (26 mod columns)+1 tiles and up by the full column height, then down half a
 	  // tile; e.g. with 7 columns the shift is 6 tiles left.
-	  int val=26;
-	  pos.x-= ((val%horCount)+1)*_ItemRect.width;
-	  pos.y-=venCount*_ItemRect.height;
+	  int letterCount=26;
+	  pos.x-= ((letterCount%horCount)+1)*_ItemRect.width;
+	  pos.y-=rowCount*_ItemRect.height;
 	  pos.y+=_ItemRect.height/2;
 	  return pos;
 	}
 
 	public override void ProcessHoverEnter(UiItem item)
 	{
-	  UiItem boot =FindItem("HighLightLetter");
+	  UiItem highlightItem =FindItem("HighLightLetter");
 	}
 	public void PositionHightLetter(int index)
 	{

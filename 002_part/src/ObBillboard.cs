@@ -96,10 +96,10 @@ public class ObBillboard : MonoBehaviour
    {
        if(mbInputAccecpted)
        {
-           WiiRemote variWiiRemote = WiiInput.GetControllerState(0);
+           WiiRemote remote = WiiInput.GetControllerState(0);
 
            // A shake is any axis beyond ±1.3; the Space key also drives the fade.
-           if (Mathf.Abs(variWiiRemote.acceleration.x) > _ACC_TRIGGER_THRESHOLD || Mathf.Abs(variWiiRemote.acceleration.y) > _ACC_TRIGGER_THRESHOLD || Mathf.Abs(variWiiRemote.acceleration.z) > _ACC_TRIGGER_THRESHOLD || Input.GetKey(KeyCode.Space))
+           if (Mathf.Abs(remote.acceleration.x) > _ACC_TRIGGER_THRESHOLD || Mathf.Abs(remote.acceleration.y) > _ACC_TRIGGER_THRESHOLD || Mathf.Abs(remote.acceleration.z) > _ACC_TRIGGER_THRESHOLD || Input.GetKey(KeyCode.Space))
            {               
                 SnIChannel channel =  SnChannel.FindChannel("SFX_Pool", "SFXChannel");
 
@@ -108,22 +108,22 @@ public class ObBillboard : MonoBehaviour
                 if (!channel.pAudioSource.isPlaying)
                         SnChannel.Play(_SwipeSFX, "SFX_Pool", 0, true, gameObject);
 
-               Color variColor =  mCanvasMat.color;
+               Color color =  mCanvasMat.color;
                // Alpha falls only while shaking and is scaled by frame time; at the default 0.001
                // per second, fading from alpha 1 takes 1000 seconds of shaking.
-               variColor.a -= _FadeConstant * Time.deltaTime;
-               if (variColor.a < 0)
+               color.a -= _FadeConstant * Time.deltaTime;
+               if (color.a < 0)
                {
                    Debug.Log("Fading Canvas Done");
-                   variColor.a = 0.0f;
+                   color.a = 0.0f;
                    // Input is closed before completion is reported, so the done sound and the task
                    // check happen once.
                    mbInputAccecpted = false;
                    SnChannel.Play(_FadeDoneSFX, "SFX_Pool", 0, true, gameObject);
-                   mCanvasMat.color = variColor;
+                   mCanvasMat.color = color;
                    TaskManager.CheckForTaskCompletion("Build", "", "PfBillboard");
                }
-               mCanvasMat.color = variColor;	
+               mCanvasMat.color = color;	
            }
        }       
    }   

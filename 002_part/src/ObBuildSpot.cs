@@ -93,10 +93,10 @@ public class ObBuildSpot : MonoBehaviour
                 if (mDecorManager != null)
                 {
                     // Create game object
-                    DecorManager.DecorItem variDecorItem = mDecorManager.GetItem(mObjectName);                    
-                    if (variDecorItem != null)
+                    DecorManager.DecorItem decorItem = mDecorManager.GetItem(mObjectName);                    
+                    if (decorItem != null)
                     {
-                        mObject = (GameObject)Instantiate(variDecorItem._Object);
+                        mObject = (GameObject)Instantiate(decorItem._Object);
                         mObject.name = mObjectName;
                         mObject.transform.position = transform.position;
                         mObject.transform.rotation = transform.rotation;

@@ -28,8 +28,8 @@ public class PierreFluteClickable : ObClickable
         if (UiInterface.mClickProcessedFrame == Time.frameCount)
             return;
 		
-		Vector3 dirAvatarToBucket = AvAvatar.pObject.transform.position - transform.position;
-		Vector3 bucketTouchPos = dirAvatarToBucket.normalized * _TriggerRadius;
+		Vector3 dirBucketToAvatar = AvAvatar.pObject.transform.position - transform.position;
+		Vector3 bucketTouchPos = dirBucketToAvatar.normalized * _TriggerRadius;
 		// _Offset is the touch point on the bucket's rim facing the avatar, in the bucket's local
 		// space.
 		_Offset = transform.InverseTransformDirection(bucketTouchPos);

@@ -596,9 +596,9 @@ public class PierreFluteManager : MonoBehaviour
 		AvAvatar.pState = AvAvatarState.PAUSED;
 		
 		//Rotate avatar to face the bucket pickup point
-		Vector3 avatarToBucket = mClickedBucketObj.transform.position;
+		Vector3 bucketLookAtPos = mClickedBucketObj.transform.position;
 		// The target is flattened to the avatar's height so the avatar turns without tilting.
-		avatarToBucket.y = AvAvatar.pObject.transform.position.y;
-		AvAvatar.pObject.transform.LookAt(avatarToBucket);
+		bucketLookAtPos.y = AvAvatar.pObject.transform.position.y;
+		AvAvatar.pObject.transform.LookAt(bucketLookAtPos);
 	}
 }

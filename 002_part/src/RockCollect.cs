@@ -20,23 +20,23 @@ public class RockCollect : MonoBehaviour
 		// clip plays once, and when it stops the rock is hidden and its idle loop resumes.
 		if ( !animation.isPlaying )
 		{
-			Component[] mCompArr =	( ( Transform )transform ).GetComponentsInChildren( typeof( Renderer ) );
-			Renderer mCompInstance;
-			Component mComp; for( int i = 0, j = mCompArr.Length; i < j; i++ ) { mComp = (Component)mCompArr[i]; mCompInstance = ( Renderer )mComp;
-				mCompInstance.enabled = false;
+			Component[] renderers =	( ( Transform )transform ).GetComponentsInChildren( typeof( Renderer ) );
+			Renderer childRenderer;
+			Component component; for( int i = 0, j = renderers.Length; i < j; i++ ) { component = (Component)renderers[i]; childRenderer = ( Renderer )component;
+				childRenderer.enabled = false;
 			}
 			
             // _MessageObject is set to null by Restart and OnExit in CanoeController, so it is
             // checked before use.
-            CanoeController mCanoeController = ( _MessageObject != null ) ? ( CanoeController )_MessageObject.GetComponent( "CanoeController" ) : null;
+            CanoeController canoeController = ( _MessageObject != null ) ? ( CanoeController )_MessageObject.GetComponent( "CanoeController" ) : null;
             animation.Play();
 			animation.wrapMode = WrapMode.Loop;
 			mKishaAnimation.animation.Play();
 			mKishaAnimation.animation.wrapMode = WrapMode.Loop;
 			AvAvatar.PlayAnim("Row", WrapMode.Loop);
-            if ( mCanoeController != null )
+            if ( canoeController != null )
             {
-                mCanoeController.mRestartSpline = true;
+                canoeController.mRestartSpline = true;
             }
 		}
 	}
@@ -67,10 +67,10 @@ public class RockCollect : MonoBehaviour
 	public void Restart()
 	{
 	    mCollected = false;
-		Component[] mCompArr =	( ( Transform )transform ).GetComponentsInChildren( typeof( Renderer ) );
-		Renderer mCompInstance;
-		Component mComp; for( int i = 0, j = mCompArr.Length; i < j; i++ ) { mComp = (Component)mCompArr[i]; mCompInstance = ( Renderer )mComp;
-			mCompInstance.enabled = true;
+		Component[] renderers =	( ( Transform )transform ).GetComponentsInChildren( typeof( Renderer ) );
+		Renderer childRenderer;
+		Component component; for( int i = 0, j = renderers.Length; i < j; i++ ) { component = (Component)renderers[i]; childRenderer = ( Renderer )component;
+			childRenderer.enabled = true;
 		}
 	}	
 }

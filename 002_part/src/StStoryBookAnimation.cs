@@ -333,8 +333,8 @@ public class StStoryBookAnimation : MonoBehaviour {
         string wrappedText = UtStringUtil.Wordwrap( mPageData[pageNum]._text, 19 );
         
         GameObject cameraObj = GameObject.Find( "Main Camera" );
-        GrTextDelayRenderer mTextRenderer = ( GrTextDelayRenderer )cameraObj.GetComponent("GrTextDelayRenderer");
-        mTextRenderer.AddDelayedRender( _PageTextCamera.camera, _PageTextGUITextObj.gameObject.guiText, wrappedText, alignment, pageTextBMP, null );
+        GrTextDelayRenderer textRenderer = ( GrTextDelayRenderer )cameraObj.GetComponent("GrTextDelayRenderer");
+        textRenderer.AddDelayedRender( _PageTextCamera.camera, _PageTextGUITextObj.gameObject.guiText, wrappedText, alignment, pageTextBMP, null );
         
         leftPageMat.mainTexture = mPageData[pageNum]._texture;
         

@@ -147,9 +147,9 @@ public partial class SubGrid {
 	
 	private void FillOutSecondaryFloor() {
 	
-		Dictionary<string,UtTable> mTableDict = new Dictionary<string,UtTable>();
-		UtDataIO.TableCollectionResAssign( mGridManager.mTableTerrain.bytes, mTableDict );
-		UtTable terraintable = mTableDict["tnCatacombTerrain"];
+		Dictionary<string,UtTable> tableDict = new Dictionary<string,UtTable>();
+		UtDataIO.TableCollectionResAssign( mGridManager.mTableTerrain.bytes, tableDict );
+		UtTable terraintable = tableDict["tnCatacombTerrain"];
 
 		// The row just beyond the exit is filled first so random placement cannot put large pieces
 		// there; the three centre columns are left open.

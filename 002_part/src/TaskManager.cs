@@ -2093,9 +2093,9 @@ public class TaskManager
         
         if (franky != null)
         {
-            Vector3 frankyDir = franky.transform.position;
-            Vector3 controllerDir = AvAvatar.pObject.transform.position;
-            Vector3 diff = frankyDir - controllerDir;
+            Vector3 frankyPos = franky.transform.position;
+            Vector3 avatarPos = AvAvatar.pObject.transform.position;
+            Vector3 diff = frankyPos - avatarPos;
             // This uses the plain magnitude against a fixed 6.096. The ObClickable range is not
             // consulted for this NPC.
             dist = diff.magnitude;

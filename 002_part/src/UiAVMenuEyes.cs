@@ -16,11 +16,11 @@ public class UiAVMenuEyes : UiAVStyleMenu
         {
             if (AvAvatarCreator.mInstance != null)
             {
-                string boneParentNameh = part.GetParentBone(0);
+                string parentBone = part.GetParentBone(0);
 
-                string pathh = (boneParentNameh != "") ? boneParentNameh + "/Head" : "Head";
+                string headPath = (parentBone != "") ? parentBone + "/Head" : "Head";
 
-                Transform t = AvAvatarCreator.mInstance.transform.Find(pathh);
+                Transform t = AvAvatarCreator.mInstance.transform.Find(headPath);
 
                 return t;
             }

@@ -172,12 +172,12 @@ public class UiAVMenuStyle : UiAVStyleMenu
                         }
 
                         // fixes mobile bug where all textures were sharing the same material instance. 
-                        Material[] materials_b = rendComp.materials;
-                        int bt;
-                        int by = materials_b.Length;
-                        for (bt = 0; bt < by; bt++)
+                        Material[] instanceMaterials = rendComp.materials;
+                        int matIdx;
+                        int matCount = instanceMaterials.Length;
+                        for (matIdx = 0; matIdx < matCount; matIdx++)
                         {
-                            Material mat = materials_b[bt];
+                            Material mat = instanceMaterials[matIdx];
                             DontDestroyOnLoad(mat);
                         }
                     }

@@ -522,13 +522,13 @@ public class UiBuMain : UiInterface
 	private void ChooseColors()
 	{
 		int i;
-		int stuffs;
+		int bugCount;
 		bool okay;
 		int newRand = 0;
 		int shapeRand;
 		
 		mBugTypeList = new BuBugTypeDescription[mNumberOfTypes];
-		int[] usedShapes = new int[mNumberOfTypes];
+		int[] usedColors = new int[mNumberOfTypes];
 		
 		for(i=0; i<mNumberOfTypes; i++)
 		{
@@ -539,20 +539,20 @@ public class UiBuMain : UiInterface
 				// each type gets a colour from 1 to 4, and more than four types would loop
 				// forever.
 				newRand = UnityEngine.Random.Range(0, NUM_COLORS);
-				if(Array.IndexOf(usedShapes, newRand) == -1)
+				if(Array.IndexOf(usedColors, newRand) == -1)
 				{
 					okay = true;
 				}
 			}
-			usedShapes[i] = newRand;
+			usedColors[i] = newRand;
 			// Integer Range excludes the upper bound: with min 2 and max 5 the count is 2, 3 or 4.
-			stuffs = UnityEngine.Random.Range(mQuantityMin, mQuantityMax);
-			mBugTypeList[i] = new BuBugTypeDescription(newRand, -1, stuffs);
+			bugCount = UnityEngine.Random.Range(mQuantityMin, mQuantityMax);
+			mBugTypeList[i] = new BuBugTypeDescription(newRand, -1, bugCount);
 			
-			Debug.Log("bug count: "+stuffs);
+			Debug.Log("bug count: "+bugCount);
 			
 			shapeRand = 1;
-			for(int j=0; j<stuffs; j++)
+			for(int j=0; j<bugCount; j++)
 			{
 				shapeRand = UnityEngine.Random.Range(0, NUM_SHAPES);
 				// Only colour is asked for here, so each bug's shape is random.
@@ -564,7 +564,7 @@ public class UiBuMain : UiInterface
 	private void ChooseShapes()
 	{
 		int i;
-		int stuffs;
+		int bugCount;
 		bool okay;
 		int newRand = 0;
 		int colorRand;
@@ -586,13 +586,13 @@ public class UiBuMain : UiInterface
 				}
 			}
 			usedShapes[i] = newRand;
-			stuffs = UnityEngine.Random.Range(mQuantityMin, mQuantityMax);
-			mBugTypeList[i] = new BuBugTypeDescription(-1, newRand, stuffs);
+			bugCount = UnityEngine.Random.Range(mQuantityMin, mQuantityMax);
+			mBugTypeList[i] = new BuBugTypeDescription(-1, newRand, bugCount);
 			
-			Debug.Log("bug count: "+stuffs);
+			Debug.Log("bug count: "+bugCount);
 			
 			colorRand = 1;
-			for(int j=0; j<stuffs; j++)
+			for(int j=0; j<bugCount; j++)
 			{
 				colorRand = UnityEngine.Random.Range(0, NUM_COLORS);
 				// Only shape is asked for, so each bug gets a random colour.
@@ -604,13 +604,13 @@ public class UiBuMain : UiInterface
 	private void ChooseColorShapes()
 	{
 		int i;
-		int stuffs;
+		int bugCount;
 		bool okay;
 		int newRand = 0;
 		int shapeRand;
 		
 		mBugTypeList = new BuBugTypeDescription[mNumberOfTypes];
-		int[] usedShapes = new int[mNumberOfTypes];
+		int[] usedColors = new int[mNumberOfTypes];
 		
 		for(i=0; i<mNumberOfTypes; i++)
 		{
@@ -618,20 +618,20 @@ public class UiBuMain : UiInterface
 			while(!okay)
 			{
 				newRand = UnityEngine.Random.Range(0, 5);
-				if(Array.IndexOf(usedShapes, newRand) == -1)
+				if(Array.IndexOf(usedColors, newRand) == -1)
 				{
 					okay = true;
 				}
 			}
-			usedShapes[i] = newRand;
+			usedColors[i] = newRand;
 			// Shapes may repeat between types; only colours are kept distinct.
 			shapeRand = UnityEngine.Random.Range(0, 5);
-			stuffs = UnityEngine.Random.Range(mQuantityMin, mQuantityMax);
-			mBugTypeList[i] = new BuBugTypeDescription(newRand, shapeRand, stuffs);
+			bugCount = UnityEngine.Random.Range(mQuantityMin, mQuantityMax);
+			mBugTypeList[i] = new BuBugTypeDescription(newRand, shapeRand, bugCount);
 			
-			Debug.Log("bug count: "+stuffs);
+			Debug.Log("bug count: "+bugCount);
 			
-			for(int j=0; j<stuffs; j++)
+			for(int j=0; j<bugCount; j++)
 			{
 				mBugsInPlay.Add(CreateBug(newRand, shapeRand, mBugsInPlay.Count));
 			}

@@ -125,9 +125,9 @@ public class UiBuildMode : UiInterface
 		_Camera.active = true;
 		SetCamera(_Camera.camera);
 		
-		GameObject mManager = GameObject.Find("PfDecorManager");
-		if(mManager != null) {
-			mDecorManager = (mManager.GetComponent(typeof(DecorManager))) as DecorManager;
+		GameObject managerObj = GameObject.Find("PfDecorManager");
+		if(managerObj != null) {
+			mDecorManager = (managerObj.GetComponent(typeof(DecorManager))) as DecorManager;
 		}
 		
 		CoCommonLevel main = (CoCommonLevel)transform.parent.GetComponent("CoCommonLevel");

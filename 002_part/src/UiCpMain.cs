@@ -196,11 +196,11 @@ public class UiCpMain : UiInterface
 	
 	private void ReadItemContent()
 	{
-		string[] sortKeys = new string[] { "85x85" };
-		string[] ignoreKeys = new string[] { "Host" };
+		string[] layout = new string[] { "85x85" };
+		string[] modes = new string[] { "Host" };
 		
 		Debug.Log("ReadItemContent");
-		CmBasicContent content = mCM.GetContent<CmBasicContent>( 1, false, "BasicContent", sortKeys, ignoreKeys, null );
+		CmBasicContent content = mCM.GetContent<CmBasicContent>( 1, false, "BasicContent", layout, modes, null );
 		mCMRK = content.pBasicList[0].pRK;
 		
 		mNumberOfTypes = (int)content.pBasicList[0].pParamList["NumberOfTypes"];
@@ -503,8 +503,8 @@ public class UiCpMain : UiInterface
 		// Emulate any idle activity so that idles don't fire off when the user is active
 		mIdleMgr.ResetIdles();
 		
-		int x = 0;
-		int y = 10;
+		int offset = 0;
+		int length = 10;
 		
 		switch(Name) {
 			// Generate random hat or artifact
@@ -512,22 +512,22 @@ public class UiCpMain : UiInterface
 				if(mDragItem != null)
 					return;
 				
-				x = 10;
-				AddItem(x, y, "hat");
+				offset = 10;
+				AddItem(offset, length, "hat");
 				break;
 			case "BtnCpCenterBox":
 				if(mDragItem != null)
 					return;
 				
-				y = 9;
-				AddItem(x, y, "bow");
+				length = 9;
+				AddItem(offset, length, "bow");
 				break;
 			case "BtnCpRightBox":
 				if(mDragItem != null)
 					return;
 				
-				x = 21;
-				AddItem(x, y, "shoes");
+				offset = 21;
+				AddItem(offset, length, "shoes");
 				break;
 			case "hat":
 			case "bow":

@@ -793,9 +793,9 @@ public class UiCrMain : UiInterface
 					// Splitting "BtnCrCloudN" on 'd' gives ["BtnCrClou", "N"], so N - 1 is the
 					// cloud index. This breaks if the button naming changes.
 					string[] itemSplit = mDragItem.GetName().Split('d');
-					int itemPos = int.Parse(itemSplit[1]) - 1;
+					int cloudIndex = int.Parse(itemSplit[1]) - 1;
 					
-					mCloudItems[itemPos].AddChildItem(mDragItem);
+					mCloudItems[cloudIndex].AddChildItem(mDragItem);
 
 					mDragItem.SetCenterReg(false);
 					mDragItem.SetPosition(5, 5);
@@ -993,8 +993,8 @@ public class UiCrMain : UiInterface
 	{
 		mDragItem = item;
 		string[] itemSplit = item.GetName().Split('d');
-		int itemPos = int.Parse(itemSplit[1]) - 1;
-		mItemInitPos = mCloudItems[itemPos].GetPosition();
+		int cloudIndex = int.Parse(itemSplit[1]) - 1;
+		mItemInitPos = mCloudItems[cloudIndex].GetPosition();
 		mItemInitPos.x += (5 + mDragItem.GetTexture().width/2);
 		mItemInitPos.y += (5 + mDragItem.GetTexture().height/2);
 		
@@ -1005,7 +1005,7 @@ public class UiCrMain : UiInterface
 		tmpChild.SetPosition(tmpPos.x - mDragItem.GetTexture().width/2, tmpPos.y - mDragItem.GetTexture().height/2);
 		
 		mDragItem.SetInteractive(false);
-		mCloudItems[itemPos].RemoveChildItem(item);
+		mCloudItems[cloudIndex].RemoveChildItem(item);
 		
 		// Inserted as the last item, so the dragged picture draws above every cloud and basket.
 		InsertItemAt(mDragItem, GetNumItems());
@@ -1026,7 +1026,7 @@ public class UiCrMain : UiInterface
 		UiItem tmpItem = mDragItem;
 		
 		string[] itemSplit = tmpItem.GetName().Split('d');
-		int itemPos = int.Parse(itemSplit[1]) - 1;
+		int cloudIndex = int.Parse(itemSplit[1]) - 1;
 		
 		mDragItem = null;
 		

@@ -199,8 +199,8 @@ public class UiLbMain : UiInterface
 		CmBasicContent 	content	= mCM.GetContent<CmBasicContent>( 1, false/*fisher yates*/, "BasicContent", pRegs, paramA);
 
 		mCMRK 					= content.pBasicList[0].pRK;
-		string 		textureID 	= (string)content.pBasicList[0].pParamList["PuzzleGroup"];
-		mContentTable 			= mMasterTables[textureID];
+		string 		puzzleTableName 	= (string)content.pBasicList[0].pParamList["PuzzleGroup"];
+		mContentTable 			= mMasterTables[puzzleTableName];
 		// A random record is chosen for each question. Its tfIcon1..3 fields hold the correct
 		// left-to-right answer order.
 		mContentIndex 			= UnityEngine.Random.Range(0, mContentTable.GetRecordCount());
@@ -301,10 +301,10 @@ public class UiLbMain : UiInterface
 			// in opposite directions.
 			mAng += 0.01;
 			mAng %= 360.0;
-			float cos = 10 * (float)Math.Sin(mAng);
+			float bobOffset = 10 * (float)Math.Sin(mAng);
 			
-			mIconItems[0].SetPosition(curPos0.x, 25 + cos);
-			mIconItems[1].SetPosition(curPos1.x, 25 - cos);
+			mIconItems[0].SetPosition(curPos0.x, 25 + bobOffset);
+			mIconItems[1].SetPosition(curPos1.x, 25 - bobOffset);
 		}
 	}
 

@@ -199,13 +199,13 @@ public class UiLibrary : UiInterface
 			
 			for(int i=1;i<=3;++i)
 			{
-				UiItem belt = FindItem("Book0" + i);
-				belt.SetVisibility(true);	
+				UiItem book = FindItem("Book0" + i);
+				book.SetVisibility(true);	
 			}
 			for(int i=4;i<=6;++i)
 			{
-				UiItem belt = FindItem("Book0" + i);
-				belt.SetVisibility(false);	
+				UiItem book = FindItem("Book0" + i);
+				book.SetVisibility(false);	
 			}
 		}
 		else if( item == mRightArrow )
@@ -214,13 +214,13 @@ public class UiLibrary : UiInterface
 			mRightArrow.Disable();
 			for(int i=1;i<=3;++i)
 			{
-				UiItem belt = FindItem("Book0" + i);
-				belt.SetVisibility(false);	
+				UiItem book = FindItem("Book0" + i);
+				book.SetVisibility(false);	
 			}
 			for(int i=4;i<=6;++i)
 			{
-				UiItem belt = FindItem("Book0" + i);
-				belt.SetVisibility(true);	
+				UiItem book = FindItem("Book0" + i);
+				book.SetVisibility(true);	
 			}
 		}
 		base.ProcessClicked(item);

@@ -18,7 +18,7 @@ public class UiPauseMenu : UiInterface
     /// <summary>
     /// Remembers ObClickable.pGlobalActive from the moment of pausing so resuming can put it back.
     /// </summary>
-    static bool lastmode = true;
+    static bool mSavedGlobalActive = true;
 
     public UiPauseMenu() {
     }
@@ -71,7 +71,7 @@ public class UiPauseMenu : UiInterface
                 WiiFrameUpdate.pWiiSystemFlags &= ~WiiSystemFlags.Paused;
                 // Turn off exclusive here
                 UiInterface.SetExclusive(null, _BGMask);
-                ObClickable.pGlobalActive = lastmode;
+                ObClickable.pGlobalActive = mSavedGlobalActive;
                 // Marking input processed and resetting axes stops the resume click from also
                 // reaching the game.
                 UiInterface.MarkInputProcessed();
@@ -104,7 +104,7 @@ public class UiPauseMenu : UiInterface
                 WiiFrameUpdate.pWiiSystemFlags &= ~WiiSystemFlags.Paused;
                 // Turn off exclusive here
                 UiInterface.SetExclusive(null, _BGMask);
-                ObClickable.pGlobalActive = lastmode;
+                ObClickable.pGlobalActive = mSavedGlobalActive;
                 UiInterface.MarkInputProcessed();
                 Input.ResetInputAxes();
 
@@ -188,7 +188,7 @@ public class UiPauseMenu : UiInterface
                 mGamePauseMenu.active = true;
                 // Turn on exclusive here
                 UiInterface.SetExclusive(this, _BGMask);
-                lastmode = ObClickable.pGlobalActive;
+                mSavedGlobalActive = ObClickable.pGlobalActive;
                 ObClickable.pGlobalActive = false;
             }
             else
@@ -202,7 +202,7 @@ public class UiPauseMenu : UiInterface
 
                 // Turn off exclusive here
                 UiInterface.SetExclusive(null, _BGMask);
-                ObClickable.pGlobalActive = lastmode;
+                ObClickable.pGlobalActive = mSavedGlobalActive;
                 UiInterface.MarkInputProcessed();
                 Input.ResetInputAxes();
             }

@@ -185,7 +185,7 @@ public class UiPetGroom : UiInterface
 			
             // Dirtiness is paused while grooming and resumed on BackBtn.
             PsPet._DirtyTimerPaused = true;
-            GameObject mang = GameObject.Find("PfMarker_PetGroom");
+            GameObject petMarker = GameObject.Find("PfMarker_PetGroom");
 
             GameObject pet = GameObject.Find("Pet");
 
@@ -196,8 +196,8 @@ public class UiPetGroom : UiInterface
             // The pet's own scale is stored so BackBtn can restore it.
             mOldPetScale = pet.transform.localScale.x;
             pet.transform.localScale = new Vector3(_PetScale, _PetScale, _PetScale);
-            pet.transform.position = mang.transform.position;
-            pet.transform.rotation = mang.transform.rotation;
+            pet.transform.position = petMarker.transform.position;
+            pet.transform.rotation = petMarker.transform.rotation;
                     
             UiCursorManager.SetDefaultCursor("Arrow", true);
 

@@ -19,7 +19,7 @@ public class UiPetPlayBall : UiInterface
 
     private AudioClip _KickBall;
 
-    private GameObject _CommonLevel;
+    private GameObject mToolbarObj;
     private UiToolbar mToolBar;
 
     private GameObject _Avatar;
@@ -80,12 +80,12 @@ public class UiPetPlayBall : UiInterface
         mIdleMgr = (CoIdleManager) gameObject.GetComponent("CoIdleManager");
 		
 		
-		GameObject stem = GameObject.Find("PfCommonLevel");
-        if (stem != null)
+		GameObject commonLevel = GameObject.Find("PfCommonLevel");
+        if (commonLevel != null)
         {
-            Transform temp = stem.transform.Find("PfUiToolbar");
-            _CommonLevel = temp.gameObject;
-            mToolBar = (UiToolbar)_CommonLevel.GetComponent("UiToolbar");
+            Transform temp = commonLevel.transform.Find("PfUiToolbar");
+            mToolbarObj = temp.gameObject;
+            mToolBar = (UiToolbar)mToolbarObj.GetComponent("UiToolbar");
         }		
     }
 

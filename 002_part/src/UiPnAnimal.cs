@@ -106,10 +106,10 @@ public class UiPnAnimal : UiInterface
 			Debug.Log("CmLessonData.pMinQuestionsPerRound: "+CmLessonData.pMinQuestionsPerRound);
 		}
 
-		string scrt = "RS_CONTENT/Assets/"+CmLessonData.pAssetBundleName;
+		string bundleURL = "RS_CONTENT/Assets/"+CmLessonData.pAssetBundleName;
 		// Content cannot be read until this bundle is loaded, because textures and voice clips are
 		// loaded from mAssets.
-		RsResourceManager.Load( scrt, new RsResourceEventHandler( AssetBundleReady ) );
+		RsResourceManager.Load( bundleURL, new RsResourceEventHandler( AssetBundleReady ) );
 	}
 	
 	//Asset Bundle Loaded Callback
