@@ -197,7 +197,7 @@ public class RsResourceManager
         {
             if (mBundleData == null)
             {
-                Object data = Resources.Load("BundleData") as Object;
+                Object data = Resources.Load("BundleData");
 
                 if (data != null)
                 {

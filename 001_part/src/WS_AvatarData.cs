@@ -353,7 +353,7 @@ public class InventoryData
 	public static string GetMusicName( string itemName )
 	{
 		UtData valData = CoGlobalListing.GetValueByObjectNsName<UtData>( "tsMusic", itemName );
-		return (string)valData.GetValue<string>( null, "tfMusicNsName", 0 );
+		return valData.GetValue<string>( null, "tfMusicNsName", 0 );
 	}
 	
 	public static int AddItem( string itemName )

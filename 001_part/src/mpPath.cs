@@ -539,7 +539,7 @@ public class mpPath
         // holds this array.
         if (mCalcGrid == null || mCalcGrid.Length != mGridX * mGridZ)
             mCalcGrid = new PathFinderNodeFast[mGridX * mGridZ];
-        mOpen = new PriorityQueueB<int>((IComparer<int>)(new mpComparePFNodeMatrix(mCalcGrid)));
+        mOpen = new PriorityQueueB<int>(new mpComparePFNodeMatrix(mCalcGrid));
 
         return true;
     }
@@ -754,7 +754,7 @@ public class mpPath
 
                     try
                     {
-                        tieBreak = Mathf.Abs((Int32)(dx1 * dz2 - dx2 * dz1));
+                        tieBreak = Mathf.Abs(dx1 * dz2 - dx2 * dz1);
                     }
                     catch (Exception)
                     {

@@ -357,7 +357,7 @@ public class UiMenu : UiInterface{
 		if(_PageFlip){
 			// Calculate number of rows that are visible at a time
 			int lcl_page_rows = (int)(mRect.height/_ItemRect.height);
-			if(mRect.height > (float)_ItemRect.height*(float)lcl_page_rows){
+			if(mRect.height > _ItemRect.height*(float)lcl_page_rows){
 				lcl_page_rows++; // we got a half row at the end, so number of rows is a fracion						
 			}
 			
@@ -404,7 +404,7 @@ public class UiMenu : UiInterface{
 		if(_PageFlip){
 			// Calculate number of rows that are visible at a time
 			int lcl_page_rows = (int)(mRect.width/_ItemRect.width);
-			if(mRect.width > (float)_ItemRect.width*(float)lcl_page_rows){
+			if(mRect.width > _ItemRect.width*(float)lcl_page_rows){
 				lcl_page_rows++; // we got a half row at the end, so number of rows is a fracion						
 			}
 			

@@ -50,7 +50,7 @@ public class DtStar : MonoBehaviour
             {
                 // Rounded so the 10-degree window can be tested on whole degrees; both 0 and 360
                 // are checked because eulerAngles wraps.
-                float ang = (int)Mathf.RoundToInt(transform.eulerAngles.z);
+                float ang = Mathf.RoundToInt(transform.eulerAngles.z);
                 int targetang = 0;
                 int targetang2 = 360;
                 // At 200 degrees per second a frame moves a few degrees, so a 10-degree window is

@@ -176,8 +176,8 @@ public class GrLevelQuestion
     for (int i = 0; i < c; i++)
     {
       _Question[i] = new GrQuestion();
-      _Question[i]._Type = (GrQuestionType)tb.GetValue<int>((int)0, i);
-      _Question[i]._MaxNumber = tb.GetValue<int>((int)1, i);
+      _Question[i]._Type = (GrQuestionType)tb.GetValue<int>(0, i);
+      _Question[i]._MaxNumber = tb.GetValue<int>(1, i);
       int arrSize = tb.GetArraySize(2, i);
       if (arrSize > 0)
       {

@@ -168,11 +168,9 @@ public class GridManager : MonoBehaviour
     void SetupCamAndPanel()
     {
         // Find the camera and set the right settings
-        Camera tmpCam;
         foreach (Camera cam in Camera.allCameras)
         {
-            tmpCam = (Camera)cam;
-            if (tmpCam.enabled == true)
+            if (cam.enabled == true)
             {
                 mCurrentCamera = cam;
                 mCurrentCamera.clearFlags = CameraClearFlags.SolidColor;

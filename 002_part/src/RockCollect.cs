@@ -20,9 +20,9 @@ public class RockCollect : MonoBehaviour
 		// clip plays once, and when it stops the rock is hidden and its idle loop resumes.
 		if ( !animation.isPlaying )
 		{
-			Component[] renderers =	( ( Transform )transform ).GetComponentsInChildren( typeof( Renderer ) );
+			Component[] renderers =	transform.GetComponentsInChildren( typeof( Renderer ) );
 			Renderer childRenderer;
-			Component component; for( int i = 0, j = renderers.Length; i < j; i++ ) { component = (Component)renderers[i]; childRenderer = ( Renderer )component;
+			Component component; for( int i = 0, j = renderers.Length; i < j; i++ ) { component = renderers[i]; childRenderer = ( Renderer )component;
 				childRenderer.enabled = false;
 			}
 			
@@ -67,9 +67,9 @@ public class RockCollect : MonoBehaviour
 	public void Restart()
 	{
 	    mCollected = false;
-		Component[] renderers =	( ( Transform )transform ).GetComponentsInChildren( typeof( Renderer ) );
+		Component[] renderers =	transform.GetComponentsInChildren( typeof( Renderer ) );
 		Renderer childRenderer;
-		Component component; for( int i = 0, j = renderers.Length; i < j; i++ ) { component = (Component)renderers[i]; childRenderer = ( Renderer )component;
+		Component component; for( int i = 0, j = renderers.Length; i < j; i++ ) { component = renderers[i]; childRenderer = ( Renderer )component;
 			childRenderer.enabled = true;
 		}
 	}	

@@ -185,17 +185,17 @@ public partial class SubGrid {
 		for( i=0; i<n; i++ )
         {
 			int index = table.GetFieldIndex( "tfType" );
-			stype = (int)table.GetValue<int>( index, i );
+			stype = table.GetValue<int>( index, i );
 			
 			if (stype == type) {
 				index = table.GetFieldIndex( "tfObject" );
-				objectstr = (string)table.GetValue<string>( index, i );
+				objectstr = table.GetValue<string>( index, i );
 			
 				index = table.GetFieldIndex( "tfSizeX" );
-				sizex = (int)table.GetValue<int>( index, i );
+				sizex = table.GetValue<int>( index, i );
 			
 				index = table.GetFieldIndex( "tfSizeY" );
-				sizey = (int)table.GetValue<int>( index, i );
+				sizey = table.GetValue<int>( index, i );
 			
 				break;
 			}
@@ -340,11 +340,11 @@ public partial class SubGrid {
 		n = table.GetRecordCount( );
 		for( i=0; i<n; i++ ) {
 			int index = table.GetFieldIndex( "tfType" );
-			stype = (int)table.GetValue<int>( index, i );
+			stype = table.GetValue<int>( index, i );
 			
 			if (stype == type) {
 				index = table.GetFieldIndex( "tfObject" );
-				objectstr = (string)table.GetValue<string>( index, i );
+				objectstr = table.GetValue<string>( index, i );
 				break;
 			}
 		}
@@ -393,11 +393,11 @@ public partial class SubGrid {
 			
 			bool loop = false;
 			int index = table.GetFieldIndex( "tfObject" );
-			objectstr = (string)table.GetValue<string>( index, tableentry );
+			objectstr = table.GetValue<string>( index, tableentry );
 			index = table.GetFieldIndex( "tfType" );
 			// tfType is used here as a minimum fill value: a decor only goes on cells whose
 			// _filled is at least tfType+2.
-			sizeStored = (int)table.GetValue<int>( index, tableentry );
+			sizeStored = table.GetValue<int>( index, tableentry );
 			
 			// If no cell fits within 100 tries, this decoration row is skipped and the outer loop
 			// picks the next one, with no limit.
@@ -482,7 +482,7 @@ public partial class SubGrid {
 		
 		// Start tile sits at the middle column of the last row; e.g. width 23 gives (23-1)/2 = 11,
 		// height 15 gives row 14.
-		_startGridX = (int)((_gridWidth-1)/2);
+		_startGridX = (_gridWidth-1)/2;
 		_startGridY = _gridHeight-1;
 		
 		for (int y=0; y<height; y++) {
@@ -771,14 +771,14 @@ public partial class SubGrid {
 		Vector3 pos;
 		
 		int x = 0;
-		int y = (int)(_gridHeight/2);
+		int y = _gridHeight/2;
 		pos = new Vector3(_gridSize*(_startGridX-x),0f,_gridSize*(y-_startGridY));
 		pos += _startNode._floorObj.transform.position;
 		_gridArray[x,y].Create(ref mGridManager.mPfWalls,pos,Quaternion.identity);
 		_gridArray[x,y]._filled = 1;
 		_gridArray[x,y]._floorObj.transform.Rotate(0f,-90f,0f,Space.World);
 		
-		x = (int)(_gridWidth)-1;
+		x = _gridWidth-1;
 		pos = new Vector3(_gridSize*(_startGridX-x),0f,_gridSize*(y-_startGridY));
 		pos += _startNode._floorObj.transform.position;
 		_gridArray[x,y].Create(ref mGridManager.mPfWalls,pos,Quaternion.identity);
@@ -897,7 +897,7 @@ public partial class SubGrid {
 			Vector3 objline = (gridplayer._moveToTarget - gridplayer._moveToStart);
 			float curtime = Time.time*1000 - gridplayer._moveStartTime;
 			// Move progress from 0 to 1; _movePeriod must be nonzero.
-			float curpct = (float)((float)curtime/(float)gridplayer._movePeriod);
+			float curpct = curtime/gridplayer._movePeriod;
 			
 			// we are at the end
 			if (curpct > 1) {
@@ -912,8 +912,8 @@ public partial class SubGrid {
 				// A transition starts when the tile ahead is the end node, which marks the end of
 				// the game.
 				if (_transitionToTargetID != -1) {
-					if ((int)gridplayer._curLocY-1 >= 0) {
-						if ( _gridArray[(int)gridplayer._curLocX , (int)gridplayer._curLocY-1 ] == _endNode) {
+					if (gridplayer._curLocY-1 >= 0) {
+						if ( _gridArray[gridplayer._curLocX , gridplayer._curLocY-1 ] == _endNode) {
 							_gameend = true;
 							transitionneeded = true;
 						}
@@ -926,7 +926,7 @@ public partial class SubGrid {
 				if (!_autoWalkBetween) {
 					if (mGridManager._lastKey == -1 || _gameend || !mGridManager._allowInput) {
 					// if placing some animations stand still
-						if (_gameend || _gridArray[(int)gridplayer._curLocX,(int)gridplayer._curLocY]._walkType == 0) {
+						if (_gameend || _gridArray[gridplayer._curLocX,gridplayer._curLocY]._walkType == 0) {
 							if (!_gridAvatar._avatar.animation.IsPlaying("Idle")) {
 								_gridAvatar._avatar.animation.CrossFade("Idle",.5f);
 							}

@@ -29,7 +29,7 @@ public class TaskConsoleCommands : MonoBehaviour
                 // then fails.
                 TaskManager.pInstance.KillAllTasks();
 
-                if (((String)"Step").StartsWith(args[0], StringComparison.CurrentCultureIgnoreCase))
+                if ("Step".StartsWith(args[0], StringComparison.CurrentCultureIgnoreCase))
                 {
                     if (args.Length > 1)
                     {
@@ -50,7 +50,7 @@ public class TaskConsoleCommands : MonoBehaviour
                     return;
                 }
 
-                if (((String)"Level").StartsWith(args[0], StringComparison.CurrentCultureIgnoreCase))
+                if ("Level".StartsWith(args[0], StringComparison.CurrentCultureIgnoreCase))
                 {
                     if (args.Length > 1)
                     {

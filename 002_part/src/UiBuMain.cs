@@ -884,7 +884,7 @@ public class UiBuMain : UiInterface
 				mCM.SetResultSuccess(mCMRK);
 			}
 			
-			mCurrentCorrectVO =_WinVOs[(int)UnityEngine.Random.Range(0, _WinVOs.Length)];
+			mCurrentCorrectVO =_WinVOs[UnityEngine.Random.Range(0, _WinVOs.Length)];
 			SnChannel.Play(mCurrentCorrectVO, "VO_Pool", 5, true, gameObject);
 			SnChannel.Play(_CorrectSFX, "SFX_Pool", true);
 		}
@@ -899,7 +899,7 @@ public class UiBuMain : UiInterface
 					break;
 				
 				case 2:
-					randNum = (int)UnityEngine.Random.Range(0, _WrongVOs.Length);
+					randNum = UnityEngine.Random.Range(0, _WrongVOs.Length);
 					SnChannel.Play(_WrongVOs[randNum], "VO_Pool", 5, true, gameObject);
 					break;
 				

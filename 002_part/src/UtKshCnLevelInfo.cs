@@ -105,7 +105,7 @@ public class UtKshCnLevelInfo
             UtTable subTable                = mMasterTables[keyName];
 
             msKishTerrainInfo.tnGPMKishaRapids        = ReadColumn(subTable, mKishTerrainObject);
-            msKishTerrainInfo.tfSpline                = (ArrayList)ReadColumn(subTable, mKishTerrainSpline);
+            msKishTerrainInfo.tfSpline                = ReadColumn(subTable, mKishTerrainSpline);
 
 
 			int            colIndex = subTable.GetFieldIndex(mKishTerrainParam);
@@ -116,12 +116,12 @@ public class UtKshCnLevelInfo
             //Get the column index
             colIndex                        = subTable_ref.GetFieldIndex(mKishaGameBaseSpeed);
             //Read the actual base speed
-            msKishTerrainInfo.tfBaseSpeed   = (float)subTable_ref.GetValue<float>(colIndex, 0);
+            msKishTerrainInfo.tfBaseSpeed   = subTable_ref.GetValue<float>(colIndex, 0);
 
             //Get the column index
             colIndex                        = subTable_ref.GetFieldIndex(mKishaGameTurnRate);
             //Read the actual turn rate value
-            msKishTerrainInfo.tfTurnRate    = (float)subTable_ref.GetValue<float>(colIndex, 0);           
+            msKishTerrainInfo.tfTurnRate    = subTable_ref.GetValue<float>(colIndex, 0);           
             return msKishTerrainInfo;
         }
         else
