@@ -405,8 +405,7 @@ public class AvPartAssets : MonoBehaviour
 	{
 		if(mInstance != null)
 		{
-			GameObject lPF = mInstance.gameObject;
-			GameObject.Destroy(lPF);
+			GameObject.Destroy(mInstance.gameObject);
 		
 			// Destroy completes later in the frame, but the reference is cleared now, so the next
 			// GetInstance builds a new object. Static flags are not reset.
@@ -428,8 +427,7 @@ public class AvPartAssets : MonoBehaviour
 				int lIndex = lTable.FindRecord(0, lTable.GetFieldIndex("tfPart"), inPartName);
 				if(lIndex != -1)
 				{
-					UtTable.Record lRec = lTable.GetRecord(lIndex);
-					return(lRec);
+					return(lTable.GetRecord(lIndex));
 				}
 			}
 		}

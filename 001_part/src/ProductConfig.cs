@@ -17,8 +17,7 @@ public class ProductConfig
 	public static Vector2 pResetTexturePosition {
 		get {
 			// Centres the picture: a 1024x768 screen and a 256x128 texture give (384, 320).
-			Vector2 position = new Vector2(Screen.width / 2 - mResetTextureSize.x / 2, Screen.height / 2 - mResetTextureSize.y / 2);
-			return position;
+			return new Vector2(Screen.width / 2 - mResetTextureSize.x / 2, Screen.height / 2 - mResetTextureSize.y / 2);
 		}
 	}
 

@@ -662,8 +662,7 @@ public class WiiFrameUpdate : MonoBehaviour
         if (pWiiMessage != WiiMessage.NO_ERROR)
         {
             GUI.skin = _WiiErrorSkin;
-            Color backgroundColor = new Color(1.0f, 1.0f, 1.0f, 0.85f);
-            GUI.backgroundColor = backgroundColor;
+            GUI.backgroundColor = new Color(1.0f, 1.0f, 1.0f, 0.85f);
             // Height and horizontal centre are reapplied after GUI.Window so dragging or content
             // cannot change the window's size or x position.
             _WindowRect = GUI.Window(_WindowID, _WindowRect, OnGUIinfo, "");

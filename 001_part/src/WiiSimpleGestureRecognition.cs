@@ -245,12 +245,9 @@ public class WiiSimpleGestureRecognition : MonoBehaviour
 		for( int i = 1; i < mIdleFilterValidCount; i++ )
 		{
 			// Calculate dif between elements
-			var theXValue = Mathf.Abs(mIdleFilterBuffer[i].x - mIdleFilterBuffer[i - 1].x);
-			var theYValue = Mathf.Abs(mIdleFilterBuffer[i].y - mIdleFilterBuffer[i - 1].y);
-			var theZValue = Mathf.Abs(mIdleFilterBuffer[i].z - mIdleFilterBuffer[i - 1].z);
-			deltaAccBuffer[i].x = theXValue;
-			deltaAccBuffer[i].y = theYValue;
-			deltaAccBuffer[i].z = theZValue;
+			deltaAccBuffer[i].x = Mathf.Abs(mIdleFilterBuffer[i].x - mIdleFilterBuffer[i - 1].x);
+			deltaAccBuffer[i].y = Mathf.Abs(mIdleFilterBuffer[i].y - mIdleFilterBuffer[i - 1].y);
+			deltaAccBuffer[i].z = Mathf.Abs(mIdleFilterBuffer[i].z - mIdleFilterBuffer[i - 1].z);
 			
 			accSum += deltaAccBuffer[i];
 		}
@@ -566,8 +563,7 @@ public class WiiSimpleGestureRecognition : MonoBehaviour
 			}
 			else
 			{
-				var theRawAcc = inputWiimote.acceleration;
-				if(theRawAcc.z > ACC_TRIGGER_THRESHOLD)
+				if(inputWiimote.acceleration.z > ACC_TRIGGER_THRESHOLD)
 				{
 					this.mGestureInitType = GestureInitType.PositiveZAxisAcc;
 					beginGesture = true;

@@ -420,8 +420,7 @@ public class mpPath
         {
             for (int i = 0; i < 3; i++)
             {
-                int flag = flags & (1 << (j * 3 + i));
-                if (flag != 0)
+                if ((flags & (1 << (j * 3 + i))) != 0)
                 {
                     // Sets each flagged cell to 255, whatever cost it held before stamping.
                     mGrid[x + offsets[i], y + offsets[j]] = 255;

@@ -248,10 +248,9 @@ public class UiMenu : UiInterface{
 	/// only partly inside still counts as visible.
 	/// </summary>
 	private bool RectCollides(float w, float h, Rect r2){
-		bool res = (
+		return (
                 (0 <= (r2.x + r2.width - 1) && w - 1 >= r2.x) &&
                 (0 <= (r2.y + r2.height - 1) && h - 1 >= r2.y));
-            return res;		  
 	}
 		
 	/// <summary>
@@ -459,9 +458,7 @@ public class UiMenu : UiInterface{
 		}
 		fx = r*_ItemRect.width - mScrollPos.x;
 		fy = c*_ItemRect.height - mScrollPos.y;
-		Rect lcl_rect = new Rect(fx, fy, _ItemRect.width,_ItemRect.height);
-
-		return lcl_rect;
+		return new Rect(fx, fy, _ItemRect.width,_ItemRect.height);
 	}
 	
 	public Rect GetMenuItemRect(int idx){

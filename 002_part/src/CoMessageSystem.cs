@@ -71,11 +71,7 @@ public class CoMessageSystem : MonoBehaviour
 	
 	internal static Texture GetMessageIcon(string inNPCName)
 	{
-		Texture icon = null;
-		
-		icon = NPCManager.GetNPCIcon(inNPCName);
-				
-		return icon;
+		return NPCManager.GetNPCIcon(inNPCName);
 	}
 
 	// instance methods

@@ -183,10 +183,8 @@ public class DtDotsMain : MonoBehaviour {
 		}
 
 		for( int i = 0; i < totalItems; i ++ ) {
-			float xRow = mContentTable.GetValue<int> ( XColIndex, i );
-			float yRow = mContentTable.GetValue<int> ( YColIndex, i );
-			float x = xRow;															// coords are relative to upper left corner
-			float y = yRow;
+			float x = mContentTable.GetValue<int> ( XColIndex, i );				// coords are relative to upper left corner
+			float y = mContentTable.GetValue<int> ( YColIndex, i );
 			x *= scaledWidth;														// scale for host/client/phone resolution
 			y *= scaledHeight;
 			x += origin.x;

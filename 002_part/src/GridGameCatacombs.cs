@@ -937,8 +937,7 @@ public class GridGameFollowPattern : GridGamePattern
 	
 	private string CreateInstruction()
 	{
-		string text = "Follow Pierre's pattern.";
-		return text;
+		return "Follow Pierre's pattern.";
 	}
 
 

@@ -31,8 +31,7 @@ public class GridGameNPCMaze :  GridGamePattern
 	
 	private string CreateInstruction()
 	{
-		string instruction = "Collect all the items before time runs out.";
-		return instruction;
+		return "Collect all the items before time runs out.";
 	}
 	public override bool CheckMoveTo(int destx, int desty) {
 		//maze = no final tile until game starts

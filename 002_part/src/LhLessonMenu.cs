@@ -610,8 +610,7 @@ public class LhLessonMenu : MonoBehaviour
         hat.pIdx = ActIndex;
 		hat.SetTextures(_HatNormalTexture, _HatHighlightTexture);
 		hat.SetVo(hatVo);
-		bool hatLocked = false;
-		hat.SetLocked(hatLocked);
+		hat.SetLocked(false);
         hat.MoveHat(_HatMarkers[markerIdx].transform.position, startPos);
 		mHatsCreated++;
         return hatObject;

@@ -415,11 +415,10 @@ public class PierreFluteManager : MonoBehaviour
 		{
 		case ClickedBucketState.Lifting:
 			mClickedBucketObj.transform.Translate(Vector3.up * LIFT_BUCKET_SPEED * Time.deltaTime);
-			Vector3 pos01 = mClickedBucketObj.transform.position;
 			
 			// A bucket counts as lifted once it rises more than BUCKET_LIFT_HEIGHT above where it
 			// started.
-			if( pos01.y > mClickedBucketStartPos.y + BUCKET_LIFT_HEIGHT) //done lifting
+			if( mClickedBucketObj.transform.position.y > mClickedBucketStartPos.y + BUCKET_LIFT_HEIGHT) //done lifting
 			{
 				if(mClickedBucketObj == mTarget) //Correctly clicked on target
 				{

@@ -862,8 +862,7 @@ public partial class SubGrid {
 					
 			if (obj == _gridAvatar._avatar) {
 				
-				Animation allcreaturesanim = AvAvatar.pAnimation;
-				if (!allcreaturesanim.IsPlaying("Idle")) {
+				if (!AvAvatar.pAnimation.IsPlaying("Idle")) {
 					AvAvatarAnimation avatarAnim = new AvAvatarAnimation("Idle");
                 	avatarAnim.mWrapMode = WrapMode.Loop;
                 	AvAvatar.pObject.BroadcastMessage("Animate", avatarAnim, SendMessageOptions.DontRequireReceiver);

@@ -108,8 +108,7 @@ public class Task
         mTaskRecord = new UtData.Record(TaskData.pData, TaskData.pContainer, index);
 
         // Get the task type
-        String type = mTaskRecord.GetValue<String>("tfTaskType");
-        mType = type;
+        mType = mTaskRecord.GetValue<String>("tfTaskType");
         Debug.Log(">>>>>>>>>>>> TASK: TASK TYPE: " + mType);
         
         // Get the objective stuff

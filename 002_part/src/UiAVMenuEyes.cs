@@ -20,9 +20,7 @@ public class UiAVMenuEyes : UiAVStyleMenu
 
                 string headPath = (parentBone != "") ? parentBone + "/Head" : "Head";
 
-                Transform t = AvAvatarCreator.mInstance.transform.Find(headPath);
-
-                return t;
+                return AvAvatarCreator.mInstance.transform.Find(headPath);
             }
             else
                 Debug.LogError("NO AVATAR INSTANCE");

@@ -85,9 +85,7 @@ public class UiBuildMode : UiInterface
 			DeleteDragObject(true,0);
 		}
 		
-		string ButtonName = item.GetName();
-		
-		switch (ButtonName) {
+		switch (item.GetName()) {
 		case "BtnBmBack":
 			Disable();
 			break;

@@ -619,8 +619,7 @@ public class UiPnAnimal : UiInterface
 		char ch = itemName[itemName.Length-1];
 		// The last character becomes a 0-based index, so "tile3" gives 2. Only a single digit from
 		// 1 to 9 maps this way.
-		int idx = System.Convert.ToInt32(ch) - '1';
-		return idx;
+		return System.Convert.ToInt32(ch) - '1';
 	}
 	
 	public virtual float GetMoveToHideFastTime()

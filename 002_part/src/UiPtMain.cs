@@ -231,10 +231,9 @@ public class UiPtMain : UiInterface
 	      for(int c=0;c<4;c++)
 	      {
 	        int frameNum=r*4+c;
-	        GameObject frameTmp=_BoxFrame;
 	        // Cells are 7.5 units apart; row 0 sits at the top and y falls as r grows.
 	        Vector3 pos= new Vector3(-11.2f + c*7.5f, 7.5f -r*7.5f, 9.35f);
-	        GameObject tmpFrame= (GameObject) Instantiate(frameTmp, pos, Quaternion.identity);
+	        GameObject tmpFrame= (GameObject) Instantiate(_BoxFrame, pos, Quaternion.identity);
 	        
 	        tmpFrame.name+=frameNum;
 	        boxList[frameNum]=tmpFrame;
@@ -658,16 +657,14 @@ public class UiPtMain : UiInterface
 	  {
 	    for(int i=0;i<boxList.Length;i++)
 	    {
-	      GameObject tmp=boxList[i];
-	      Destroy(tmp);
+	      Destroy(boxList[i]);
 	    }
       }  
 	  if(petList!=null)
 	  {
 	    for(int i=0;i<petList.Length;i++)
 	    {
-	      PtPetBehavior tmp=petList[i];
-	      Destroy(tmp.gameObject);
+	      Destroy(petList[i].gameObject);
 	    }
       }  	  
 	}	

@@ -83,8 +83,7 @@ public class UiRoundIndicator : UiInterface {
     /// <param name="roundstatus"> RoundStatus.EMPTY, RoundStatus.PROGRESS, RoundStatus.FINISHED</param>
     public  void SetRoundMeterStatus(int iRoundIndex, RoundStatus roundstatus)
 	{
-        int roundNum = iRoundIndex;
-        UiItem u = FindItem("RoundStatusIndicator" + roundNum);
+        UiItem u = FindItem("RoundStatusIndicator" + iRoundIndex);
         if (u == null) return;
 
         switch (roundstatus)

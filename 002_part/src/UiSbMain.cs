@@ -482,9 +482,7 @@ public class UiSbMain : UiInterface
         }
 
 		// Fallback position used when no MenuSbLetters is on this object.
-		Vector2 pos = new Vector2(400, 50);
-		
-		return pos;
+		return new Vector2(400, 50);
     }	
 	
 	// --------------------------------------------------------

@@ -30,10 +30,9 @@ public class UiTruckParade : UiInterface
 				break;
 
 			case "HornBtn":
-				int numSounds = _HornSounds.Length;
 				// Random.Range with int bounds excludes the maximum, so the index stays within the
 				// array; an empty array would make this index out of range.
-				int randomSoundIdx = Random.Range(0, numSounds);
+				int randomSoundIdx = Random.Range(0, _HornSounds.Length);
 				SnChannel.Play(_HornSounds[randomSoundIdx], "SFX_Pool", true);
 				break;
 
