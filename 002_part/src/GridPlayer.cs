@@ -32,7 +32,7 @@ public class GridPlayer
     /// </summary>
     public GridPlayer()
     {
-        _moveState = 0;
+        _moveState = MOVESTATE.eIdle;
         _state = AVATARSTATES.NORMAL;
     }
 }

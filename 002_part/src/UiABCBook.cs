@@ -70,7 +70,7 @@ public class UiABCBook : UiInterface
         Texture t = _LetterData[mCurrentLetterIndex]._Texture;
         mBigLetterItem = AddButton(t, 200, BIG_LETTER_POS_Y, 5);
         mBigLetterItem.SetName("BigLetterItem");
-        mBigLetterItem.SetPosition(mPageRect.x + mPageRect.width / 2 - t.width / 2, 0);
+        mBigLetterItem.SetPosition(mPageRect.x + mPageRect.width / 2 - t.width / 2, BIG_LETTER_POS_Y);
 
         mPrevLetterButton = FindItem("BtnABCArrowLeft");
         mNextLetterButton = FindItem("BtnABCArrowRight");
@@ -288,7 +288,7 @@ public class UiABCBook : UiInterface
         Texture t = _LetterData[mCurrentLetterIndex]._Texture;
         mBigLetterItem.SetTexture(t);
         // Centers the letter on the page with a 45 pixel shift to the right.
-        mBigLetterItem.SetPosition(mPageRect.x + mPageRect.width / 2 - t.width / 2 + 45, 0);
+        mBigLetterItem.SetPosition(mPageRect.x + mPageRect.width / 2 - t.width / 2 + 45, BIG_LETTER_POS_Y);
 
         mPrevLetterButton.SetVisibility(mCurrentLetterIndex != 0);
         mNextLetterButton.SetVisibility(mCurrentLetterIndex != (NUM_LETTERS - 1));

@@ -617,7 +617,7 @@ public class UiBuMain : UiInterface
 			okay = false;
 			while(!okay)
 			{
-				newRand = UnityEngine.Random.Range(0, 5);
+				newRand = UnityEngine.Random.Range(0, NUM_COLORS);
 				if(Array.IndexOf(usedColors, newRand) == -1)
 				{
 					okay = true;
@@ -625,7 +625,7 @@ public class UiBuMain : UiInterface
 			}
 			usedColors[i] = newRand;
 			// Shapes may repeat between types; only colours are kept distinct.
-			shapeRand = UnityEngine.Random.Range(0, 5);
+			shapeRand = UnityEngine.Random.Range(0, NUM_SHAPES);
 			bugCount = UnityEngine.Random.Range(mQuantityMin, mQuantityMax);
 			mBugTypeList[i] = new BuBugTypeDescription(newRand, shapeRand, bugCount);
 			
@@ -652,8 +652,8 @@ public class UiBuMain : UiInterface
 		for(int i=0; i<mDistracters; i++)
 		{
 			// Distracters are fully random and can match a target type.
-			colorRand = UnityEngine.Random.Range(0, 5);
-			shapeRand = UnityEngine.Random.Range(0, 5);
+			colorRand = UnityEngine.Random.Range(0, NUM_COLORS);
+			shapeRand = UnityEngine.Random.Range(0, NUM_SHAPES);
 			mBugsInPlay.Add(CreateBug(colorRand, shapeRand, mBugsInPlay.Count));
 		}
 	}

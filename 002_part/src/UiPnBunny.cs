@@ -43,7 +43,7 @@ public class UiPnBunny : UiPnAnimal
 
         // Tile count 4 must match the mAnimalTiles length set in Initialize and the four entries
         // in TILE_CONTENT_OFFSET_X.
-        InitTiles( 4, "AniPnBunnyTile", "AniPnBunnyIndicator", TILE_CONTENT_OFFSET_X, TILE_CONTENT_OFFSET_Y, 1.0f, 0.5f, 1.0f, MOVE_TO_HIDE_FAST_TIME, MIN_HIDE_TIME, MAX_HIDE_TIME );
+        InitTiles( 4, "AniPnBunnyTile", "AniPnBunnyIndicator", TILE_CONTENT_OFFSET_X, TILE_CONTENT_OFFSET_Y, MOVE_DIR, MOVE_TO_REVEAL_TIME, MOVE_TO_HIDE_TIME, MOVE_TO_HIDE_FAST_TIME, MIN_HIDE_TIME, MAX_HIDE_TIME );
     }
 
     public override float GetMoveDistance()

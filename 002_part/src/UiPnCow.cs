@@ -42,7 +42,7 @@ public class UiPnCow : UiPnAnimal
         base.ReadContent();
 
         // Tile count 4 must match mAnimalTiles and TILE_CONTENT_OFFSET_X.
-        InitTiles( 4, "AniPnCowTile", "AniPnCowIndicator", TILE_CONTENT_OFFSET_X, TILE_CONTENT_OFFSET_Y, 1.0f, 0.5f, 1.0f, MOVE_TO_HIDE_FAST_TIME, MIN_HIDE_TIME, MAX_HIDE_TIME );
+        InitTiles( 4, "AniPnCowTile", "AniPnCowIndicator", TILE_CONTENT_OFFSET_X, TILE_CONTENT_OFFSET_Y, MOVE_DIR, MOVE_TO_REVEAL_TIME, MOVE_TO_HIDE_TIME, MOVE_TO_HIDE_FAST_TIME, MIN_HIDE_TIME, MAX_HIDE_TIME );
     }
 
     public override float GetMoveDistance()

@@ -43,7 +43,7 @@ public class UiPnMonkey : UiPnAnimal
 
         // Tile count 5 must match mAnimalTiles and the five X offsets; -1.0f is the move
         // direction.
-        InitTiles( 5, "AniPnMonkeyTile", "AniPnMonkeyIndicator", TILE_CONTENT_OFFSET_X, TILE_CONTENT_OFFSET_Y, -1.0f, 0.5f, 1.0f, MOVE_TO_HIDE_FAST_TIME, MIN_HIDE_TIME, MAX_HIDE_TIME );
+        InitTiles( 5, "AniPnMonkeyTile", "AniPnMonkeyIndicator", TILE_CONTENT_OFFSET_X, TILE_CONTENT_OFFSET_Y, MOVE_DIR, MOVE_TO_REVEAL_TIME, MOVE_TO_HIDE_TIME, MOVE_TO_HIDE_FAST_TIME, MIN_HIDE_TIME, MAX_HIDE_TIME );
     }
 
     public override float GetMoveDistance()
