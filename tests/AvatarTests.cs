@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// Issue 8's rules: a level's idle voice-overs, the world's objects clicked with the pointer, and tutorials.
+// Rules the levels' jobs rest on: a level's idle voice-overs, the world's objects clicked with the pointer, and tutorials.
 public class AvatarTests : EngineTest
 {
     public class MessageRecorder : MonoBehaviour
