@@ -18,8 +18,8 @@ public class DtComet : MonoBehaviour {
 	/// 0 needs SetLR first.
 	/// </summary>
 	private int mCurLR = -1;
-	private int pNumVertices;
-    private bool pAddVertex;
+	private int mNumVertices;
+    private bool mAddVertex;
 	private float mRadAngle;
 	private float mRadIncrement;
 	private bool mDrawLine;
@@ -79,12 +79,12 @@ public class DtComet : MonoBehaviour {
 				if( mDrawLine ) {
 					// One vertex is added per leg, and the loop below keeps moving it with the
 					// comet so the line grows behind it.
-					if( pAddVertex ) {
-						pNumVertices++;
-						mLineRenderer.SetVertexCount(pNumVertices);
-						pAddVertex = false;
+					if( mAddVertex ) {
+						mNumVertices++;
+						mLineRenderer.SetVertexCount(mNumVertices);
+						mAddVertex = false;
 					}
-					mLineRenderer.SetPosition(pNumVertices - 1, transform.position);
+					mLineRenderer.SetPosition(mNumVertices - 1, transform.position);
 				}
 			}
 		} else if( mOrbit ){
@@ -113,23 +113,23 @@ public class DtComet : MonoBehaviour {
 			mDest = newDest;
 			mMoving = true;
 			mDrawLine = true;
-			pAddVertex = true;
+			mAddVertex = true;
 
 			// On a new line the first vertex is set on the star itself, and no vertex follows the
 			// comet until the next leg.
 			if( pos == 0 ) { //start of new line
 				Debug.Log ("set up LineRenderer vertex 0");
 				mDrawLine = false;
-				pNumVertices ++;
-				mLineRenderer.SetVertexCount (pNumVertices);
-				mLineRenderer.SetPosition (pNumVertices - 1, newDest);
+				mNumVertices ++;
+				mLineRenderer.SetVertexCount (mNumVertices);
+				mLineRenderer.SetPosition (mNumVertices - 1, newDest);
 				mLR[mCurLR].transform.position = newDest;
 			} else {
-				pNumVertices ++;
-				mLineRenderer.SetVertexCount(pNumVertices);
+				mNumVertices ++;
+				mLineRenderer.SetVertexCount(mNumVertices);
 				// Each later leg starts a vertex at the previous star, which the next Update then
 				// pulls along with the comet.
-				mLineRenderer.SetPosition(pNumVertices - 1, newPrev);
+				mLineRenderer.SetPosition(mNumVertices - 1, newPrev);
 			}
 		}
 	}
@@ -160,7 +160,7 @@ public class DtComet : MonoBehaviour {
 	public void SetLR( GameObject inLR ) {
 		mLR.Add (inLR);
 		mCurLR ++;
-		pNumVertices = 0;
+		mNumVertices = 0;
 		mLineRenderer = (LineRenderer) mLR[mCurLR].GetComponent(typeof(LineRenderer));
 
 		mLineRenderer.SetColors(new Color(0.972549f, 1.0f, 0.8156863f, 1.0f), new Color(0.972549f, 1.0f, 0.8156863f, 1.0f));

@@ -13,7 +13,7 @@ public class LhMagicCard : MonoBehaviour
 	private LhLessonMenu mLhLessonMenu;
 
 	// which lesson this card holds
-	private int pLessonIdx;
+	private int mLessonIdx;
 	
 	//target location
 	private Vector3 mDest;
@@ -75,13 +75,13 @@ public class LhMagicCard : MonoBehaviour
 		// card.
 		if(UiInterface.mClickProcessedFrame == Time.frameCount) return;
 
-		mLhLessonMenu.SendMessage("CardSelected", pLessonIdx);
+		mLhLessonMenu.SendMessage("CardSelected", mLessonIdx);
 	}
 	
 	//init variables
 	public void InitCard(int idx)
 	{
-		pLessonIdx = idx;
+		mLessonIdx = idx;
 		mReveal = false;
 	}
 	
