@@ -74,6 +74,22 @@ public class CoMessageSystem : MonoBehaviour
 		return NPCManager.GetNPCIcon(inNPCName);
 	}
 
+	// Queued messages play in the order they were added.
+	private static void PlayNextQueued()
+	{
+		if (mMessageQueue.Count > 0)
+		{
+			// get the messsage from the front of the list
+			mMessage = mMessageQueue[0];
+			
+			// remove the front of the queue
+			mMessageQueue.RemoveAt(0);
+			
+			// play the messasge at the front of the queue
+			mMessage.Play();
+		}
+	}
+
 	// instance methods
 	void Awake()
 	{
@@ -115,18 +131,7 @@ public class CoMessageSystem : MonoBehaviour
 				mMessage = null;
 			}
 
-			// Queued messages play in the order they were added.
-			if (mMessageQueue.Count > 0)
-			{
-				// get the messsage from the front of the list
-				mMessage = mMessageQueue[0];
-				
-				// remove the front of the queue
-				mMessageQueue.RemoveAt(0);
-				
-				// play the messasge at the front of the queue
-				mMessage.Play();
-			}
+			PlayNextQueued();
 
 			// The task manager gets every STOP or END event, whether or not it belonged to a
 			// message.
@@ -191,12 +196,7 @@ public class CoMessageSystem : MonoBehaviour
 				if (mMessage == this)
 				{
 					mMessage = null;
-					if (mMessageQueue.Count > 0)
-					{
-						mMessage = mMessageQueue[0];
-						mMessageQueue.RemoveAt(0);
-						mMessage.Play();
-					}
+					PlayNextQueued();
 				}
 			}
 		}
