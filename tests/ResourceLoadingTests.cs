@@ -42,6 +42,11 @@ public class ResourceLoadingTests : EngineTest
             Assert.Equal(RsResourceLoadEvent.COMPLETE, RsResourceManager.GetCurrentLoadEvent(table));
             Assert.Same(mLoaded[table], RsResourceManager.Load(table));
             Assert.Null(mLoaded[missing]);
+
+            // a load that failed is answered as failed, for the file and for an asset asked of it as a bundle
+            Assert.Equal(RsResourceLoadEvent.ERROR, RsResourceManager.GetCurrentLoadEvent(missing));
+            Assert.Null(RsResourceManager.LoadAssetFromBundle(missing, "Item", new RsResourceEventHandler(OnLoad), null));
+            Assert.Equal(missing + "/Item ERROR 0", mEvents[mEvents.Count - 1]);
         }
         finally
         {

@@ -478,9 +478,13 @@ public class RsResourceManager
 		object resource;		
 		if (mLoadedResources.TryGetValue(inURL, out resource))
 		{
-			// An RsResource entry means the load has not finished yet. A null entry after a failed
-			// load would throw here.
-			if (resource.GetType().Equals(typeof(RsResource)))
+			// An RsResource entry means the load has not finished yet; a null entry is a load that
+			// failed.
+			if (resource == null)
+			{
+				return RsResourceLoadEvent.ERROR;
+			}
+			else if (resource.GetType().Equals(typeof(RsResource)))
 			{
 				return RsResourceLoadEvent.PROGRESS;
 			}
@@ -726,8 +730,8 @@ public class RsResourceManager
 			}
 			else
 			{
-				// A null cache entry from a failed load would throw here.
-				if (value.GetType().Equals(typeof(RsResource)))
+				// A null cache entry is a bundle whose load failed.
+				if (value != null && value.GetType().Equals(typeof(RsResource)))
 				{
 					if (inCallback != null)
 					{
@@ -739,6 +743,10 @@ public class RsResourceManager
 				else
 				{
 					Debug.LogError("ERROR: Object not an AssetBundle: " + inBundleURL);
+					if (inCallback != null)
+					{
+						inCallback.DynamicInvoke(inBundleURL + "/" + inAssetName, RsResourceLoadEvent.ERROR, 0.0f, null);
+					}
 					return null;
 				}
 			}
